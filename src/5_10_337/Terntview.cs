@@ -1,0 +1,484 @@
+using System.Drawing;
+
+namespace CalvoTia.TE
+{
+    internal class CDraw : COp
+    {
+        internal void DrawRuler(bool CanPostpone)
+        {		// draws ruler for current paragraph
+            if (True(e.TerFlags5 & (int)TFlags5.DontUseRulerArg))
+            {
+                OldDrawRuler(CanPostpone);
+                return;
+            }
+            if (!e.TerArg.ruler)
+                return;
+            if (!(e.CaretEngaged || e.RepaintRuler || e.MessageId == (int)WM.WM_HSCROLL 
+                || e.HilightType != 0))
+            {
+                e.RulerPending = true;
+                return;
+            }
+            if (CanPostpone && e.RulerLineX == e.text[e.CurLine].x)
+                if (PeekMessage(out MSG m, e.hTerWnd, (int)WM.WM_CHAR, (int)WM.WM_CHAR, 2)
+                    || PeekMessage(out m, e.hTerWnd, (int)WM.WM_KEYDOWN, (int)WM.WM_KEYDOWN, 2))
+                {		// to prevent flickering ruler on fast scrolling
+                    e.RulerPending = true;
+                    return;
+                }
+            e.RulerPending = e.RepaintRuler = false;
+            e.RulerSection = GetSection(e.CurLine);
+            e.RulerLineX = e.text[e.CurLine].x;
+            if (e.HilightType != 0)
+                e.CurPfmt = e.text[e.HilightBegRow].pfmt;
+            else
+                e.CurPfmt = e.text[e.CurLine].pfmt;
+            DeleteDragObjects(5, (int)DragObjectType.DOT_TabPos);		// LeftIndent up to TabPos
+
+            int i, k, m1, n, x, y, y0, yd, z, xt, tabId, half, nPage, nSectW, x0;
+            float xp, wp;
+            string s;
+            RECT Rct, R;
+            Pen darkPen, lightPen;
+            Brush bkContentBrush;
+
+            nSectW = e.ScrResX;
+            n = GetSection(e.CurLine);
+            if (e.BorderShowing)
+                nPage = (int)(nSectW * e.TerSect1[n].PgWidth) + 2 * UnitToScrX(e.LeftBorderWidth);
+            else
+                nPage = (int)(nSectW * (e.TerSect1[n].PgWidth - e.TerSect[n].LeftMargin
+                    - e.TerSect[n].RightMargin));
+            if (nPage < e.TerWinOrgX + e.TerWinWidth)
+                nPage = e.TerWinOrgX + e.TerWinWidth;
+            m1 = GetFrame(e.CurLine);
+            if (m1 < 0)
+                m1 = 0;
+            e.CurFrame = m1;
+            x0 = e.frame[m1].x + e.frame[m1].SpaceLeft;
+            TerResetClipRgn();
+            Rct = default(RECT);
+            Rct.left = e.TerWinOrgX + (e.RulerRect.left - e.TerWinRect.left);
+            Rct.right = e.TerWinOrgX + e.TerWinWidth + (e.RulerRect.right - e.TerWinRect.right);
+            k = Rct.right - Rct.left;
+            Rct.top = 0;
+            Rct.bottom = e.RulerRect.bottom - e.RulerRect.top;
+            y0 = e.TerWinOrgY + e.RulerRect.top - e.TerWinRect.top;
+
+            tc.StrTab strTab;
+            int j2, j3;
+
+            Bitmap bmp = new Bitmap(Rct.right - Rct.left + 1, Rct.bottom - Rct.top + 1, e.TerGr);
+            System.Drawing.Graphics lo = System.Drawing.Graphics.FromImage(bmp);
+            lo.ResetTransform();
+            lo.TranslateTransform(-Rct.left, 0);
+            SetTextColor(lo, System.Drawing.Color.Black);
+            SetBkMode(lo, WinDef.TRANSPARENT);
+            darkPen = System.Drawing.Pens.Black;
+            lightPen = System.Drawing.Pens.White;
+            OurSetFont(lo, e.hRulerFont);
+
+            if (IsSameColor(e.TextDefBkColor, tc.CLR_WHITE))
+                bkContentBrush = System.Drawing.Brushes.White;
+            else
+                bkContentBrush = new System.Drawing.SolidBrush(e.TextDefBkColor);
+            lo.FillRectangle(bkContentBrush, new System.Drawing.Rectangle
+                (Rct.left, 0, Rct.right + 2 - Rct.left, Rct.bottom + 1 - Rct.top));
+            if (!IsSameColor(e.TextDefBkColor, tc.CLR_WHITE))
+                bkContentBrush.Dispose();
+
+            bkContentBrush = (e.ToolbarBrush != null ? e.ToolbarBrush : System.Drawing.Brushes.LightGray);		// fill ruler background with toolbar color
+
+            j3 = e.RulerFontHeight / 2;
+            R = Rct;
+            R.bottom = R.top + j3;
+            lo.FillRectangle(bkContentBrush, new System.Drawing.Rectangle(R.left, R.top, R.right + 2 - R.left, R.bottom + 1 - R.top));
+            R = Rct;
+            R.top = R.bottom - j3;
+            lo.FillRectangle(bkContentBrush, new System.Drawing.Rectangle(R.left, R.top, R.right + 2 - R.left, R.bottom + 1 - R.top));
+            bkContentBrush = System.Drawing.Brushes.Gray;
+            R = Rct;
+            R.top = R.top + j3;
+            R.bottom = R.bottom - j3;
+            R.right = x0;
+            lo.FillRectangle(bkContentBrush, new System.Drawing.Rectangle(R.left, R.top, R.right + 2 - R.left, R.bottom + 1 - R.top));
+            R.right = Rct.right;
+            R.left = x0 + TerWrapWidth(e.CurLine, -1);
+            lo.FillRectangle(bkContentBrush, new System.Drawing.Rectangle(R.left, R.top, R.right + 2 - R.left, R.bottom + 1 - R.top));
+
+            DrawShadowLine(lo, Rct.left, Rct.top, Rct.right, Rct.top, darkPen, null);
+
+            e.ScrRtl = True(e.text[e.CurLine].flags2 & (int)TXTF2.PARA_IS_RTL);
+            e.pScrSeg = null;
+
+            y = Rct.top + e.RulerFontHeight;
+            xp = x0 - 5f;
+            wp = nSectW;
+            if (True(e.TerFlags & (int)TFlags.TFLAG_METRIC))
+                wp = wp * 10 / InchesToMm(1f);
+            z = Rct.top + j3;
+            i = 0;
+            while (xp <= nPage)
+            {
+                xt = RoundInt((int)(xp * 10), 10) / 10;
+                s = i.ToString();
+                j2 = xt;
+                if (e.ScrRtl)
+                    j2 = RtlX(j2 - 5, 0, m1);
+                if (xp > x0)
+                    lo.DrawString(s, e.RulerFont, System.Drawing.Brushes.Black, j2, z);
+                xp += wp;
+                i++;
+            }
+            wp = nSectW / 2f;
+            if (True(e.TerFlags & (int)TFlags.TFLAG_METRIC))
+                wp = wp * 10 / InchesToMm(1f);
+            xp = x0 + wp;
+            z = y - e.RulerFontHeight / 3;
+            i = 0;
+            while (xp < nPage)
+            {
+                i++;
+                if (i % 2 != 0)
+                {
+                    xt = RoundInt((int)(xp * 10), 10) / 10;
+                    DrawShadowLine(lo, xt, z + 2, xt, z + 6, darkPen, lightPen);
+                }
+                xp += wp;
+            }
+            wp = nSectW / 8f;
+            if (True(e.TerFlags & (int)TFlags.TFLAG_METRIC))
+                wp = wp * 20 / InchesToMm(1f);
+            xp = x0 + wp;
+            z = y - e.RulerFontHeight / 3;
+            i = 0;
+            while (xp < nPage)
+            {
+                i++;
+                if (i % 4 != 0)
+                {
+                    xt = RoundInt((int)(xp * 10), 10) / 10;
+                    DrawShadowLine(lo, xt, z + 3, xt, z + 5, darkPen, lightPen);
+                }
+                xp += wp;
+            }
+
+            if (e.EditingParaStyle)
+                tabId = e.StyleId[e.CurSID].TabId;
+            else
+                tabId = e.PfmtId[e.CurPfmt].TabId;
+            strTab = e.TerTab[tabId];
+            for (k = 0; k < strTab.count; k++)
+            {
+                yd = j3 - 2;
+                x = strTab.pos[k];
+                x = TwipsToScrX(x);
+                x += x0;
+                z = Rct.bottom - j3;
+                DrawShadowLine(lo, x, y + 1, x, z, darkPen, darkPen);
+                if (e.CurSID < 0 || e.EditingParaStyle)
+                {
+                    int sco = GetDragObjectSlot();
+                    if (sco >= 0)
+                    {
+                        int nRtlX = e.ScrRtl ? RtlX(x, 0, m1) : x;
+                        e.DragObj[sco].InUse = true;
+                        e.DragObj[sco].type = (int)DragObjectType.DOT_TabPos;
+                        e.DragObj[sco].id1 = k;
+                        e.DragObj[sco].HotRectCount = 1;
+                        e.DragObj[sco].HotRect[0].left = nRtlX - TwipsToScrX(60);
+                        e.DragObj[sco].HotRect[0].top = y0 + y;
+                        e.DragObj[sco].HotRect[0].right = nRtlX + TwipsToScrX(60);
+                        e.DragObj[sco].HotRect[0].bottom = y0 + y + e.RulerFontHeight + 1;
+                        e.DragObj[sco].ObjPointCount = 2;
+                        e.DragObj[sco].ObjPoint[0].X = nRtlX;
+                        e.DragObj[sco].ObjPoint[0].Y = y0 + y;
+                        e.DragObj[sco].ObjPoint[1].X = nRtlX;		// for later drawing
+                        e.DragObj[sco].ObjPoint[1].Y = y0 + y + e.RulerFontHeight;
+                    }
+                }
+                x++;
+                if (strTab.type[k] == 0)
+                    DrawShadowLine(lo, x - 1, z, x + yd + 1, z, darkPen, darkPen);
+                else if (strTab.type[k] == 1)
+                    DrawShadowLine(lo, x, z, x - yd - 1, z, darkPen, darkPen);
+                else
+                    DrawShadowLine(lo, x - yd, z, x + yd, z, darkPen, darkPen);
+                if (strTab.type[k] == 3)
+                {
+                    z = (y + z) / 2 + 1;
+                    DrawShadowLine(lo, x + (yd / 2), z, x + (yd / 2) + 2, z, darkPen, darkPen);
+                }
+            }
+            if (strTab.count == 0)
+                x = 0;
+            else
+                x = strTab.pos[strTab.count * 1 - 1];
+            x = ((x + 60) / e.DefTabWidth + 1) * e.DefTabWidth;
+            do
+            {
+                j2 = TwipsToScrX(x);
+                j2 += x0;
+                if (j2 >= nPage)
+                    break;
+                z = Rct.bottom - j3;
+                DrawShadowLine(lo, j2, z + 2, j2, z + 5, lightPen, null);
+                x += e.DefTabWidth;
+            }
+            while (x >= 0);
+            System.Drawing.Point[] p = new System.Drawing.Point[3];
+            if (!e.TerArg.BorderMargin && (!e.ShowPageBorder || e.TerArg.FittedView))
+            {
+                if (e.EditingParaStyle)
+                    p[0].X = TwipsToScrX(e.StyleId[e.CurSID].LeftIndentTwips);
+                else
+                    p[0].X = e.PfmtId[e.CurPfmt].LeftIndent;
+                p[0].X += x0;
+                p[0].Y = y;
+                p[1].X = p[0].X;
+                p[1].Y = y + e.RulerFontHeight;
+                p[2].X = p[0].X + e.RulerFontHeight / 2;
+                p[2].Y = y + e.RulerFontHeight / 2;
+                if (e.ScrRtl)
+                {
+                    for (k = 0; k < 3; k++)
+                        p[k].X = RtlX(p[k].X, 0, m1);
+                }
+                lo.FillPolygon(System.Drawing.Brushes.LightGray, p);
+                lo.DrawPolygon(System.Drawing.Pens.Black, p);
+                if (e.CurSID < 0 || e.EditingParaStyle)
+                {
+                    int sro = GetDragObjectSlot();
+                    if (sro >= 0)
+                    {
+                        e.DragObj[sro].InUse = true;
+                        e.DragObj[sro].type = (int)DragObjectType.DOT_LeftIndent;
+                        e.DragObj[sro].id1 = e.CurPfmt;
+                        e.DragObj[sro].HotRectCount = 1;
+                        e.DragObj[sro].HotRect[0].left = p[0].X;
+                        e.DragObj[sro].HotRect[0].top = y0 + p[0].Y;
+                        e.DragObj[sro].HotRect[0].right = p[2].X;
+                        if (e.ScrRtl)
+                            SwapInts(ref e.DragObj[sro].HotRect[0].left, ref e.DragObj[sro].HotRect[0].right);
+                        e.DragObj[sro].HotRect[0].bottom = y0 + p[1].Y;
+                        e.DragObj[sro].ObjPointCount = 3;
+                        for (k = 0; k < 3; k++)
+                            e.DragObj[sro].ObjPoint[k] = p[k];
+                    }
+                }
+                if (e.EditingParaStyle)
+                    p[0].X = TwipsToScrX(e.StyleId[e.CurSID].LeftIndentTwips +
+                        e.StyleId[e.CurSID].FirstIndentTwips);
+                else
+                    p[0].X = e.PfmtId[e.CurPfmt].LeftIndent + e.PfmtId[e.CurPfmt].FirstIndent;
+                p[0].X += x0;
+                p[0].Y = y - e.RulerFontHeight;
+                p[1].X = p[0].X;
+                p[1].Y = y;
+                p[2].X = p[0].X + e.RulerFontHeight / 2;
+                p[2].Y = y - e.RulerFontHeight / 2;
+                if (e.ScrRtl)
+                {
+                    for (k = 0; k < 3; k++)
+                        p[k].X = RtlX(p[k].X, 0, m1);
+                }
+                lo.FillPolygon(System.Drawing.Brushes.LightGray, p);
+                lo.DrawPolygon(System.Drawing.Pens.Black, p);
+                if (e.CurSID < 0 || e.EditingParaStyle)
+                {
+                    int sro = GetDragObjectSlot();
+                    if (sro >= 0)
+                    {
+                        e.DragObj[sro].InUse = true;
+                        e.DragObj[sro].type = (int)DragObjectType.DOT_FirstIndent;
+                        e.DragObj[sro].id1 = e.CurPfmt;
+                        e.DragObj[sro].HotRectCount = 1;
+                        e.DragObj[sro].HotRect[0].left = p[0].X;
+                        e.DragObj[sro].HotRect[0].top = y0 + p[0].Y;
+                        e.DragObj[sro].HotRect[0].right = p[2].X;
+                        if (e.ScrRtl)
+                            SwapInts(ref e.DragObj[sro].HotRect[0].left, ref e.DragObj[sro].HotRect[0].right);
+                        e.DragObj[sro].HotRect[0].bottom = y0 + p[1].Y;
+                        e.DragObj[sro].ObjPointCount = 3;
+                        for (k = 0; k < 3; k++)
+                            e.DragObj[sro].ObjPoint[k] = p[k];
+                    }
+                }
+                if (e.EditingParaStyle)
+                    p[0].X = TerWrapWidth(e.CurLine, -1) -
+                        TwipsToScrX(e.StyleId[e.CurSID].RightIndentTwips);
+                else
+                    p[0].X = TerWrapWidth(e.CurLine, -1) - e.PfmtId[e.CurPfmt].RightIndent;
+                p[0].X += x0;
+                p[0].Y = y;
+                p[1].X = p[0].X;
+                p[1].Y = y + e.RulerFontHeight;
+                p[2].X = p[0].X - e.RulerFontHeight / 2;
+                p[2].Y = y + e.RulerFontHeight / 2;
+                if (e.ScrRtl)
+                {
+                    for (k = 0; k < 3; k++)
+                        p[k].X = RtlX(p[k].X, 0, m1);
+                }
+                lo.FillPolygon(System.Drawing.Brushes.LightGray, p);
+                lo.DrawPolygon(System.Drawing.Pens.Black, p);
+                if (e.CurSID < 0 || e.EditingParaStyle)
+                {
+                    int sro = GetDragObjectSlot();
+                    if (sro >= 0)
+                    {
+                        e.DragObj[sro].InUse = true;
+                        e.DragObj[sro].type = (int)DragObjectType.DOT_RightIndent;
+                        e.DragObj[sro].id1 = e.CurPfmt;
+                        e.DragObj[sro].HotRectCount = 1;
+                        e.DragObj[sro].HotRect[0].left = p[2].X;
+                        e.DragObj[sro].HotRect[0].top = y0 + p[0].Y;
+                        e.DragObj[sro].HotRect[0].right = p[0].X;
+                        if (e.ScrRtl)
+                            SwapInts(ref e.DragObj[sro].HotRect[0].left, ref e.DragObj[sro].HotRect[0].right);
+                        e.DragObj[sro].HotRect[0].bottom = y0 + p[1].Y;
+                        e.DragObj[sro].ObjPointCount = 3;
+                        for (k = 0; k < 3; k++)
+                            e.DragObj[sro].ObjPoint[k] = p[k];
+                    }
+                }
+            }
+            else
+            {
+                System.Drawing.Point[] q = new System.Drawing.Point[5];
+                half = j3 / 2 + 1;
+                if (e.EditingParaStyle)
+                    q[0].X = TwipsToScrX(e.StyleId[e.CurSID].LeftIndentTwips);
+                else
+                    q[0].X = e.PfmtId[e.CurPfmt].LeftIndent;
+                q[0].X += x0;
+                q[0].Y = y;
+                q[1].X = q[0].X - half;
+                q[1].Y = q[0].Y + half;
+                q[2].X = q[1].X;
+                q[2].Y = Rct.bottom - j3;
+                q[3].X = q[0].X + half;
+                q[3].Y = q[2].Y;
+                q[4].X = q[3].X;
+                q[4].Y = q[1].Y;
+                if (e.ScrRtl)
+                {
+                    for (k = 0; k < 5; k++)
+                        q[k].X = RtlX(q[k].X, 0, m1);
+                }
+                lo.FillPolygon(System.Drawing.Brushes.LightGray, q);
+                lo.DrawPolygon(System.Drawing.Pens.Black, q);
+                if (e.CurSID < 0 || e.EditingParaStyle)
+                {
+                    int sro = GetDragObjectSlot();
+                    if (sro >= 0)
+                    {
+                        e.DragObj[sro].InUse = true;
+                        e.DragObj[sro].type = (int)DragObjectType.DOT_LeftIndent;
+                        e.DragObj[sro].id1 = e.CurPfmt;
+                        e.DragObj[sro].HotRectCount = 1;
+                        e.DragObj[sro].HotRect[0].left = q[0].X - half;
+                        e.DragObj[sro].HotRect[0].top = y0 + q[0].Y;
+                        e.DragObj[sro].HotRect[0].right = q[0].X + half;
+                        e.DragObj[sro].HotRect[0].bottom = y0 + q[2].Y;
+                        e.DragObj[sro].ObjPointCount = 5;
+                        for (k = 0; k < 5; k++)
+                            e.DragObj[sro].ObjPoint[k] = q[k];
+                    }
+                }
+                if (e.EditingParaStyle)
+                    q[0].X = TwipsToScrX(e.StyleId[e.CurSID].LeftIndentTwips +
+                        e.StyleId[e.CurSID].FirstIndentTwips);
+                else
+                    q[0].X = e.PfmtId[e.CurPfmt].LeftIndent + e.PfmtId[e.CurPfmt].FirstIndent;
+                q[0].X += x0;
+                q[0].Y = y;
+                q[1].X = q[0].X - half;
+                q[1].Y = q[0].Y - half;
+                q[2].X = q[1].X;
+                q[2].Y = Rct.top + j3;
+                q[3].X = q[0].X + half;
+                q[3].Y = q[2].Y;
+                q[4].X = q[3].X;
+                q[4].Y = q[1].Y;
+                if (e.ScrRtl)
+                {
+                    for (k = 0; k < 5; k++)
+                        q[k].X = RtlX(q[k].X, 0, m1);
+                }
+                lo.FillPolygon(System.Drawing.Brushes.LightGray, q);
+                lo.DrawPolygon(System.Drawing.Pens.Black, q);
+                if (e.CurSID < 0 || e.EditingParaStyle)
+                {
+                    int sro = GetDragObjectSlot();
+                    if (sro >= 0)
+                    {
+                        e.DragObj[sro].InUse = true;
+                        e.DragObj[sro].type = (int)DragObjectType.DOT_FirstIndent;
+                        e.DragObj[sro].id1 = e.CurPfmt;
+                        e.DragObj[sro].HotRectCount = 1;
+                        e.DragObj[sro].HotRect[0].left = q[0].X - half;
+                        e.DragObj[sro].HotRect[0].top = y0 + q[2].Y;
+                        e.DragObj[sro].HotRect[0].right = q[0].X + half;
+                        e.DragObj[sro].HotRect[0].bottom = y0 + q[0].Y;
+                        e.DragObj[sro].ObjPointCount = 5;
+                        for (k = 0; k < 5; k++)
+                            e.DragObj[sro].ObjPoint[k] = q[k];
+                    }
+                }
+                if (e.EditingParaStyle)
+                    q[0].X = TerWrapWidth(e.CurLine, -1) -
+                        TwipsToScrX(e.StyleId[e.CurSID].RightIndentTwips);
+                else
+                    q[0].X = TerWrapWidth(e.CurLine, -1) - e.PfmtId[e.CurPfmt].RightIndent;
+                q[0].X += x0;
+                q[0].Y = y;
+                q[1].X = q[0].X - half;
+                q[1].Y = q[0].Y + half;
+                q[2].X = q[1].X;
+                q[2].Y = Rct.bottom - j3;
+                q[3].X = q[0].X + half;
+                q[3].Y = q[2].Y;
+                q[4].X = q[3].X;
+                q[4].Y = q[1].Y;
+                if (e.ScrRtl)
+                {
+                    for (k = 0; k < 5; k++)
+                        q[k].X = RtlX(q[k].X, 0, m1);
+                }
+                lo.FillPolygon(System.Drawing.Brushes.LightGray, q);
+                lo.DrawPolygon(System.Drawing.Pens.Black, q);
+                if (e.CurSID < 0 || e.EditingParaStyle)
+                {
+                    int sro = GetDragObjectSlot();
+                    if (sro >= 0)
+                    {
+                        e.DragObj[sro].InUse = true;
+                        e.DragObj[sro].type = (int)DragObjectType.DOT_RightIndent;
+                        e.DragObj[sro].id1 = e.CurPfmt;
+                        e.DragObj[sro].HotRectCount = 1;
+                        e.DragObj[sro].HotRect[0].left = q[0].X - half;
+                        e.DragObj[sro].HotRect[0].top = y0 + q[0].Y;
+                        e.DragObj[sro].HotRect[0].right = q[0].X + half;
+                        e.DragObj[sro].HotRect[0].bottom = y0 + q[2].Y;
+                        e.DragObj[sro].ObjPointCount = 5;
+                        for (k = 0; k < 5; k++)
+                            e.DragObj[sro].ObjPoint[k] = q[k];
+                    }
+                }
+            }
+
+            SetBkMode(lo, 2);
+            e.TerGr.DrawImage(bmp,
+                new System.Drawing.Rectangle(Rct.left, e.TerWinOrgY + Rct.top - (e.TerWinRect.top - e.RulerRect.top), k, Rct.bottom - Rct.top),
+                new System.Drawing.Rectangle(0, Rct.top, k, Rct.bottom - Rct.top),
+                System.Drawing.GraphicsUnit.Pixel
+            );
+
+            lo.Dispose();
+            bmp.Dispose();
+            TerResetClipRgn();
+            e.ScrRtl = false;
+        }
+    }
+}
