@@ -5,7 +5,7 @@ using System.Drawing;
 
 namespace CalvoTia.TE
 {
-	internal class CRtfr : COp
+	internal partial class CRtfr : COp
 	{
 		internal int ReadRtfShape(tc.ClsRtf rtf)
 		{

@@ -2,7 +2,7 @@ using System.Drawing;
 
 namespace CalvoTia.TE
 {
-    internal class CDraw : COp
+    internal partial class CDraw : COp
     {
         internal void DrawRuler(bool CanPostpone)
         {		// draws ruler for current paragraph

@@ -10,14 +10,11 @@ using System;
 using System.Drawing;
 using System.Drawing.Text;
 using System.Windows.Forms;
-using CalvoTia;
-using SpellChecking;
-using TEFileSys;
 using CalvoTia.TE;
 
 namespace CalvoTia.TE
 {
-    internal class CDraw : COp
+    internal partial class CDraw : COp
     {
         //////////////////////////////////////////////////////////////////////
         //

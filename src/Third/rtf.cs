@@ -1,7 +1,7 @@
 using System; using System.IO;
 
 using System.Collections; using System.Windows.Forms; using System.Drawing;
-using tc = global::tangible_c_sharp_conversion_helper_library.global_tools;
+using tc = CalvoTia.TE.tc;
 namespace CalvoTia.TE {
 internal partial class CRtfr:COp {
   #region InitGroupFromStyle

@@ -8,7 +8,7 @@ using System.Runtime.InteropServices;
 
 namespace CalvoTia.TE
 {
-    internal class CDraw : COp
+    internal partial class CDraw : COp
     {
         public CDraw(Tern Tern)
             : base(Tern)

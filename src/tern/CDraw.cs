@@ -1,7 +1,7 @@
 using System.Drawing;
 
 namespace CalvoTia.TE {
-    internal class CDraw : COp {
+    internal partial class CDraw : COp {
         internal void PaintFrames(System.Drawing.Graphics gr, int PaintLine) {
             int l, n, p, s;
             int x = 0;

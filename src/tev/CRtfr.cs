@@ -3,13 +3,12 @@ using System.IO;
 using System.Drawing;
 using System.Windows.Forms;
 
-using MivaNexTools2008;
-using tc = MivaNexTools2008.tern_constants;
+using tc = CalvoTia.TE.tc;
 
 using init = CalvoTia.TE.InitTer;
 
 namespace CalvoTia.TE {
-    internal class CRtfr:COp {
+    internal partial class CRtfr:COp {
         internal CRtfr(Tern Tern) :
             base(Tern) {
             e = Tern;

@@ -1,12 +1,11 @@
 using System;
-using LeerTools;
 
 using LEER_HDC = System.Drawing.Graphics;
 using LEER_HBITMAP = System.Drawing.Bitmap;
 
 namespace CalvoTia.TE
 {
-    internal class CDraw : COp
+    internal partial class CDraw : COp
     {
         // If CanPostpone is true and e.RulerLineX == e.text[e.CurLine].x while a keyboard message is pending,
         //   do not draw now but set e.RulerPending = TRUE.

@@ -3,11 +3,8 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Drawing.Printing;
 
-using tc = Tellenex.CTools;
+using tc = CalvoTia.TE.tc;
 
-using t = Tellenex.te.CTer;
-using i = Tellenex.te.CTer.Index;
-using h = Tellenex.te.TerH;
 
 
 namespace CalvoTia.TE

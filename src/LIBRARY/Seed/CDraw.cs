@@ -1,4 +1,3 @@
-using LeerTools;
 using System;
 using System.ComponentModel;
 using System.Drawing;

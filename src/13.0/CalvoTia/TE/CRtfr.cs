@@ -4,7 +4,6 @@ using System.Drawing.Imaging;
 using System.Drawing.Text;
 using System.Windows.Forms;
 using System.IO;
-using Quasavan.Tools;
 
 /*  This class contains Regular Text File methods from CRtf.cs  */
 

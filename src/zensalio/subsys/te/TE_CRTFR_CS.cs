@@ -4,10 +4,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Text;
 using System.Windows.Forms;
-using Leer;
-using T = Leer.Trace;
-using tc = Leer.ClsTerCore;
-using t = Leer.ClsTer;
+using tc = CalvoTia.TE.tc;
 
 namespace CalvoTia.TE
 {

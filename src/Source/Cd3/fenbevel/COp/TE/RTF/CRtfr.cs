@@ -3,9 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Microsoft.Win32;
 
-using tio = Leer.TerIo;
-using ts = Leer.TerStruct;
-using ro = Leer.TerObjects;
+using ts = CalvoTia.TE.tc;
 
 namespace CalvoTia.TE
 {

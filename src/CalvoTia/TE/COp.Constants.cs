@@ -1,0 +1,89 @@
+using System;
+
+namespace CalvoTia.TE
+{
+    /// The constants that op-class code (CDraw, CRtfr) reads unqualified.
+    internal partial class COp
+    {
+        // Paint requests (e.PaintFlag); partial paints are below PAINT_NON_SPECIAL.
+        internal const int PAINT_MAY_NOT_HAVE_BK = 1;   // bit: the page break state may have changed
+        internal const int PAINT_ONE_LINE = 2;          // only e.CurLine
+        internal const int PAINT_W_PAGE_BREAK = 3;      // e.PaintBegLine .. e.PaintEndLine
+        internal const int PAINT_NON_SPECIAL = 4;       // everything
+        internal const int PAINT_W_PARTIALS = 5;        // from the row before the current one
+        internal const int PAINT_ALL_NO_BK = 6;         // everything, rebuilding the background
+        internal const int PAINT_FROM_BUFBM = 7;        // copy the back buffer only
+
+        // Word wrap requests (e.WrapFlag).
+        internal const int WRAP_NONE = 0;
+        internal const int WRAP_PREV_P = 2;             // from the previous paragraph
+        internal const int WRAP_WHOLE_DOC = 3;
+
+        // Hilight types (e.HilightType).
+        internal const int NoHilight = 0;
+        internal const int HilightLongDist = 2;         // character range
+
+        // Timer ids; animated pictures use TIMER_ANIM + picture id.
+        internal const int TIMER_HILIGHT = 1;
+        internal const int TIMER_WHEEL_UP = 2;
+        internal const int TIMER_WHEEL_DOWN = 3;
+        internal const int TIMER_MOUSE_STOP = 4;
+        internal const int TIMER_ANIM = 100;
+
+        // Window messages and GDI values.
+        internal const int WM_KEYUP = 0x101;            // also the underline font styles (1 | 256)
+        internal const int WM_CHAR = 0x102;
+        internal const int WM_HSCROLL = 0x114;
+        internal const int WM_VSCROLL = 0x115;
+        internal const int ETO_OPAQUE = 2;
+        internal const int SRCCOPY = 0xCC0020;
+
+        // Messages to the parent window.
+        internal const int TER_UPDATE_STATUSBAR = 0x400 + 17;
+        internal const int TER_HTML_SIZE = 0x400 + 18;
+
+        // Commands (e.CommandId); 600 is page up.
+        internal const int ID_PGDN = 601;
+        internal const int ID_UP = 602;
+        internal const int ID_DOWN = 603;
+
+        // Editor flags (e.TerFlags .. e.TerFlags5, e.TerOpFlags).
+        internal const int TER_DOUBLE_BUFFERED = 0x1000;
+        internal const int TF_SCROLL_BARS_VIS = 0x2000;
+        internal const int TF2_DONOT_REPAINT_ROWLINE = 0x800;
+        internal const int TF4_ON3 = 0x100;             // painting suspended
+        internal const int TF5_DONOT_COUNT_PAINTS = 0x40;
+        internal const int OF_RTFORGR = 0x1000;         // repaint in progress
+        internal const int OF_SCHGR = 0x2000;
+
+        // Font styles (e.TerFont[].style, group.style).
+        internal const int CF_HTML_CTL = 128;           // picture or control
+        internal const int FNOTEALL = tc.efFootnote | 0x800;    // footnote bits
+        internal const int FNOTENONE = ~FNOTEALL;
+        internal const int MAX_FONTS = 0x10000;         // font ids are ushort; also the thick-border frame bit
+
+        // Paragraph flags (e.PfmtId[].flags, group.flags, e.TextBorder) and pflags.
+        internal const int PARA_BOX = 0xF0;             // borders on all four sides
+        internal const int PAGE_HDR_FTR = 4096 | 8192;  // header, footer paragraph
+        internal const int PFLAG_STYLES = 0xFF;         // pflags carried by styles
+
+        // Line flags (e.text[].flags) and line information (LineInfo).
+        internal const int LFLAG_HDRS = tc.LINE_HDR;
+        internal const int LFLAG_HDRS_FTRS = tc.LINE_HDR | tc.LINE_FTR;
+        internal const int LI_PGBREAK = 0x40;           // the line ends with a page break
+
+        // Frame flags (e.frame[].flags) and paragraph frame flags (e.ParaFrame[].flags, group.FrmFlags).
+        internal const int FRAME_BORDER = 0x1E0 | MAX_FONTS;    // border sides 0x20..0x100, thick border
+        internal const int FF_FLTANCHOR = 0x40000;      // anchor of a floating frame
+        internal const int PARA_FRAME_OBJECT = 256 | 512;   // line or box drawing object
+        internal const int ID_INSERT_CHECKBOX = 1 << 27;    // frame behind the text
+
+        // Drag objects (e.DragObj[].type).
+        internal const int DRAG_FRAME_TEXT = 1;
+        internal const int DRAG_PICTURE = 2;
+        internal const int DRAG_FRAME_CURSOR = 3;
+
+        // Background picture (e.BkPictFlag).
+        internal const int TiledBkPict = 2;
+    }
+}

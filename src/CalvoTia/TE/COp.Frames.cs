@@ -1,0 +1,165 @@
+using System;
+using System.Drawing;
+
+namespace CalvoTia.TE
+{
+    /// Frames: the painted frames of the view and the paragraph frames, rotation and right-to-left mirroring.
+    internal partial class COp
+    {
+        //---------------------------------------------------------------------------
+        // Paragraph frames
+        //---------------------------------------------------------------------------
+
+        /*****************************************************************************
+            GetParaFrameSlot:
+            A free slot in the paragraph-frame table; less than 0 when none can be had.
+        ******************************************************************************/
+        internal int GetParaFrameSlot()
+        {
+            throw new NotImplementedException("#4");
+        }
+
+        /*****************************************************************************
+            LinePointsToRect:
+            Set a line object's frame rectangle and direction from its end points.
+        ******************************************************************************/
+        internal bool LinePointsToRect(int fid, int left, int top, int right, int bottom)
+        {
+            throw new NotImplementedException("#4");
+        }
+
+        //---------------------------------------------------------------------------
+        // Painted frames
+        //---------------------------------------------------------------------------
+
+        /*****************************************************************************
+            RefreshFrames:
+            Build e.frame[] for the page or pages in view (full is false while scrolling or paging).
+        ******************************************************************************/
+        internal bool RefreshFrames(bool full)
+        {
+            throw new NotImplementedException("#5");
+        }
+
+        /*****************************************************************************
+            GetFrame:
+            The painted frame that holds a line; -1 when none.
+        ******************************************************************************/
+        internal int GetFrame(int line)
+        {
+            throw new NotImplementedException("#5");
+        }
+
+        /*****************************************************************************
+            GetFrameSpace:
+            The space a paragraph frame takes out of a rectangle of text.
+        ******************************************************************************/
+        internal bool GetFrameSpace(int frame, RECT rect, out int left, out int right, out int count)
+        {
+            throw new NotImplementedException("#5");
+        }
+
+        /*****************************************************************************
+            GetLinePoints:
+            The end points of a line object's frame.
+        ******************************************************************************/
+        internal bool GetLinePoints(int frame, out int x1, out int y1, out int x2, out int y2)
+        {
+            throw new NotImplementedException("#5");
+        }
+
+        //---------------------------------------------------------------------------
+        // Rotation and right-to-left
+        //---------------------------------------------------------------------------
+
+        /*****************************************************************************
+            FrameRotateX:
+            The x of a point in a rotated-text frame.
+        ******************************************************************************/
+        internal int FrameRotateX(int x, int y, int frame)
+        {
+            throw new NotImplementedException("#5");
+        }
+
+        /*****************************************************************************
+            FrameRotateY:
+            The y of a point in a rotated-text frame.
+        ******************************************************************************/
+        internal int FrameRotateY(int x, int y, int frame)
+        {
+            throw new NotImplementedException("#5");
+        }
+
+        /*****************************************************************************
+            FrameRotateRect:
+            A rectangle in a rotated-text frame.
+        ******************************************************************************/
+        internal bool FrameRotateRect(ref RECT rect, int frame)
+        {
+            throw new NotImplementedException("#5");
+        }
+
+        /*****************************************************************************
+            FrameRotateDC:
+            Set a Graphics up to draw rotated text in a frame.
+        ******************************************************************************/
+        internal bool FrameRotateDC(Graphics gr, int frame)
+        {
+            throw new NotImplementedException("#5");
+        }
+
+        /*****************************************************************************
+            FrameNoRotateDC:
+            Undo FrameRotateDC.
+        ******************************************************************************/
+        internal bool FrameNoRotateDC(Graphics gr)
+        {
+            throw new NotImplementedException("#5");
+        }
+
+        /*****************************************************************************
+            RtlX:
+            The x of a run mirrored in a right-to-left frame (and segment).
+        ******************************************************************************/
+        internal int RtlX(int x, int width, int frame, tc.StrLineSeg seg)
+        {
+            throw new NotImplementedException("#5");
+        }
+
+        /*****************************************************************************
+            RtlX:
+            The x of a run mirrored in a right-to-left frame (RtlX without a segment).
+        ******************************************************************************/
+        internal int RtlX(int x, int width, int frame)
+        {
+            return RtlX(x, width, frame, default(tc.StrLineSeg));
+        }
+
+        /*****************************************************************************
+            RtlRect:
+            A rectangle mirrored in a right-to-left frame and segment.
+        ******************************************************************************/
+        internal bool RtlRect(ref RECT rect, int frame, tc.StrLineSeg seg)
+        {
+            throw new NotImplementedException("#5");
+        }
+
+        /*****************************************************************************
+            GetLineSeg2:
+            The left-to-right and right-to-left segments of a line of text.
+        ******************************************************************************/
+        internal tc.StrLineSeg[] GetLineSeg2(int line, ushort[] widths, out int count, int len, int x, char[] text, ushort[] cfmt)
+        {
+            throw new NotImplementedException("#5");
+        }
+
+        /*****************************************************************************
+            GetCharSeg:
+            The segment that holds a column.
+        ******************************************************************************/
+        internal int GetCharSeg(int line, int col, int TotalSegs, tc.StrLineSeg[] segs)
+        {
+            throw new NotImplementedException("#5");
+        }
+    }
+}
