@@ -21,7 +21,7 @@ namespace TernExample
             form.Controls.Add(tern);
 
             if (args.Length > 0)
-                form.Shown += (sender, ev) => tern.TerInsertRtfFile(args[0], -1, -1, true);
+                form.Load += (sender, ev) => tern.TerInsertRtfFile(args[0], -1, -1, false);
 
             Application.Run(form);
         }

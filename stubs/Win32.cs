@@ -3,7 +3,10 @@
 // one-line COp forwarders (COp.Win32.cs), and does their work on System.Drawing and
 // System.Windows.Forms objects through the handles it hands out.
 using System;
+using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
 using System.Windows.Forms;
 
 namespace CalvoTia.TE
@@ -24,13 +27,162 @@ namespace CalvoTia.TE
         // Mapping mode: logical units map to arbitrary units with arbitrarily scaled axes.
         internal const int MM_ANISOTROPIC = 8;
 
+        // The handles this stand-in hands out: handle -> the System.Drawing object behind it.
+        static readonly Dictionary<IntPtr, object> Handles = new Dictionary<IntPtr, object>();
+        static int LastHandle;
+        static readonly object HandleLock = new object();
+
+        /*****************************************************************************
+            NewHandle:
+            A new handle for an object.
+        ******************************************************************************/
+        internal static IntPtr NewHandle(object obj)
+        {
+            lock (HandleLock)
+            {
+                IntPtr handle = (IntPtr)(++LastHandle);
+                Handles[handle] = obj;
+                return handle;
+            }
+        }
+
+        /*****************************************************************************
+            HandleObject:
+            The object behind a handle; null when the handle is unknown.
+        ******************************************************************************/
+        internal static object HandleObject(IntPtr handle)
+        {
+            lock (HandleLock)
+            {
+                object obj;
+                return Handles.TryGetValue(handle, out obj) ? obj : null;
+            }
+        }
+
+        /*****************************************************************************
+            FreeHandle:
+            Forget a handle and dispose the object behind it; false when the handle is unknown.
+        ******************************************************************************/
+        internal static bool FreeHandle(IntPtr handle)
+        {
+            object obj;
+
+            lock (HandleLock)
+            {
+                if (!Handles.TryGetValue(handle, out obj))
+                    return false;
+                Handles.Remove(handle);
+            }
+
+            IDisposable disposable = obj as IDisposable;
+            if (disposable != null)
+                disposable.Dispose();
+            return true;
+        }
+
         /*****************************************************************************
             SetMetaFileBitsEx:
-            Make a metafile handle from the bits of a Windows metafile.
+            A handle to the Metafile made from the bits of a Windows metafile (no placeable
+            header, as RTF \wmetafile data and GetMetaFileBitsEx have them); 0 when the bits are
+            not a metafile.
         ******************************************************************************/
         internal static IntPtr SetMetaFileBitsEx(int size, byte[] data)
         {
-            throw new NotImplementedException("#4");
+            Metafile meta;
+
+            if (data == null || size < 18 || size > data.Length)
+                return IntPtr.Zero;
+
+            try
+            {
+                meta = new Metafile(new MemoryStream(PlaceableMetaFile(data, size)));
+            }
+            catch (Exception)
+            {
+                return IntPtr.Zero;
+            }
+
+            return NewHandle(meta);
+        }
+
+        /*****************************************************************************
+            PlaceableMetaFile:
+            The metafile bits as System.Drawing reads and plays them the way PlayMetaFile plays
+            them into the painter's MM_ANISOTROPIC device context: behind an Aldus placeable
+            header whose bounds are the metafile's window origin and extent (SETWINDOWORG and
+            SETWINDOWEXT records, 1440 units an inch), with a SETMAPMODE(MM_ANISOTROPIC) record
+            first when the bits set no mapping mode. The bits alone when they set no window extent.
+        ******************************************************************************/
+        internal static byte[] PlaceableMetaFile(byte[] data, int size)
+        {
+            const int META_SETMAPMODE = 0x0103, META_SETWINDOWORG = 0x020B, META_SETWINDOWEXT = 0x020C;
+            int HeaderSize, pos, RecSize, function, OrgX = 0, OrgY = 0, ExtX = 0, ExtY = 0, i, sum, extra, words;
+            bool MapMode = false;
+            byte[] result;
+
+            HeaderSize = 2 * (data[2] | (data[3] << 8));
+            for (pos = HeaderSize; pos + 6 <= size; pos += 2 * RecSize)
+            {
+                RecSize = data[pos] | (data[pos + 1] << 8) | (data[pos + 2] << 16) | (data[pos + 3] << 24);
+                function = data[pos + 4] | (data[pos + 5] << 8);
+                if (function == 0 || RecSize < 3 || pos + 2 * RecSize > size)
+                    break;
+                if (function == META_SETMAPMODE)
+                    MapMode = true;
+                if ((function == META_SETWINDOWORG || function == META_SETWINDOWEXT) && RecSize >= 5)
+                {
+                    int y = (short)(data[pos + 6] | (data[pos + 7] << 8));
+                    int x = (short)(data[pos + 8] | (data[pos + 9] << 8));
+                    if (function == META_SETWINDOWORG)
+                    {
+                        OrgX = x;
+                        OrgY = y;
+                    }
+                    else
+                    {
+                        ExtX = x;
+                        ExtY = y;
+                    }
+                }
+            }
+
+            if (ExtX == 0 || ExtY == 0 || HeaderSize < 18 || HeaderSize > size)
+            {
+                result = new byte[size];
+                Array.Copy(data, result, size);
+                return result;
+            }
+
+            // the placeable header
+            short[] header = { unchecked((short)0xCDD7), unchecked((short)0x9AC6), 0,
+                (short)Math.Min(OrgX, OrgX + ExtX), (short)Math.Min(OrgY, OrgY + ExtY),
+                (short)Math.Max(OrgX, OrgX + ExtX), (short)Math.Max(OrgY, OrgY + ExtY), 1440, 0, 0 };
+            extra = MapMode ? 0 : 8;
+            result = new byte[22 + size + extra];
+            sum = 0;
+            for (i = 0; i < header.Length; i++)
+            {
+                result[2 * i] = (byte)header[i];
+                result[2 * i + 1] = (byte)(header[i] >> 8);
+                sum ^= (ushort)header[i];
+            }
+            result[20] = (byte)sum;
+            result[21] = (byte)(sum >> 8);
+
+            // the metafile header (its size in words grows by the record put in), the record, the rest
+            Array.Copy(data, 0, result, 22, HeaderSize);
+            if (!MapMode)
+            {
+                words = (data[6] | (data[7] << 8) | (data[8] << 16) | (data[9] << 24)) + extra / 2;
+                result[22 + 6] = (byte)words;
+                result[22 + 7] = (byte)(words >> 8);
+                result[22 + 8] = (byte)(words >> 16);
+                result[22 + 9] = (byte)(words >> 24);
+                byte[] record = { 4, 0, 0, 0, META_SETMAPMODE & 0xFF, META_SETMAPMODE >> 8, MM_ANISOTROPIC, 0 };
+                Array.Copy(record, 0, result, 22 + HeaderSize, extra);
+            }
+            Array.Copy(data, HeaderSize, result, 22 + HeaderSize + extra, size - HeaderSize);
+            return result;
         }
 
         /*****************************************************************************

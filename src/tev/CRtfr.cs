@@ -906,6 +906,9 @@ namespace CalvoTia.TE {
 
 		case 6:
 		    return ImportRtfPicture(ref CurGroup, pic);
+
+		case 8:
+		    return ImportRtfObject(obj);
 	    }
 
 	    return true;

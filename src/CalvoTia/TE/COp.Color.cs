@@ -88,11 +88,23 @@ namespace CalvoTia.TE
 
         /*****************************************************************************
             GetShadedColor:
-            The colour of a pattern colour laid over a background at a shading (0..10000).
+            The colour of a pattern colour laid over a background at a shading (0..10000 = 0..100 % of the
+            pattern colour); automatic colours count as black pattern and white background.
         ******************************************************************************/
         internal Color GetShadedColor(Color fore, Color back, int shading)
         {
-            throw new NotImplementedException("#3");
+            if (IsSameColor(fore, tc.CLR_AUTO))
+                fore = tc.CLR_BLACK;
+            if (IsSameColor(back, tc.CLR_AUTO))
+                back = tc.CLR_WHITE;
+            if (shading < 0)
+                shading = 0;
+            if (shading > 10000)
+                shading = 10000;
+
+            return ToColor(back.R + (fore.R - back.R) * shading / 10000,
+                back.G + (fore.G - back.G) * shading / 10000,
+                back.B + (fore.B - back.B) * shading / 10000);
         }
     }
 }

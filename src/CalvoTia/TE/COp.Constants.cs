@@ -18,6 +18,9 @@ namespace CalvoTia.TE
         internal const int WRAP_NONE = 0;
         internal const int WRAP_PREV_P = 2;             // from the previous paragraph
         internal const int WRAP_WHOLE_DOC = 3;
+        internal const int MAX_WRAP_CHARS = 1000;       // most characters WordWrap puts on one line
+        internal const int WRAP_CONTENT_FLAGS = tc.TX_NOTE | 134217728 | 1073741824;    // line flags WordWrap sets from the text
+        internal const int WRAP_CONTENT_FLAGS2 = tc.TW_FOOTNOTEMARK | tc.TW_RTFMISCFIELD; // flags2 WordWrap sets from the text
 
         // Hilight types (e.HilightType).
         internal const int NoHilight = 0;
@@ -70,7 +73,16 @@ namespace CalvoTia.TE
         // Line flags (e.text[].flags) and line information (LineInfo).
         internal const int LFLAG_HDRS = tc.LINE_HDR;
         internal const int LFLAG_HDRS_FTRS = tc.LINE_HDR | tc.LINE_FTR;
-        internal const int LI_PGBREAK = 0x40;           // the line ends with a page break
+        internal const int LI_PGBREAK = 0x40;           // the line ends with a page, section or column break (IsBreakChar)
+        internal const int LI_PARA = 0x1;               // LineInfo: the line ends a paragraph (e.ParaChar)
+        internal const int LI_LINEBREAK = 0x2;          // LineInfo: the line ends with a \line break (char 11)
+        internal const int LI_PAGE = 0x4;               // LineInfo: the line ends with a page break (tc.TXO_PAGE)
+        internal const int LI_SECT = 0x8;               // LineInfo: the line ends with a section break (char 20)
+        internal const int LI_CELL = 0x10;              // LineInfo: the line ends a table cell (e.CellChar)
+        internal const int LI_ROW = 0x20;               // LineInfo: the line ends a table row (tc.TXO_ENDROW)
+        internal const int LI_HDRFTR = 0x80;            // LineInfo: a header/footer delimiter line
+        internal const int LI_COLBREAK = 0x100;         // LineInfo: the line ends with a column break (char 14)
+        internal const int LI_PICT = 0x400;             // LineInfo: the line holds a picture or object
 
         // Frame flags (e.frame[].flags) and paragraph frame flags (e.ParaFrame[].flags, group.FrmFlags).
         internal const int FRAME_BORDER = 0x1E0 | MAX_FONTS;    // border sides 0x20..0x100, thick border

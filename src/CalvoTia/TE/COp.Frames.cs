@@ -12,20 +12,60 @@ namespace CalvoTia.TE
 
         /*****************************************************************************
             GetParaFrameSlot:
-            A free slot in the paragraph-frame table; less than 0 when none can be had.
+            A free slot in the paragraph-frame table (from 1; fid 0 is "no frame"), reset to an
+            unused frame; the table grows when full. Less than 0 when none can be had.
         ******************************************************************************/
         internal int GetParaFrameSlot()
         {
-            throw new NotImplementedException("#4");
+            int fid, size, i;
+
+            for (fid = 1; fid < e.TotalParaFrames; fid++)
+            {
+                if (!e.ParaFrame[fid].InUse)
+                    break;
+            }
+
+            if (fid == e.TotalParaFrames)
+            {
+                if (e.TotalParaFrames >= e.ParaFrame.Length)
+                {
+                    size = e.TotalParaFrames + e.TotalParaFrames / 2 + 10;
+                    e.ParaFrame = ReAlloc(e.ParaFrame, size);
+                    for (i = 0; i < size; i++)
+                    {
+                        if (e.ParaFrame[i] == null)
+                            e.ParaFrame[i] = new tc.StrParaFrame();
+                    }
+                }
+                e.TotalParaFrames++;
+            }
+
+            e.ParaFrame[fid] = new tc.StrParaFrame();
+            return fid;
         }
 
         /*****************************************************************************
             LinePointsToRect:
-            Set a line object's frame rectangle and direction from its end points.
+            Set a line object's frame rectangle (x, ParaY, width, height in twips) from the line's
+            two end points, and its direction: LINE_DOWNHAND when it falls to the right (or is
+            level or upright), LINE_UPHAND when it rises to the right.
         ******************************************************************************/
         internal bool LinePointsToRect(int fid, int left, int top, int right, int bottom)
         {
-            throw new NotImplementedException("#4");
+            if (fid <= 0 || fid >= e.TotalParaFrames)
+                return false;
+
+            e.ParaFrame[fid].x = Math.Min(left, right);
+            e.ParaFrame[fid].ParaY = Math.Min(top, bottom);
+            e.ParaFrame[fid].width = Math.Abs(right - left);
+            e.ParaFrame[fid].height = Math.Abs(bottom - top);
+
+            if ((right - left < 0) != (bottom - top < 0) && right != left && bottom != top)
+                e.ParaFrame[fid].LineType = tc.LINE_UPHAND;
+            else
+                e.ParaFrame[fid].LineType = tc.LINE_DOWNHAND;
+
+            return true;
         }
 
         //---------------------------------------------------------------------------

@@ -194,15 +194,6 @@ namespace CalvoTia.TE
             throw new NotImplementedException("#5");
         }
 
-        /*****************************************************************************
-            LwrCharWidth:
-            The width of a character in a font of the font table (screen or printer).
-        ******************************************************************************/
-        internal int LwrCharWidth(int font, bool screen, char c)
-        {
-            throw new NotImplementedException("#5");
-        }
-
         //---------------------------------------------------------------------------
         // Drawing primitives
         //---------------------------------------------------------------------------

@@ -26,38 +26,106 @@ namespace CalvoTia.TE
 
         /*****************************************************************************
             ScrLineHeight:
-            The screen height of a line (with its spacing when asked).
+            The height in pixels a line takes in its frame: its height as WordWrap
+            set it plus its spacing before and after (GetRowHeight + GetLineSpacing).
+            Layout units are screen pixels, so both forms of the callers (true in the
+            layout sums, false in the one-line check) give the same height.
         ******************************************************************************/
-        internal int ScrLineHeight(int line, bool spacing)
+        internal int ScrLineHeight(int line, bool screen)
         {
-            throw new NotImplementedException("#5");
+            int height, before, after;
+
+            if (line < 0 || line >= e.TotalLines)
+                return 0;
+
+            height = GetRowHeight(line);
+            GetLineSpacing(line, height, out before, out after, screen);
+
+            return height + before + after;
         }
 
         /*****************************************************************************
             GetRowHeight:
-            The height of a line when it was last painted.
+            The height of a line as WordWrap last set it (pixels, without spacing).
         ******************************************************************************/
         internal int GetRowHeight(int line)
         {
-            throw new NotImplementedException("#5");
+            if (line < 0 || line >= e.TotalLines)
+                return 0;
+
+            return e.text[line].height;
         }
 
         /*****************************************************************************
             GetLineHeight:
-            The height of a line from its fonts.
+            The height of a line computed now from its fonts and pictures (pixels,
+            without spacing), with its ascent; there is no external leading (0).
         ******************************************************************************/
         internal int GetLineHeight(int line, out int BaseHeight, out int ExtLead)
         {
-            throw new NotImplementedException("#5");
+            tc.StrLine t;
+            ushort[] fmt;
+            int i;
+
+            ExtLead = 0;
+            BaseHeight = 0;
+            if (line < 0 || line >= e.TotalLines)
+                return 0;
+
+            t = e.text[line];
+            fmt = t.fmt;
+            if (fmt == null)
+            {
+                fmt = new ushort[t.len];
+                for (i = 0; i < t.len; i++)
+                    fmt[i] = t.UniFmt;
+            }
+
+            return GetWrapTextHeight(t.txt, fmt, 0, t.len, t.UniFmt, out BaseHeight);
         }
 
         /*****************************************************************************
             GetLineSpacing:
-            The space before and after a line.
+            The space above a line (before: the paragraph's space before on its first
+            line, and the extra of its line spacing) and below it (after: the
+            paragraph's space after on its last line), in pixels, for a line of the
+            given height. Line spacing as the reader keeps it: LineSpacing > 0 is a
+            multiple of single spacing in percent (\slmult: 150 = one and a half);
+            else SpaceBetween is \sl in twips (> 0 at least, < 0 exactly, 0 single).
+            Hard-break and delimiter lines have none.
         ******************************************************************************/
         internal bool GetLineSpacing(int line, int height, out int before, out int after, bool screen)
         {
-            throw new NotImplementedException("#5");
+            tc.StrPfmt pf;
+            int extra = 0, target;
+
+            before = after = 0;
+            if (line < 0 || line >= e.TotalLines || IsHardWrapLine(line))
+                return true;
+
+            pf = WrapPfmt(e.text[line].pfmt);
+
+            if (pf.LineSpacing > 0)
+            {
+                target = MulDiv(height, pf.LineSpacing, 100);
+                extra = target - height;
+            }
+            else if (pf.SpaceBetween > 0)
+            {
+                target = TwipsToScrY(pf.SpaceBetween);
+                if (target > height)
+                    extra = target - height;
+            }
+            else if (pf.SpaceBetween < 0)
+                extra = TwipsToScrY(-pf.SpaceBetween) - height;
+            before = extra;
+
+            if (line == 0 || WrapUnitEnds(line - 1))
+                before += TwipsToScrY(pf.SpaceBefore);
+            if (WrapUnitEnds(line))
+                after = TwipsToScrY(pf.SpaceAfter);
+
+            return true;
         }
 
         /*****************************************************************************
@@ -98,11 +166,50 @@ namespace CalvoTia.TE
 
         /*****************************************************************************
             TerWrapWidth:
-            The width of a line's text area.
+            The width in pixels of the text area a line wraps in, indents not taken
+            off: its table cell (less the cell margins), its paragraph frame (less its
+            margins), the window in fitted view, else its section's text (a column's,
+            the whole page's for headers and footers). With frame >= 0: that frame's
+            text width.
         ******************************************************************************/
         internal int TerWrapWidth(int line, int frame)
         {
-            throw new NotImplementedException("#5");
+            tc.StrLine t;
+            tc.StrCell cell;
+            tc.StrParaFrame pf;
+            int width, sect;
+
+            if (frame >= 0 && frame < e.TotalFrames && e.frame[frame] != null)
+                return e.frame[frame].width - e.frame[frame].SpaceLeft - e.frame[frame].SpaceRight;
+
+            if (line < 0)
+                line = 0;
+            if (line >= e.TotalLines)
+                line = e.TotalLines - 1;
+            t = e.text[line];
+
+            if (t.cid > 0 && t.cid < e.cell.Length && (cell = e.cell[t.cid]) != null && cell.width > 0)
+            {
+                width = TwipsToScrX(cell.width - 2 * cell.margin);
+                if (width > 0)
+                    return width;
+            }
+
+            if (t.fid > 0 && t.fid < e.ParaFrame.Length && (pf = e.ParaFrame[t.fid]) != null && pf.InUse && pf.width > 0)
+            {
+                width = TwipsToScrX(pf.width - 2 * pf.margin);
+                if (width > 0)
+                    return width;
+            }
+
+            if (e.TerArg.FittedView && e.TerWinWidth > 0)
+                return e.TerWinWidth;
+
+            sect = GetSection(line);
+            if ((WrapPfmt(t.pfmt).flags & PAGE_HDR_FTR) != 0 || IsHdrFtrDelimLine(line))
+                return SectPageTextWidth(sect);
+
+            return e.TerSect[sect].TextWidth;
         }
 
         /*****************************************************************************

@@ -381,8 +381,10 @@ namespace CalvoTia.TE
         internal bool PrintError(int code, string info)
         {
             string text = "Error " + code;
+            if (code >= 0 && code < e.MsgString.Length && !string.IsNullOrEmpty(e.MsgString[code]))
+                text += ": " + e.MsgString[code];
             if (!string.IsNullOrEmpty(info))
-                text += ": " + info;
+                text += " (" + info + ")";
 
             ShowMessage(text, "TE Edit Control", MessageBoxButtons.OK);
             return false;

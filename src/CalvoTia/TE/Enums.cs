@@ -79,6 +79,7 @@ namespace CalvoTia.TE
         Right = 1,
         Center = 2,
         Bar = 3,                // drawn with a dot on the ruler
+        Decimal = 3,            // decimal tab (\tqdec): the stop the ruler draws with a dot
     }
 
     /// Editor flags (e.TerFlags).

@@ -109,14 +109,30 @@ namespace CalvoTia.TE
         internal int BeginLine;                 // first line in the window
         internal int CurLineY;                  // top of the current line in the window
         internal int RepageBeginLine;
-        internal char ParaChar = (char)tc.TXO_ENDPAR;  // paragraph end
+        internal char ParaChar = (char)10;      // paragraph end
         internal char CellChar = (char)7;       // cell end
-        internal string BreakChars = " -\t";    // characters after which a line may break
+        internal string BreakChars = "\x0C\x14\x0E"; // hard breaks that end a line and are not text: page (12), section (20), column (14)
         internal int CursDirection;
         internal int UndoRef;
         internal bool InUndo;
         internal char CurUndoType = ' ';
-        internal bool InRtfRead;
+        internal tc.StrUndo[] undo = new tc.StrUndo[20];   // undo records (SaveUndo)
+        internal int TotalUndos;
+        private bool inRtfRead;
+
+        /// True while RTF is read; the reading editor is also InitTer's (InitTer.FreeLine reaches it so).
+        internal bool InRtfRead
+        {
+            get { return inRtfRead; }
+            set
+            {
+                inRtfRead = value;
+                if (value)
+                    InitTer.reader = this;
+                else if (InitTer.reader == this)
+                    InitTer.reader = null;
+            }
+        }
 
         // ---------------------------------------------------------------- word wrap
         internal int WrapFlag = COp.WRAP_PREV_P;
@@ -162,16 +178,19 @@ namespace CalvoTia.TE
         internal int CurSID = -1;
         internal bool EditingParaStyle;
         internal tc.StrTab[] TerTab = new tc.StrTab[50];
+        internal int TotalTabs = 1;             // 0 = no tab stops
         internal int DefTabWidth = 720;         // twips
         internal int TabFlags;
         internal bool TabAlign;
         internal int NextTab;
         internal tc.StrBlt[] TerBlt = new tc.StrBlt[50];
+        internal int TotalBlts = 1;             // 0 = no bullet or number
         internal tc.StrList[] list = new tc.StrList[20];
         internal int TotalLists = 1;
         internal tc.StrListOr[] ListOr = new tc.StrListOr[20];
         internal int TotalListOr = 1;
         internal tc.StrCharTag[] CharTag = new tc.StrCharTag[50];
+        internal int TotalCharTags = 1;         // CharTag slots handed out so far (0 = no tag)
 
         // ---------------------------------------------------------------- tracked changes
         internal tc.StrReviewer[] reviewer = new tc.StrReviewer[10];
@@ -179,6 +198,9 @@ namespace CalvoTia.TE
         internal bool TrackChanges;
         internal int TrackRev;
         internal tc.StrTime TrackTime;
+        internal bool ShowTrackMarks = true;    // tracked changes are shown (TerEnableTracking)
+        internal int TrackInsStyle;             // how insertions and deletions are marked, 0 = default
+        internal int TrackDelStyle;
 
         // ---------------------------------------------------------------- tables
         internal tc.StrTableRow[] TableRow = new tc.StrTableRow[50];
@@ -436,6 +458,18 @@ namespace CalvoTia.TE
             MsgString[218] = "Printing Page: ";
             MsgString[221] = "Ctrl+Click to follow the link";
 
+            // messages of the RTF reader (PrintError codes)
+            MsgString[6] = "A table cell has no row.";
+            MsgString[28] = "The file cannot be opened.";
+            MsgString[39] = "The RTF data ends inside a group or cannot be read.";
+            MsgString[86] = "No room for another text line.";
+            MsgString[101] = "The table has too many cells.";
+            MsgString[102] = "The RTF reader's push-back buffer is full.";
+            MsgString[108] = "No room for another style.";
+            MsgString[112] = "The table has too many rows.";
+            MsgString[124] = "The RTF data is not valid.";
+            MsgString[128] = "The document has too many sections.";
+
             // the default font (0)
             TerFont[0].InUse = true;
             TerFont[0].TypeFace = TerArg.FontTypeFace;
@@ -483,9 +517,11 @@ namespace CalvoTia.TE
             PfmtId[0].BkColor = tc.CLR_WHITE;
             PfmtId[0].BorderColor = tc.CLR_AUTO;
 
-            // the empty document: one line, one section, one page, one frame
-            text[0].txt = new char[1];
-            text[0].len = 0;
+            // the empty document: one line holding the paragraph mark, one section, one page, one frame
+            text[0].txt = new char[] { ParaChar };
+            text[0].len = 1;
+            text[0].flags = 2 | tc.TX_ENDPAR;
+            text[0].height = TerFont[0].height;
             PageInfo[0].FirstLine = 0;
             PageInfo[0].LastLine = 0;
             PageInfo[0].DispNbr = 1;

@@ -65,6 +65,18 @@ namespace CalvoTia.TE
             }
         }
 
+        /// One undo record: a range of the text and what was done to it (SaveUndo): e.undo[].
+        internal class StrUndo
+        {
+            internal char type;             // 'I' inserted
+            internal int BegLine;           // first character of the range
+            internal int BegCol;
+            internal int EndLine;           // last character of the range (inclusive)
+            internal int EndCol;
+            internal int BegPos;            // the same range as absolute character positions
+            internal int EndPos;
+        }
+
         /// One segment of a line in logical order: e.pScrSeg[].
         internal struct StrLineSeg
         {
@@ -135,6 +147,8 @@ namespace CalvoTia.TE
             internal Image image;
             internal IntPtr hMeta;          // metafile handle (Win32 stand-in)
             internal byte[] PictData;       // raw picture data
+            internal string LinkFile;       // file a linked picture comes from, null = embedded
+            internal byte[] ObjData;        // data of an embedded or linked object (\objdata), null = none
             internal ClsForm form;          // form field / control description
             internal Control ctl;           // the control of a form field or object
             internal StrAnim anim;          // animation sequence, null = not animated
@@ -147,6 +161,15 @@ namespace CalvoTia.TE
             {
                 TypeFace = "";
                 CharWidth = new int[256];
+            }
+
+            /*****************************************************************************
+                Copy:
+                A shallow copy of the entry (it shares the font object and the width cache).
+            ******************************************************************************/
+            internal StrFont Copy()
+            {
+                return (StrFont)MemberwiseClone();
             }
         }
 
@@ -237,6 +260,15 @@ namespace CalvoTia.TE
             internal Color BorderColor;
             internal int BorderSpace;       // twips
             internal int flow;              // text flow (RTL)
+
+            /*****************************************************************************
+                Copy:
+                A copy of the paragraph format.
+            ******************************************************************************/
+            internal StrPfmt Copy()
+            {
+                return (StrPfmt)MemberwiseClone();
+            }
         }
 
         /// One style sheet entry: e.StyleId[].
@@ -530,6 +562,18 @@ namespace CalvoTia.TE
                 FirstLine = LastLine = -1;
                 BackColor = CLR_WHITE;
             }
+
+            /*****************************************************************************
+                Copy:
+                A copy of the cell with its own border arrays.
+            ******************************************************************************/
+            internal StrCell Copy()
+            {
+                StrCell c = (StrCell)MemberwiseClone();
+                c.BorderWidth = (int[])BorderWidth.Clone();
+                c.BorderColor = (Color[])BorderColor.Clone();
+                return c;
+            }
         }
 
         /// Layout information of a table cell: e.CellAux[].
@@ -649,6 +693,20 @@ namespace CalvoTia.TE
             internal float PgHeight;
             internal float LeftMargin;      // inches
             internal float RightMargin;
+            internal float TopMargin;       // inches (\margt, \margtsxn)
+            internal float BotMargin;       // inches (\margb, \margbsxn)
+            internal float HdrMargin;       // header distance from the page top, inches (\headery)
+            internal float FtrMargin;       // footer distance from the page bottom, inches (\footery)
+            internal int columns;           // text columns (\cols), at least 1
+            internal float ColumnSpace;     // space between columns, inches (\colsx)
+            internal int BreakType;         // break that starts the section: SECT_BRK_* (\sbknone, \sbkcol, \sbkpage, \sbkeven, \sbkodd)
+            internal bool TitlePage;        // the first page uses the first-page header/footer (\titlepg)
+            internal bool RestartPageNo;    // page numbers restart at FirstPageNo (\pgnrestart)
+            internal int FirstPageNo;       // first page number when restarting (\pgnstarts)
+            internal int FirstLine;         // lines of the section (RecreateSections), inclusive
+            internal int LastLine;
+            internal int TextWidth;         // text width of a column, pixels (SetSectPageSize)
+            internal int TextHeight;        // text height of a page, pixels (SetSectPageSize)
             internal int LineStep;          // line numbering step
             internal int border;            // page border sides
             internal int BorderType;
@@ -672,6 +730,14 @@ namespace CalvoTia.TE
                 PprWidth = PgWidth = 8.5f;
                 PprHeight = PgHeight = 11f;
                 LeftMargin = RightMargin = 1f;
+                TopMargin = BotMargin = 1f;
+                HdrMargin = FtrMargin = 0.5f;
+                columns = 1;
+                ColumnSpace = 0.5f;
+                FirstPageNo = 1;
+                LastLine = -1;
+                TextWidth = 624;            // 6.5 inches at 96 pixels per inch until SetSectPageSize
+                TextHeight = 864;           // 9 inches
                 LineStep = 1;
                 BorderWidth = new int[4];
                 BorderSpace = new int[4];

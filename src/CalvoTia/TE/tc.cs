@@ -36,12 +36,23 @@ namespace CalvoTia.TE
 
         // ---------------------------------------------------------------- characters of the text store
 
-        internal const int TXO_ENDPAR = 10;         // end of paragraph (= e.ParaChar)
+        internal const int TXO_ENDPAR = 20;         // section-break line (= SECT_CHAR): ImportRtfTextLine gives it PM_USESECT and its section
         internal const int TXO_PAGE = 12;           // page break
         internal const int TXO_ENDROW = 18;         // end of table row
         internal const int TXO_DELPAR = 22;         // deleted paragraph marker
         internal const int TXO_PICT = 31;           // placeholder character of a picture or object
         internal const int TXO_ENDFIELD = '}';      // end of field code
+        internal const int HDR_CHAR = 1;            // header block delimiter line
+        internal const int FTR_CHAR = 2;            // footer block delimiter line
+        internal const int FHDR_CHAR = 3;           // first-page header block delimiter line
+        internal const int FFTR_CHAR = 15;          // first-page footer block delimiter line
+        internal const int SECT_CHAR = 20;          // section break, alone on its line
+        internal const int COL_CHAR = 14;           // column break, alone on its line
+        internal const int SECT_BRK_PAGE = 0;       // StrSect.BreakType: the section starts a new page (\sbkpage, default)
+        internal const int SECT_BRK_NONE = 1;       // continuous (\sbknone)
+        internal const int SECT_BRK_COL = 2;        // new column (\sbkcol)
+        internal const int SECT_BRK_EVEN = 3;       // next even page (\sbkeven)
+        internal const int SECT_BRK_ODD = 4;        // next odd page (\sbkodd)
         internal const int TXA_TEXTONLY = 'T';      // MoveLineData action: the characters only
         internal const int ASPACE = 0x20;           // first printable character
         internal const int SPAN_8BIT = 0x80;        // first character that needs the group's charset
@@ -57,10 +68,19 @@ namespace CalvoTia.TE
 
         // ---------------------------------------------------------------- font styles (e.TerFont[].style, group.style)
 
+        internal const int STYLE_ULINE = 1;         // underline (drawn at the base line)
         internal const int STYLE_BOLD = 2;
         internal const int STYLE_ITALIC = 4;
+        internal const int STYLE_STRIKE = 8;        // strike through (\strike)
+        internal const int STYLE_SUBSCR = 16;       // subscript (\sub)
+        internal const int STYLE_SUPSCR = 32;       // superscript (\super)
+        internal const int STYLE_HIDDEN = 64;       // hidden text (\v)
+        internal const int STYLE_ULINED = 256;      // double underline (\uldb): a second line under STYLE_ULINE's
+        internal const int STYLE_PROTECT = 512;     // protected text (\protect)
+        internal const int STYLE_SCAPS = 0x2000;    // small capitals (\scaps)
         internal const int WF_PICT_OBJ = 128;       // picture or object
         internal const int efFootnote = 0x400;      // footnote
+        internal const int efEndnote = 0x800;       // endnote (with efFootnote: FNOTEALL)
         internal const int WF_RTF_MISC = 0x20000;   // miscellaneous RTF field text
 
         // Font families (LOGFONT lfPitchAndFamily).
@@ -86,6 +106,28 @@ namespace CalvoTia.TE
 
         internal const int PMF_PARTOFFRAME = 0x100; // pflags: paragraph in a paragraph frame
         internal const int PMF_PARTOFCELL = 0x200;  // pflags: paragraph in a table cell
+        internal const int PMF_KEEP = 1;            // pflags: keep the paragraph on one page (\keep)
+        internal const int PMF_KEEPNEXT = 2;        // pflags: keep with the next paragraph (\keepn)
+        internal const int PMF_PAGEBB = 4;          // pflags: page break before (\pagebb)
+        internal const int PMF_WIDOW = 32;          // pflags: widow/orphan control (\widctlpar)
+        internal const int PARA_CENTER = 1;         // paragraph flags: alignment (none of the three = left)
+        internal const int PARA_RIGHT = 2;
+        internal const int PARA_JUSTIFY = 4;
+        internal const int PARA_ALIGN = PARA_CENTER | PARA_RIGHT | PARA_JUSTIFY;
+        internal const int PARA_BOX_TOP = 16;       // paragraph flags: border sides (SetRtfParaBorders; all four = PARA_BOX)
+        internal const int PARA_BOX_BOT = 32;
+        internal const int PARA_BOX_LEFT = 64;
+        internal const int PARA_BOX_RIGHT = 128;
+        internal const int PARA_BOX_DOUBLE = 256;   // double border lines (\brdrdb)
+        internal const int PARA_BOX_THICK = 512;    // thick border lines (\brdrth)
+        internal const int PARA_HDR = 4096;         // paragraph of a header block (PAGE_HDR_FTR)
+        internal const int PARA_FTR = 8192;         // paragraph of a footer block
+        internal const int PARA_BOX_BETWEEN = 65536;    // border between paragraphs (\brdrbtw)
+        internal const int TAB_LEADER_DOT = 1;      // StrTab.flags: leader of a tab stop (\tldot ...)
+        internal const int TAB_LEADER_HYPH = 2;
+        internal const int TAB_LEADER_ULINE = 3;
+        internal const int TAB_LEADER_THICK = 4;
+        internal const int TAB_LEADER_EQUAL = 5;
         internal const int fLATE_PARTOFCELL = 1;    // SetParaParam: set the pflags
         internal const int PM_USESECT = 16;         // tabw.type: section break line
         internal const int PM_ENDROW = 32;          // tabw.type: end of row
@@ -107,7 +149,7 @@ namespace CalvoTia.TE
 
         // ---------------------------------------------------------------- tables, frames, pictures
 
-        internal const int CELL_LASTCELL = 2;       // CellAux flags: last cell of the row
+        internal const int CELL_LASTCELL = 8;       // CellAux flags: the cell's \cell was read (the reader clears bit 8 of reused cells)
 
         // Paragraph frame flags (group.FrmFlags, shape.FrmFlags, e.ParaFrame[].flags).
         internal const int PM_USEABSY = 2;          // positioned frame
@@ -154,6 +196,7 @@ namespace CalvoTia.TE
         internal const int PGF_RTF_LASTLINE_HASPARA = 0x10000;
         internal const int RTF1_EMBEDDEDGROUP = 0x20000;
         internal const int RTF1_PNG = 0x40000;
+        internal const int RTF1_HDRFTR = 0x8000;    // a header or footer block was read
 
         // group.gflags, gflags2
         internal const int RGFLAGS_INTEXT = 1024;
@@ -164,6 +207,9 @@ namespace CalvoTia.TE
         internal const int RFF_ANIMATION = 0x40000000;
         internal const int RGFLAGS2_DECIMALREAD = 4;
         internal const int RFF_2_MAIN_IN_HEADERFOOTER_FIELD = 8;
+        internal const int RGFLAGS_STYLESHEET = 16;     // the \stylesheet group
+        internal const int RGFLAGS_STYLEDEF = 32;       // a style definition inside the stylesheet (name in OutBuf)
+        internal const int RGFLAGS_LISTTABLE = 16777216;    // inside \listtable or \listoverridetable
 
         // group.flags (paragraph flags)
         internal const int RGFLAGS_RTFBULLET = 8;
@@ -261,6 +307,19 @@ namespace CalvoTia.TE
 
             // lists
             internal int[] XlateLs;                 // RTF \ls number -> list override slot
+
+            // words that act on later words, header/footer block, footnote numbers (ProcessRtfControl)
+            internal int CurBorder;                 // border kind the border words apply to (0..3 paragraph sides, 12 box ...)
+            internal int CurTabFlags;               // leader of the next \tx
+            internal StrSect DocSect;               // the document's page (\paperw, \margl ...), which \sectd restores
+            internal int HdrFtrLevel;               // group level of the header/footer block being read, 0 = none
+            internal char HdrFtrChar;               // its delimiter character (HDR_CHAR ...)
+            internal int HdrFtrOpenLine;            // its opening delimiter line
+            internal int HdrFtrSave;                // e.RtfInHdrFtr before the block
+            internal int FtnNbr, EndNbr;            // footnotes and endnotes numbered so far
+            internal int FtnStart = 1, EndStart = 1;    // first numbers (\ftnstart, \aftnstart)
+            internal int FtnNumFmt, EndNumFmt = 3;  // FmtRtfFootnoteNbr formats: 0 arabic, 1 alpha, 2 ALPHA, 3 roman, 4 ROMAN
+            internal int FtnMarkLine = -1;          // line of the last footnote reference mark
 
             /*****************************************************************************
                 InitArray:

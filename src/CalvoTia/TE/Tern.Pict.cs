@@ -1,0 +1,162 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+
+namespace CalvoTia.TE
+{
+    /// The control's picture calls: linked pictures, picture files and picture sizes.
+    public partial class Tern
+    {
+        /*****************************************************************************
+            TerPictLinkName:
+            Get (get true) or set the name of the file a picture is linked to; setting an empty
+            name makes the picture embedded. False when pict is not a picture.
+        ******************************************************************************/
+        internal bool TerPictLinkName(int pict, bool get, ref string LinkName)
+        {
+            if (pict <= 0 || pict >= TotalFonts || !TerFont[pict].InUse || (TerFont[pict].style & tc.WF_PICT_OBJ) == 0)
+                return false;
+
+            if (get)
+                LinkName = TerFont[pict].LinkFile ?? "";
+            else
+                TerFont[pict].LinkFile = string.IsNullOrEmpty(LinkName) ? null : LinkName;
+
+            return true;
+        }
+
+        /*****************************************************************************
+            TerInsertPictureFile:
+            Load a picture file (bitmap, PNG, JPEG, GIF, WMF, EMF ...) into a new picture slot
+            as the RTF reader builds one (native picture, its size in twips from its pixels at
+            screen resolution, a metafile's from its own resolution; screen and printer sizes
+            set); embed false links the picture to the file. insert also puts the picture at
+            the cursor (the RTF reader passes false and places it itself). The slot, or 0 or
+            less when the file cannot be read as a picture.
+        ******************************************************************************/
+        internal int TerInsertPictureFile(string FileName, bool embed, int align, bool insert)
+        {
+            byte[] data;
+            Image image;
+            tc.StrFont f;
+            int pict, width, height;
+
+            draw.dm("TerInsertPictureFile");
+
+            try
+            {
+                data = File.ReadAllBytes(FileName);
+                image = Image.FromStream(new MemoryStream(data));
+            }
+            catch (Exception)
+            {
+                return -1;
+            }
+
+            if ((pict = draw.FindOpenSlot()) <= 0)
+            {
+                image.Dispose();
+                return -1;
+            }
+
+            if (image is Metafile)
+            {
+                width = (int)(image.Width * 1440f / image.HorizontalResolution);
+                height = (int)(image.Height * 1440f / image.VerticalResolution);
+            }
+            else
+            {
+                width = draw.MulDiv(image.Width, 1440, OrigScrResY);
+                height = draw.MulDiv(image.Height, 1440, OrigScrResY);
+            }
+
+            f = TerFont[pict];
+            f.InUse = true;
+            f.style = tc.WF_PICT_OBJ;
+            f.PictType = 0;
+            f.ImageType = image.RawFormat.Guid;
+            f.image = image;
+            f.PictData = data;
+            f.PictAlign = align;
+            f.LinkFile = embed ? null : FileName;
+            f.OrigPictWidth = width;
+            f.OrigPictHeight = height;
+            f.bmWidth = image.Width;
+            f.bmHeight = image.Height;
+            draw.SetPictSize(pict, height, width, false);
+            draw.XlateSizeForPrt(pict);
+
+            if (insert)
+                InsertPictChar(pict);
+
+            return pict;
+        }
+
+        /*****************************************************************************
+            InsertPictChar:
+            Put a picture at the cursor (one character whose font is the picture's slot), wrap
+            its paragraph again and repaint.
+        ******************************************************************************/
+        internal bool InsertPictChar(int pict)
+        {
+            int line, col, len, i;
+            ushort[] fmt, ctid;
+            char[] txt;
+
+            line = Math.Max(0, Math.Min(CurLine, TotalLines - 1));
+            len = text[line].len;
+            col = Math.Max(0, Math.Min(CurCol, len));
+
+            draw.LineAlloc(line, len, len + 1);
+            fmt = draw.OpenCfmt(line);
+            txt = text[line].txt;
+            ctid = text[line].ctid;
+            for (i = len; i > col; i--)
+            {
+                txt[i] = txt[i - 1];
+                fmt[i] = fmt[i - 1];
+                if (ctid != null)
+                    ctid[i] = ctid[i - 1];
+            }
+            txt[col] = (char)tc.TXO_PICT;
+            fmt[col] = (ushort)pict;
+            if (ctid != null)
+                ctid[col] = 0;
+            draw.CloseCfmt(line);
+
+            CurLine = line;
+            CurCol = col + 1;
+            TerArg.modified++;
+            draw.WordWrap(line, 1);
+            return draw.PaintTer();
+        }
+
+        /*****************************************************************************
+            TerSetPictSize:
+            Set the size of a picture from a width and height in screen pixels (one of them 0:
+            taken from the other at the picture's proportions); its size in twips follows, and
+            its printer size.
+        ******************************************************************************/
+        internal bool TerSetPictSize(int pict, int width, int height)
+        {
+            tc.StrFont f;
+
+            if (pict <= 0 || pict >= TotalFonts || !TerFont[pict].InUse || (TerFont[pict].style & tc.WF_PICT_OBJ) == 0)
+                return false;
+
+            f = TerFont[pict];
+            if (width <= 0 && height <= 0)
+                return false;
+            if (width <= 0)
+                width = (f.PictHeight > 0) ? draw.MulDiv(height, f.PictWidth, f.PictHeight) : height;
+            if (height <= 0)
+                height = (f.PictWidth > 0) ? draw.MulDiv(width, f.PictHeight, f.PictWidth) : width;
+
+            f.PictWidth = draw.MulDiv(width, 1440, ScrResX);
+            f.PictHeight = draw.MulDiv(height, 1440, ScrResY);
+            draw.SetPictSize(pict, height, width, true);
+            return draw.XlateSizeForPrt(pict);
+        }
+    }
+}
