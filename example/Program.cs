@@ -20,6 +20,14 @@ namespace TernExample
             tern.Dock = DockStyle.Fill;
             form.Controls.Add(tern);
 
+            MenuStrip menu = new MenuStrip();
+            ToolStripMenuItem preview = new ToolStripMenuItem("Print Preview");
+            preview.CheckOnClick = true;
+            preview.CheckedChanged += (sender, ev) => tern.TerPrintPreview(preview.Checked);
+            menu.Items.Add(preview);
+            form.Controls.Add(menu);
+            form.MainMenuStrip = menu;
+
             if (args.Length > 0)
                 form.Load += (sender, ev) => tern.TerInsertRtfFile(args[0], -1, -1, false);
 

@@ -469,6 +469,7 @@ namespace CalvoTia.TE
             }
 
             SetBkMode(lo, 2);
+            k = Rct.right - Rct.left;      // the ruler's width again: k was the loop counter of the marks above
             e.TerGr.DrawImage(bmp,
                 new System.Drawing.Rectangle(Rct.left, e.TerWinOrgY + Rct.top - (e.TerWinRect.top - e.RulerRect.top), k, Rct.bottom - Rct.top),
                 new System.Drawing.Rectangle(0, Rct.top, k, Rct.bottom - Rct.top),

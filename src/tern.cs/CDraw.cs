@@ -89,7 +89,7 @@ namespace CalvoTia.TE
             dm("GetWinDimension");
 
             int save_WinWidth = e.TerWinWidth;
-            e.TerRect = ToRect(e.ClientRectangle);
+            e.TerRect = ToRect(e.TerClientRectangle);
 
 
             /* use window font settings to calculate winheight

@@ -574,7 +574,7 @@ namespace CalvoTia.TE
 			int NewPictNo;
 			int PictNo = TimerId - TIMER_ANIM;
 
-			if (e.InDialogBox || e.InPrinting) // can't draw a dialog box if we're printing
+			if (e.InDialogBox || e.InPrinting || e.InPrintPreview) // can't draw a dialog box if we're printing; the preview pauses it
 				return true;
 
 			KillTimer(e.hTerWnd, TimerId);

@@ -52,38 +52,67 @@ namespace CalvoTia.TE
 
         /*****************************************************************************
             PageColor:
-            The background colour of the page (the page colour or the window's default).
+            The background colour of the page: the document's page colour (e.PageBkColor), or the
+            window's default background (e.TextDefBkColor) while the page colour is white.
         ******************************************************************************/
         internal Color PageColor()
         {
-            throw new NotImplementedException("#5");
+            Color color = e.PageBkColor;
+
+            if (color.A == 0 || IsSameColor(color, tc.CLR_WHITE) || IsSameColor(color, tc.CLR_AUTO))
+                color = e.TextDefBkColor;
+            if (color.A == 0 || IsSameColor(color, tc.CLR_AUTO))
+                color = tc.CLR_WHITE;
+            return Color.FromArgb(color.ToArgb());
         }
 
         /*****************************************************************************
             ReverseColor:
-            The colour that shows on a given background (inverted for hilighted text).
+            The colour that shows on a given one: its inverse (black for white, white for black: the
+            colours of hilighted text); black or white, whichever differs more, when the inverse is
+            too close to the colour (middle greys).
         ******************************************************************************/
         internal Color ReverseColor(Color color)
         {
-            throw new NotImplementedException("#5");
+            int r = 255 - color.R, g = 255 - color.G, b = 255 - color.B;
+
+            if (Math.Abs(r - color.R) + Math.Abs(g - color.G) + Math.Abs(b - color.B) < 192)
+            {
+                if (color.R * 299 + color.G * 587 + color.B * 114 >= 128000)
+                    return tc.CLR_BLACK;
+                return tc.CLR_WHITE;
+            }
+            return Color.FromArgb(r, g, b);
         }
 
         /*****************************************************************************
             XOrColor:
-            The colour that results from combining two colours by exclusive or.
+            The colour that results from combining two colours by exclusive or of their red, green
+            and blue parts.
         ******************************************************************************/
         internal Color XOrColor(Color color1, Color color2)
         {
-            throw new NotImplementedException("#5");
+            return Color.FromArgb(color1.R ^ color2.R, color1.G ^ color2.G, color1.B ^ color2.B);
         }
 
         /*****************************************************************************
             GetNewColor:
-            The font id of a font like a given one but with another text colour.
+            The font id of a font like a given one but with another text colour (a colorref); a back
+            colour other than 0 (black: never a text background here) and a field code other than ""
+            replace the font's too. line and flags are not needed to find the font.
         ******************************************************************************/
         internal int GetNewColor(ushort font, int colorref, int BkColorref, string FieldCode, int line, int flags)
         {
-            throw new NotImplementedException("#5");
+            tc.StrFont f;
+
+            if (font >= e.TotalFonts || !e.TerFont[font].InUse || True(e.TerFont[font].style & tc.WF_PICT_OBJ))
+                return font;
+
+            f = e.TerFont[font];
+            return GetNewFont(e.TerGr, font, f.TypeFace, f.TwipsSize, f.style, ToColor(colorref),
+                (BkColorref != 0) ? ToColor(BkColorref) : f.TextBkColor, f.UlineColor, f.FieldId, f.AuxId, 0,
+                f.CharStyId, f.ParaStyId, f.expand, f.TempStyle, f.lang,
+                string.IsNullOrEmpty(FieldCode) ? f.FieldCode : FieldCode, f.offset, 0, 0, f.TextAngle);
         }
 
         /*****************************************************************************

@@ -89,6 +89,21 @@ namespace CalvoTia.TE
         internal const int FF_FLTANCHOR = 0x40000;      // anchor of a floating frame
         internal const int PARA_FRAME_OBJECT = 256 | 512;   // line or box drawing object
         internal const int ID_INSERT_CHECKBOX = 1 << 27;    // frame behind the text
+        internal const int FRAME_TO_RIGHT = 1;          // frame flags RefreshFrames sets: stretched to the window's right edge
+        internal const int FRAME_PAGE_END = 2;          // ends a page (the page-break mark is drawn at its bottom)
+        internal const int FRAME_DRAW_OBJECT = 8;       // line or box drawing object
+        internal const int FRAME_PICT = 2048;           // picture frame
+        internal const int FRAME_HDR_FTR = 4096;        // header or footer area (no line numbers)
+        internal const int FRAME_FOOTNOTES = 8192;      // footnote area of a page
+        internal const int FRAME_WATERMARK = 2097152;   // watermark picture
+        internal const int FRAME_BORDER_ONLY = 0x400000;    // only the borders of a box drawn after its content
+        internal const int FRAME_PAGE_BORDER = 65536;   // the section's page border (DrawPageBorderBox), no rows
+        internal const int FRAME_BORDER_RIGHT = 0x20;   // page edges DrawPageBorder draws (FRAME_BORDER)
+        internal const int FRAME_BORDER_LEFT = 0x40;
+        internal const int FRAME_BORDER_BOT = 0x80;
+        internal const int FRAME_BORDER_TOP = 0x100;
+        internal const int LEVEL_PARA_FRAME = 100;      // TableLevel of paragraph-frame lines (plus their table level)
+        internal const int LEVEL_HDR_FTR = 200;         // TableLevel of header and footer lines (plus their table level)
 
         // Drag objects (e.DragObj[].type).
         internal const int DRAG_FRAME_TEXT = 1;

@@ -410,20 +410,50 @@ namespace CalvoTia.TE
 
         /*****************************************************************************
             SetCurLangFont2:
-            The font id of a font like a given one for another language.
+            The font id of a font like a given one for another language; a language read right to
+            left makes it a right-to-left font (e.TerFont[].rtl), which the text output lays out so.
         ******************************************************************************/
         internal int SetCurLangFont2(int font, int lang)
         {
-            throw new NotImplementedException("#5");
+            tc.StrFont f;
+            int NewFont;
+
+            if (font < 0 || font >= e.TotalFonts || !e.TerFont[font].InUse || True(e.TerFont[font].style & tc.WF_PICT_OBJ))
+                return font;
+
+            f = e.TerFont[font];
+            if (f.lang == lang)
+                return font;
+
+            NewFont = GetNewFont(e.TerGr, font, f.TypeFace, f.TwipsSize, f.style, f.TextColor, f.TextBkColor, f.UlineColor,
+                f.FieldId, f.AuxId, 0, f.CharStyId, f.ParaStyId, f.expand, f.TempStyle, lang, f.FieldCode, f.offset, 0, 0,
+                f.TextAngle);
+            if (NewFont != font)
+                e.TerFont[NewFont].rtl = e.PrtFont[NewFont].rtl = IsRtlLang(lang);
+            return NewFont;
+        }
+
+        /*****************************************************************************
+            IsRtlLang:
+            True when a language (a Windows language id) reads right to left.
+        ******************************************************************************/
+        internal bool IsRtlLang(int lang)
+        {
+            int primary = lang & 0x3FF;
+            return primary == 0x01 || primary == 0x0D || primary == 0x20 || primary == 0x29
+                || primary == 0x5A || primary == 0x63 || primary == 0x65 || primary == 0x80 || primary == 0x8C;
         }
 
         /*****************************************************************************
             HiddenText:
-            True when a font is hidden text that is not shown.
+            True when a font (or picture) is hidden text (STYLE_HIDDEN) that is not shown: hidden
+            text shows only while the paragraph marks do (e.ShowParaMark).
         ******************************************************************************/
         internal bool HiddenText(int font)
         {
-            throw new NotImplementedException("#5");
+            if (font < 0 || font >= e.TotalFonts || e.ShowParaMark)
+                return false;
+            return True(e.TerFont[font].style & tc.STYLE_HIDDEN);
         }
 
         /*****************************************************************************

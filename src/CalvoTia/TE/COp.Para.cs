@@ -340,11 +340,36 @@ namespace CalvoTia.TE
 
         /*****************************************************************************
             GetTabPos:
-            The tab stop that follows a position, with its type and leader.
+            The tab stop of a paragraph that follows a position x (pixels from the text area's left
+            edge, as WordWrap measures tabs: NextTabStop), with its position, type and leader
+            (tab.flags: TAB_LEADER_DOT ...; 0 for the hanging indent and the default stops). The index
+            of the stop in tab, -1 when it is not one of tab's stops. Screen and printer positions are
+            the same (layout units are pixels).
         ******************************************************************************/
         internal int GetTabPos(int pfmt, tc.StrTab tab, int x, out int TabPos, out int TabType, out byte TabFlags, bool screen)
         {
-            throw new NotImplementedException("#5");
+            int i, stop, type;
+
+            // (callers may pass one variable, tc.SkipInt, for both TabPos and TabType)
+            NextTabStop(pfmt, x, out stop, out type);
+            TabPos = stop;
+            TabType = type;
+            TabFlags = 0;
+
+            if (tab == null || tab.pos == null)
+                return -1;
+            for (i = 0; i < tab.count && i < tab.pos.Length; i++)
+            {
+                if (tab.type != null && i < tab.type.Length && tab.type[i] == (int)global::CalvoTia.TE.TabType.Bar)
+                    continue;
+                if (TwipsToScrX(tab.pos[i]) == stop)
+                {
+                    if (tab.flags != null && i < tab.flags.Length)
+                        TabFlags = tab.flags[i];
+                    return i;
+                }
+            }
+            return -1;
         }
 
         /*****************************************************************************

@@ -265,38 +265,106 @@ namespace CalvoTia.TE
 
         /*****************************************************************************
             HideControl:
-            Hide the control of an object (-1: all); true when it was visible.
+            Hide the control of an object (-1: of every object) and forget its screen entries
+            (e.ScrCtl); true when one was visible.
         ******************************************************************************/
         internal bool HideControl(int pict)
         {
-            throw new NotImplementedException("#5");
+            int first = 1, last = e.TotalFonts - 1, i, j;
+            bool hid = false;
+            Control ctl;
+
+            if (pict >= 0)
+                first = last = pict;
+
+            for (i = first; i <= last; i++)
+            {
+                if (!IsControl(i))
+                    continue;
+                ctl = e.TerFont[i].ctl;
+                if (ctl.Visible)
+                {
+                    ctl.Visible = false;
+                    hid = true;
+                }
+                for (j = 0; j < e.TotalScrCtls; j++)
+                {
+                    if (e.ScrCtl[j] != null && e.ScrCtl[j].InUse && e.ScrCtl[j].ctl == ctl)
+                        e.ScrCtl[j].InUse = false;
+                }
+            }
+            return hid;
         }
 
         /*****************************************************************************
             IsControl:
-            True when a font-table slot holds a control.
+            True when a font-table slot holds an object shown by a control.
         ******************************************************************************/
         internal bool IsControl(int pict)
         {
-            throw new NotImplementedException("#5");
+            return pict > 0 && pict < e.TotalFonts && e.TerFont[pict].InUse
+                && True(e.TerFont[pict].style & tc.WF_PICT_OBJ) && e.TerFont[pict].ctl != null;
         }
 
         /*****************************************************************************
             DisposeBkPictBM:
-            Drop the bitmap of the background picture.
+            Drop the bitmap of the background picture (e.BkPictBM, its Graphics and handles); the
+            painter makes it again from the picture when it next paints the background.
         ******************************************************************************/
         internal bool DisposeBkPictBM()
         {
-            throw new NotImplementedException("#5");
+            if (e.hBkPictDC != IntPtr.Zero)
+                Win32.DeleteDC(e.hBkPictDC);
+            e.hBkPictDC = IntPtr.Zero;
+            if (e.BkPictGr != null)
+            {
+                e.BkPictGr.Dispose();
+                e.BkPictGr = null;
+            }
+
+            if (e.hBkPictBM != IntPtr.Zero)
+                Win32.DeleteObject(e.hBkPictBM);
+            e.hBkPictBM = e.hPrevBkPictBM = IntPtr.Zero;
+
+            if (e.BkPictBM != null)
+            {
+                e.BkPictBM.Dispose();
+                e.BkPictBM = null;
+            }
+            return true;
         }
 
         /*****************************************************************************
             SetAnimTimer:
-            Arm the timer of an animated picture's next frame.
+            Arm the timer of an animated picture's next frame (TIMER_ANIM + pict, which
+            DrawAnimPict serves). The picture in the text plays the sequence: its anim
+            holds the frame shown now (CurAnim, 0: the picture itself), the frame to
+            show next (NextAnim) and the running timer; each frame of the sequence is a
+            picture slot whose own anim names the frame after it and its display time
+            (delay, milliseconds; the text picture's delay and successor for itself;
+            the sequence loops over the frame slots, not back to the text picture).
         ******************************************************************************/
         internal bool SetAnimTimer(int pict)
         {
-            throw new NotImplementedException("#6");
+            tc.StrAnim anim, frame;
+            int cur;
+
+            if (pict <= 0 || pict >= e.TotalFonts || (anim = e.TerFont[pict].anim) == null)
+                return false;
+            if (anim.TimerId != 0 || e.InPrinting || !e.IsHandleCreated)
+                return true;                        // armed already, or not on the screen
+
+            // the frame shown now gives its successor and how long it stays
+            cur = (anim.CurAnim > 0 && anim.CurAnim < e.TotalFonts) ? anim.CurAnim : pict;
+            frame = (cur == pict) ? anim : e.TerFont[cur].anim;
+            if (frame == null || frame.NextAnim <= 0 || frame.NextAnim >= e.TotalFonts)
+                return false;
+            anim.NextAnim = frame.NextAnim;
+
+            if (SetTimer(e.hTerWnd, TIMER_ANIM + pict, Math.Max(frame.delay, 10)) == 0)
+                return false;
+            anim.TimerId = TIMER_ANIM + pict;
+            return true;
         }
 
         /*****************************************************************************

@@ -681,7 +681,8 @@ namespace CalvoTia.TE
         /*****************************************************************************
             TableRowHeight:
             The height of a table row (lines first..last at a nesting level): the
-            tallest of its cells, a cell being the sum of its lines and nested rows.
+            tallest of its cells, a cell being the sum of its lines and nested rows;
+            at least, or exactly, the row's height from the RTF (MinHeight).
         ******************************************************************************/
         internal int TableRowHeight(int first, int last, int level)
         {
@@ -712,6 +713,17 @@ namespace CalvoTia.TE
 
                 if (run > best)
                     best = run;
+            }
+
+            // the row's height as the RTF gives it (\trrh): at least (> 0) or exactly (< 0)
+            cell = CellAtLevel(e.text[first].cid, level);
+            if (cell > 0 && e.cell[cell].row > 0 && e.cell[cell].row < e.TotalTableRows)
+            {
+                j = e.TableRow[e.cell[cell].row].MinHeight;
+                if (j > 0)
+                    best = Math.Max(best, TwipsToScrY(j));
+                else if (j < 0)
+                    best = TwipsToScrY(-j);
             }
 
             return best;
@@ -989,20 +1001,79 @@ namespace CalvoTia.TE
 
         /*****************************************************************************
             DocFitsInWindow:
-            True when the whole document fits in the window.
+            True when the whole document fits in the window's height (the rows of
+            non-page mode; the pages in page mode).
         ******************************************************************************/
         internal bool DocFitsInWindow()
         {
-            throw new NotImplementedException("#5");
+            int line, h = 0;
+
+            if (e.TerArg.PageMode)
+                return SumPageScrHeight(0, e.TotalPages) <= e.TerWinHeight;
+
+            for (line = 0; line < e.TotalLines; line++)
+            {
+                h += NonPageRowHeight(line);
+                if (h > e.TerWinHeight)
+                    return false;
+            }
+            return true;
         }
 
         /*****************************************************************************
             PageHdrSect:
-            The section of a page's header and footer with their line range; less than 0 when there is none.
+            The section whose header a page shows, with the header's line range
+            (its delimiter lines included); less than 0 (and -1, -1) when the page
+            shows no header.
         ******************************************************************************/
         internal int PageHdrSect(int page, out tc.StrHdrFtr HdrFtr)
         {
-            throw new NotImplementedException("#5");
+            return PageHdrFtrSect(page, false, out HdrFtr);
+        }
+
+        /*****************************************************************************
+            PageHdrFtrSect:
+            The section whose header (footer: its footer) a page shows, and that
+            block's line range: the section of the page's first line; on the
+            section's first page the first-page block when the section has a title
+            page (\titlepg). Less than 0 (and -1, -1) when there is none.
+        ******************************************************************************/
+        internal int PageHdrFtrSect(int page, bool footer, out tc.StrHdrFtr HdrFtr)
+        {
+            int s, line, FirstPage;
+            tc.StrSect sect;
+
+            HdrFtr.FirstLine = HdrFtr.LastLine = -1;
+            if (page < 0 || page >= e.TotalPages || e.TotalLines <= 0)
+                return -1;
+
+            s = GetSection(e.PageInfo[page].FirstLine);
+            sect = e.TerSect[s];
+            if (sect == null || !sect.InUse)
+                return -1;
+
+            // the section's first page: that of its first body line
+            FirstPage = -1;
+            for (line = Math.Max(sect.FirstLine, 0); line <= sect.LastLine && line < e.TotalLines; line++)
+            {
+                if (!IsHdrFtrLine(line))
+                {
+                    FirstPage = e.text[line].page;
+                    break;
+                }
+            }
+
+            if (sect.TitlePage && page == FirstPage)
+                HdrFtr = footer ? sect.fftr : sect.fhdr;
+            else
+                HdrFtr = footer ? sect.ftr : sect.hdr;
+
+            if (HdrFtr.FirstLine < 0 || HdrFtr.LastLine < HdrFtr.FirstLine || HdrFtr.LastLine >= e.TotalLines)
+            {
+                HdrFtr.FirstLine = HdrFtr.LastLine = -1;
+                return -1;
+            }
+            return s;
         }
     }
 }

@@ -452,20 +452,58 @@ namespace CalvoTia.TE
 
         /*****************************************************************************
             TableLevel:
-            The table nesting level of a line (0 outside tables).
+            The level of a line's text for the painted frames: its table nesting
+            level (0 outside tables, 1 in a top-level table's cell, 2 in a nested
+            one ...), plus LEVEL_PARA_FRAME for a line of a paragraph frame and
+            LEVEL_HDR_FTR for a line of a header or footer block. A frame shows the
+            lines of its level only (the others in its line range take no room).
         ******************************************************************************/
         internal int TableLevel(int line)
         {
-            throw new NotImplementedException("#5");
+            tc.StrLine t;
+            int level = 0;
+
+            if (line < 0 || line >= e.TotalLines)
+                return 0;
+            t = e.text[line];
+            if (t.cid > 0 && t.cid < e.TotalCells && e.cell[t.cid].InUse)
+                level = Math.Max(e.cell[t.cid].level, 0) + 1;
+
+            if (IsHdrFtrLine(line))
+                level += LEVEL_HDR_FTR;
+            else if (t.fid > 0 && t.fid < e.TotalParaFrames && e.ParaFrame[t.fid].InUse)
+                level += LEVEL_PARA_FRAME;
+            return level;
         }
 
         /*****************************************************************************
             InSameTable:
-            True when two cells belong to the same table.
+            True when two cells belong to the same table (their top-level rows are
+            linked to the same first row).
         ******************************************************************************/
         internal bool InSameTable(int cell1, int cell2)
         {
-            throw new NotImplementedException("#5");
+            if (cell1 <= 0 || cell2 <= 0 || cell1 >= e.TotalCells || cell2 >= e.TotalCells)
+                return false;
+            if (cell1 == cell2)
+                return true;
+            return TableFirstRow(CellAtLevel(cell1, 0)) == TableFirstRow(CellAtLevel(cell2, 0));
+        }
+
+        /*****************************************************************************
+            TableFirstRow:
+            The first row of the table of a cell (following PrevRow); 0 for none.
+        ******************************************************************************/
+        internal int TableFirstRow(int cell)
+        {
+            int row, step;
+
+            if (cell <= 0 || cell >= e.TotalCells)
+                return 0;
+            row = e.cell[cell].row;
+            for (step = 0; row > 0 && row < e.TotalTableRows && e.TableRow[row].PrevRow > 0 && step < e.TotalTableRows; step++)
+                row = e.TableRow[row].PrevRow;
+            return (row > 0 && row < e.TotalTableRows) ? row : 0;
         }
 
         /*****************************************************************************
@@ -474,7 +512,9 @@ namespace CalvoTia.TE
         ******************************************************************************/
         internal bool IsFirstTableRow(int row)
         {
-            throw new NotImplementedException("#5");
+            if (row <= 0 || row >= e.TotalTableRows)
+                return false;
+            return e.TableRow[row].PrevRow <= 0;
         }
 
         /*****************************************************************************
@@ -483,25 +523,54 @@ namespace CalvoTia.TE
         ******************************************************************************/
         internal bool IsLastTableRow(int row)
         {
-            throw new NotImplementedException("#5");
+            if (row <= 0 || row >= e.TotalTableRows)
+                return false;
+            return e.TableRow[row].NextRow <= 0;
         }
 
         /*****************************************************************************
             IsPartRow:
-            True when a row continues from the previous page (or onto the next).
+            True when a row shown on a page continues from the previous page
+            (PrevPage) or onto the next one. A row stays on one page (PaginateLines),
+            so only a row whose TableAux pages say otherwise does.
         ******************************************************************************/
         internal bool IsPartRow(bool PrevPage, int row, int page)
         {
-            throw new NotImplementedException("#5");
+            if (row <= 0 || row >= e.TotalTableRows || row >= e.TableAux.Length)
+                return false;
+            if (PrevPage)
+                return e.TableAux[row].FirstPage < page && e.TableAux[row].LastPage >= page;
+            return e.TableAux[row].LastPage > page && e.TableAux[row].FirstPage <= page;
         }
 
         /*****************************************************************************
             GetBorderCell:
-            The cell whose border is drawn for a cell on a page.
+            The cell that shares a cell's bottom border: the cell of the next row
+            under the cell's left part, when that row is on the page (check: and
+            it has a top border); 0 when none.
         ******************************************************************************/
         internal int GetBorderCell(int cell, int page, bool check)
         {
-            throw new NotImplementedException("#5");
+            int row, next, c, x, step = 0;
+
+            if (cell <= 0 || cell >= e.TotalCells)
+                return 0;
+            row = e.cell[cell].row;
+            for (c = Math.Max(e.cell[cell].RowSpan, 1); c > 1 && row > 0 && row < e.TotalTableRows; c--)
+                row = e.TableRow[row].NextRow;
+            if (row <= 0 || row >= e.TotalTableRows)
+                return 0;
+            next = e.TableRow[row].NextRow;
+            if (next <= 0 || next >= e.TotalTableRows || (next < e.TableAux.Length && e.TableAux[next].FirstPage != page))
+                return 0;
+
+            x = e.cell[cell].x + 20;
+            for (c = e.TableRow[next].FirstCell; c > 0 && c < e.TotalCells && step < e.TotalCells; c = e.cell[c].NextCell, step++)
+            {
+                if (e.cell[c].x <= x && e.cell[c].x + e.cell[c].width > x)
+                    return (!check || True(e.cell[c].border & 1)) ? c : 0;
+            }
+            return 0;
         }
     }
 }

@@ -653,11 +653,27 @@ namespace CalvoTia.TE
 
         /*****************************************************************************
             IsLineVisible:
-            True when a line is in the window.
+            True when a line was painted in the window: a row of a frame in view
+            (page mode), a row from the first line in the window (non-page mode).
         ******************************************************************************/
         internal bool IsLineVisible(int line)
         {
-            throw new NotImplementedException("#5");
+            int i, level;
+            tc.StrFrame f;
+
+            if (line < 0 || line >= e.TotalLines)
+                return false;
+            if (!e.TerArg.PageMode)
+                return line >= e.BeginLine && line <= e.frame[0].ScrLastLine;
+
+            level = TableLevel(line);
+            for (i = 0; i < e.TotalFrames; i++)
+            {
+                f = e.frame[i];
+                if (True(f.flags & 4) && !f.empty && f.level == level && line >= f.ScrFirstLine && line <= f.ScrLastLine)
+                    return true;
+            }
+            return false;
         }
 
         /*****************************************************************************
@@ -666,16 +682,29 @@ namespace CalvoTia.TE
         ******************************************************************************/
         internal bool LineEndsInBreak(int line)
         {
-            throw new NotImplementedException("#6");
+            char c;
+
+            if (line < 0 || line >= e.TotalLines || e.text[line].len <= 0)
+                return false;
+
+            // a paragraph or cell end, a forced line break, a row end, a page, section or column break
+            c = e.text[line].txt[e.text[line].len - 1];
+            return c == e.ParaChar || c == e.CellChar || c == (char)11 || c == (char)tc.TXO_ENDROW || IsBreakChar(c);
         }
 
         /*****************************************************************************
             WordBeingEdited:
-            True while the word at the caret is being typed.
+            True while the caret touches a word being typed (a letter or digit just
+            before it).
         ******************************************************************************/
         internal bool WordBeingEdited()
         {
-            throw new NotImplementedException("#5");
+            tc.StrLine t;
+
+            if (e.CurLine < 0 || e.CurLine >= e.TotalLines)
+                return false;
+            t = e.text[e.CurLine];
+            return e.CurCol > 0 && e.CurCol <= t.len && char.IsLetterOrDigit(t.txt[e.CurCol - 1]);
         }
 
         /*****************************************************************************

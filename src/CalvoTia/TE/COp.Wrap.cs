@@ -194,9 +194,7 @@ namespace CalvoTia.TE
             start = 0;
             while (start < n)
             {
-                xs = left + (FirstRow ? first : 0);
-                if (xs < 0)
-                    xs = 0;
+                xs = FirstRow ? ParaFirstRowIndent(line, pfmt) : Math.Max(left, 0);
                 avail = width - right - xs;
 
                 end = BreakWrapLine(text, fmt, start, n, pfmt, xs, avail);
@@ -262,6 +260,8 @@ namespace CalvoTia.TE
                 return 0;
             if (c == '\t')
                 return WrapTabWidth(text, fmt, i, n, pfmt, x);
+            if (IsRowHiddenFont(fmt[i]))
+                return 0;
 
             return LwrCharWidth(WrapFont(fmt[i]), true, c);
         }

@@ -13,11 +13,17 @@ namespace CalvoTia.TE
 
         /*****************************************************************************
             PvTlbPvPagesClick:
-            The preview toolbar's button: switch between one and two pages.
+            The preview toolbar's button: switch between one and two pages, the
+            button naming the other choice, and show them.
         ******************************************************************************/
         internal void PvTlbPvPagesClick(object sender, EventArgs args)
         {
-            throw new NotImplementedException("#7");
+            dm("PvTlbPvPagesClick");
+
+            e.TotalPreviewPages = (e.TotalPreviewPages == 1) ? 2 : 1;
+            if (e.PvTlb != null)
+                e.PvTlb.PvPages.Text = (e.TotalPreviewPages == 1) ? "Two Page" : "One Page";
+            e.TerRepaint(false);
         }
     }
 }

@@ -108,6 +108,17 @@ namespace CalvoTia.TE
                 case "-":           return AddRtfChar(rtf, '\u00AD') ? 0 : 3;  // optional hyphen
                 case "_":           return AddRtfChar(rtf, '\u2011') ? 0 : 3;  // nonbreaking hyphen
 
+                case "cell":
+                case "nestcell":
+                    // a cell end puts the text before it in the table, also without \intbl
+                    // (the cell end itself: RtfTableWord)
+                    if (!g.InTable)
+                    {
+                        g.InTable = true;
+                        g.level = Math.Max(g.level, RtfTableInitLevel(rtf));
+                    }
+                    return -1;
+
                 case ":":           // index subentry, formula: nothing to show
                 case "|":
                     return 0;
@@ -674,54 +685,6 @@ namespace CalvoTia.TE
             return -1;
         }
 
-        /*****************************************************************************
-            RtfObjectWord:
-            The words of RTF reading part 2 (issue #4): tables, pictures, objects,
-            shapes, frames, fields, bookmarks, tags and form fields. Until their
-            readers are dispatched here, their groups are skipped or read as plain
-            text so that a document with them still loads: table cells end with a
-            tab and rows with a paragraph end, a field shows its result, pictures,
-            objects and shapes are left out; bookmarks and tags (\*\bkmkstart ...)
-            are skipped as unknown destinations. -1 when the word is none of them.
-        ******************************************************************************/
-        internal int RtfObjectWord(tc.ClsRtf rtf, string word)
-        {
-            switch (word)
-            {
-                // ---- tables (interim: cells as tab-separated text)
-                case "cell":
-                case "nestcell":
-                    return AddRtfChar(rtf, '\t') ? 0 : 3;
-
-                case "row":
-                case "nestrow":
-                    return AddRtfChar(rtf, e.ParaChar) && FlushRtfText(rtf) ? 0 : 3;
-
-                case "nesttableprops":
-                    return SkipRtfDest(rtf);
-
-                // ---- fields (interim: the result is read as text, the instruction skipped)
-                case "fldinst":
-                    return SkipRtfDest(rtf);
-
-                case "field":
-                case "fldrslt":
-                    return 0;
-
-                // ---- pictures, objects, shapes, drawing objects (interim: left out)
-                case "pict":
-                case "object":
-                case "shp":
-                case "shpgrp":
-                case "shppict":
-                case "do":
-                case "background":
-                    return SkipRtfDest(rtf);
-            }
-
-            return -1;
-        }
-
         //---------------------------------------------------------------------------
         // Helpers of the dispatcher
         //---------------------------------------------------------------------------
@@ -942,8 +905,8 @@ namespace CalvoTia.TE
         /*****************************************************************************
             SetRtfBorderStyle:
             A border style word for the current border kind: double and thick lines
-            of paragraph borders, the line kind of page borders, \brdrnone removes
-            the side.
+            of paragraph borders, the line kind of page borders, a thin line on a
+            cell side that has no width yet; \brdrnone removes the side.
         ******************************************************************************/
         internal void SetRtfBorderStyle(tc.ClsRtf rtf, string word)
         {
@@ -965,6 +928,14 @@ namespace CalvoTia.TE
                     g.flags |= tc.PARA_BOX_DOUBLE;
                 else if (word == "brdrth")
                     g.flags |= tc.PARA_BOX_THICK;
+            }
+            else if (kind >= 4 && kind <= 7)
+            {
+                // a cell side (\clbrdrt ...): a line until \brdrw gives its width
+                if (word == "brdrnone" || word == "brdrnil")
+                    g.BorderWidth[kind] = 0;
+                else if (g.BorderWidth[kind] == 0)
+                    g.BorderWidth[kind] = 10;
             }
             else if (IsRtfPageBorder(kind))
             {

@@ -438,7 +438,7 @@ namespace CalvoTia.TE
                 if (!GetRtfChar(rtf))
                     break;
 
-                digit = HexDigitValue(rtf.CurChar);
+                digit = HexDigit(rtf.CurChar);
                 if (digit < 0)
                 {
                     PushRtfChar(rtf);
@@ -460,21 +460,6 @@ namespace CalvoTia.TE
         {
             if (c >= ' ' || c == '\t')
                 word.Append(c);
-        }
-
-        /*****************************************************************************
-            HexDigitValue:
-            The value of a hex digit; -1 when the character is none.
-        ******************************************************************************/
-        internal int HexDigitValue(char c)
-        {
-            if (c >= '0' && c <= '9')
-                return c - '0';
-            if (c >= 'a' && c <= 'f')
-                return c - 'a' + 10;
-            if (c >= 'A' && c <= 'F')
-                return c - 'A' + 10;
-            return -1;
         }
 
         /*****************************************************************************

@@ -133,6 +133,72 @@ namespace CalvoTia.TE
         }
 
         /*****************************************************************************
+            TerPastePicture:
+            Put a bitmap into a new picture slot (a native picture at its pixel size at screen
+            resolution, as TerInsertPictureFile makes one); the slot, or 0 on failure. The slot is not
+            put into the text: line and col, the text position a picture is for, are the caller's to
+            use (the background picture stays out of the text); repaint repaints the window.
+        ******************************************************************************/
+        internal int TerPastePicture(string name, Bitmap bm, int line, int col, bool repaint)
+        {
+            tc.StrFont f;
+            int pict, width, height;
+
+            draw.dm("TerPastePicture");
+
+            if (bm == null || bm.Width <= 0 || bm.Height <= 0)
+                return 0;
+            if ((pict = draw.FindOpenSlot()) <= 0)
+                return 0;
+
+            width = draw.MulDiv(bm.Width, 1440, OrigScrResY);
+            height = draw.MulDiv(bm.Height, 1440, OrigScrResY);
+
+            f = TerFont[pict];
+            f.InUse = true;
+            f.style = tc.WF_PICT_OBJ;
+            f.PictType = 0;
+            f.ImageType = bm.RawFormat.Guid;
+            f.image = bm;
+            f.LinkFile = string.IsNullOrEmpty(name) ? null : name;
+            f.OrigPictWidth = width;
+            f.OrigPictHeight = height;
+            f.bmWidth = bm.Width;
+            f.bmHeight = bm.Height;
+            draw.SetPictSize(pict, height, width, false);
+            draw.XlateSizeForPrt(pict);
+
+            if (repaint)
+                TerRepaint(false);
+            return pict;
+        }
+
+        /*****************************************************************************
+            TerSetBkPictId:
+            Make a picture slot the background picture of the window (0: none): flags 1 shows it
+            once at the top left of the window, 2 (TiledBkPict) stretches it over the window;
+            repaint repaints the window. False when pict is not a picture.
+        ******************************************************************************/
+        internal bool TerSetBkPictId(int pict, int flags, bool repaint)
+        {
+            draw.dm("TerSetBkPictId");
+
+            if (pict < 0 || pict >= TotalFonts)
+                return false;
+            if (pict > 0 && (!TerFont[pict].InUse || (TerFont[pict].style & tc.WF_PICT_OBJ) == 0))
+                return false;
+
+            draw.DisposeBkPictBM();
+            BkPictId = pict;
+            BkPictFlag = (flags == COp.TiledBkPict) ? COp.TiledBkPict : 1;
+            PaintFlag = COp.PAINT_NON_SPECIAL;
+
+            if (repaint)
+                TerRepaint(false);
+            return true;
+        }
+
+        /*****************************************************************************
             TerSetPictSize:
             Set the size of a picture from a width and height in screen pixels (one of them 0:
             taken from the other at the picture's proportions); its size in twips follows, and

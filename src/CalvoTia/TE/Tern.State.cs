@@ -237,6 +237,7 @@ namespace CalvoTia.TE
         internal int CurPage;
         internal int PrtCurPage = -1;
         internal int TotalPreviewPages = 1;
+        internal int CurPreviewPage;            // first page shown in print preview
         internal bool PagesShowing;
         internal int BoxPage = -1;
         internal bool PageBoxShowing;
@@ -298,6 +299,7 @@ namespace CalvoTia.TE
         internal bool UseTextMap;
         internal bool InDrawEval;
         internal int EvalTimerCount;
+        internal bool EvalPosted;               // the evaluation notice is on its way (first paint)
         internal bool InPrinting;
         internal bool InPrintPreview;
         internal int BkPictId;                  // background picture, 0 = none

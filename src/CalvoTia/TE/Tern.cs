@@ -344,51 +344,6 @@ namespace CalvoTia.TE
         }
 
         /*****************************************************************************
-            FirePostPaint:
-            Tell the host that the control has painted.
-        ******************************************************************************/
-        internal void FirePostPaint(object sender, Graphics gr)
-        {
-            throw new NotImplementedException("#5");
-        }
-
-        /*****************************************************************************
-            SendMessageToParent:
-            Tell the host about a change (status bar, HTML size).
-        ******************************************************************************/
-        internal int SendMessageToParent(int msg, int wParam, int lParam, bool post)
-        {
-            throw new NotImplementedException("#5");
-        }
-
-        /*****************************************************************************
-            TerPastePicture:
-            Put a bitmap into a picture slot; the slot, or 0 on failure.
-        ******************************************************************************/
-        internal int TerPastePicture(string name, Bitmap bm, int line, int col, bool repaint)
-        {
-            throw new NotImplementedException("#5");
-        }
-
-        /*****************************************************************************
-            TerSetBkPictId:
-            Make a picture slot the background picture.
-        ******************************************************************************/
-        internal bool TerSetBkPictId(int pict, int flags, bool repaint)
-        {
-            throw new NotImplementedException("#5");
-        }
-
-        /*****************************************************************************
-            TerAdjustHtmlTable:
-            Fit the HTML tables to the window width.
-        ******************************************************************************/
-        internal bool TerAdjustHtmlTable()
-        {
-            throw new NotImplementedException("#5");
-        }
-
-        /*****************************************************************************
             InDesignMode:
             True while the control sits in a forms designer.
         ******************************************************************************/

@@ -155,12 +155,16 @@ namespace CalvoTia.TE
 
             /*****************************************************************************
                 StrFont:
-                An unused font-table entry with room for the character widths.
+                An unused font-table entry with room for the character widths, in the default
+                colours (automatic text and underline on white: a picture slot is painted on them).
             ******************************************************************************/
             internal StrFont()
             {
                 TypeFace = "";
                 CharWidth = new int[256];
+                TextColor = CLR_AUTO;
+                TextBkColor = CLR_WHITE;
+                UlineColor = CLR_AUTO;
             }
 
             /*****************************************************************************
@@ -482,6 +486,8 @@ namespace CalvoTia.TE
             internal int indent;            // twips
             internal int AddedIndent;
             internal int CellMargin;
+            internal int MinHeight;         // \trrh, twips: at least (> 0) or exactly (< 0) this height; 0 = automatic
+            internal int align;             // \trqc / \trqr: tc.PARA_CENTER / tc.PARA_RIGHT; 0 = left
 
             /*****************************************************************************
                 StrTableRow:
@@ -615,6 +621,7 @@ namespace CalvoTia.TE
             internal int CellId;
             internal int RowId;
             internal int sect;
+            internal int page;              // page the frame belongs to (RefreshFrames)
             internal int shading;
             internal Color BackColor;
             internal int BoxFrame;

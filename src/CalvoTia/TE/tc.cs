@@ -150,6 +150,8 @@ namespace CalvoTia.TE
         // ---------------------------------------------------------------- tables, frames, pictures
 
         internal const int CELL_LASTCELL = 8;       // CellAux flags: the cell's \cell was read (the reader clears bit 8 of reused cells)
+        internal const int CELL_VALIGN_CENTER = 4096;   // cell flags: text centred vertically (\clvertalc)
+        internal const int CELL_VALIGN_BOTTOM = 8192;   // cell flags: text at the bottom (\clvertalb)
 
         // Paragraph frame flags (group.FrmFlags, shape.FrmFlags, e.ParaFrame[].flags).
         internal const int PM_USEABSY = 2;          // positioned frame
@@ -210,6 +212,10 @@ namespace CalvoTia.TE
         internal const int RGFLAGS_STYLESHEET = 16;     // the \stylesheet group
         internal const int RGFLAGS_STYLEDEF = 32;       // a style definition inside the stylesheet (name in OutBuf)
         internal const int RGFLAGS_LISTTABLE = 16777216;    // inside \listtable or \listoverridetable
+        internal const int RGFLAGS_SHAPE = 0x02000000;      // inside \shp: \pard keeps the frame (SetRtfParaDefault)
+        internal const int RGFLAGS_TEXTBOX = 4;             // inside a drawing object's text box (\dptxbxtext): the same
+        internal const int RGFLAGS_SHPGRP = 0x20000000;     // inside \shpgrp (ReadRtfShape keeps the group's colours)
+        internal const int RGFLAGS_CELLPAD = 1048576;       // the cell has its own padding (\clpad..; CreateRtfCell)
 
         // group.flags (paragraph flags)
         internal const int RGFLAGS_RTFBULLET = 8;

@@ -110,9 +110,15 @@ namespace CalvoTia.TE
                         if ((e.BkPictBM = new Bitmap(e.TerWinWidth, e.TerWinHeight, e.TerGr)) != null)
                         {
                             Graphics bm = Graphics.FromImage(e.BkPictBM);
-                            bm.DrawImage(e.BufBM, new Rectangle(0, 0, e.TerWinWidth, e.TerWinHeight), new Rectangle(e.TerWinOrgX, e.TerWinOrgY, e.TerWinWidth, e.TerWinHeight), GraphicsUnit.Pixel);
+                            if (e.BufBM != null)
+                                bm.DrawImage(e.BufBM, new Rectangle(0, 0, e.TerWinWidth, e.TerWinHeight), new Rectangle(e.TerWinOrgX, e.TerWinOrgY, e.TerWinWidth, e.TerWinHeight), GraphicsUnit.Pixel);
+                            else
+                            {   // no back buffer to copy from: paint the background into the bitmap
+                                bm.Clear(this.PageColor());
+                                this.PaintBkPict(bm);
+                            }
                             e.BkPictGr = bm;
-                            e.hBkPictDC = e.BkPictGr.GetHdc();
+                            e.hBkPictDC = Win32.GetGraphicsDC(e.BkPictGr);     // Win32 stand-in: no HDC held
                             e.hBkPictBM = e.BkPictBM.GetHbitmap();
                             e.hPrevBkPictBM = SelectObject(e.hBkPictDC, e.hBkPictBM);
                             if ((e.CaretEnabled && !e.CaretHidden))

@@ -613,6 +613,10 @@ internal bool PictOut(Graphics gr, int CurX, int CurY, int width, int height,
         Graphics gr2;
         IntPtr  hBitmap, OldhDC, meta;
         int     gsc;
+        // Win32 stand-in: the memory DC is made once; with no back buffer (hBufDC 0) the picture goes to gr's DC.
+        IntPtr  hBufDC = (e.hBufDC != IntPtr.Zero) ? e.hBufDC : Win32.GetGraphicsDC(gr);
+        if (e.hMemDC == IntPtr.Zero)
+            e.hMemDC = Win32.CreateCompatibleDC(IntPtr.Zero);
 
         RectW = PrintW * count;
 
@@ -663,7 +667,7 @@ internal bool PictOut(Graphics gr, int CurX, int CurY, int width, int height,
             Win32.RestoreDC(e.hMemDC, gsc);
 
             FixImageDest(ref NewX, ref NewY, PrintW, PrintH);
-            Win32.BitBlt(e.hBufDC, NewX, NewY, PrintW, PrintH,
+            Win32.BitBlt(hBufDC, NewX, NewY, PrintW, PrintH,
                           e.hMemDC, 0, 0, SRCCOPY);
 
             Win32.SelectObject(e.hMemDC, OldhDC);
@@ -705,7 +709,7 @@ internal bool PictOut(Graphics gr, int CurX, int CurY, int width, int height,
                 hBitmap = image.GetHbitmap();
                 OldhDC = Win32.SelectObject(e.hMemDC, hBitmap);
                 FixImageDest(ref NewX, ref NewY, PrintW, PrintH);
-                Win32.BitBlt(e.hBufDC, NewX + OrigX, NewY + OrigY, width, height,
+                Win32.BitBlt(hBufDC, NewX + OrigX, NewY + OrigY, width, height,
                               e.hMemDC, OrigX, OrigY, SRCCOPY);
                 Win32.SelectObject(e.hMemDC, OldhDC);
                 Win32.DeleteObject(hBitmap);
@@ -713,6 +717,8 @@ internal bool PictOut(Graphics gr, int CurX, int CurY, int width, int height,
                 image.Dispose();
             }
         }
+        if (hBufDC != e.hBufDC)
+            Win32.DeleteDC(hBufDC);
     }
 
     //------------------------------------------------------

@@ -284,7 +284,7 @@ namespace CalvoTia.TE
         {
             int i,j;
             int GroupLevel = 0; /* make intellisense happy :) */
-            int size,pos;
+            int size,pos,BinLeft = 0;
             bool ignoring = false,stillreading = false,gotbin = false;
             tc.StrRtfPict pict;
     
@@ -453,6 +453,7 @@ namespace CalvoTia.TE
                     if (strcmpi(rtf.CurWord,"bin") == 0)
                     {
                         gotbin = true;
+                        BinLeft = rtf.IntParam;     /* \binN: N bytes of data */
                         rtf.WordLen = 0;
                     }
                     else
@@ -480,7 +481,7 @@ namespace CalvoTia.TE
                 pos = 0;
                 pict.data = null;
             
-                while ((gotbin && GetRtfChar(rtf)) || (!gotbin && GetRtfHexChar(rtf)))
+                while ((gotbin && BinLeft-- > 0 && GetRtfChar(rtf)) || (!gotbin && GetRtfHexChar(rtf)))
                 {
                     if (pos >= i)
                     {
@@ -504,7 +505,8 @@ namespace CalvoTia.TE
                     /* don't check for rbracket, because we may never find
                     ** it for texview pgas key controls.
                     */
-                    PushRtfChar(rtf);
+                    if (!gotbin)
+                        PushRtfChar(rtf);   /* the character after the hex data */
                     if (pict.type == tc.SSFORM)
                     {
                         pict.form = new tc.ClsForm();
@@ -525,11 +527,20 @@ namespace CalvoTia.TE
                     }
                     else
                     {
-                        MemoryStream pictDataMemoryStream = new MemoryStream( pict.data );
-                        if (pict.type == tc.WMETAFILE || pict.type == tc.EMFBLIP)
-                            pict.image = new Metafile( pictDataMemoryStream );
-                        else
-                            pict.image = Image.FromStream( pictDataMemoryStream );
+                        try
+                        {
+                            MemoryStream pictDataMemoryStream = new MemoryStream( pict.type == tc.WMETAFILE && pos >= 18
+                                ? Win32.PlaceableMetaFile(pict.data, pos) : pict.type == tc.DIBITMAP
+                                ? RtfDibToBmp(pict.data, pos) : pict.data );  /* WMF and DIB data as System.Drawing reads them */
+                            if (pict.type == tc.WMETAFILE || pict.type == tc.EMFBLIP)
+                                pict.image = new Metafile( pictDataMemoryStream );
+                            else
+                                pict.image = Image.FromStream( pictDataMemoryStream );
+                        }
+                        catch (Exception ex) when (ex is ArgumentException || ex is System.Runtime.InteropServices.ExternalException)
+                        {
+                            return SkipRtfGroup(rtf);   /* broken picture data: the picture is left out */
+                        }
 
                         e.ImgDenX = e.ScrResX;
                         e.ImgDenY = e.ScrResY;
@@ -668,7 +679,11 @@ namespace CalvoTia.TE
             if ((buf = e.TerFileToMem(FileName, out _)) == null)
                 return false;
 
-            return e.InsertRtfBuf(new string(buf), line, col, repaint);
+            string DocName = e.DocName;
+            e.DocName = Path.GetFullPath(FileName);     // linked pictures are found next to the file
+            bool result = e.InsertRtfBuf(new string(buf), line, col, repaint);
+            e.DocName = DocName;
+            return result;
         }
 
         internal bool SetRtfLineOrient(tc.ClsRtf rtf,bool FlipH,bool FlipV)

@@ -1323,7 +1323,8 @@ namespace CalvoTia.TE
         internal string ResolveLinkFileName(string PictFile)
         {
             bool IsFullPath = PictFile.Length > 1 && PictFile[1] == ':' 
-                             || PictFile.Length > 0 && PictFile[0] == '\\';
+                             || PictFile.Length > 0 && PictFile[0] == '\\'
+                             || System.IO.Path.IsPathRooted(PictFile);
             if (!IsFullPath)
             {
                 if (ter.LinkPictDir.Length > 0)
@@ -1342,7 +1343,8 @@ namespace CalvoTia.TE
                         newpath = ter.UserDir;
                     }
                     else if (ter.DocName.Length > 0 && ter.DocName[0] == '\\' 
-                            || ter.DocName.Length > 1 && ter.DocName[1] == ':')
+                            || ter.DocName.Length > 1 && ter.DocName[1] == ':'
+                            || System.IO.Path.IsPathRooted(ter.DocName))
                     {
                         // Full path for document: get new path:
                         count = ter.DocName.Length;
@@ -1350,7 +1352,7 @@ namespace CalvoTia.TE
                         int i = count - 1;
                         for (; i > 0; i--)
                         {
-                            if (newpath[i] == '\\')
+                            if (newpath[i] == '\\' || newpath[i] == '/')
                             {
                                 break;
                             }
@@ -1362,10 +1364,10 @@ namespace CalvoTia.TE
                         count = newpath.Length;
                         C1 = newpath[count - 1];
                         // Get path separator
-                        if (C1 != '\\')
+                        if (C1 != '\\' && C1 != '/')
                         {
                             // Make sure that there is a slash
-                            newpath = newpath + "\\";
+                            newpath = newpath + System.IO.Path.DirectorySeparatorChar;
                         }
                         newpath = (newpath + PictFile);
                         PictFile = newpath;

@@ -1,0 +1,295 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using Xunit;
+
+namespace CalvoTia.TE.Tests
+{
+    /// Jobs 3, 4, 5, 7 and 13: a Tern on a shown form paints its document, ruler and status line into its window,
+    /// whose pixels are read back from the screen. Every window first shows the evaluation notice, which the
+    /// test closes as a user does (its OK button).
+    public class DisplayTests
+    {
+        /// A Tern filling a form shown at the screen's top left, loaded with RTF through InsertRtfBuf.
+        private sealed class Window : IDisposable
+        {
+            internal readonly Form form = new Form();
+            internal readonly Tern ter = new Tern();
+            private bool NoticeClosed;
+            private Exception failure;
+
+            internal Window(string rtf)
+            {
+                Application.ThreadException += Failed;
+                form.StartPosition = FormStartPosition.Manual;
+                form.Location = Point.Empty;
+                form.ClientSize = new Size(640, 480);
+                ter.Dock = DockStyle.Fill;
+                form.Controls.Add(ter);
+                ter.TerFlags3 |= 32768;     // the inserted RTF's page (paper and margins) becomes the document's
+                Assert.True(ter.InsertRtfBuf(rtf, 0, 0, false));
+
+                Timer closer = new Timer();
+                closer.Interval = 50;
+                closer.Tick += delegate { CloseNotice(closer); };
+                closer.Start();
+                form.Show();
+                Pump(() => NoticeClosed || failure != null);
+                closer.Dispose();
+                Assert.Null(failure);
+                Assert.True(NoticeClosed, "the evaluation notice did not show on the first paint");
+
+                ter.Refresh();
+                Pump(null);
+                Assert.Null(failure);
+            }
+
+            /// An exception thrown while the window handled a message.
+            private void Failed(object sender, System.Threading.ThreadExceptionEventArgs ev)
+            {
+                if (failure == null)
+                    failure = ev.Exception;
+            }
+
+            /// Press the OK button of the evaluation notice once it shows.
+            private void CloseNotice(Timer closer)
+            {
+                foreach (Form f in Application.OpenForms)
+                {
+                    if (f == form || !f.Text.StartsWith("Evaluation"))
+                        continue;
+                    foreach (Control c in f.Controls)
+                    {
+                        if (c is Button)
+                        {
+                            closer.Stop();
+                            NoticeClosed = true;
+                            ((Button)c).PerformClick();
+                            return;
+                        }
+                    }
+                }
+            }
+
+            /// Let the window handle its messages until done (or 10 s), else for a short while.
+            internal void Pump(Func<bool> done)
+            {
+                DateTime end = DateTime.Now.AddMilliseconds(done == null ? 300 : 10000);
+                while (DateTime.Now < end && (done == null || !done()))
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(10);
+                }
+            }
+
+            /// The control's pixels as they are on the screen.
+            internal Bitmap Shot()
+            {
+                Bitmap bm = new Bitmap(ter.ClientSize.Width, ter.ClientSize.Height);
+                using (Graphics gr = Graphics.FromImage(bm))
+                    gr.CopyFromScreen(ter.PointToScreen(Point.Empty), Point.Empty, ter.ClientSize);
+                return bm;
+            }
+
+            public void Dispose()
+            {
+                Application.ThreadException -= Failed;
+                form.Dispose();
+            }
+        }
+
+        /// The bounding box of the pixels of an area that match; empty when none.
+        private static Rectangle Find(Bitmap bm, Rectangle area, Func<Color, bool> match)
+        {
+            int left = int.MaxValue, top = int.MaxValue, right = -1, bottom = -1;
+            area.Intersect(new Rectangle(0, 0, bm.Width, bm.Height));
+            for (int y = area.Top; y < area.Bottom; y++)
+            {
+                for (int x = area.Left; x < area.Right; x++)
+                {
+                    if (!match(bm.GetPixel(x, y)))
+                        continue;
+                    left = Math.Min(left, x);
+                    right = Math.Max(right, x);
+                    top = Math.Min(top, y);
+                    bottom = Math.Max(bottom, y);
+                }
+            }
+            return right < 0 ? Rectangle.Empty : Rectangle.FromLTRB(left, top, right + 1, bottom + 1);
+        }
+
+        private static bool Red(Color c) { return c.R > 160 && c.G < 80 && c.B < 80; }
+        private static bool Blue(Color c) { return c.B > 140 && c.R < 60 && c.G < 60; }
+        private static bool Dark(Color c) { return c.R < 90 && c.G < 90 && c.B < 90; }
+        private static bool White(Color c) { return c.R > 240 && c.G > 240 && c.B > 240; }
+
+        private static Rectangle All(Bitmap bm) { return new Rectangle(0, 0, bm.Width, bm.Height); }
+
+        /// Whether a pixel near a point (within 1 pixel) matches.
+        private static bool Near(Bitmap bm, int x, int y, Func<Color, bool> match)
+        {
+            return !Find(bm, new Rectangle(x - 1, y - 1, 3, 3), match).IsEmpty;
+        }
+
+        /// A small page (4 x 3 inches, half-inch margins: text 288 pixels wide) that fits the window; red, blue, orange.
+        private const string Page = @"{\rtf1\sectd\pgwsxn5760\pghsxn4320\marglsxn720\margrsxn720\margtsxn720\margbsxn720"
+            + @"{\colortbl;\red220\green0\blue0;\red0\green0\blue200;\red255\green160\blue0;}\fs24 ";
+
+        [Fact]
+        public void ShowsARedBoldRunInRedOnItsLine()
+        {
+            using (Window w = new Window(Page + @"Black line one\par {\cf1\b Red bold run}\par Black line three\par}"))
+            using (Bitmap bm = w.Shot())
+            {
+                Rectangle red = Find(bm, All(bm), Red);
+                Assert.False(red.IsEmpty, "no red text");
+                Rectangle above = Find(bm, new Rectangle(red.Left - 4, red.Top - 30, red.Width, 30), Dark);
+                Rectangle below = Find(bm, new Rectangle(red.Left - 4, red.Bottom, red.Width, 30), Dark);
+                Assert.False(above.IsEmpty || below.IsEmpty, "the red run is not between the lines around it");
+                Assert.InRange(red.Left - above.Left, -2, 2);
+                Assert.InRange(red.Height, 10, 24);
+            }
+        }
+
+        [Fact]
+        public void RulerShowsTheInchesAndMarginsOfTheCurrentParagraph()
+        {
+            using (Window w = new Window(Page + @"{\cf2 Left}\par}"))
+            using (Bitmap bm = w.Shot())
+            {
+                Rectangle text = Find(bm, All(bm), Blue);
+                Assert.False(text.IsEmpty);
+                int x0 = text.Left, ruler = 2 * w.ter.RulerFontHeight;
+                Assert.True(text.Top > ruler);
+
+                // the inch numbers 1 and 2 from the text's left edge; the margins grey, the text area white
+                Assert.False(Find(bm, new Rectangle(x0 + 96 - 8, 0, 12, ruler), Dark).IsEmpty, "no 1");
+                Assert.False(Find(bm, new Rectangle(x0 + 192 - 8, 0, 12, ruler), Dark).IsEmpty, "no 2");
+                Assert.Equal(Color.FromArgb(128, 128, 128).ToArgb(), bm.GetPixel(x0 - 12, ruler / 2).ToArgb());
+                Assert.Equal(Color.FromArgb(128, 128, 128).ToArgb(), bm.GetPixel(x0 + 288 + 12, ruler / 2).ToArgb());
+                Assert.True(White(bm.GetPixel(x0 + 144 + 6, ruler / 2)));
+            }
+        }
+
+        [Fact]
+        public void StatusLineShowsAtTheBottom()
+        {
+            using (Window w = new Window(Page + @"Text\par}"))
+            using (Bitmap bm = w.Shot())
+            {
+                int h = bm.Height, top = h - w.ter.StatusBarHeight;
+                Color back = bm.GetPixel(60, h - 4);
+                Assert.Equal(w.ter.StatusBkColor.ToArgb(), back.ToArgb());
+                Assert.NotEqual(back.ToArgb(), bm.GetPixel(60, top - 3).ToArgb());
+                Assert.False(Find(bm, new Rectangle(0, top, 40, h - top), Dark).IsEmpty, "no INS");
+                Assert.False(Find(bm, new Rectangle(bm.Width / 4, top, bm.Width / 2, h - top), Dark).IsEmpty, "no page, line, column");
+            }
+        }
+
+        [Fact]
+        public void TerRepaintShowsAChange()
+        {
+            using (Window w = new Window(Page + @"Before\par}"))
+            {
+                Assert.True(w.ter.InsertRtfBuf(@"{\rtf1{\colortbl;\red0\green0\blue200;}\cf1 Added in blue\par}", -1, -1, false));
+                w.Pump(null);
+                using (Bitmap bm = w.Shot())
+                    Assert.True(Find(bm, All(bm), Blue).IsEmpty, "shown before TerRepaint");
+                Assert.True(w.ter.TerRepaint(false));
+                w.Pump(null);
+                using (Bitmap bm = w.Shot())
+                    Assert.False(Find(bm, All(bm), Blue).IsEmpty, "not shown after TerRepaint");
+            }
+        }
+
+        [Fact]
+        public void TableCellsShowTheirBordersAndShading()
+        {
+            const string border = @"\clbrdrt\brdrs\brdrw15\clbrdrl\brdrs\brdrw15\clbrdrb\brdrs\brdrw15\clbrdrr\brdrs\brdrw15";
+            using (Window w = new Window(Page + @"\trowd" + border + @"\cellx1800\clcbpat3" + border + @"\cellx3600"
+                + @"\pard\intbl A\cell B\cell\row\pard After\par}"))
+            using (Bitmap bm = w.Shot())
+            {
+                Rectangle shade = Find(bm, All(bm), c => c.R > 240 && c.G > 140 && c.G < 180 && c.B < 30);
+                Assert.InRange(shade.Width, 117, 121);   // the second cell: 1800 twips
+                int mid = shade.Top + shade.Height / 2;
+                Assert.True(Near(bm, shade.Left - 1, mid, Dark) && Near(bm, shade.Right, mid, Dark), "no left, right border");
+                Assert.True(Near(bm, shade.Left + 60, shade.Top - 1, Dark) && Near(bm, shade.Left + 60, shade.Bottom, Dark), "no top, bottom border");
+                Assert.True(Near(bm, shade.Left - 120, mid, Dark) && White(bm.GetPixel(shade.Left - 60, shade.Bottom - 2)), "first cell");
+            }
+        }
+
+        [Fact]
+        public void PictureSitsOnItsLineAtItsSize()
+        {
+            using (Window w = new Window(Page + @"{\cf1 Pic }{\pict\pngblip\picw8\pich6\picwgoal720\pichgoal540 "
+                + @"89504e470d0a1a0a0000000d4948445200000008000000060802000000716748ac000000114944415478da63f8cff01f2b6218480900"
+                + @"061a5fa14ba0a8cb0000000049454e44ae426082}\par}"))
+            using (Bitmap bm = w.Shot())
+            {
+                Rectangle text = Find(bm, All(bm), Red);
+                Rectangle pict = Find(bm, All(bm), c => c.R > 200 && c.G < 60 && c.B > 200);
+                Assert.InRange(pict.Width, 47, 49);      // 720 x 540 twips
+                Assert.InRange(pict.Height, 35, 37);
+                Assert.InRange(pict.Left - text.Right, 1, 8);
+                Assert.InRange(pict.Bottom - text.Bottom, -2, 2);   // on the baseline
+            }
+        }
+
+        [Fact]
+        public void RightAlignedParagraphEndsAtTheRightMargin()
+        {
+            using (Window w = new Window(Page + @"{\cf1 Left}\par\qr{\cf2 Right}\par}"))
+            using (Bitmap bm = w.Shot())
+            {
+                Rectangle left = Find(bm, All(bm), Red), right = Find(bm, All(bm), Blue);
+                Assert.InRange(right.Right - left.Left, 286, 289);
+                Assert.True(right.Top > left.Bottom);
+            }
+        }
+
+        [Fact]
+        public void PageModeShowsPageBoxesAndThePageBreak()
+        {
+            using (Window w = new Window(@"{\rtf1\sectd\pgwsxn4320\pghsxn2880\marglsxn360\margrsxn360\margtsxn360\margbsxn360"
+                + @"{\colortbl;\red220\green0\blue0;\red0\green0\blue200;}\fs24{\cf1 Page one}\page{\cf2 Page two}\par}"))
+            using (Bitmap bm = w.Shot())
+            {
+                Rectangle one = Find(bm, All(bm), Red), two = Find(bm, All(bm), Blue);
+                Assert.Equal(one.Left, two.Left);
+
+                // page one's box (3 x 2 inches) around its text, a gap, then page two's box
+                int x = one.Left + 10, top = one.Top, bottom = one.Bottom;
+                while (top > 0 && !Dark(bm.GetPixel(x, top))) top--;
+                while (bottom < two.Top && !Dark(bm.GetPixel(x, bottom))) bottom++;
+                Assert.InRange(bottom - top, 191, 193);
+                Assert.False(White(bm.GetPixel(x, bottom + 3)) || Dark(bm.GetPixel(x, bottom + 3)), "no gap between the pages");
+                Assert.InRange(two.Top - bottom, 24, 80);
+                int left = one.Left - 1;
+                while (left > 0 && !Dark(bm.GetPixel(left, one.Top + 3))) left--;
+                Assert.InRange(one.Left - left, 23, 27);    // the left margin: a quarter inch
+            }
+        }
+
+        [Fact]
+        public void BackgroundPictureShowsBehindTheText()
+        {
+            using (Window w = new Window(Page + @"Over the background\par}"))
+            {
+                Bitmap pict = new Bitmap(20, 20);
+                using (Graphics gr = Graphics.FromImage(pict))
+                    gr.Clear(Color.FromArgb(0, 160, 160));
+                int id = w.ter.TerPastePicture("", pict, 0, 0, false);
+                Assert.True(w.ter.TerSetBkPictId(id, COp.TiledBkPict, true));
+                w.Pump(null);
+                using (Bitmap bm = w.Shot())
+                {
+                    Rectangle teal = Find(bm, All(bm), c => c.R < 30 && c.G > 140 && c.G < 180 && c.B > 140 && c.B < 180);
+                    Rectangle text = Find(bm, Rectangle.Inflate(teal, -4, -4), Dark);
+                    Assert.True(teal.Width > 300 && teal.Height > 200, "the picture does not fill the page");
+                    Assert.False(text.IsEmpty, "no text over the picture");
+                }
+            }
+        }
+    }
+}

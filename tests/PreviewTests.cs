@@ -1,0 +1,190 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using Xunit;
+
+namespace CalvoTia.TE.Tests
+{
+    /// Job 12: print preview of a three-page document (red text on page 1, blue on page 2) in a Tern on a
+    /// shown form; the window's pixels are read back from the screen. The evaluation notice of the first paint
+    /// is closed as a user does (its OK button).
+    public class PreviewTests
+    {
+        private const string ThreePages = @"{\rtf1\sectd\pgwsxn5760\pghsxn4320\marglsxn720\margrsxn720\margtsxn720\margbsxn720"
+            + @"{\colortbl;\red220\green0\blue0;\red0\green0\blue200;}\fs24 "
+            + @"{\cf1 Page one}\par\page {\cf2 Page two}\par\page Page three\par}";
+
+        private readonly Form form = new Form();
+        private readonly Tern ter = new Tern();
+        private Exception failure;
+
+        /// The form shown with the document, the notice closed, the caret on the first page.
+        public PreviewTests()
+        {
+            bool closed = false;
+            Application.ThreadException += Failed;
+            form.StartPosition = FormStartPosition.Manual;
+            form.Location = Point.Empty;
+            form.ClientSize = new Size(640, 480);
+            ter.Dock = DockStyle.Fill;
+            form.Controls.Add(ter);
+            ter.TerFlags3 |= 32768;     // the RTF's paper becomes the document's
+            Assert.True(ter.InsertRtfBuf(ThreePages, 0, 0, false));
+            ter.CurLine = ter.CurCol = 0;
+
+            Timer closer = new Timer();
+            closer.Interval = 50;
+            closer.Tick += delegate
+            {
+                foreach (Form f in Application.OpenForms)
+                    foreach (Control c in f.Controls)
+                        if (f != form && f.Text.StartsWith("Evaluation") && c is Button && !closed)
+                        {
+                            closed = true;
+                            ((Button)c).PerformClick();
+                        }
+            };
+            closer.Start();
+            form.Show();
+            Pump(() => closed || failure != null);
+            closer.Dispose();
+            Assert.True(closed, "the evaluation notice did not show");
+            Assert.Equal(3, ter.TotalPages);
+        }
+
+        private void Failed(object sender, System.Threading.ThreadExceptionEventArgs ev)
+        {
+            failure = failure ?? ev.Exception;
+        }
+
+        /// Let the window handle its messages until done (or 10 s), else for a short while.
+        private void Pump(Func<bool> done)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(done == null ? 300 : 10000);
+            while (DateTime.Now < end && (done == null || !done()))
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+            Assert.Null(failure);
+        }
+
+        /// The control's pixels as they are on the screen, once it has handled its messages.
+        private Bitmap Shot()
+        {
+            Pump(null);
+            Bitmap bm = new Bitmap(ter.ClientSize.Width, ter.ClientSize.Height);
+            using (Graphics gr = Graphics.FromImage(bm))
+                gr.CopyFromScreen(ter.PointToScreen(Point.Empty), Point.Empty, ter.ClientSize);
+            return bm;
+        }
+
+        /// The sheets of paper across the middle of the preview: runs of white at least 100 pixels long.
+        private List<Rectangle> Sheets(Bitmap bm)
+        {
+            List<Rectangle> sheets = new List<Rectangle>();
+            int y = (ter.ToolBarHeight + bm.Height) / 2, start = -1, limit = bm.Width - 20;   // not the scroll bar
+            for (int x = 0; x <= limit; x++)
+            {
+                Color c = bm.GetPixel(Math.Min(x, limit - 1), y);
+                bool white = x < limit && c.R > 240 && c.G > 240 && c.B > 240;
+                if (white && start < 0)
+                    start = x;
+                else if (!white && start >= 0)
+                {
+                    if (x - start >= 100)
+                        sheets.Add(new Rectangle(start, y, x - start, 1));
+                    start = -1;
+                }
+            }
+            return sheets;
+        }
+
+        /// The leftmost x of the pixels of a colour, -1 when none.
+        private static int ColourAt(Bitmap bm, Func<Color, bool> match)
+        {
+            for (int x = 0; x < bm.Width; x++)
+                for (int y = 0; y < bm.Height; y++)
+                    if (match(bm.GetPixel(x, y)))
+                        return x;
+            return -1;
+        }
+
+        private static bool Red(Color c) { return c.R > 160 && c.G < 80 && c.B < 80; }
+        private static bool Blue(Color c) { return c.B > 140 && c.R < 60 && c.G < 60; }
+
+        [Fact]
+        public void ToolbarButtonSwitchesBetweenOneAndTwoPages()
+        {
+            using (form)
+            {
+                Assert.True(ter.TerPrintPreview(true));
+                Assert.Equal("Two Page", ter.PvTlb.PvPages.Text);
+                using (Bitmap bm = Shot())
+                {
+                    using (Bitmap button = bm.Clone(ter.PvTlb.PvPages.Bounds, bm.PixelFormat))
+                        Assert.True(ColourAt(button, c => c.R < 90 && c.G < 90 && c.B < 90) >= 0, "no toolbar button");
+                    Assert.Single(Sheets(bm));
+                    Assert.True(ColourAt(bm, Red) > 0, "no text on the page");
+                    Assert.True(ColourAt(bm, Blue) < 0, "the second page shows");
+                    Color desk = bm.GetPixel(3, ter.ToolBarHeight + 3);
+                    Assert.True(desk.R < 200 && desk.R == desk.G && desk.G == desk.B, "no grey desk under the toolbar");
+                }
+
+                ter.PvTlb.PvPages.PerformClick();
+                Assert.Equal("One Page", ter.PvTlb.PvPages.Text);
+                using (Bitmap bm = Shot())
+                {
+                    Assert.Equal(2, Sheets(bm).Count);
+                    int red = ColourAt(bm, Red), blue = ColourAt(bm, Blue);
+                    Assert.True(red > 0 && blue > Sheets(bm)[1].Left && red < Sheets(bm)[0].Right, "pages 1 and 2 are not side by side");
+                }
+
+                ter.PvTlb.PvPages.PerformClick();
+                Assert.Equal("Two Page", ter.PvTlb.PvPages.Text);
+                using (Bitmap bm = Shot())
+                {
+                    Assert.Single(Sheets(bm));
+                    Assert.True(ColourAt(bm, Blue) < 0, "still two pages");
+                }
+            }
+        }
+
+        [Fact]
+        public void ThumbMovesThroughThePages()
+        {
+            using (form)
+            {
+                ter.TerPrintPreview(true);
+                ter.draw.VerThumbPos(((1000 - ter.VerThumbSize) / 2) << 16);
+                using (Bitmap bm = Shot())
+                {
+                    Assert.Single(Sheets(bm));
+                    Assert.True(ColourAt(bm, Blue) > 0 && ColourAt(bm, Red) < 0, "the middle of the bar does not show page 2");
+                }
+            }
+        }
+
+        [Fact]
+        public void LeavingPreviewRestoresTheEditingView()
+        {
+            using (form)
+            using (Bitmap before = Shot())
+            {
+                ter.TerPrintPreview(true);
+                Shot().Dispose();
+                Assert.True(ter.TerPrintPreview(false));
+                foreach (Control c in ter.Controls)
+                    Assert.False(c is PvTlbControl, "the toolbar stays");
+                using (Bitmap after = Shot())
+                {
+                    for (int y = 0; y < before.Height; y++)
+                        for (int x = 0; x < before.Width; x++)
+                            if (before.GetPixel(x, y) != after.GetPixel(x, y))
+                                Assert.Fail("the view differs from before at " + x + ", " + y);
+                }
+            }
+        }
+    }
+}
