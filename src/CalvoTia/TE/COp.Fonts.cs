@@ -134,6 +134,8 @@ namespace CalvoTia.TE
 
             face = string.IsNullOrEmpty(f.TypeFace) ? e.TerArg.FontTypeFace : f.TypeFace;
             size = ((f.TwipsSize > 0) ? f.TwipsSize : e.TerArg.PointSize * 20) * e.ScrResY / 1440f;
+            if (True(f.style & (tc.STYLE_SUBSCR | tc.STYLE_SUPSCR)))
+                size = size * 2 / 3;            // sub- and superscripts: two thirds of the size, lowered or raised below
             if (size < 1f)
                 size = 1f;
             if (True(f.style & tc.STYLE_BOLD))
@@ -165,6 +167,10 @@ namespace CalvoTia.TE
             f.BaseHeight = Math.Max(1, (int)Math.Round(ascent));
             f.height = f.BaseHeight + Math.Max(0, (int)Math.Round(descent));
             f.BaseHeightAdj = -TwipsToScrY(f.offset);
+            if (True(f.style & tc.STYLE_SUPSCR))
+                f.BaseHeightAdj -= f.BaseHeight / 2;
+            else if (True(f.style & tc.STYLE_SUBSCR))
+                f.BaseHeightAdj += f.BaseHeight / 4;
             f.CharWidth = new int[256];
 
             e.PrtFont[font] = f.Copy();
