@@ -10,92 +10,15 @@ namespace CalvoTia.TE.Tests
     /// test closes as a user does (its OK button).
     public class DisplayTests
     {
-        /// A Tern filling a form shown at the screen's top left, loaded with RTF through InsertRtfBuf.
-        private sealed class Window : IDisposable
+        /// A Tern on a shown form, loaded with RTF through InsertRtfBuf; the RTF's page (paper and margins)
+        /// becomes the document's.
+        private static TernWindow Open(string rtf)
         {
-            internal readonly Form form = new Form();
-            internal readonly Tern ter = new Tern();
-            private bool NoticeClosed;
-            private Exception failure;
-
-            internal Window(string rtf)
-            {
-                Application.ThreadException += Failed;
-                form.StartPosition = FormStartPosition.Manual;
-                form.Location = Point.Empty;
-                form.ClientSize = new Size(640, 480);
-                ter.Dock = DockStyle.Fill;
-                form.Controls.Add(ter);
-                ter.TerFlags3 |= 32768;     // the inserted RTF's page (paper and margins) becomes the document's
-                Assert.True(ter.InsertRtfBuf(rtf, 0, 0, false));
-
-                Timer closer = new Timer();
-                closer.Interval = 50;
-                closer.Tick += delegate { CloseNotice(closer); };
-                closer.Start();
-                form.Show();
-                Pump(() => NoticeClosed || failure != null);
-                closer.Dispose();
-                Assert.Null(failure);
-                Assert.True(NoticeClosed, "the evaluation notice did not show on the first paint");
-
-                ter.Refresh();
-                Pump(null);
-                Assert.Null(failure);
-            }
-
-            /// An exception thrown while the window handled a message.
-            private void Failed(object sender, System.Threading.ThreadExceptionEventArgs ev)
-            {
-                if (failure == null)
-                    failure = ev.Exception;
-            }
-
-            /// Press the OK button of the evaluation notice once it shows.
-            private void CloseNotice(Timer closer)
-            {
-                foreach (Form f in Application.OpenForms)
-                {
-                    if (f == form || !f.Text.StartsWith("Evaluation"))
-                        continue;
-                    foreach (Control c in f.Controls)
-                    {
-                        if (c is Button)
-                        {
-                            closer.Stop();
-                            NoticeClosed = true;
-                            ((Button)c).PerformClick();
-                            return;
-                        }
-                    }
-                }
-            }
-
-            /// Let the window handle its messages until done (or 10 s), else for a short while.
-            internal void Pump(Func<bool> done)
-            {
-                DateTime end = DateTime.Now.AddMilliseconds(done == null ? 300 : 10000);
-                while (DateTime.Now < end && (done == null || !done()))
-                {
-                    Application.DoEvents();
-                    System.Threading.Thread.Sleep(10);
-                }
-            }
-
-            /// The control's pixels as they are on the screen.
-            internal Bitmap Shot()
-            {
-                Bitmap bm = new Bitmap(ter.ClientSize.Width, ter.ClientSize.Height);
-                using (Graphics gr = Graphics.FromImage(bm))
-                    gr.CopyFromScreen(ter.PointToScreen(Point.Empty), Point.Empty, ter.ClientSize);
-                return bm;
-            }
-
-            public void Dispose()
-            {
-                Application.ThreadException -= Failed;
-                form.Dispose();
-            }
+            TernWindow w = new TernWindow(new Tern(), 480);
+            w.ter.TerFlags3 |= 32768;
+            Assert.True(w.ter.InsertRtfBuf(rtf, 0, 0, false));
+            w.Show();
+            return w;
         }
 
         /// The bounding box of the pixels of an area that match; empty when none.
@@ -138,7 +61,7 @@ namespace CalvoTia.TE.Tests
         [Fact]
         public void ShowsARedBoldRunInRedOnItsLine()
         {
-            using (Window w = new Window(Page + @"Black line one\par {\cf1\b Red bold run}\par Black line three\par}"))
+            using (TernWindow w = Open(Page + @"Black line one\par {\cf1\b Red bold run}\par Black line three\par}"))
             using (Bitmap bm = w.Shot())
             {
                 Rectangle red = Find(bm, All(bm), Red);
@@ -154,7 +77,7 @@ namespace CalvoTia.TE.Tests
         [Fact]
         public void RulerShowsTheInchesAndMarginsOfTheCurrentParagraph()
         {
-            using (Window w = new Window(Page + @"{\cf2 Left}\par}"))
+            using (TernWindow w = Open(Page + @"{\cf2 Left}\par}"))
             using (Bitmap bm = w.Shot())
             {
                 Rectangle text = Find(bm, All(bm), Blue);
@@ -174,7 +97,7 @@ namespace CalvoTia.TE.Tests
         [Fact]
         public void StatusLineShowsAtTheBottom()
         {
-            using (Window w = new Window(Page + @"Text\par}"))
+            using (TernWindow w = Open(Page + @"Text\par}"))
             using (Bitmap bm = w.Shot())
             {
                 int h = bm.Height, top = h - w.ter.StatusBarHeight;
@@ -189,14 +112,14 @@ namespace CalvoTia.TE.Tests
         [Fact]
         public void TerRepaintShowsAChange()
         {
-            using (Window w = new Window(Page + @"Before\par}"))
+            using (TernWindow w = Open(Page + @"Before\par}"))
             {
                 Assert.True(w.ter.InsertRtfBuf(@"{\rtf1{\colortbl;\red0\green0\blue200;}\cf1 Added in blue\par}", -1, -1, false));
-                w.Pump(null);
+                w.Pump(null, 300);
                 using (Bitmap bm = w.Shot())
                     Assert.True(Find(bm, All(bm), Blue).IsEmpty, "shown before TerRepaint");
                 Assert.True(w.ter.TerRepaint(false));
-                w.Pump(null);
+                w.Pump(null, 300);
                 using (Bitmap bm = w.Shot())
                     Assert.False(Find(bm, All(bm), Blue).IsEmpty, "not shown after TerRepaint");
             }
@@ -206,7 +129,7 @@ namespace CalvoTia.TE.Tests
         public void TableCellsShowTheirBordersAndShading()
         {
             const string border = @"\clbrdrt\brdrs\brdrw15\clbrdrl\brdrs\brdrw15\clbrdrb\brdrs\brdrw15\clbrdrr\brdrs\brdrw15";
-            using (Window w = new Window(Page + @"\trowd" + border + @"\cellx1800\clcbpat3" + border + @"\cellx3600"
+            using (TernWindow w = Open(Page + @"\trowd" + border + @"\cellx1800\clcbpat3" + border + @"\cellx3600"
                 + @"\pard\intbl A\cell B\cell\row\pard After\par}"))
             using (Bitmap bm = w.Shot())
             {
@@ -222,7 +145,7 @@ namespace CalvoTia.TE.Tests
         [Fact]
         public void PictureSitsOnItsLineAtItsSize()
         {
-            using (Window w = new Window(Page + @"{\cf1 Pic }{\pict\pngblip\picw8\pich6\picwgoal720\pichgoal540 "
+            using (TernWindow w = Open(Page + @"{\cf1 Pic }{\pict\pngblip\picw8\pich6\picwgoal720\pichgoal540 "
                 + @"89504e470d0a1a0a0000000d4948445200000008000000060802000000716748ac000000114944415478da63f8cff01f2b6218480900"
                 + @"061a5fa14ba0a8cb0000000049454e44ae426082}\par}"))
             using (Bitmap bm = w.Shot())
@@ -239,7 +162,7 @@ namespace CalvoTia.TE.Tests
         [Fact]
         public void RightAlignedParagraphEndsAtTheRightMargin()
         {
-            using (Window w = new Window(Page + @"{\cf1 Left}\par\qr{\cf2 Right}\par}"))
+            using (TernWindow w = Open(Page + @"{\cf1 Left}\par\qr{\cf2 Right}\par}"))
             using (Bitmap bm = w.Shot())
             {
                 Rectangle left = Find(bm, All(bm), Red), right = Find(bm, All(bm), Blue);
@@ -251,7 +174,7 @@ namespace CalvoTia.TE.Tests
         [Fact]
         public void PageModeShowsPageBoxesAndThePageBreak()
         {
-            using (Window w = new Window(@"{\rtf1\sectd\pgwsxn4320\pghsxn2880\marglsxn360\margrsxn360\margtsxn360\margbsxn360"
+            using (TernWindow w = Open(@"{\rtf1\sectd\pgwsxn4320\pghsxn2880\marglsxn360\margrsxn360\margtsxn360\margbsxn360"
                 + @"{\colortbl;\red220\green0\blue0;\red0\green0\blue200;}\fs24{\cf1 Page one}\page{\cf2 Page two}\par}"))
             using (Bitmap bm = w.Shot())
             {
@@ -274,14 +197,14 @@ namespace CalvoTia.TE.Tests
         [Fact]
         public void BackgroundPictureShowsBehindTheText()
         {
-            using (Window w = new Window(Page + @"Over the background\par}"))
+            using (TernWindow w = Open(Page + @"Over the background\par}"))
             {
                 Bitmap pict = new Bitmap(20, 20);
                 using (Graphics gr = Graphics.FromImage(pict))
                     gr.Clear(Color.FromArgb(0, 160, 160));
                 int id = w.ter.TerPastePicture("", pict, 0, 0, false);
                 Assert.True(w.ter.TerSetBkPictId(id, COp.TiledBkPict, true));
-                w.Pump(null);
+                w.Pump(null, 300);
                 using (Bitmap bm = w.Shot())
                 {
                     Rectangle teal = Find(bm, All(bm), c => c.R < 30 && c.G > 140 && c.G < 180 && c.B > 140 && c.B < 180);

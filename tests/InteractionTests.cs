@@ -20,103 +20,31 @@ namespace CalvoTia.TE.Tests
             internal void Up(MouseButtons b, Point p) { OnMouseUp(new MouseEventArgs(b, 1, p.X, p.Y, 0)); }
         }
 
-        /// A form with the Tern, shown at the screen's top left, its evaluation notice closed as a user does.
-        private sealed class Window : IDisposable
+        /// A TestTern on a shown form, loaded with RTF through InsertRtfBuf, the caret at the start as after loading.
+        private static TernWindow Open(string rtf, bool PageMode)
         {
-            internal readonly Form form = new Form();
-            internal readonly TestTern ter = new TestTern();
-            private Exception failure;
+            TernWindow w = new TernWindow(new TestTern(), 400);
+            w.ter.TerArg.PageMode = PageMode;
+            Assert.True(w.ter.InsertRtfBuf(rtf, 0, 0, false));
+            w.ter.CurLine = w.ter.CurCol = w.ter.BeginLine = 0;
+            w.Show();
+            return w;
+        }
 
-            internal Window(string rtf, bool PageMode)
-            {
-                bool closed = false;
+        /// The client point in the middle of a character of a line.
+        private static Point At(TernWindow w, int line, int col)
+        {
+            CDraw d = w.ter.draw;
+            int x = (d.ColToUnits(col, line, 0) + d.ColToUnits(col, line, 2)) / 2;
+            int y = d.LineToUnits(line) + d.ScrLineHeight(line, true) / 2;
+            return new Point(x - w.ter.TerWinOrgX + w.ter.TerWinRect.left, y - w.ter.TerWinOrgY + w.ter.TerWinRect.top);
+        }
 
-                Application.ThreadException += Failed;
-                form.StartPosition = FormStartPosition.Manual;
-                form.Location = Point.Empty;
-                form.ClientSize = new Size(640, 400);
-                ter.Dock = DockStyle.Fill;
-                ter.TerArg.PageMode = PageMode;
-                form.Controls.Add(ter);
-                Assert.True(ter.InsertRtfBuf(rtf, 0, 0, false));
-                ter.CurLine = ter.CurCol = ter.BeginLine = 0;       // the caret at the start, as after loading
-
-                Timer closer = new Timer();
-                closer.Interval = 50;
-                closer.Tick += delegate
-                {
-                    foreach (Form f in Application.OpenForms)
-                    {
-                        foreach (Control c in f.Controls)
-                        {
-                            if (f != form && f.Text.StartsWith("Evaluation") && c is Button)
-                            {
-                                closer.Stop();
-                                closed = true;
-                                ((Button)c).PerformClick();
-                                return;
-                            }
-                        }
-                    }
-                };
-                closer.Start();
-                form.Show();
-                Pump(() => closed, 10000);
-                closer.Dispose();
-                Assert.True(closed, "no evaluation notice");
-                ter.Refresh();
-                Pump(null, 200);
-            }
-
-            private void Failed(object sender, System.Threading.ThreadExceptionEventArgs ev)
-            {
-                if (failure == null)
-                    failure = ev.Exception;
-            }
-
-            /// Handle the window's messages (timer ticks included) until done or the time is up; true when done.
-            internal bool Pump(Func<bool> done, int ms)
-            {
-                DateTime end = DateTime.Now.AddMilliseconds(ms);
-                while (DateTime.Now < end && (done == null || !done()))
-                {
-                    Application.DoEvents();
-                    System.Threading.Thread.Sleep(10);
-                }
-                Assert.Null(failure);
-                return done == null || done();
-            }
-
-            /// The client point in the middle of a character of a line.
-            internal Point At(int line, int col)
-            {
-                CDraw d = ter.draw;
-                int x = (d.ColToUnits(col, line, 0) + d.ColToUnits(col, line, 2)) / 2;
-                int y = d.LineToUnits(line) + d.ScrLineHeight(line, true) / 2;
-                return new Point(x - ter.TerWinOrgX + ter.TerWinRect.left, y - ter.TerWinOrgY + ter.TerWinRect.top);
-            }
-
-            /// The line at the top of the text area.
-            internal int TopLine()
-            {
-                ter.draw.TerMousePos(Tern.MakeLParam(ter.TerWinRect.left + 100, ter.TerWinRect.top + 2), true);
-                return ter.MouseLine;
-            }
-
-            /// The control's pixels as they are on the screen.
-            internal Bitmap Shot()
-            {
-                Bitmap bm = new Bitmap(ter.ClientSize.Width, ter.ClientSize.Height);
-                using (Graphics gr = Graphics.FromImage(bm))
-                    gr.CopyFromScreen(ter.PointToScreen(Point.Empty), Point.Empty, ter.ClientSize);
-                return bm;
-            }
-
-            public void Dispose()
-            {
-                Application.ThreadException -= Failed;
-                form.Dispose();
-            }
+        /// The line at the top of the text area.
+        private static int TopLine(TernWindow w)
+        {
+            w.ter.draw.TerMousePos(Tern.MakeLParam(w.ter.TerWinRect.left + 100, w.ter.TerWinRect.top + 2), true);
+            return w.ter.MouseLine;
         }
 
         /// A document of n one-line paragraphs "Line 0 of the document." ...
@@ -137,9 +65,9 @@ namespace CalvoTia.TE.Tests
         [Fact]
         public void SelectionApiAndADragOverALine()
         {
-            using (Window w = new Window(Lines(5), true))
+            using (TernWindow w = Open(Lines(5), true))
             {
-                TestTern t = w.ter;
+                TestTern t = (TestTern)w.ter;
                 Assert.True(t.SelectTerText(1, 2, 2, 3, true));
                 Assert.Equal(new[] { 1, 2, 2, 3 }, Selection(t));
                 Assert.True(t.DeselectTerText(true));
@@ -147,7 +75,7 @@ namespace CalvoTia.TE.Tests
 
                 // press on the first character of line 1, drag past its end
                 int len = t.text[1].len;
-                Point beg = w.At(1, 0), end = w.At(1, len - 1);
+                Point beg = At(w, 1, 0), end = At(w, 1, len - 1);
                 end.X += 60;
                 t.Down(MouseButtons.Left, beg);
                 t.Move(MouseButtons.Left, new Point((beg.X + end.X) / 2, beg.Y));
@@ -161,10 +89,10 @@ namespace CalvoTia.TE.Tests
         [Fact]
         public void SelectsWholeLinesWithTheRightButtonAndCharactersWithTheLeft()
         {
-            using (Window w = new Window(Lines(5), true))
+            using (TernWindow w = Open(Lines(5), true))
             {
-                TestTern t = w.ter;
-                Point from = w.At(1, 3), to = w.At(3, 5);
+                TestTern t = (TestTern)w.ter;
+                Point from = At(w, 1, 3), to = At(w, 3, 5);
                 t.Down(MouseButtons.Right, from);
                 t.Move(MouseButtons.Right, to);
                 t.Up(MouseButtons.Right, to);
@@ -173,7 +101,7 @@ namespace CalvoTia.TE.Tests
                 // a new press drops the old selection; the character under the mouse is taken in
                 t.Down(MouseButtons.Left, from);
                 Assert.Null(Selection(t));
-                t.Move(MouseButtons.Left, w.At(2, 1));
+                t.Move(MouseButtons.Left, At(w, 2, 1));
                 t.Move(MouseButtons.Left, to);
                 t.Up(MouseButtons.Left, to);
                 Assert.Equal(new[] { 1, 3, 3, 6 }, Selection(t));
@@ -183,9 +111,9 @@ namespace CalvoTia.TE.Tests
         [Fact]
         public void NegativeColumnsAreAbsolutePositions()
         {
-            using (Window w = new Window(Lines(5), true))
+            using (TernWindow w = Open(Lines(5), true))
             {
-                TestTern t = w.ter;
+                TestTern t = (TestTern)w.ter;
                 int beg = t.draw.RowColToAbs(1, 2), end = t.draw.RowColToAbs(3, 4);
                 Assert.True(t.SelectTerText(beg, -1, end, -1, false));
                 Assert.Equal(new[] { 1, 2, 3, 4 }, Selection(t));
@@ -199,12 +127,12 @@ namespace CalvoTia.TE.Tests
         [Fact]
         public void DragPastTheBottomScrollsUntilTheButtonIsLetGo()
         {
-            using (Window w = new Window(Lines(80), false))
+            using (TernWindow w = Open(Lines(80), false))
             {
-                TestTern t = w.ter;
+                TestTern t = (TestTern)w.ter;
                 int last = t.frame[0].ScrLastLine;
-                Point below = new Point(w.At(1, 2).X, t.TerWinRect.bottom + 20);
-                t.Down(MouseButtons.Left, w.At(1, 2));
+                Point below = new Point(At(w, 1, 2).X, t.TerWinRect.bottom + 20);
+                t.Down(MouseButtons.Left, At(w, 1, 2));
                 t.Move(MouseButtons.Left, below);
                 Assert.True(w.Pump(() => t.BeginLine >= 3, 5000), "no scroll while the mouse is below the text");
                 Assert.True(t.HilightEndRow > last, "end " + t.HilightEndRow + " last " + last + " begin " + t.BeginLine + " scrlast " + t.frame[0].ScrLastLine + " winh " + t.WinHeight + " cur " + t.CurLine);
@@ -221,9 +149,9 @@ namespace CalvoTia.TE.Tests
         [Fact]
         public void ScrollThumbBringsALaterLineToTheTop()
         {
-            using (Window w = new Window(Lines(80), true))
+            using (TernWindow w = Open(Lines(80), true))
             {
-                TestTern t = w.ter;
+                TestTern t = (TestTern)w.ter;
                 Assert.True(t.VerBarOn);
                 int pos = (1000 - t.VerThumbSize) / 2;
 
@@ -232,32 +160,32 @@ namespace CalvoTia.TE.Tests
                 Assert.True(t.PageBoxShowing);
                 Assert.Equal(0, t.TerWinOrgY);
                 t.VerScrollBarScroll(t.TerVScroll, new ScrollEventArgs(ScrollEventType.ThumbPosition, pos));
-                Assert.InRange(w.TopLine(), 25, 55);
+                Assert.InRange(TopLine(w), 25, 55);
                 Assert.Equal(pos, t.TerVScroll.Value);
             }
-            using (Window w = new Window(Lines(80), false))
+            using (TernWindow w = Open(Lines(80), false))
             {
-                TestTern t = w.ter;
+                TestTern t = (TestTern)w.ter;
                 int pos = (1000 - t.VerThumbSize) / 2;
                 t.VerScrollBarScroll(t.TerVScroll, new ScrollEventArgs(ScrollEventType.ThumbTrack, pos));
                 Assert.InRange(t.BeginLine, 30, 50);
-                Assert.Equal(t.BeginLine, w.TopLine());
+                Assert.Equal(t.BeginLine, TopLine(w));
             }
         }
 
         [Fact]
         public void MiddleClickScrollsDownOnTheWheelTimerUntilTheNextClick()
         {
-            using (Window w = new Window(Lines(80), true))
+            using (TernWindow w = Open(Lines(80), true))
             {
-                TestTern t = w.ter;
-                Point center = w.At(5, 3);
+                TestTern t = (TestTern)w.ter;
+                Point center = At(w, 5, 3);
                 t.Down(MouseButtons.Middle, center);
                 t.Up(MouseButtons.Middle, center);
                 Assert.True(t.WheelShowing);
                 t.Move(MouseButtons.None, new Point(center.X, center.Y + 60));
                 Assert.Equal(tc.WheelDownCur, t.Cursor);
-                Assert.True(w.Pump(() => w.TopLine() >= 3, 5000), "the wheel did not scroll down");
+                Assert.True(w.Pump(() => TopLine(w) >= 3, 5000), "the wheel did not scroll down");
 
                 t.Down(MouseButtons.Left, center);
                 Assert.False(t.WheelShowing);
@@ -273,10 +201,10 @@ namespace CalvoTia.TE.Tests
             string rtf = @"{\rtf1\ansi{\fonttbl{\f0 Arial;}}{\*\revtbl{Unknown;}{Alice;}}\f0\fs20 Go to "
                 + @"{\field{\*\fldinst HYPERLINK ""http://example.com/x""}{\fldrslt here}} now.\par "
                 + @"Some {\revised\revauth1 added words} here.\par }";
-            using (Window w = new Window(rtf, true))
+            using (TernWindow w = Open(rtf, true))
             {
-                TestTern t = w.ter;
-                Point link = w.At(0, 7);
+                TestTern t = (TestTern)w.ter;
+                Point link = At(w, 0, 7);
                 t.Move(MouseButtons.None, link);
                 Assert.Equal(Cursors.Hand, t.Cursor);
                 Assert.True(w.Pump(() => t.MouseStopDone, 3000));
@@ -286,7 +214,7 @@ namespace CalvoTia.TE.Tests
                     Assert.Equal(Color.FromArgb(255, 255, 225).ToArgb(), bm.GetPixel(link.X, link.Y - 16).ToArgb());
 
                 t.MouseStopDone = false;
-                t.Move(MouseButtons.None, w.At(1, 7));
+                t.Move(MouseButtons.None, At(w, 1, 7));
                 Assert.True(w.Pump(() => t.MouseStopDone, 3000));
                 string tip;
                 Assert.True(t.draw.TrackingComment(t.MouseStopLine, t.MouseStopCol, out tip));
@@ -297,10 +225,10 @@ namespace CalvoTia.TE.Tests
         [Fact]
         public void AnimatedPictureTimerShowsTheNextFrame()
         {
-            using (Window w = new Window(@"{\rtf1\ansi Picture: {\pict\pngblip\picw16\pich16\picwgoal240\pichgoal240 "
+            using (TernWindow w = Open(@"{\rtf1\ansi Picture: {\pict\pngblip\picw16\pich16\picwgoal240\pichgoal240 "
                 + Hex(Solid(Color.Blue)) + @"}\par }", true))
             {
-                TestTern t = w.ter;
+                TestTern t = (TestTern)w.ter;
                 int pict = 0;
                 for (int i = 1; i < t.TotalFonts; i++)
                 {

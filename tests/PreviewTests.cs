@@ -15,69 +15,25 @@ namespace CalvoTia.TE.Tests
             + @"{\colortbl;\red220\green0\blue0;\red0\green0\blue200;}\fs24 "
             + @"{\cf1 Page one}\par\page {\cf2 Page two}\par\page Page three\par}";
 
-        private readonly Form form = new Form();
-        private readonly Tern ter = new Tern();
-        private Exception failure;
+        private readonly TernWindow window = new TernWindow(new Tern(), 480);
+        private readonly Tern ter;
 
-        /// The form shown with the document, the notice closed, the caret on the first page.
+        /// The form shown with the document (its paper the document's), the caret on the first page.
         public PreviewTests()
         {
-            bool closed = false;
-            Application.ThreadException += Failed;
-            form.StartPosition = FormStartPosition.Manual;
-            form.Location = Point.Empty;
-            form.ClientSize = new Size(640, 480);
-            ter.Dock = DockStyle.Fill;
-            form.Controls.Add(ter);
-            ter.TerFlags3 |= 32768;     // the RTF's paper becomes the document's
+            ter = window.ter;
+            ter.TerFlags3 |= 32768;
             Assert.True(ter.InsertRtfBuf(ThreePages, 0, 0, false));
             ter.CurLine = ter.CurCol = 0;
-
-            Timer closer = new Timer();
-            closer.Interval = 50;
-            closer.Tick += delegate
-            {
-                foreach (Form f in Application.OpenForms)
-                    foreach (Control c in f.Controls)
-                        if (f != form && f.Text.StartsWith("Evaluation") && c is Button && !closed)
-                        {
-                            closed = true;
-                            ((Button)c).PerformClick();
-                        }
-            };
-            closer.Start();
-            form.Show();
-            Pump(() => closed || failure != null);
-            closer.Dispose();
-            Assert.True(closed, "the evaluation notice did not show");
+            window.Show();
             Assert.Equal(3, ter.TotalPages);
-        }
-
-        private void Failed(object sender, System.Threading.ThreadExceptionEventArgs ev)
-        {
-            failure = failure ?? ev.Exception;
-        }
-
-        /// Let the window handle its messages until done (or 10 s), else for a short while.
-        private void Pump(Func<bool> done)
-        {
-            DateTime end = DateTime.Now.AddMilliseconds(done == null ? 300 : 10000);
-            while (DateTime.Now < end && (done == null || !done()))
-            {
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(10);
-            }
-            Assert.Null(failure);
         }
 
         /// The control's pixels as they are on the screen, once it has handled its messages.
         private Bitmap Shot()
         {
-            Pump(null);
-            Bitmap bm = new Bitmap(ter.ClientSize.Width, ter.ClientSize.Height);
-            using (Graphics gr = Graphics.FromImage(bm))
-                gr.CopyFromScreen(ter.PointToScreen(Point.Empty), Point.Empty, ter.ClientSize);
-            return bm;
+            window.Pump(null, 300);
+            return window.Shot();
         }
 
         /// The sheets of paper across the middle of the preview: runs of white at least 100 pixels long.
@@ -117,7 +73,7 @@ namespace CalvoTia.TE.Tests
         [Fact]
         public void ToolbarButtonSwitchesBetweenOneAndTwoPages()
         {
-            using (form)
+            using (window)
             {
                 Assert.True(ter.TerPrintPreview(true));
                 Assert.Equal("Two Page", ter.PvTlb.PvPages.Text);
@@ -154,7 +110,7 @@ namespace CalvoTia.TE.Tests
         [Fact]
         public void ThumbMovesThroughThePages()
         {
-            using (form)
+            using (window)
             {
                 ter.TerPrintPreview(true);
                 ter.draw.VerThumbPos(((1000 - ter.VerThumbSize) / 2) << 16);
@@ -169,7 +125,7 @@ namespace CalvoTia.TE.Tests
         [Fact]
         public void LeavingPreviewRestoresTheEditingView()
         {
-            using (form)
+            using (window)
             using (Bitmap before = Shot())
             {
                 ter.TerPrintPreview(true);
