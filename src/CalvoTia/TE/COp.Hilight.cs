@@ -36,8 +36,8 @@ namespace CalvoTia.TE
             }
 
             // both ends in one cell, or both outside tables: nothing to widen
-            BegCell = TopLevelCell(e.text[beg].cid);
-            EndCell = TopLevelCell(e.text[end].cid);
+            BegCell = CellAtLevel(e.text[beg].cid, 0);
+            EndCell = CellAtLevel(e.text[end].cid, 0);
             if (BegCell == EndCell)
                 return false;
 
@@ -79,25 +79,12 @@ namespace CalvoTia.TE
         }
 
         /*****************************************************************************
-            TopLevelCell:
-            The outermost cell that holds a cell (0: none).
-        ******************************************************************************/
-        internal int TopLevelCell(int cid)
-        {
-            int count = 0;
-
-            while (cid > 0 && cid < e.TotalCells && e.cell[cid].ParentCell > 0 && count++ < e.TotalCells)
-                cid = e.cell[cid].ParentCell;
-            return (cid > 0 && cid < e.TotalCells) ? cid : 0;
-        }
-
-        /*****************************************************************************
             LineInTableRow:
             True when a line lies in a cell of a table row (at any depth).
         ******************************************************************************/
         internal bool LineInTableRow(int line, int row)
         {
-            int cid = TopLevelCell(e.text[line].cid);
+            int cid = CellAtLevel(e.text[line].cid, 0);
             return cid > 0 && e.cell[cid].row == row;
         }
 

@@ -236,23 +236,7 @@ namespace CalvoTia.TE
         private bool StepTextPos(ref int line, ref int col, int step)
         {
             if (step > 0)
-            {
-                if (col + 1 < text[line].len)
-                {
-                    col++;
-                    return true;
-                }
-                for (int l = line + 1; l < TotalLines; l++)
-                {
-                    if (text[l].len > 0)
-                    {
-                        line = l;
-                        col = 0;
-                        return true;
-                    }
-                }
-                return false;
-            }
+                return draw.NextTextPos(ref line, ref col) && col < text[line].len;
 
             if (col > 0)
             {
