@@ -98,14 +98,25 @@ namespace CalvoTia.TE.Tests
         public void StatusLineShowsAtTheBottom()
         {
             using (TernWindow w = Open(Page + @"Text\par}"))
-            using (Bitmap bm = w.Shot())
             {
-                int h = bm.Height, top = h - w.ter.StatusBarHeight;
-                Color back = bm.GetPixel(60, h - 4);
-                Assert.Equal(w.ter.StatusBkColor.ToArgb(), back.ToArgb());
-                Assert.NotEqual(back.ToArgb(), bm.GetPixel(60, top - 3).ToArgb());
-                Assert.False(Find(bm, new Rectangle(0, top, 40, h - top), Dark).IsEmpty, "no INS");
-                Assert.False(Find(bm, new Rectangle(bm.Width / 4, top, bm.Width / 2, h - top), Dark).IsEmpty, "no page, line, column");
+                Rectangle info, numbers;
+                using (Bitmap bm = w.Shot())
+                {
+                    int h = bm.Height, top = h - w.ter.StatusBarHeight;
+                    Color back = bm.GetPixel(60, h - 4);
+                    Assert.Equal(w.ter.StatusBkColor.ToArgb(), back.ToArgb());
+                    Assert.NotEqual(back.ToArgb(), bm.GetPixel(60, top - 3).ToArgb());
+                    Assert.False(Find(bm, new Rectangle(0, top, 40, h - top), Dark).IsEmpty, "no INS");
+                    info = new Rectangle(bm.Width / 4, top, bm.Width / 2, h - top);
+                    numbers = Find(bm, info, Dark);
+                    Assert.False(numbers.IsEmpty, "no page, line, column");
+                }
+
+                // a selection repaints only the numbers: in the status line's font, where they were
+                Assert.True(w.ter.SelectTerText(0, 1, 0, 3, true));
+                w.Pump(null, 300);
+                using (Bitmap bm = w.Shot())
+                    Assert.Equal((numbers.Top, numbers.Bottom), (Find(bm, info, Dark).Top, Find(bm, info, Dark).Bottom));
             }
         }
 

@@ -156,7 +156,17 @@ namespace CalvoTia.TE
         internal int OverhangFont = -1;
         internal int FootnoteRestFont;
         internal string FootnoteRest = "";
-        internal Font TerCurFont;               // font used by TextOut/ExtTextOut
+        private Font CurTextFont;
+        internal Font TerCurFont                // font used by TextOut/ExtTextOut: setting it selects it into the window's Graphics
+        {
+            get { return CurTextFont; }
+            set
+            {
+                CurTextFont = value;
+                if (TerGr != null && draw != null)
+                    draw.OurSetFont(TerGr, value);
+            }
+        }
         internal Font hTerCurFont;
         internal Font RulerFont = new Font("Arial", 7f);
         internal Font RulerFontBold = new Font("Arial", 7f, FontStyle.Bold);
