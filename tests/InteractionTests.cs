@@ -1,7 +1,5 @@
 using System;
 using System.Drawing;
-using System.Drawing.Imaging;
-using System.IO;
 using System.Text;
 using System.Windows.Forms;
 using Xunit;
@@ -225,53 +223,24 @@ namespace CalvoTia.TE.Tests
         [Fact]
         public void AnimatedPictureTimerShowsTheNextFrame()
         {
-            using (TernWindow w = Open(@"{\rtf1\ansi Picture: {\pict\pngblip\picw16\pich16\picwgoal240\pichgoal240 "
-                + Hex(Solid(Color.Blue)) + @"}\par }", true))
+            // a linked GIF of two frames, red then green, each shown for 0.2 s
+            string gif = TernFixture.DataFile("anim.gif").Replace('\\', '/');
+            using (TernWindow w = Open(@"{\rtf1\ansi Picture: {\field{\*\fldinst INCLUDEPICTURE """ + gif + @"""}{\fldrslt }}\par }", true))
             {
                 TestTern t = (TestTern)w.ter;
-                int pict = 0;
-                for (int i = 1; i < t.TotalFonts; i++)
-                {
-                    if (t.TerFont[i].InUse && (t.TerFont[i].style & 128) != 0)
-                        pict = i;
-                }
-                Assert.True(pict > 0);
-
-                // two more frames, red then green, looping
-                int red = t.TerPastePicture("", Solid(Color.Red), 0, 0, false);
-                int green = t.TerPastePicture("", Solid(Color.Green), 0, 0, false);
-                t.TerFont[pict].anim = new tc.StrAnim { NextAnim = red, delay = 100 };
-                t.TerFont[red].anim = new tc.StrAnim { NextAnim = green, delay = 100 };
-                t.TerFont[green].anim = new tc.StrAnim { NextAnim = red, delay = 100 };
-                t.TerRepaint(false);
-                w.Pump(null, 50);
+                int pict = t.text[0].fmt[9];
+                Assert.True(t.TerFont[pict].anim != null, "the GIF does not play");
+                int green = t.TerFont[pict].anim.NextAnim, red = t.TerFont[green].anim.NextAnim;
 
                 Func<Color> shown = delegate
                 {
                     using (Bitmap bm = w.Shot())
                         return bm.GetPixel(t.TerFont[pict].PictX + t.TerWinRect.left + 8, t.TerFont[pict].PictY + t.TerWinRect.top + 8);
                 };
-                Assert.True(w.Pump(() => t.TerFont[pict].anim.CurAnim == red, 2000), "no first frame");
-                Assert.Equal(Color.Red.ToArgb(), shown().ToArgb());
                 Assert.True(w.Pump(() => t.TerFont[pict].anim.CurAnim == green, 2000), "no second frame");
-                Assert.Equal(Color.Green.ToArgb(), shown().ToArgb());
-            }
-        }
-
-        private static Bitmap Solid(Color c)
-        {
-            Bitmap bm = new Bitmap(16, 16);
-            using (Graphics gr = Graphics.FromImage(bm))
-                gr.Clear(c);
-            return bm;
-        }
-
-        private static string Hex(Bitmap bm)
-        {
-            using (MemoryStream ms = new MemoryStream())
-            {
-                bm.Save(ms, ImageFormat.Png);
-                return BitConverter.ToString(ms.ToArray()).Replace("-", "");
+                Assert.Equal(Color.FromArgb(0, 160, 0).ToArgb(), shown().ToArgb());
+                Assert.True(w.Pump(() => t.TerFont[pict].anim.CurAnim == red, 2000), "the frames do not loop");
+                Assert.Equal(Color.FromArgb(255, 0, 0).ToArgb(), shown().ToArgb());
             }
         }
     }

@@ -86,11 +86,51 @@ namespace CalvoTia.TE
             f.bmHeight = image.Height;
             draw.SetPictSize(pict, height, width, false);
             draw.XlateSizeForPrt(pict);
+            if (image.FrameDimensionsList.Length > 0 && image.GetFrameCount(FrameDimension.Time) > 1)
+                MakeAnimSeq(pict, image);
 
             if (insert)
                 InsertPictChar(pict);
 
             return pict;
+        }
+
+        /*****************************************************************************
+            MakeAnimSeq:
+            An animated picture (a GIF with several frames) plays as a sequence: each frame
+            becomes a picture slot of the picture's size, with its display time, linked to the
+            next frame in a loop; the picture in the text shows the first frame and names the
+            second (SetAnimTimer, DrawAnimPict).
+        ******************************************************************************/
+        internal bool MakeAnimSeq(int pict, Image image)
+        {
+            int count = image.GetFrameCount(FrameDimension.Time), i, slot, first = 0, prev = 0;
+            byte[] delays;
+
+            for (i = 0; i < count; i++)
+            {
+                if ((slot = draw.FindOpenSlot()) <= 0)
+                    return false;
+                image.SelectActiveFrame(FrameDimension.Time, i);
+                delays = image.GetPropertyItem(0x5100).Value;      // PropertyTagFrameDelay, 1/100 s: every frame's, or the active one's
+                TerFont[slot] = TerFont[pict].Copy();
+                TerFont[slot].image = new Bitmap(image);
+                TerFont[slot].PictData = null;
+                TerFont[slot].anim = new tc.StrAnim();
+                TerFont[slot].anim.delay = 10 * BitConverter.ToInt32(delays, delays.Length >= 4 * count ? 4 * i : 0);
+                if (prev > 0)
+                    TerFont[prev].anim.NextAnim = slot;
+                else
+                    first = slot;
+                prev = slot;
+            }
+            TerFont[prev].anim.NextAnim = first;
+
+            TerFont[pict].image = TerFont[first].image;
+            TerFont[pict].anim = new tc.StrAnim();
+            TerFont[pict].anim.delay = TerFont[first].anim.delay;
+            TerFont[pict].anim.NextAnim = TerFont[first].anim.NextAnim;
+            return true;
         }
 
         /*****************************************************************************
