@@ -230,7 +230,10 @@ namespace CalvoTia.TE.Tests
                 TestTern t = (TestTern)w.ter;
                 int pict = t.text[0].fmt[9];
                 Assert.True(t.TerFont[pict].anim != null, "the GIF does not play");
-                int green = t.TerFont[pict].anim.NextAnim, red = t.TerFont[green].anim.NextAnim;
+                int red = 1;        // the first frame's slot shows the picture's own image
+                while (red == pict || t.TerFont[red].image != t.TerFont[pict].image)
+                    red++;
+                int green = t.TerFont[red].anim.NextAnim;
 
                 Func<Color> shown = delegate
                 {

@@ -86,7 +86,7 @@ namespace CalvoTia.TE
             f.bmHeight = image.Height;
             draw.SetPictSize(pict, height, width, false);
             draw.XlateSizeForPrt(pict);
-            if (image.FrameDimensionsList.Length > 0 && image.GetFrameCount(FrameDimension.Time) > 1)
+            if (image.RawFormat.Equals(ImageFormat.Gif) && image.GetFrameCount(FrameDimension.Time) > 1)
                 MakeAnimSeq(pict, image);
 
             if (insert)
