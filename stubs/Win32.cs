@@ -15,15 +15,9 @@ using System.Windows.Forms;
 
 namespace CalvoTia.TE
 {
-    /// A window message, as PeekMessage returns it.
+    /// A window message, as PeekMessage returns it (the stand-in's never reports one, so it has no fields).
     internal struct MSG
     {
-        internal IntPtr hwnd;
-        internal int message;
-        internal IntPtr wParam;
-        internal IntPtr lParam;
-        internal int time;
-        internal Point pt;
     }
 
     internal static class Win32
@@ -191,10 +185,8 @@ namespace CalvoTia.TE
 
         // ---------------------------------------------------------------- device contexts
 
-        // Mapping modes of a device context: one logical unit is one pixel; like MM_ANISOTROPIC with
-        // equal scales on both axes.
+        // The default mapping mode of a device context: one logical unit is one pixel.
         internal const int MM_TEXT = 1;
-        internal const int MM_ISOTROPIC = 7;
 
         /// A device context of the stand-in: the Graphics it draws on (a memory DC's is made over the
         /// bitmap selected into it), its selected bitmap and pen, its current position and the window
@@ -203,9 +195,8 @@ namespace CalvoTia.TE
         {
             internal Graphics gr;               // drawn on; null: a memory DC without a bitmap
             internal bool memory;               // memory DC (CreateCompatibleDC)
-            internal IntPtr hBitmap;            // the bitmap handle selected (memory DC), IntPtr.Zero: none
-            internal Bitmap bitmap;             // the bitmap behind it
-            internal bool OwnBitmap;            // bitmap is the stand-in's copy of a System.Drawing HBITMAP
+            internal IntPtr hBitmap;            // the HBITMAP selected (memory DC), IntPtr.Zero: none
+            internal Bitmap bitmap;             // the stand-in's copy of it
             internal IntPtr hPen;               // the pen handle selected, IntPtr.Zero: the default black pen
             internal Pen pen;
             internal Point pos;                 // current position (MoveToEx, LineTo)
@@ -295,20 +286,19 @@ namespace CalvoTia.TE
         {
             if (dc.gr != null && dc.memory)
                 dc.gr.Dispose();
-            if (dc.OwnBitmap && dc.bitmap != null)
+            if (dc.bitmap != null)
                 dc.bitmap.Dispose();
             if (dc.memory)
                 dc.gr = null;
             dc.bitmap = null;
-            dc.OwnBitmap = false;
             dc.hBitmap = IntPtr.Zero;
         }
 
         /*****************************************************************************
             PlayMetaFile:
             Play a metafile into a device context: its picture fills the viewport (origin and extent)
-            in the anisotropic and isotropic mapping modes, else it is drawn at its own size at the
-            viewport origin less the window origin.
+            in the anisotropic mapping mode, else it is drawn at its own size at the viewport origin
+            less the window origin.
         ******************************************************************************/
         internal static bool PlayMetaFile(IntPtr hDC, IntPtr hMeta)
         {
@@ -318,7 +308,7 @@ namespace CalvoTia.TE
             if (dc == null || dc.gr == null || meta == null)
                 return false;
 
-            if (dc.MapMode == MM_ANISOTROPIC || dc.MapMode == MM_ISOTROPIC)
+            if (dc.MapMode == MM_ANISOTROPIC)
                 dc.gr.DrawImage(meta, new Rectangle(dc.ViewportOrg, dc.ViewportExt));
             else
                 dc.gr.DrawImage(meta, dc.ViewportOrg.X - dc.WindowOrg.X, dc.ViewportOrg.Y - dc.WindowOrg.Y);
@@ -328,15 +318,15 @@ namespace CalvoTia.TE
         /*****************************************************************************
             SelectObject:
             Select a pen or a bitmap into a device context; returns the handle it replaces (IntPtr.Zero:
-            the default one). A bitmap goes into a memory DC only: a bitmap handle of the stand-in, or a
-            System.Drawing HBITMAP (Bitmap.GetHbitmap), of which the DC draws on a copy.
+            the default one). A bitmap goes into a memory DC only: a System.Drawing HBITMAP
+            (Bitmap.GetHbitmap), of which the DC draws on a copy.
         ******************************************************************************/
         internal static IntPtr SelectObject(IntPtr hDC, IntPtr obj)
         {
             DC dc = GetDC(hDC);
             object o = HandleObject(obj);
             IntPtr old;
-            Bitmap bm;
+            Bitmap bm = null;
 
             if (dc == null)
                 return IntPtr.Zero;
@@ -349,11 +339,10 @@ namespace CalvoTia.TE
                 return old;
             }
 
-            if (!dc.memory || o is DC || (o != null && !(o is Bitmap)))
+            if (!dc.memory || o != null)
                 return IntPtr.Zero;
 
-            bm = o as Bitmap;
-            if (bm == null && obj != IntPtr.Zero)
+            if (obj != IntPtr.Zero)
             {
                 try
                 {
@@ -371,7 +360,6 @@ namespace CalvoTia.TE
             {
                 dc.hBitmap = obj;
                 dc.bitmap = bm;
-                dc.OwnBitmap = (o == null);
                 dc.gr = Graphics.FromImage(bm);
             }
             return old;
@@ -379,8 +367,8 @@ namespace CalvoTia.TE
 
         /*****************************************************************************
             DeleteObject:
-            Delete a pen or bitmap handle of the stand-in, or a System.Drawing HBITMAP; false for a
-            device context (DeleteDC) or no handle.
+            Delete a pen handle of the stand-in, or a System.Drawing HBITMAP; false for a device
+            context (DeleteDC) or no handle.
         ******************************************************************************/
         internal static bool DeleteObject(IntPtr obj)
         {
@@ -780,48 +768,19 @@ namespace CalvoTia.TE
 
         /*****************************************************************************
             GetKeyState:
-            State of a key or mouse button; the high bit is set while it is down.
+            State of a mouse button or modifier key as it really is; the high bit is set while it is
+            down. Other keys are not known here and read as up.
         ******************************************************************************/
         internal static short GetKeyState(int VirtKey)
         {
             bool down;
 
-            switch (VirtKey)
-            {
-                case 0x01:              // VK_LBUTTON
-                    down = (Control.MouseButtons & MouseButtons.Left) != 0;
-                    break;
-                case 0x02:              // VK_RBUTTON
-                    down = (Control.MouseButtons & MouseButtons.Right) != 0;
-                    break;
-                case 0x04:              // VK_MBUTTON
-                    down = (Control.MouseButtons & MouseButtons.Middle) != 0;
-                    break;
-                case 0x05:              // VK_XBUTTON1
-                    down = (Control.MouseButtons & MouseButtons.XButton1) != 0;
-                    break;
-                case 0x06:              // VK_XBUTTON2
-                    down = (Control.MouseButtons & MouseButtons.XButton2) != 0;
-                    break;
-                case 0x10:              // VK_SHIFT, VK_LSHIFT, VK_RSHIFT
-                case 0xA0:
-                case 0xA1:
-                    down = (Control.ModifierKeys & Keys.Shift) != 0;
-                    break;
-                case 0x11:              // VK_CONTROL, VK_LCONTROL, VK_RCONTROL
-                case 0xA2:
-                case 0xA3:
-                    down = (Control.ModifierKeys & Keys.Control) != 0;
-                    break;
-                case 0x12:              // VK_MENU, VK_LMENU, VK_RMENU
-                case 0xA4:
-                case 0xA5:
-                    down = (Control.ModifierKeys & Keys.Alt) != 0;
-                    break;
-                default:                // other keys: not known here, reported up
-                    down = false;
-                    break;
-            }
+            if (VirtKey == 0x01 || VirtKey == 0x02 || VirtKey == 0x04)      // VK_LBUTTON, VK_RBUTTON, VK_MBUTTON
+                down = (Control.MouseButtons & (VirtKey == 0x01 ? MouseButtons.Left : VirtKey == 0x02 ? MouseButtons.Right : MouseButtons.Middle)) != 0;
+            else if (VirtKey >= 0x10 && VirtKey <= 0x12)                    // VK_SHIFT, VK_CONTROL, VK_MENU
+                down = (Control.ModifierKeys & (VirtKey == 0x10 ? Keys.Shift : VirtKey == 0x11 ? Keys.Control : Keys.Alt)) != 0;
+            else
+                down = false;
             return down ? unchecked((short)0x8000) : (short)0;
         }
 

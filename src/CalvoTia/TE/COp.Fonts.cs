@@ -9,7 +9,8 @@ namespace CalvoTia.TE
     /// The font table: fonts of the screen and the printer, character sets.
     /// e.TerFont[id] is a character format and its System.Drawing font with metrics in pixels
     /// (layout units): height = ascent + descent, BaseHeight = ascent, BaseHeightAdj = baseline
-    /// shift of \up/\dn, CharWidth[c] = cached width of c < 256 (0 = not measured yet).
+    /// shift of \up/\dn, CharWidth[c] = cached width of c < 256 (0 = not measured yet),
+    /// WideCharWidth = the cached widths of the characters above.
     /// e.PrtFont[id] is a copy of it with the same font, metrics and width cache.
     /// Picture and object slots (style & tc.WF_PICT_OBJ) live in the same table; their sizes
     /// come from the picture code (CharWidth[24] = width, height).
@@ -172,6 +173,7 @@ namespace CalvoTia.TE
             else if (True(f.style & tc.STYLE_SUBSCR))
                 f.BaseHeightAdj += f.BaseHeight / 4;
             f.CharWidth = new int[256];
+            f.WideCharWidth = new Dictionary<char, int>();
 
             e.PrtFont[font] = f.Copy();
             return true;
@@ -337,8 +339,8 @@ namespace CalvoTia.TE
             THE width of a character in pixels with a font of the table (screen or printer entry:
             the same metrics), the measure that WordWrap and the painter share: the advance width
             of the character plus the font's character spacing (expand); cached in CharWidth[] for
-            c < 256. Control characters (below a space: tab, breaks, marks) take no room here;
-            a picture or object slot gives its width (CharWidth[24]).
+            c < 256 and in WideCharWidth above. Control characters (below a space: tab, breaks,
+            marks) take no room here; a picture or object slot gives its width (CharWidth[24]).
         ******************************************************************************/
         internal int LwrCharWidth(int font, bool screen, char c)
         {
@@ -362,12 +364,16 @@ namespace CalvoTia.TE
             }
             if (c < 256 && f.CharWidth[c] > 0)
                 return f.CharWidth[c];
+            if (c >= 256 && f.WideCharWidth != null && f.WideCharWidth.TryGetValue(c, out width))
+                return width;
 
             width = MeasureCharWidth(f.font, c) + TwipsToScrX(f.expand);
             if (width < 0)
                 width = 0;
             if (c < 256)
                 f.CharWidth[c] = width;
+            else if (f.WideCharWidth != null)
+                f.WideCharWidth[c] = width;
             return width;
         }
 
@@ -468,9 +474,7 @@ namespace CalvoTia.TE
         ******************************************************************************/
         internal bool IsDefLangRtl()
         {
-            int primary = e.DefLang & 0x3FF;
-            return primary == 0x01 || primary == 0x0D || primary == 0x20 || primary == 0x29
-                || primary == 0x5A || primary == 0x63 || primary == 0x65 || primary == 0x80 || primary == 0x8C;
+            return IsRtlLang(e.DefLang);
         }
     }
 }

@@ -423,7 +423,7 @@ namespace CalvoTia.TE
                 return true;
             for (i = 0; i < t.len; i++)
             {
-                f = WrapFont((t.fmt != null) ? t.fmt[i] : t.UniFmt);
+                f = RowCharFont(t, i);
                 if (!True(e.TerFont[f].style & tc.WF_PICT_OBJ) || e.TerFont[f].FrameType == 0)
                     continue;
                 fid = e.TerFont[f].ParaFID;
@@ -531,12 +531,12 @@ namespace CalvoTia.TE
         ******************************************************************************/
         internal int CellFrames(int cell, int first, int last, int k, int offset, int x, int y, int width, int height, int s, int page)
         {
-            int fr, n0, i, margin;
+            int fr, i, margin;
             tc.StrCell c = e.cell[cell];
             tc.StrFrame f;
 
             margin = TwipsToScrX(c.margin);
-            fr = ContainerFrames(first, last, offset + k + 1, x, y, width, height, margin, 0, margin, s, page, out n0);
+            fr = ContainerFrames(first, last, offset + k + 1, x, y, width, height, margin, 0, margin, s, page);
             for (i = fr; i < e.TotalFrames; i++)
             {
                 f = e.frame[i];
@@ -577,11 +577,11 @@ namespace CalvoTia.TE
             The frames of a box that holds the lines first..last of a level (a cell,
             a paragraph frame, a header or footer): one frame with the inner margins
             when the lines hold no table, else an empty frame for the box, the
-            frames of its content (BlockFrames; the first of those is n0) and a
-            border-only frame (BorderFrame). Returns the box's frame.
+            frames of its content (BlockFrames) and a border-only frame
+            (BorderFrame). Returns the box's frame.
         ******************************************************************************/
         internal int ContainerFrames(int first, int last, int level, int x, int y, int width, int height,
-            int SpaceLeft, int SpaceTop, int SpaceRight, int s, int page, out int n0)
+            int SpaceLeft, int SpaceTop, int SpaceRight, int s, int page)
         {
             int fr = AddFrame(x, y, width, height, s, page), n;
             tc.StrFrame f = e.frame[fr];
@@ -592,7 +592,6 @@ namespace CalvoTia.TE
             f.PageFirstLine = first;
             f.PageLastLine = last;
             f.level = level;
-            n0 = e.TotalFrames;
 
             if (!HasChildRows(first, last, level))
             {
@@ -788,7 +787,7 @@ namespace CalvoTia.TE
         internal bool HdrFtrFrames(int page, int TextX, int TextW, int TextTop, int TextBottom, int BoxTop, int BoxBottom)
         {
             tc.StrHdrFtr block;
-            int s, y, h, content, fr, n0, i;
+            int s, y, h, content, fr, i;
 
             for (i = 0; i < 2; i++)
             {
@@ -811,7 +810,7 @@ namespace CalvoTia.TE
                     if (y < TextBottom)
                         y = Math.Min(TextBottom, BoxBottom - h);
                 }
-                fr = ContainerFrames(block.FirstLine, block.LastLine, LEVEL_HDR_FTR, TextX, y, TextW, h, 0, 0, 0, s, page, out n0);
+                fr = ContainerFrames(block.FirstLine, block.LastLine, LEVEL_HDR_FTR, TextX, y, TextW, h, 0, 0, 0, s, page);
                 for (; fr < e.TotalFrames; fr++)
                     e.frame[fr].flags |= FRAME_HDR_FTR;
             }
@@ -887,13 +886,12 @@ namespace CalvoTia.TE
                     e.frame[fr].level = -1;
                     e.frame[fr].empty = e.frame[fr].PageFirstLine < 0;
                     e.frame[fr].SpaceLeft = e.frame[fr].SpaceRight = e.frame[fr].SpaceBot = margin;
-                    n0 = fr + 1;
                 }
                 else
                 {
                     level = TableLevel(first);
                     h = Math.Max(h, BlockHeight(first, last, level) + 2 * margin);
-                    fr = ContainerFrames(first, last, level, x, y, w, h, margin, margin, margin, s, page, out n0);
+                    fr = ContainerFrames(first, last, level, x, y, w, h, margin, margin, margin, s, page);
                     if (pf.LineWdth > 0 && !True(pf.flags & tc.PM_PICTFRAM))
                     {
                         n0 = BorderFrame(fr);

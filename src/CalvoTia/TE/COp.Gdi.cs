@@ -182,52 +182,23 @@ namespace CalvoTia.TE
 
         /*****************************************************************************
             GetOpDC:
-            The device context of a Graphics held open in e.OpGr[] for GDI drawing: none under the
-            Win32 stand-in (GDI device contexts do not exist there), so IntPtr.Zero, and every
-            drawing primitive takes its managed branch.
+            The device context of a Graphics held open for GDI drawing: none under the Win32
+            stand-in (GDI device contexts do not exist there and nothing opens one into
+            e.OpGr[]), so IntPtr.Zero, and every drawing primitive takes its managed branch.
         ******************************************************************************/
         internal IntPtr GetOpDC(Graphics gr)
         {
-            int i;
-
-            if (gr == null)
-                return IntPtr.Zero;
-            for (i = 0; i < e.TotalOpGrs; i++)
-            {
-                if (e.OpGr[i].gr == gr)
-                    return e.OpGr[i].hDC;
-            }
             return IntPtr.Zero;
         }
 
         /*****************************************************************************
             ReleaseOpDC:
             Release the device context that GetOpDC opened for a Graphics (all: every open one);
-            true when one was released.
+            true when one was released: never, as GetOpDC opens none.
         ******************************************************************************/
         internal bool ReleaseOpDC(Graphics gr, bool all)
         {
-            int i, j = 0;
-            bool released = false;
-
-            for (i = 0; i < e.TotalOpGrs; i++)
-            {
-                if (e.OpGr[i].gr != null && (all || e.OpGr[i].gr == gr))
-                {
-                    if (e.OpGr[i].hDC != IntPtr.Zero)
-                    {
-                        e.OpGr[i].gr.ReleaseHdc(e.OpGr[i].hDC);
-                        released = true;
-                    }
-                    continue;
-                }
-                if (e.OpGr[i].gr != null)
-                    e.OpGr[j++] = e.OpGr[i];
-            }
-            for (i = j; i < e.TotalOpGrs; i++)
-                e.OpGr[i] = default(tc.StrOpGr);
-            e.TotalOpGrs = j;
-            return released;
+            return false;
         }
 
         /*****************************************************************************

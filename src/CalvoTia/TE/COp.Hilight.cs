@@ -601,8 +601,7 @@ namespace CalvoTia.TE
             {
                 e.CaretShown = false;
                 if (e.CaretPaintId == e.PaintId && e.IsHandleCreated)
-                    e.Invalidate(new Rectangle(e.CaretRect.X - e.TerWinOrgX + e.TerWinRect.left,
-                        e.CaretRect.Y - e.TerWinOrgY + e.TerWinRect.top, e.CaretRect.Width, e.CaretRect.Height));
+                    e.Invalidate(new Rectangle(OurPointToClient(e.CaretRect.Location), e.CaretRect.Size));
             }
 
             // shown at the caret while the caret is engaged (placed by a click) and nothing is selected
@@ -727,20 +726,32 @@ namespace CalvoTia.TE
             // horizontal: 0..1000 over the width of the text
             if (e.TerArg.ShowHorBar)
             {
-                total = e.TerArg.PageMode ? PageTextWidth() : e.TerWinOrgX + e.TerWinWidth;
-                total = Math.Max(total, e.TerWinOrgX + e.TerWinWidth);
-                thumb = (total > e.TerWinWidth && total > 0) ? MulDiv(1000, e.TerWinWidth, total) : 1000;
-                thumb = Math.Min(Math.Max(thumb, e.MinThumbHt), 1000);
+                total = HorScrollRange(out thumb);
                 pos = (thumb >= 1000) ? 0 : MulDiv(e.TerWinOrgX, 1000 - thumb, Math.Max(total - e.TerWinWidth, 1));
                 bar = e.TerScrollBar(false);
                 bar.Enabled = thumb < 1000;
-                SetScrollBar(bar, thumb, Math.Min(Math.Max(pos, 0), 1000 - thumb));
+                SetScrollBar(bar, thumb, pos);
                 ShowScrollBar(false, true);
             }
             else
                 ShowScrollBar(false, false);
 
             return true;
+        }
+
+        /*****************************************************************************
+            HorScrollRange:
+            The width the horizontal scroll bar spans (the text, at least to the right edge
+            of the window) and its thumb on the 0..1000 scale.
+        ******************************************************************************/
+        int HorScrollRange(out int thumb)
+        {
+            int total = e.TerArg.PageMode ? PageTextWidth() : e.TerWinOrgX + e.TerWinWidth;
+
+            total = Math.Max(total, e.TerWinOrgX + e.TerWinWidth);
+            thumb = (total > e.TerWinWidth && total > 0) ? MulDiv(1000, e.TerWinWidth, total) : 1000;
+            thumb = Math.Min(Math.Max(thumb, e.MinThumbHt), 1000);
+            return total;
         }
 
         /*****************************************************************************
@@ -1008,9 +1019,7 @@ namespace CalvoTia.TE
         {
             int x = e.TerWinOrgX, total, thumb, step = Math.Max(e.TerTextMet.tmAveCharWidth, 1);
 
-            total = e.TerArg.PageMode ? PageTextWidth() : e.TerWinOrgX + e.TerWinWidth;
-            total = Math.Max(total, e.TerWinOrgX + e.TerWinWidth);
-            thumb = (total > 0) ? Math.Min(MulDiv(1000, e.TerWinWidth, total), 1000) : 1000;
+            total = HorScrollRange(out thumb);
             switch (type)
             {
                 case ScrollEventType.SmallDecrement:

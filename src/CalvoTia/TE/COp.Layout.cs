@@ -48,8 +48,6 @@ namespace CalvoTia.TE
         internal int GetLineHeight(int line, out int BaseHeight, out int ExtLead)
         {
             tc.StrLine t;
-            ushort[] fmt;
-            int i;
 
             ExtLead = 0;
             BaseHeight = 0;
@@ -57,15 +55,11 @@ namespace CalvoTia.TE
                 return 0;
 
             t = e.text[line];
-            fmt = t.fmt;
-            if (fmt == null)
-            {
-                fmt = new ushort[t.len];
-                for (i = 0; i < t.len; i++)
-                    fmt[i] = t.UniFmt;
-            }
+            if (t.fmt != null)
+                return GetWrapTextHeight(t.fmt, 0, t.len, t.UniFmt, out BaseHeight);
 
-            return GetWrapTextHeight(t.txt, fmt, 0, t.len, t.UniFmt, out BaseHeight);
+            // one font for the whole line: its first character measures it
+            return GetWrapTextHeight(new ushort[] { t.UniFmt }, 0, Math.Min(t.len, 1), t.UniFmt, out BaseHeight);
         }
 
         /*****************************************************************************
@@ -124,7 +118,7 @@ namespace CalvoTia.TE
             if (text == null || cfmt == null)
                 count = 0;
             count = Math.Min(count, Math.Min((text != null) ? text.Length : 0, (cfmt != null) ? cfmt.Length : 0));
-            height = GetWrapTextHeight(text, cfmt, 0, count, (count > 0) ? cfmt[0] : 0, out BaseHeight);
+            height = GetWrapTextHeight(cfmt, 0, count, (count > 0) ? cfmt[0] : 0, out BaseHeight);
 
             width = 0;
             for (i = 0; i < count; i++)

@@ -434,7 +434,7 @@ namespace CalvoTia.TE
 
             for (i = 0; i < t.len; i++)
             {
-                f = WrapFont((t.fmt != null) ? t.fmt[i] : t.UniFmt);
+                f = RowCharFont(t, i);
                 if (e.TerFont[f].InsRev > 0 || e.TerFont[f].DelRev > 0)
                     return true;
                 if (t.fmt == null)
@@ -550,7 +550,7 @@ namespace CalvoTia.TE
         {
             tc.StrLine t = e.text[line];
             tc.StrPfmt pf = WrapPfmt(t.pfmt);
-            int n = t.len, i, x, xs, w, left, right, first, avail, content, end, spaces, extra, shift = 0, align, f;
+            int n = t.len, i, x, xs, w, left, right, first, avail, content, end, spaces, extra, shift = 0, align;
             bool FirstRow, LastRow;
             char c;
 
@@ -560,7 +560,7 @@ namespace CalvoTia.TE
                 RowFmt = new ushort[n + 32];
             }
             for (i = 0; i < n; i++)
-                RowFmt[i] = (ushort)WrapFont((t.fmt != null && i < t.fmt.Length) ? t.fmt[i] : t.UniFmt);
+                RowFmt[i] = (ushort)RowCharFont(t, i);
             RowFmt[n] = (n > 0) ? RowFmt[n - 1] : (ushort)WrapFont(t.UniFmt);
 
             // the characters to show: not the paragraph/cell mark, a \line or a hard break
@@ -583,14 +583,10 @@ namespace CalvoTia.TE
             x = xs;
             for (i = 0; i < n; i++)
             {
-                c = t.txt[i];
-                f = RowFmt[i];
-                if (i >= end || IsRowHiddenFont(f) || c == e.ParaChar || c == e.CellChar || c == (char)11)
+                if (i >= end || IsRowHiddenFont(RowFmt[i]))
                     w = 0;
-                else if (c == '\t')
-                    w = WrapTabWidth(t.txt, RowFmt, i, n, t.pfmt, x);
                 else
-                    w = LwrCharWidth(f, true, c);
+                    w = WrapCharWidth(t.txt, RowFmt, i, n, t.pfmt, x);
                 if (w < 0)
                     w = 0;
                 if (w > ushort.MaxValue)
@@ -701,7 +697,7 @@ namespace CalvoTia.TE
 
             for (i = 0; i < t.len; i++)
             {
-                f = WrapFont((t.fmt != null) ? t.fmt[i] : t.UniFmt);
+                f = RowCharFont(t, i);
                 if (True(e.TerFont[f].style & tc.efFootnote) && !True(e.TerFont[f].style & tc.efEndnote)
                     && e.TerFont[f].FieldId != tc.TF_FTNOTE_MRK)
                     return true;
@@ -759,8 +755,7 @@ namespace CalvoTia.TE
         {
             tc.StrLine t = e.text[line];
             tc.StrListLevel level;
-            int blt = WrapPfmt(pfmt).BltId, ls, k;
-            int[] count;
+            int blt = WrapPfmt(pfmt).BltId, ls;
 
             bs = "";
             font = 0;
@@ -775,13 +770,8 @@ namespace CalvoTia.TE
                 }
                 if (!GetListLevelPtr(ls, Math.Max(e.TerBlt[blt].lvl, 0), out level))
                     return false;
-                count = new int[9];
-                for (k = 0; k < 9; k++)
-                    count[k] = int.MinValue;
-                bs = ListNumberText(ls, Math.Min(Math.Max(e.TerBlt[blt].lvl, 0), 8), level, count);
-                font = level.FontId;
-                if (font <= 0 || font >= e.TotalFonts || !e.TerFont[font].InUse || True(e.TerFont[font].style & tc.WF_PICT_OBJ))
-                    font = ListNumberFont(line);
+                bs = ListNumberText(ls, Math.Min(Math.Max(e.TerBlt[blt].lvl, 0), 8), level, null);
+                font = ListNumberFont(line, level.FontId);
                 return true;
             }
 
@@ -815,7 +805,7 @@ namespace CalvoTia.TE
             {
                 t = e.text[line];
                 blt = WrapPfmt(t.pfmt).BltId;
-                ls = (blt > 0 && blt < e.TotalBlts && blt < e.TerBlt.Length) ? e.TerBlt[blt].ls : 0;
+                ls = HasBullet(t.pfmt) ? e.TerBlt[blt].ls : 0;
                 if (ls <= 0 || !(line == 0 || WrapUnitEnds(line - 1)) || IsHdrFtrLine(line)
                     || !GetListLevelPtr(ls, Math.Max(e.TerBlt[blt].lvl, 0), out level))
                 {
@@ -840,9 +830,7 @@ namespace CalvoTia.TE
                 for (k = lvl + 1; k < 9; k++)
                     count[k] = int.MinValue;
 
-                font = level.FontId;
-                if (font <= 0 || font >= e.TotalFonts || !e.TerFont[font].InUse || True(e.TerFont[font].style & tc.WF_PICT_OBJ))
-                    font = ListNumberFont(line);
+                font = ListNumberFont(line, level.FontId);
                 if (t.tabw == null)
                     t.tabw = new tc.StrTabw();
                 t.tabw.ListText = ListNumberText(ls, lvl, level, count);
@@ -867,17 +855,19 @@ namespace CalvoTia.TE
 
         /*****************************************************************************
             ListNumberFont:
-            The font of a paragraph's list number when its level names none: that of
-            the paragraph's first shown character.
+            The font of a paragraph's list number: its level's font when that is a
+            text font in use, else that of the paragraph's first shown character.
         ******************************************************************************/
-        internal int ListNumberFont(int line)
+        internal int ListNumberFont(int line, int font)
         {
             tc.StrLine t = e.text[line];
             int i, f;
 
+            if (font > 0 && font < e.TotalFonts && e.TerFont[font].InUse && !True(e.TerFont[font].style & tc.WF_PICT_OBJ))
+                return font;
             for (i = 0; i < t.len; i++)
             {
-                f = WrapFont((t.fmt != null) ? t.fmt[i] : t.UniFmt);
+                f = RowCharFont(t, i);
                 if (!True(e.TerFont[f].style & tc.WF_PICT_OBJ) && !IsRowHiddenFont(f))
                     return f;
             }
@@ -887,7 +877,8 @@ namespace CalvoTia.TE
         /*****************************************************************************
             ListNumberText:
             The text of a list number: the level's text with each level placeholder
-            (a character below 9) replaced by that level's number in its format.
+            (a character below 9) replaced by that level's number in its format
+            (count: the levels' numbers; null or unset: their first numbers).
         ******************************************************************************/
         internal string ListNumberText(int ls, int lvl, tc.StrListLevel level, int[] count)
         {
@@ -909,7 +900,7 @@ namespace CalvoTia.TE
                 if (c < (char)9)
                 {
                     k = c;
-                    n = (k <= lvl && count[k] != int.MinValue) ? count[k] : ListLevelStart(ls, k);
+                    n = (count != null && k <= lvl && count[k] != int.MinValue) ? count[k] : ListLevelStart(ls, k);
                     if (!GetListLevelPtr(ls, k, out PlLevel))
                         PlLevel = level;
                     sb.Append(FormatListNumber(n, PlLevel.NumType));

@@ -671,7 +671,7 @@ namespace CalvoTia.TE
                 t = e.text[i];
                 if (t.cid <= 0 || CellLevel(t.cid) < level)
                     return Math.Max(i - 1, line);
-                if (t.len == 1 && t.txt[0] == (char)tc.TXO_ENDROW && CellLevel(t.cid) == level)
+                if (IsRowEndLine(i) && CellLevel(t.cid) == level)
                     return i;
             }
 
@@ -692,7 +692,7 @@ namespace CalvoTia.TE
             for (i = first; i <= last; i++)
             {
                 t = e.text[i];
-                if (t.len == 1 && t.txt[0] == (char)tc.TXO_ENDROW)
+                if (IsRowEndLine(i))
                     continue;
 
                 cell = CellAtLevel(t.cid, level);

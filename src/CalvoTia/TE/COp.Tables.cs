@@ -209,14 +209,10 @@ namespace CalvoTia.TE
         ******************************************************************************/
         internal int LevelCell(int level, int cell)
         {
-            int step = 0;
-
             if (cell < 0)
                 cell = -cell;
 
-            while (cell > 0 && cell < e.TotalCells && e.cell[cell].level > level && step++ < e.TotalCells)
-                cell = e.cell[cell].ParentCell;
-
+            cell = CellAtLevel(cell, level);
             if (cell <= 0 || cell >= e.TotalCells || e.cell[cell].level != level)
                 return 0;
 

@@ -475,7 +475,7 @@ namespace CalvoTia.TE
             {
                 for (i = 0; i < ln.len; i++)
                 {
-                    int font = (ln.fmt != null && i < ln.fmt.Length) ? ln.fmt[i] : ln.UniFmt;
+                    int font = GetCurCfmt(line, i);
                     if (font < e.TotalFonts && True(e.TerFont[font].style & tc.WF_PICT_OBJ))
                     {
                         info |= LI_PICT;
@@ -508,7 +508,7 @@ namespace CalvoTia.TE
 
             for (i = 0; i < n; i++)
             {
-                int font = (ln.fmt != null && i < ln.fmt.Length) ? ln.fmt[i] : ln.UniFmt;
+                int font = GetCurCfmt(line, i);
                 if (font >= e.TotalFonts || False(e.TerFont[font].style & 64))
                     return false;
             }
@@ -682,14 +682,8 @@ namespace CalvoTia.TE
         ******************************************************************************/
         internal bool LineEndsInBreak(int line)
         {
-            char c;
-
-            if (line < 0 || line >= e.TotalLines || e.text[line].len <= 0)
-                return false;
-
             // a paragraph or cell end, a forced line break, a row end, a page, section or column break
-            c = e.text[line].txt[e.text[line].len - 1];
-            return c == e.ParaChar || c == e.CellChar || c == (char)11 || c == (char)tc.TXO_ENDROW || IsBreakChar(c);
+            return LineInfo(line, LI_PARA | LI_CELL | LI_LINEBREAK | LI_ROW | LI_PGBREAK);
         }
 
         /*****************************************************************************

@@ -44,7 +44,7 @@ namespace CalvoTia.TE
 
         /*****************************************************************************
             GetKeyState:
-            State of a key or mouse button (Win32.GetKeyState).
+            State of a key (Win32.GetKeyState).
         ******************************************************************************/
         internal short GetKeyState(int VirtKey)
         {

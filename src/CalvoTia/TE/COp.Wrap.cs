@@ -640,7 +640,7 @@ namespace CalvoTia.TE
 
             for (i = 0; i < t.len; i++)
             {
-                f = WrapFont((t.fmt != null) ? t.fmt[i] : t.UniFmt);
+                f = RowCharFont(t, i);
                 font = e.TerFont[f];
                 if (font.FieldId == tc.TF_NOTE)
                     t.flags |= tc.TX_NOTE;
@@ -666,7 +666,7 @@ namespace CalvoTia.TE
             the tallest ascent plus the deepest descent (raised and lowered text
             included); a picture stands on the base line with its display height.
         ******************************************************************************/
-        internal int GetWrapTextHeight(char[] text, ushort[] fmt, int start, int count, int EmptyFont, out int BaseHeight)
+        internal int GetWrapTextHeight(ushort[] fmt, int start, int count, int EmptyFont, out int BaseHeight)
         {
             int i, f, asc = 0, desc = 0, a, d, off, h;
             tc.StrFont font;

@@ -505,10 +505,6 @@ namespace CalvoTia.TE
                     case "dpline":      if (kind == 0) kind = 3; break;
 
                     case "dpptx":
-                        if (points < 4)
-                            line[points++] = rtf.IntParam;
-                        break;
-
                     case "dppty":
                         if (points < 4)
                             line[points++] = rtf.IntParam;

@@ -301,31 +301,11 @@ namespace CalvoTia.TE
         ******************************************************************************/
         internal void SetRtfControlWord(tc.ClsRtf rtf, string word, string param)
         {
-            long value = 0;
-            int i;
-
             rtf.IsControlWord = true;
             rtf.CurWord = word;
             rtf.WordLen = word.Length;
             rtf.param = param;
-
-            if (param.Length == 0)
-            {
-                rtf.IntParam = 1;
-                return;
-            }
-
-            for (i = (param[0] == '-') ? 1 : 0; i < param.Length; i++)
-            {
-                value = value * 10 + (param[i] - '0');
-                if (value > int.MaxValue)
-                {
-                    value = int.MaxValue;
-                    break;
-                }
-            }
-
-            rtf.IntParam = (int)((param[0] == '-') ? -value : value);
+            rtf.IntParam = (param.Length == 0) ? 1 : ToInt(param);
         }
 
         /*****************************************************************************

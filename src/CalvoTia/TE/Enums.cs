@@ -4,17 +4,14 @@ namespace CalvoTia.TE
     internal enum WM
     {
         WM_KEYDOWN = 0x100,
-        WM_KEYUP = 0x101,
         WM_CHAR = 0x102,
         WM_HSCROLL = 0x114,
-        WM_VSCROLL = 0x115,
     }
 
     /// Windows definitions used as plain ints.
     internal static class WinDef
     {
         internal const int TRANSPARENT = 1;
-        internal const int OPAQUE = 2;
     }
 
     /// Background modes (SetBkMode).

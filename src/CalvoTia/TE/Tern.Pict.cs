@@ -29,18 +29,16 @@ namespace CalvoTia.TE
         /*****************************************************************************
             TerInsertPictureFile:
             Load a picture file (bitmap, PNG, JPEG, GIF, WMF, EMF ...) into a new picture slot
-            as the RTF reader builds one (native picture, its size in twips from its pixels at
-            screen resolution, a metafile's from its own resolution; screen and printer sizes
-            set); embed false links the picture to the file. insert also puts the picture at
-            the cursor (the RTF reader passes false and places it itself). The slot, or 0 or
-            less when the file cannot be read as a picture.
+            as TerPastePicture makes one, with the file's bits; embed false links the picture
+            to the file. insert also puts the picture at the cursor (the RTF reader passes false
+            and places it itself). The slot, or 0 or less when the file cannot be read as a
+            picture.
         ******************************************************************************/
         internal int TerInsertPictureFile(string FileName, bool embed, int align, bool insert)
         {
             byte[] data;
             Image image;
-            tc.StrFont f;
-            int pict, width, height;
+            int pict;
 
             draw.dm("TerInsertPictureFile");
 
@@ -54,38 +52,14 @@ namespace CalvoTia.TE
                 return -1;
             }
 
-            if ((pict = draw.FindOpenSlot()) <= 0)
+            if ((pict = TerPastePicture(embed ? null : FileName, image, 0, 0, false)) <= 0)
             {
                 image.Dispose();
                 return -1;
             }
 
-            if (image is Metafile)
-            {
-                width = (int)(image.Width * 1440f / image.HorizontalResolution);
-                height = (int)(image.Height * 1440f / image.VerticalResolution);
-            }
-            else
-            {
-                width = draw.MulDiv(image.Width, 1440, OrigScrResY);
-                height = draw.MulDiv(image.Height, 1440, OrigScrResY);
-            }
-
-            f = TerFont[pict];
-            f.InUse = true;
-            f.style = tc.WF_PICT_OBJ;
-            f.PictType = 0;
-            f.ImageType = image.RawFormat.Guid;
-            f.image = image;
-            f.PictData = data;
-            f.PictAlign = align;
-            f.LinkFile = embed ? null : FileName;
-            f.OrigPictWidth = width;
-            f.OrigPictHeight = height;
-            f.bmWidth = image.Width;
-            f.bmHeight = image.Height;
-            draw.SetPictSize(pict, height, width, false);
-            draw.XlateSizeForPrt(pict);
+            TerFont[pict].PictData = data;
+            TerFont[pict].PictAlign = align;
             if (image.RawFormat.Equals(ImageFormat.Gif) && image.GetFrameCount(FrameDimension.Time) > 1)
                 MakeAnimSeq(pict, image);
 
@@ -174,12 +148,13 @@ namespace CalvoTia.TE
 
         /*****************************************************************************
             TerPastePicture:
-            Put a bitmap into a new picture slot (a native picture at its pixel size at screen
-            resolution, as TerInsertPictureFile makes one); the slot, or 0 on failure. The slot is not
+            Put a picture into a new picture slot as the RTF reader builds one (native picture, its
+            size in twips from its pixels at screen resolution, a metafile's from its own
+            resolution; screen and printer sizes set); the slot, or 0 on failure. The slot is not
             put into the text: line and col, the text position a picture is for, are the caller's to
             use (the background picture stays out of the text); repaint repaints the window.
         ******************************************************************************/
-        internal int TerPastePicture(string name, Bitmap bm, int line, int col, bool repaint)
+        internal int TerPastePicture(string name, Image bm, int line, int col, bool repaint)
         {
             tc.StrFont f;
             int pict, width, height;
@@ -191,8 +166,16 @@ namespace CalvoTia.TE
             if ((pict = draw.FindOpenSlot()) <= 0)
                 return 0;
 
-            width = draw.MulDiv(bm.Width, 1440, OrigScrResY);
-            height = draw.MulDiv(bm.Height, 1440, OrigScrResY);
+            if (bm is Metafile)
+            {
+                width = (int)(bm.Width * 1440f / bm.HorizontalResolution);
+                height = (int)(bm.Height * 1440f / bm.VerticalResolution);
+            }
+            else
+            {
+                width = draw.MulDiv(bm.Width, 1440, OrigScrResY);
+                height = draw.MulDiv(bm.Height, 1440, OrigScrResY);
+            }
 
             f = TerFont[pict];
             f.InUse = true;

@@ -209,8 +209,6 @@ namespace CalvoTia.TE
         internal int TrackRev;
         internal tc.StrTime TrackTime;
         internal bool ShowTrackMarks = true;    // tracked changes are shown (TerEnableTracking)
-        internal int TrackInsStyle;             // how insertions and deletions are marked, 0 = default
-        internal int TrackDelStyle;
 
         // ---------------------------------------------------------------- tables
         internal tc.StrTableRow[] TableRow = new tc.StrTableRow[50];
@@ -491,9 +489,6 @@ namespace CalvoTia.TE
             TerFont[0].UlineColor = tc.CLR_AUTO;
             TerFont[0].font = TerFont[0].hFont = new Font(TerArg.FontTypeFace, TerArg.PointSize);
             TerFont[0].height = TerFont[0].font.Height;
-            TerFont[0].BaseHeight = (int)Math.Round(TerFont[0].font.Size * ScrResY / 72f
-                * TerFont[0].font.FontFamily.GetCellAscent(TerFont[0].font.Style)
-                / TerFont[0].font.FontFamily.GetEmHeight(TerFont[0].font.Style));
             TerCurFont = hTerCurFont = TerFont[0].font;
 
             // the window and ruler/status fonts and their metrics
@@ -533,7 +528,6 @@ namespace CalvoTia.TE
             text[0].txt = new char[] { ParaChar };
             text[0].len = 1;
             text[0].flags = 2 | tc.TX_ENDPAR;
-            text[0].height = TerFont[0].height;
             PageInfo[0].FirstLine = 0;
             PageInfo[0].LastLine = 0;
             PageInfo[0].DispNbr = 1;

@@ -258,7 +258,7 @@ namespace CalvoTia.TE
         /*****************************************************************************
             TerEnableTracking:
             Switch change tracking on or off. On: the reviewer (by name; "" = the user's login name) becomes
-            e.TrackRev, its colours are set unless CLR_AUTO, and the marking styles are kept.
+            e.TrackRev and its colours are set unless CLR_AUTO; the marking styles (InsStyle, DelStyle) are not used.
         ******************************************************************************/
         internal bool TerEnableTracking(bool enable, string reviewer, bool ShowMarks, int InsStyle, Color InsColor, int DelStyle, Color DelColor)
         {
@@ -293,8 +293,6 @@ namespace CalvoTia.TE
             TrackRev = i;
             TrackTime = new tc.StrTime();
             ShowTrackMarks = ShowMarks;
-            TrackInsStyle = InsStyle;
-            TrackDelStyle = DelStyle;
             TrackChanges = true;
             return true;
         }

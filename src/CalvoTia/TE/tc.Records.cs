@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Printing;
 using System.Windows.Forms;
@@ -108,6 +109,7 @@ namespace CalvoTia.TE
             internal int BaseHeight;        // ascent, pixels
             internal int BaseHeightAdj;     // baseline adjustment, pixels
             internal int[] CharWidth;       // width of each character code; [24] holds a picture's width
+            internal Dictionary<char, int> WideCharWidth;  // widths of the characters from 256 on measured so far (CreateOneFont)
             internal int offset;            // super/subscript offset, twips
             internal int expand;            // character spacing, twips
             internal int TextAngle;         // rotation in degrees
