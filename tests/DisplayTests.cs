@@ -177,7 +177,7 @@ namespace CalvoTia.TE.Tests
             using (Bitmap bm = w.Shot())
             {
                 Rectangle left = Find(bm, All(bm), Red), right = Find(bm, All(bm), Blue);
-                Assert.InRange(right.Right - left.Left, 286, 289);
+                Assert.InRange(right.Right - left.Left, 282, 289);   // 3 inches, less the glyphs' side bearings
                 Assert.True(right.Top > left.Bottom);
             }
         }

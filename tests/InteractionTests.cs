@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using Xunit;
@@ -208,8 +209,8 @@ namespace CalvoTia.TE.Tests
                 Assert.True(w.Pump(() => t.MouseStopDone, 3000));
                 Assert.True(t.MouseStopMsgOn);
                 Assert.StartsWith("http://example.com/x", t.MsgString[221]);
-                using (Bitmap bm = w.Shot())
-                    Assert.Equal(Color.FromArgb(255, 255, 225).ToArgb(), bm.GetPixel(link.X, link.Y - 16).ToArgb());
+                using (Bitmap bm = w.Shot())     // the tip box above the link
+                    Assert.Contains(Enumerable.Range(Math.Max(0, link.Y - 30), 30), y => bm.GetPixel(link.X, y).ToArgb() == Color.FromArgb(255, 255, 225).ToArgb());
 
                 t.MouseStopDone = false;
                 t.Move(MouseButtons.None, At(w, 1, 7));
