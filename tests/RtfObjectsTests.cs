@@ -85,6 +85,17 @@ namespace CalvoTia.TE.Tests
         }
 
         [Fact]
+        public void AWordTableWithATableStyleKeepsItsCellsAndTheTextAfterIt()
+        {
+            Tern e = new Tern();
+            Assert.True(e.InsertRtfBuf(@"{\rtf1{\stylesheet{\ql Normal;}{\*\ts11\tsrowd\trpaddl108 \ql Normal Table;}}\pard Before.\par"
+                + @"\trowd\ts11\trgaph108\cellx4567\cellx9242\pard\intbl Cell one\cell Cell two\cell\row\pard After the table.\par}", 0, 0, false));
+
+            Assert.Equal(new[] { "Cell one", "Cell two" }, RowTexts(e, e.cell[LineAt(e, "Cell one").cid].row));
+            Assert.Equal(0, LineAt(e, "After the table.").cid);
+        }
+
+        [Fact]
         public void MergedAndNestedCellsKeepTheirSpansLevelsAndParents()
         {
             Tern e = LoadObjects();
@@ -154,6 +165,11 @@ namespace CalvoTia.TE.Tests
             Assert.Equal(new[] { "AB", "After" }, Paragraphs(e).GetRange(0, 2).ToArray());
             for (int i = 0; i < e.TotalFonts; i++)
                 Assert.False(e.TerFont[i].InUse && (e.TerFont[i].style & tc.WF_PICT_OBJ) != 0);
+
+            // metafile data that System.Drawing cannot read
+            e = new Tern();
+            Assert.True(e.InsertRtfBuf(@"{\rtf1 A{\pict\wmetafile8 0100}B{\pict\emfblip 0100}C\par}", 0, 0, false));
+            Assert.Equal("ABC", Paragraphs(e)[0]);
         }
 
         [Fact]

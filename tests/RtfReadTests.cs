@@ -74,6 +74,20 @@ namespace CalvoTia.TE.Tests
         }
 
         [Fact]
+        public void OldStyleNumberedParagraphsCountUpFromTheirStart()
+        {
+            Tern e = new Tern();
+            Assert.True(e.InsertRtfBuf(@"{\rtf1{\fonttbl{\f0 Arial;}}\pard{\pntext 1.\tab}{\*\pn\pnlvlbody\pndec\pnstart1{\pntxta.}}"
+                + @"\fi-360\li720 one\par{\pntext 2.\tab}two\par{\pntext 3.\tab}three\par"
+                + @"\pard{\*\pn\pnlvlbody\pnucltr\pnstart1{\pntxta)}}\fi-360\li720 four\par five\par}", 0, 0, false));
+
+            string[] numbers = new string[5];
+            for (int line = 0; line < 5; line++)
+                e.draw.BulletText(line, e.text[line].pfmt, out numbers[line], out _);
+            Assert.Equal(new[] { "1.", "2.", "3.", "A)", "B)" }, numbers);
+        }
+
+        [Fact]
         public void SectionsHeadersFootersFootnotesAndPagesAreRead()
         {
             Tern e = LoadFeatures();

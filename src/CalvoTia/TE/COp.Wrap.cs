@@ -484,6 +484,7 @@ namespace CalvoTia.TE
                         changed = true;
                     }
                 }
+                e.text[line].flags |= 4;            // the paragraph's first line (DrawBullet counts them)
                 return 0;
             }
 
@@ -513,7 +514,7 @@ namespace CalvoTia.TE
                 // the old line that held the new line's first character, and its last one
                 k = WrapOldLine(OldEnd, start);
                 t.x = OldX[k];
-                t.flags = OldFlags[k] & ~(2 | tc.TX_ENDPAR | WRAP_CONTENT_FLAGS);
+                t.flags = (OldFlags[k] & ~(2 | 4 | tc.TX_ENDPAR | WRAP_CONTENT_FLAGS)) | (j == 0 ? 4 : 0);
                 t.flags2 = OldFlags2[k] & ~WRAP_CONTENT_FLAGS2;
                 t.tabw = null;
                 if (len > 0)

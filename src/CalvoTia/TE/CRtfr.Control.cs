@@ -176,6 +176,10 @@ namespace CalvoTia.TE
                 case "pn":
                     return ReadRtfBullet(rtf);
 
+                case "ds":                  // a section or table style: skipped where the stylesheet defines it
+                case "ts":
+                    return True(g.gflags & tc.RGFLAGS_STYLEDEF) ? SkipRtfDest(rtf) : 0;
+
                 case "header":
                 case "headerr":
                     return BeginRtfHdrFtr(rtf, (char)tc.HDR_CHAR, tc.PARA_HDR, True(rtf.flags & 1024));
@@ -234,8 +238,6 @@ namespace CalvoTia.TE
                 case "xe":
                 case "tc":
                 case "tcn":
-                case "ds":                  // section and table styles
-                case "ts":
                 case "atnid":
                 case "atnauthor":
                 case "annotation":

@@ -537,7 +537,7 @@ namespace CalvoTia.TE
                             else
                                 pict.image = Image.FromStream( pictDataMemoryStream );
                         }
-                        catch (Exception ex) when (ex is ArgumentException || ex is System.Runtime.InteropServices.ExternalException)
+                        catch (Exception ex) when (ex is ArgumentException || ex is OutOfMemoryException || ex is System.Runtime.InteropServices.ExternalException)
                         {
                             return SkipRtfGroup(rtf);   /* broken picture data: the picture is left out */
                         }
