@@ -22,7 +22,7 @@ namespace CalvoTia.TE.Tests
         }
 
         /// The bounding box of the pixels of an area that match; empty when none.
-        private static Rectangle Find(Bitmap bm, Rectangle area, Func<Color, bool> match)
+        internal static Rectangle Find(Bitmap bm, Rectangle area, Func<Color, bool> match)
         {
             int left = int.MaxValue, top = int.MaxValue, right = -1, bottom = -1;
             area.Intersect(new Rectangle(0, 0, bm.Width, bm.Height));
@@ -55,7 +55,7 @@ namespace CalvoTia.TE.Tests
         }
 
         /// A small page (4 x 3 inches, half-inch margins: text 288 pixels wide) that fits the window; red, blue, orange.
-        private const string Page = @"{\rtf1\sectd\pgwsxn5760\pghsxn4320\marglsxn720\margrsxn720\margtsxn720\margbsxn720"
+        internal const string Page = @"{\rtf1\sectd\pgwsxn5760\pghsxn4320\marglsxn720\margrsxn720\margtsxn720\margbsxn720"
             + @"{\colortbl;\red220\green0\blue0;\red0\green0\blue200;\red255\green160\blue0;}\fs24 ";
 
         [Fact]
@@ -150,6 +150,34 @@ namespace CalvoTia.TE.Tests
                 Assert.True(Near(bm, shade.Left - 1, mid, Dark) && Near(bm, shade.Right, mid, Dark), "no left, right border");
                 Assert.True(Near(bm, shade.Left + 60, shade.Top - 1, Dark) && Near(bm, shade.Left + 60, shade.Bottom, Dark), "no top, bottom border");
                 Assert.True(Near(bm, shade.Left - 120, mid, Dark) && White(bm.GetPixel(shade.Left - 60, shade.Bottom - 2)), "first cell");
+            }
+        }
+
+        /// Word's half-point border on every side of a cell; a 2 x 2 table of such cells: red A top left, blue D bottom right.
+        private const string HalfPoint = @"\clbrdrt\brdrs\brdrw10\clbrdrl\brdrs\brdrw10\clbrdrb\brdrs\brdrw10\clbrdrr\brdrs\brdrw10";
+        internal const string Table = @"\trowd" + HalfPoint + @"\cellx1800" + HalfPoint + @"\cellx3600\pard\intbl{\cf1 A}\cell\cell\row"
+            + @"\trowd" + HalfPoint + @"\cellx1800" + HalfPoint + @"\cellx3600\pard\intbl\cell{\cf2 D}\cell\row\pard\par}";
+
+        [Fact]
+        public void TableShowsTheLinesBetweenItsCellsAtHalfAPoint()
+        {
+            using (TernWindow w = Open(Page + Table))
+            using (Bitmap bm = w.Shot())
+            {
+                Rectangle a = Find(bm, All(bm), Red), d = Find(bm, All(bm), Blue);
+                Assert.False(Find(bm, Rectangle.FromLTRB(a.Right, a.Top, d.Left, a.Bottom), Dark).IsEmpty, "no line between the columns");
+                Assert.False(Find(bm, Rectangle.FromLTRB(a.Left, a.Bottom, a.Right, d.Top), Dark).IsEmpty, "no line between the rows");
+            }
+        }
+
+        [Fact]
+        public void BoxedParagraphShowsItsBottomLine()
+        {
+            using (TernWindow w = Open(Page + @"\pard\box\brdrs\brdrw10 {\cf1 Boxed}\par\pard{\cf2 Plain after}\par}"))
+            using (Bitmap bm = w.Shot())
+            {
+                Rectangle boxed = Find(bm, All(bm), Red), after = Find(bm, All(bm), Blue);
+                Assert.False(Find(bm, Rectangle.FromLTRB(boxed.Left, boxed.Bottom, boxed.Right, after.Top), Dark).IsEmpty, "no bottom line");
             }
         }
 

@@ -6,8 +6,8 @@ using Xunit;
 
 namespace CalvoTia.TE.Tests
 {
-    /// Job 12: print preview of a three-page document (red text on page 1, blue on page 2) in a Tern on a
-    /// shown form; the window's pixels are read back from the screen. The evaluation notice of the first paint
+    /// Job 12: print preview of a three-page document (red text on page 1, blue on page 2; or of another one) in a
+    /// Tern on a shown form; the window's pixels are read back from the screen. The evaluation notice of the first paint
     /// is closed as a user does (its OK button).
     public class PreviewTests
     {
@@ -69,6 +69,19 @@ namespace CalvoTia.TE.Tests
 
         private static bool Red(Color c) { return c.R > 160 && c.G < 80 && c.B < 80; }
         private static bool Blue(Color c) { return c.B > 140 && c.R < 60 && c.G < 60; }
+
+        /// The preview of another document instead (the fixture's window closed), in a window as high.
+        private TernWindow Preview(string rtf)
+        {
+            window.Dispose();
+            TernWindow w = new TernWindow(new Tern(), 480);
+            w.ter.TerFlags3 |= 32768;
+            Assert.True(w.ter.InsertRtfBuf(rtf, 0, 0, false));
+            w.Show();
+            Assert.True(w.ter.TerPrintPreview(true));
+            w.Pump(null, 300);
+            return w;
+        }
 
         [Fact]
         public void ToolbarButtonSwitchesBetweenOneAndTwoPages()
@@ -140,6 +153,43 @@ namespace CalvoTia.TE.Tests
                             if (before.GetPixel(x, y) != after.GetPixel(x, y))
                                 Assert.Fail("the view differs from before at " + x + ", " + y);
                 }
+            }
+        }
+
+        [Fact]
+        public void TableShowsTheLinesBetweenItsCells()
+        {
+            using (TernWindow w = Preview(DisplayTests.Page + DisplayTests.Table))
+            using (Bitmap bm = w.Shot())
+            {
+                Func<Color, bool> dark = c => c.R < 90 && c.G < 90 && c.B < 90;
+                Rectangle all = new Rectangle(Point.Empty, bm.Size);
+                Rectangle a = DisplayTests.Find(bm, all, Red), d = DisplayTests.Find(bm, all, Blue);
+                Assert.False(DisplayTests.Find(bm, Rectangle.FromLTRB(a.Right, a.Top, d.Left, a.Bottom), dark).IsEmpty, "no line between the columns");
+                Assert.False(DisplayTests.Find(bm, Rectangle.FromLTRB(a.Left, a.Bottom, a.Right, d.Top), dark).IsEmpty, "no line between the rows");
+            }
+        }
+
+        [Fact]
+        public void TabLeaderDotsShowOnEveryLine()
+        {
+            // a letter page, shown smaller than on screen; the leaders red, the text black, in six sizes
+            string lines = "";
+            for (int i = 0; i < 6; i++)
+                lines += @"\pard\tqr\tldot\tx8000\fs" + (16 + 5 * i) + @" Bolts{\cf1\tab}1,200\par";
+            using (TernWindow w = Preview(@"{\rtf1{\colortbl;\red220\green0\blue0;}" + lines + "}"))
+            using (Bitmap bm = w.Shot())
+            {
+                int leaders = 0;
+                bool above = false;
+                for (int y = 0; y < bm.Height; y++)
+                {
+                    bool red = !DisplayTests.Find(bm, new Rectangle(0, y, bm.Width, 1), Red).IsEmpty;
+                    if (red && !above)
+                        leaders++;
+                    above = red;
+                }
+                Assert.Equal(6, leaders);
             }
         }
     }

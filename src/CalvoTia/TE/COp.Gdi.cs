@@ -667,14 +667,22 @@ namespace CalvoTia.TE
 
         /*****************************************************************************
             SetPixel:
-            Set one pixel.
+            Set one pixel: one device pixel, as GDI does, also where the Graphics is
+            scaled down (print preview), which would shrink a 1 x 1 square to none.
         ******************************************************************************/
         internal bool SetPixel(Graphics gr, int x, int y, Color color)
         {
+            PointF[] pt = { new PointF(x, y) };
+
             if (gr == null)
                 return false;
+            GraphicsState state = gr.Save();
+            using (Matrix m = gr.Transform)
+                m.TransformPoints(pt);
+            gr.ResetTransform();
             using (SolidBrush brush = new SolidBrush(color))
-                gr.FillRectangle(brush, x, y, 1, 1);
+                gr.FillRectangle(brush, pt[0].X, pt[0].Y, 1, 1);
+            gr.Restore(state);
             return true;
         }
 

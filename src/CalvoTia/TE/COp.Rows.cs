@@ -446,14 +446,14 @@ namespace CalvoTia.TE
         /*****************************************************************************
             DrawFrameBorders:
             The borders of a frame (table cell, paragraph frame) after its rows: the
-            sides of frame.border with a width, each line inside the frame's box. A
-            cell leaves its left side to the cell before it, its top side to the cell
-            above it, when those draw the shared line.
+            sides of frame.border with a width, each line inside the frame's box.
+            DrawFrameBorder shares a line between two cells (the left or top side
+            draws it, the right or bottom side what is left of twice its width).
         ******************************************************************************/
         internal bool DrawFrameBorders(Graphics gr, int FrameNo)
         {
             tc.StrFrame f = e.frame[FrameNo];
-            int x1, y1, x2, y2, cell = f.CellId, prev;
+            int x1, y1, x2, y2, cell = f.CellId;
 
             if (f.border == 0 || f.width <= 0 || f.height <= 0)
                 return true;
@@ -466,59 +466,15 @@ namespace CalvoTia.TE
             if (cell > 0 && e.HtmlMode)
                 return e.draw.DrawHtmlCellBorder(gr, cell, x1, y1, x2 + 1, y2 + 1, f.BorderWidth, true);
 
-            if (True(f.border & 1) && f.BorderWidth[0] > 0 && !(cell > 0 && CellAboveDraws(cell)))
+            if (True(f.border & 1) && f.BorderWidth[0] > 0)
                 e.draw.DrawFrameBorder(gr, x1, y1, x2, y1, f.BorderWidth[0], 1);
             if (True(f.border & 2) && f.BorderWidth[1] > 0)
                 e.draw.DrawFrameBorder(gr, x1, y2, x2, y2, f.BorderWidth[1], 2);
-            prev = (cell > 0) ? e.cell[cell].PrevCell : 0;
-            if (True(f.border & 4) && f.BorderWidth[2] > 0
-                && !(prev > 0 && prev < e.TotalCells && True(e.cell[prev].border & 8) && e.cell[prev].BorderWidth[3] > 0))
+            if (True(f.border & 4) && f.BorderWidth[2] > 0)
                 e.draw.DrawFrameBorder(gr, x1, y1, x1, y2, f.BorderWidth[2], 4);
             if (True(f.border & 8) && f.BorderWidth[3] > 0)
                 e.draw.DrawFrameBorder(gr, x2, y1, x2, y2, f.BorderWidth[3], 8);
             return true;
-        }
-
-        /*****************************************************************************
-            CellAboveDraws:
-            True when the cell above a cell (the row before, on the same page) draws
-            a bottom border where this cell's top border would go.
-        ******************************************************************************/
-        internal bool CellAboveDraws(int cell)
-        {
-            int above = CellAbove(cell);
-
-            if (above <= 0)
-                return false;
-            if (e.TableAux[e.cell[above].row].LastPage != e.TableAux[e.cell[cell].row].FirstPage)
-                return false;
-            return True(e.cell[above].border & 2) && e.cell[above].BorderWidth[1] > 0;
-        }
-
-        /*****************************************************************************
-            CellAbove:
-            The cell of the row before a cell's row that lies over its left edge (the
-            rows aligned alike); 0 when none.
-        ******************************************************************************/
-        internal int CellAbove(int cell)
-        {
-            int row, prev, c, x, step = 0;
-
-            if (cell <= 0 || cell >= e.TotalCells)
-                return 0;
-            row = e.cell[cell].row;
-            if (row <= 0 || row >= e.TotalTableRows)
-                return 0;
-            prev = e.TableRow[row].PrevRow;
-            if (prev <= 0 || prev >= e.TotalTableRows || e.TableRow[prev].align != e.TableRow[row].align)
-                return 0;
-            x = e.cell[cell].x;
-            for (c = e.TableRow[prev].FirstCell; c > 0 && c < e.TotalCells && step < e.TotalCells; c = e.cell[c].NextCell, step++)
-            {
-                if (e.cell[c].x <= x + 20 && e.cell[c].x + e.cell[c].width > x + 20)
-                    return c;
-            }
-            return 0;
         }
 
         //---------------------------------------------------------------------------

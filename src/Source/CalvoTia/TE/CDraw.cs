@@ -982,7 +982,7 @@ namespace CalvoTia.TE
             {
                 sb1 = space;
                 sb1 += e.SpaceBef;
-                sb2 = space;
+                sb2 = space + 1;        // the last pixel row of rc: rc.bottom is the next row's first
                 sb2 += e.SpaceAft;
             }
             x1 = e.BoxLeft - (outThick-thick) - spc;
