@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using Xunit;
@@ -202,6 +203,49 @@ namespace CalvoTia.TE.Tests
                 int left = one.Left - 1;
                 while (left > 0 && !Dark(bm.GetPixel(left, one.Top + 3))) left--;
                 Assert.InRange(one.Left - left, 23, 27);    // the left margin: a quarter inch
+            }
+        }
+
+        [Fact]
+        public void BodyTextRunsBesideAParagraphFrameInTheViewAndInPreview()
+        {
+            // the issue's paragraph frame (\pvpara, 3000 twips from the left margin, 2000 wide) over thirty blue words,
+            // on a page that fits the window (6 inches wide, half-inch margins)
+            string words = "";
+            for (int i = 1; i <= 30; i++)
+                words += " w" + i.ToString("00");
+            using (TernWindow w = Open(@"{\rtf1\sectd\pgwsxn8640\pghsxn5760\marglsxn720\margrsxn720\margtsxn720\margbsxn720"
+                + @"{\colortbl;\red0\green0\blue200;}\fs24\pard\phmrg\posx3000\pvpara\posy0\absw2000 FRAME\par\pard\cf1" + words + @"\par}"))
+            {
+                // each word where the row painter puts it (document pixels), none under the frame
+                Tern t = w.ter;
+                tc.StrFrame f = Array.Find(t.frame, fr => fr != null && fr.ParaFrameId > 0);
+                Rectangle frame = new Rectangle(f.x, f.y, f.width, f.height);
+                List<Rectangle> found = new List<Rectangle>();
+                for (int line = 0; line < t.TotalLines; line++)
+                {
+                    string text = TernFixture.LineText(t, line);
+                    int y = t.draw.LineToUnits(line), h = t.draw.ScrLineHeight(line, true);
+                    for (int col = text.IndexOf('w'); t.text[line].fid == 0 && col >= 0; col = text.IndexOf('w', col + 1))
+                        found.Add(Rectangle.FromLTRB(t.draw.ColToUnits(col, line, 0), y, t.draw.ColToUnits(col + 2, line, 2), y + h));
+                }
+                Assert.Equal(30, found.Count);
+                Assert.DoesNotContain(found, r => r.IntersectsWith(frame));
+
+                // and painted there: in the view, then in the preview (the page's sheet at its scale)
+                using (Bitmap bm = w.Shot())
+                    Assert.All(found, r => Assert.False(Find(bm, new Rectangle(r.X - t.TerWinOrgX + t.TerWinRect.left,
+                        r.Y - t.TerWinOrgY + t.TerWinRect.top, r.Width, r.Height), Blue).IsEmpty, "a word does not show"));
+                Assert.True(t.TerPrintPreview(true));
+                w.Pump(null, 300);
+                using (Bitmap bm = w.Shot())
+                {
+                    Rectangle sheet = Find(bm, new Rectangle(0, t.ToolBarHeight, bm.Width - 20, bm.Height - t.ToolBarHeight), White);
+                    float scale = sheet.Width / (t.ScrResX * t.TerSect[0].PgWidth);
+                    int gap = t.LeftBorderWidth;
+                    Assert.All(found, r => Assert.False(Find(bm, Rectangle.FromLTRB(sheet.X + (int)(scale * (r.Left - gap)), sheet.Y + (int)(scale * (r.Top - gap)),
+                        sheet.X + (int)(scale * (r.Right - gap)), sheet.Y + (int)(scale * (r.Bottom - gap))), Blue).IsEmpty, "a word does not show in preview"));
+                }
             }
         }
 

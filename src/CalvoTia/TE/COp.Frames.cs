@@ -141,6 +141,7 @@ namespace CalvoTia.TE
 
             e.FirstFramePage = FirstPage;
             e.LastFramePage = LastPage;
+            e.HasOverlayingFrames = e.ContainsParaFrames;       // a selection repaints all (TerSetHilight)
             e.FramesSorted = true;
             for (i = 0; i < e.TotalFrames; i++)
             {

@@ -70,18 +70,31 @@ namespace CalvoTia.TE
             given height. Line spacing as the reader keeps it: LineSpacing > 0 is a
             multiple of single spacing in percent (\slmult: 150 = one and a half);
             else SpaceBetween is \sl in twips (> 0 at least, < 0 exactly, 0 single).
-            Hard-break and delimiter lines have none.
+            Hard-break and delimiter lines have none. A line that WordWrap moved
+            below a paragraph frame has that room (its y) above it too.
         ******************************************************************************/
         internal bool GetLineSpacing(int line, int height, out int before, out int after, bool screen)
         {
-            tc.StrPfmt pf;
-            int extra = 0, target;
-
             before = after = 0;
             if (line < 0 || line >= e.TotalLines || IsHardWrapLine(line))
                 return true;
 
-            pf = WrapPfmt(e.text[line].pfmt);
+            ParaLineSpacing(e.text[line].pfmt, height, line == 0 || WrapUnitEnds(line - 1), WrapUnitEnds(line), out before, out after);
+            before += UnitToScrY(e.text[line].y);
+            return true;
+        }
+
+        /*****************************************************************************
+            ParaLineSpacing:
+            The spacing of GetLineSpacing for a line of a paragraph format: first, last:
+            the line is the first, the last one of its paragraph.
+        ******************************************************************************/
+        internal bool ParaLineSpacing(int pfmt, int height, bool first, bool last, out int before, out int after)
+        {
+            tc.StrPfmt pf = WrapPfmt(pfmt);
+            int extra = 0, target;
+
+            before = after = 0;
 
             if (pf.LineSpacing > 0)
             {
@@ -98,9 +111,9 @@ namespace CalvoTia.TE
                 extra = TwipsToScrY(-pf.SpaceBetween) - height;
             before = extra;
 
-            if (line == 0 || WrapUnitEnds(line - 1))
+            if (first)
                 before += TwipsToScrY(pf.SpaceBefore);
-            if (WrapUnitEnds(line))
+            if (last)
                 after = TwipsToScrY(pf.SpaceAfter);
 
             return true;

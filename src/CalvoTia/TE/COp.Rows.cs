@@ -19,6 +19,11 @@ namespace CalvoTia.TE
         ushort[] RowWidths;
         ushort[] RowFmt;
 
+        // a row beside a paragraph frame: the column its text goes on at after the frame's room
+        // (-1: none) and the x where it goes on (document pixels)
+        int RowGapCol = -1;
+        int RowGapEnd;
+
         // line flag: the line shows a list number (tabw.ListText in tabw.ListFontId)
         internal const int LFLAG_LIST = 33554432;
 
@@ -325,7 +330,7 @@ namespace CalvoTia.TE
                 }
                 for (b = a + 1; b < RowShowCount && !IsRowHiddenFont(RowFmt[b]); b++)
                     ;
-                e.NextX = RowStartX + RowWidthTo(a);
+                e.NextX = RowStartX + ((a > 0) ? RowWidthTo(a) : 0);   // DisplayText puts a frame's room at the row's start
                 e.draw.DisplayText(gr, a, y, height, BaseHeight, CopyArray(t.txt, a, b - a), b - a, line, !RowHasShown(b), 'T');
                 painted = true;
             }
@@ -379,7 +384,14 @@ namespace CalvoTia.TE
             if (e.ShowTrackMarks && LineHasRevision(line))
                 e.draw.DrawTrackingLine(gr, f.x, y, h);
             if (RowHilight(line, out BegCol, out EndCol))
+            {
+                if (RowGapCol > BegCol && RowGapCol < EndCol)       // not over a paragraph frame beside the row
+                {
+                    e.draw.SaveHlLine(gr, line, BegCol, RowGapCol, y, h);
+                    BegCol = RowGapCol;
+                }
                 e.draw.SaveHlLine(gr, line, BegCol, EndCol, y, h);
+            }
 
             e.pLineCharWidth = null;
             ResetRowState();
@@ -613,6 +625,8 @@ namespace CalvoTia.TE
             align = pf.flags & tc.PARA_ALIGN;
             if (True(t.flags2 & (int)TXTF2.PARA_IS_RTL) || pf.flow == 1)
                 align = True(align & (tc.PARA_CENTER | tc.PARA_JUSTIFY)) ? align : (True(align & tc.PARA_RIGHT) ? 0 : tc.PARA_RIGHT);
+            if (t.tabw != null && True(t.tabw.type & tc.PM_FRAMESPACE))
+                align = 0;
             if (True(align & tc.PARA_CENTER))
                 shift = (avail - content) / 2;
             else if (True(align & tc.PARA_RIGHT))
@@ -636,6 +650,16 @@ namespace CalvoTia.TE
                 shift = 0;
 
             RowStartX = RowAreaX(FrameNo) + xs + shift;
+
+            // a row beside a paragraph frame: its text goes on after the frame's room, where
+            // WriteFrameSpace puts it (the room is kept from the line's x, the text area's left)
+            RowGapCol = -1;
+            if (t.tabw != null && True(t.tabw.type & tc.PM_FRAMESPACE) && t.tabw.FrameCharPos >= 0)
+            {
+                t.x = ScrToUnitX(RowAreaX(FrameNo));
+                RowGapCol = t.tabw.FrameCharPos;
+                RowGapEnd = UnitToScrX(t.x + t.tabw.FrameX) + UnitToScrX(t.tabw.FrameWidth);
+            }
             RowLine = line;
             RowFrame = FrameNo;
             RowValid = true;
@@ -644,14 +668,20 @@ namespace CalvoTia.TE
 
         /*****************************************************************************
             RowWidthTo:
-            The width of the characters of the row laid out last before a column.
+            The width of the characters of the row laid out last before a column
+            (with the room of a paragraph frame before RowGapCol).
         ******************************************************************************/
         internal int RowWidthTo(int col)
         {
             int i, x = 0;
 
-            for (i = 0; i < col && RowWidths != null && i < RowWidths.Length; i++)
-                x += RowWidths[i];
+            for (i = 0; i <= col && RowWidths != null && i < RowWidths.Length; i++)
+            {
+                if (i == RowGapCol)
+                    x = Math.Max(x, RowGapEnd - RowStartX);
+                if (i < col)
+                    x += RowWidths[i];
+            }
             return x;
         }
 

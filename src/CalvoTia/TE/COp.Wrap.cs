@@ -7,6 +7,12 @@ namespace CalvoTia.TE
     /// of its section column, table cell or paragraph frame, with each line's height.
     internal partial class COp
     {
+        // the paragraph frame that the body lines being broken run around (WrapFid, 0: none): the
+        // room it takes (DistFromText around it) from the text area's left and from the top of the
+        // next body line (pixels); the frame whose lines were broken last and their height, which
+        // the next body line anchors
+        int WrapFid, WrapGapLeft, WrapGapRight, WrapGapTop, WrapGapBot, WrapNextFid, WrapNextHt;
+
         /*****************************************************************************
             WordWrap:
             Join the line pieces of the paragraphs from FirstLine over at least count
@@ -22,7 +28,8 @@ namespace CalvoTia.TE
             List<int> UnitFirst = new List<int>();
             List<int> UnitCount = new List<int>();
             List<int[]> UnitEnds = new List<int[]>();
-            int[] PosLine, PosCol;
+            List<int[]> UnitGaps = new List<int[]>();
+            int[] PosLine, PosCol, gaps;
 
             dm("WordWrap");
 
@@ -38,14 +45,16 @@ namespace CalvoTia.TE
             // break every paragraph of the range first, in the old line numbers
             EndLine = (count > e.TotalLines - FirstLine) ? e.TotalLines : FirstLine + count;
             line = WrapParaFirstLine(FirstLine);
+            StartWrapFrame(line);
             growth = 0;
             while (line < EndLine)
             {
                 last = WrapParaLastLine(line);
                 UnitFirst.Add(line);
                 UnitCount.Add(last - line + 1);
-                int[] ends = BreakWrapUnit(line, last - line + 1);
+                int[] ends = BreakWrapUnit(line, last - line + 1, out gaps);
                 UnitEnds.Add(ends);
+                UnitGaps.Add(gaps);
                 if (ends.Length > last - line + 1)
                     growth += ends.Length - (last - line + 1);
                 line = last + 1;
@@ -62,7 +71,7 @@ namespace CalvoTia.TE
             // then rebuild them from the last one up, so that the lines above keep their numbers
             for (u = UnitFirst.Count - 1; u >= 0; u--)
             {
-                delta = ApplyWrapUnit(UnitFirst[u], UnitCount[u], UnitEnds[u], PosLine, PosCol, ref changed);
+                delta = ApplyWrapUnit(UnitFirst[u], UnitCount[u], UnitEnds[u], UnitGaps[u], PosLine, PosCol, ref changed);
                 if (delta != 0)
                     moved = true;
             }
@@ -171,16 +180,19 @@ namespace CalvoTia.TE
         /*****************************************************************************
             BreakWrapUnit:
             Where the text of a wrap unit breaks into lines: the end (exclusive) of each
-            new line, counted in characters from the unit's start.
+            new line, counted in characters from the unit's start; gaps: the room each
+            line makes for a paragraph frame (WrapBesideFrame). A frame's lines are
+            measured for the body lines that follow them.
         ******************************************************************************/
-        internal int[] BreakWrapUnit(int line, int count)
+        internal int[] BreakWrapUnit(int line, int count, out int[] gaps)
         {
             int i, n = 0, start, xs, avail, width, pfmt, end;
-            int left, right, first;
-            bool FirstRow = true;
+            int left, right, first, fid = e.text[line].fid;
+            bool FirstRow = true, body = IsWrapBodyLine(line);
             char[] text;
             ushort[] fmt;
             List<int> ends = new List<int>();
+            List<int> room = new List<int>();
 
             for (i = 0; i < count; i++)
                 n += e.text[line + i].len;
@@ -190,6 +202,15 @@ namespace CalvoTia.TE
             pfmt = e.text[line + count - 1].pfmt;
             width = TerWrapWidth(line, -1);
             GetParaIndents(pfmt, out left, out right, out first);
+            if (fid > 0 && fid != WrapNextFid)
+            {
+                WrapNextFid = fid;
+                WrapNextHt = 0;
+            }
+            else if (body && WrapNextFid > 0)
+                AnchorWrapFrame(line);
+            else if (!body && fid <= 0)
+                WrapFid = WrapNextFid = 0;
 
             start = 0;
             while (start < n)
@@ -198,15 +219,182 @@ namespace CalvoTia.TE
                 avail = width - right - xs;
 
                 end = BreakWrapLine(text, fmt, start, n, pfmt, xs, avail);
+                if (fid > 0)
+                    WrapNextHt += WrapRowHeight(text, fmt, start, end, n, pfmt);
+                else if (body && WrapFid > 0)
+                    end = WrapBesideFrame(text, fmt, start, end, n, pfmt, xs, width - right, room);
                 ends.Add(end);
+                if (room.Count < 4 * ends.Count)
+                    room.AddRange(new int[] { -1, 0, 0, 0 });
 
                 FirstRow = (text[end - 1] == e.ParaChar || text[end - 1] == e.CellChar);
                 start = end;
             }
             if (n == 0)
+            {
                 ends.Add(0);
+                room.AddRange(new int[] { -1, 0, 0, 0 });
+            }
 
+            gaps = room.ToArray();
             return ends.ToArray();
+        }
+
+        /*****************************************************************************
+            IsWrapBodyLine:
+            True for a line of the body text of page mode that can run around a
+            paragraph frame: not in a table, a frame, a header or footer, not a
+            break line.
+        ******************************************************************************/
+        internal bool IsWrapBodyLine(int line)
+        {
+            tc.StrLine t = e.text[line];
+
+            return e.TerArg.PageMode && t.fid == 0 && t.cid == 0 && !IsHardWrapLine(line)
+                && (WrapPfmt(t.pfmt).flags & PAGE_HDR_FTR) == 0;
+        }
+
+        /*****************************************************************************
+            StartWrapFrame:
+            The paragraph frame that the body lines from a line on run around, from
+            the lines above it: the frame whose lines come before the body lines
+            right above it, less the height of those body lines.
+        ******************************************************************************/
+        internal bool StartWrapFrame(int line)
+        {
+            int l, y = 0, fid, max = e.TerSect[GetSection(line)].TextHeight;
+
+            WrapFid = WrapNextFid = 0;
+            for (l = line - 1; l >= 0 && y <= max; l--)
+            {
+                fid = e.text[l].fid;
+                if (fid > 0)
+                {
+                    WrapNextFid = fid;
+                    for (WrapNextHt = 0; l >= 0 && e.text[l].fid == fid; l--)
+                        WrapNextHt += ScrLineHeight(l, true);
+                    if (fid == e.text[line].fid)
+                        return true;            // the frame's lines go on at the line
+                    AnchorWrapFrame(line);
+                    WrapGapTop -= y;
+                    WrapGapBot -= y;
+                    if (WrapGapBot <= 0)
+                        WrapFid = 0;
+                    return true;
+                }
+                if (!IsWrapBodyLine(l))
+                    break;
+                y += ScrLineHeight(l, true);
+            }
+            return true;
+        }
+
+        /*****************************************************************************
+            AnchorWrapFrame:
+            The frame whose lines were broken last (WrapNextFid, WrapNextHt high) is
+            anchored at the body line that follows them: the body lines from there
+            run around it when it is a positioned frame of that paragraph (not a
+            watermark, not a shape in front of or behind the text), as ParaFrames
+            places it: its room from the text area's left, from the anchor line's top.
+        ******************************************************************************/
+        internal bool AnchorWrapFrame(int line)
+        {
+            int fid = WrapNextFid, TextW, x, w, h, dx, dy;
+            tc.StrParaFrame pf;
+
+            WrapFid = WrapNextFid = 0;
+            if (fid <= 0 || fid >= e.TotalParaFrames || fid == e.WmParaFID)
+                return false;
+            pf = e.ParaFrame[fid];
+            if (pf == null || !pf.InUse || True(pf.flags & ((1 << 5) | (1 << 6) | (1 << 22)))
+                || (True(pf.flags & tc.PM_PICTFRAM) && !True(pf.flags & tc.PM_WRAPLEFT)))
+                return false;
+
+            TextW = e.TerArg.FittedView ? Math.Max(e.TerWinWidth, 20) : SectPageTextWidth(GetSection(line));
+            w = TwipsToScrX(pf.width);
+            if (w <= 0)
+                w = TextW;
+            x = TwipsToScrX(pf.x);
+            if (True(pf.flags & tc.PM_ALIGNCRBX))
+                x = TextW - w;
+            else if (True(pf.flags & tc.PM_INSIDEMARG))
+                x = (TextW - w) / 2;
+            h = Math.Max(TwipsToScrY(pf.height), WrapNextHt + 2 * TwipsToScrX(pf.margin));
+            dx = TwipsToScrX(pf.DistFromText);
+            dy = TwipsToScrY(pf.DistFromText);
+
+            WrapFid = fid;
+            WrapGapLeft = x - dx;
+            WrapGapRight = x + w + dx;
+            WrapGapTop = TwipsToScrY(pf.ParaY) - dy;
+            WrapGapBot = TwipsToScrY(pf.ParaY) + h + dy;
+            return true;
+        }
+
+        /*****************************************************************************
+            WrapBesideFrame:
+            A body line from start (end: where it breaks at the whole width) beside
+            the frame being run around: its text left of the frame's room and on
+            from the right of it (a side less than an inch wide takes none, a word
+            cut at the left goes right), or the whole line below the frame when no
+            side takes any or the frame wants text only above and below it (PM_WRAPLEFT).
+            Adds the line's room (the column its right part starts at, -1: none; the
+            room's x and width; the push below the frame) and takes the line's height
+            off the frame's top and bottom. Returns the line's end.
+        ******************************************************************************/
+        internal int WrapBesideFrame(char[] text, ushort[] fmt, int start, int end, int n, int pfmt, int xs, int RightX, List<int> room)
+        {
+            int h, l, r, col = -1, push = 0, GapX = Math.Max(WrapGapLeft, xs), min = TwipsToScrX(1440);
+            bool LeftRoom = WrapGapLeft - xs >= min, RightRoom = RightX - WrapGapRight >= min;
+            char c;
+
+            h = WrapRowHeight(text, fmt, start, end, n, pfmt);
+            if (WrapGapTop < h && WrapGapBot > 0 && WrapGapRight > xs && WrapGapLeft < RightX)
+            {
+                l = start;
+                if (LeftRoom)
+                {
+                    l = BreakWrapLine(text, fmt, start, n, pfmt, xs, WrapGapLeft - xs);
+                    c = text[l - 1];
+                    if (l < n && c != ' ' && c != '\t' && c != '-' && c != e.ParaChar && c != e.CellChar && c != (char)11 && !IsHardWrapChar(text[l]))
+                        l = start;
+                }
+                r = l;
+                c = (l > start) ? text[l - 1] : ' ';
+                if (RightRoom && l < n && c != e.ParaChar && c != e.CellChar && c != (char)11 && !IsHardWrapChar(text[l]))
+                    r = BreakWrapLine(text, fmt, l, n, pfmt, WrapGapRight, RightX - WrapGapRight);
+                if (True(e.ParaFrame[WrapFid].flags & tc.PM_WRAPLEFT) || r == start)
+                    push = WrapGapBot;
+                else
+                {
+                    end = r;
+                    col = l - start;
+                    h = WrapRowHeight(text, fmt, start, end, n, pfmt);
+                }
+            }
+
+            room.AddRange(new int[] { col, GapX, WrapGapRight - GapX, push });
+            WrapGapTop -= h + push;
+            WrapGapBot -= h + push;
+            if (WrapGapBot <= 0)
+                WrapFid = 0;
+            return end;
+        }
+
+        /*****************************************************************************
+            WrapRowHeight:
+            The height of a new line (start..end of a wrap unit's n characters) with
+            its spacing, as ScrLineHeight gives it once the line is made.
+        ******************************************************************************/
+        internal int WrapRowHeight(char[] text, ushort[] fmt, int start, int end, int n, int pfmt)
+        {
+            int height, before, after;
+
+            if (end - start == 1 && IsHardWrapChar(text[start]))
+                return 0;
+            height = GetWrapTextHeight(fmt, start, end - start, fmt[start], out tc.SkipInt);
+            ParaLineSpacing(pfmt, height, start == 0, end >= n, out before, out after);
+            return height + before + after;
         }
 
         /*****************************************************************************
@@ -439,9 +627,10 @@ namespace CalvoTia.TE
             ApplyWrapUnit:
             Rebuild the lines of a wrap unit from its new line ends (only the heights
             when the lines stay as they are), move the kept positions with their
-            characters; the change in the number of lines.
+            characters; the change in the number of lines. gaps: the room of each line
+            for a paragraph frame (SetLineFrameSpace).
         ******************************************************************************/
-        internal int ApplyWrapUnit(int line, int count, int[] ends, int[] PosLine, int[] PosCol, ref bool changed)
+        internal int ApplyWrapUnit(int line, int count, int[] ends, int[] gaps, int[] PosLine, int[] PosCol, ref bool changed)
         {
             int i, j, k, n = 0, m = ends.Length, delta, start, len, off, height, BaseHeight;
             int OldLine, OldCol;
@@ -477,6 +666,8 @@ namespace CalvoTia.TE
             {
                 for (i = 0; i < count; i++)
                 {
+                    if (SetLineFrameSpace(e.text[line + i], gaps, i))
+                        changed = true;
                     height = GetLineHeight(line + i, out BaseHeight, out _);
                     if (e.text[line + i].height != height)
                     {
@@ -541,7 +732,7 @@ namespace CalvoTia.TE
                 t.pfmt = pfmt;
                 t.cid = cid;
                 t.fid = fid;
-                t.y = 0;
+                SetLineFrameSpace(t, gaps, j);
                 SetWrapContentFlags(t);
                 t.height = GetLineHeight(line + j, out BaseHeight, out _);
 
@@ -578,6 +769,40 @@ namespace CalvoTia.TE
             }
 
             return delta;
+        }
+
+        /*****************************************************************************
+            SetLineFrameSpace:
+            Give line j of a wrap unit its room for a paragraph frame (gaps: per line
+            the column where its text goes on after the frame, -1: none, the room's x
+            and width from the text area's left, the push below the frame): the frame
+            space of its tabw (WriteFrameSpace paints it), the push as its y. True
+            when that changed.
+        ******************************************************************************/
+        internal bool SetLineFrameSpace(tc.StrLine t, int[] gaps, int j)
+        {
+            int col = gaps[4 * j], x = ScrToUnitX(gaps[4 * j + 1]), w = ScrToUnitX(gaps[4 * j + 2]);
+            bool had = t.tabw != null && True(t.tabw.type & tc.PM_FRAMESPACE), changed = (t.y != ScrToUnitY(gaps[4 * j + 3]));
+
+            t.y = ScrToUnitY(gaps[4 * j + 3]);
+            if (col < 0)
+            {
+                if (had)
+                {
+                    t.tabw.type &= ~tc.PM_FRAMESPACE;
+                    t.tabw.FrameCharPos = -1;
+                }
+                return changed || had;
+            }
+
+            if (t.tabw == null)
+                t.tabw = new tc.StrTabw();
+            changed = changed || !had || t.tabw.FrameCharPos != col || t.tabw.FrameX != x || t.tabw.FrameWidth != w;
+            t.tabw.type |= tc.PM_FRAMESPACE;
+            t.tabw.FrameCharPos = col;
+            t.tabw.FrameX = x;
+            t.tabw.FrameWidth = w;
+            return changed;
         }
 
         /*****************************************************************************

@@ -132,6 +132,7 @@ namespace CalvoTia.TE
         internal const int PM_USESECT = 16;         // tabw.type: section break line
         internal const int PM_ENDROW = 32;          // tabw.type: end of row
         internal const int PM_ENDCELL = 64;         // tabw.type: end of cell
+        internal const int PM_FRAMESPACE = 1024;    // tabw.type: the line makes room for a paragraph frame
         internal const int TAG_SECT_PROP_EXT = 6;   // CharTag type: extra section properties
 
         // Bullet numbering (StrBlt.NumberType), bullet fonts (StrBlt.font), flags.
