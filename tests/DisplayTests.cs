@@ -45,6 +45,7 @@ namespace CalvoTia.TE.Tests
         private static bool Blue(Color c) { return c.B > 140 && c.R < 60 && c.G < 60; }
         private static bool Dark(Color c) { return c.R < 90 && c.G < 90 && c.B < 90; }
         private static bool White(Color c) { return c.R > 240 && c.G > 240 && c.B > 240; }
+        private static bool Teal(Color c) { return c.R < 30 && c.G > 140 && c.G < 180 && c.B > 140 && c.B < 180; }
 
         private static Rectangle All(Bitmap bm) { return new Rectangle(0, 0, bm.Width, bm.Height); }
 
@@ -205,6 +206,55 @@ namespace CalvoTia.TE.Tests
             }
         }
 
+        /// The dark pixels of an area, row by row.
+        private static string Glyph(Bitmap bm, Rectangle area)
+        {
+            char[] mask = new char[area.Width * area.Height];
+            for (int i = 0; i < mask.Length; i++)
+                mask[i] = Dark(bm.GetPixel(area.Left + i % area.Width, area.Top + i / area.Width)) ? '#' : '.';
+            return new string(mask);
+        }
+
+        [Fact]
+        public void FooterShowsThePageNumberAndThePageCount()
+        {
+            using (TernWindow w = Open(@"{\rtf1\sectd\pgwsxn4320\pghsxn2880\marglsxn360\margrsxn360\margtsxn360\margbsxn360"
+                + @"{\colortbl;\red220\green0\blue0;}\fs24{\footer\pard\qc {\field{\*\fldinst PAGE}{\fldrslt 1}} "
+                + @"{\field{\*\fldinst NUMPAGES}{\fldrslt 1}}\par}\cf1 One\page Two\par}"))
+            using (Bitmap bm = w.Shot())
+            {
+                // the fields on their shading (white turned grey): PAGE, then NUMPAGES, in each page's footer
+                Func<Color, bool> shade = c => c.R == 192 && c.G == 192 && c.B == 192;
+                Rectangle all = Find(bm, new Rectangle(0, 2 * w.ter.RulerFontHeight, bm.Width, bm.Height), shade);
+                string[] glyphs = new string[4];
+                for (int i = 0; i < 4; i += 2)
+                {
+                    Rectangle row = Find(bm, new Rectangle(all.Left, i == 0 ? all.Top : all.Bottom - 30, all.Width, 30), shade);
+                    int x = row.Left;
+                    while (shade(bm.GetPixel(x, row.Top)))
+                        x++;
+                    glyphs[i] = Glyph(bm, Rectangle.FromLTRB(row.Left, row.Top, x, row.Bottom));
+                    glyphs[i + 1] = Glyph(bm, Find(bm, Rectangle.FromLTRB(x, row.Top, row.Right, row.Bottom), shade));
+                }
+                Assert.Equal(2, w.ter.TotalPages);
+                Assert.Equal(glyphs[1], glyphs[3]);         // the count on both pages
+                Assert.Equal(glyphs[3], glyphs[2]);         // page 2: its number is the count
+                Assert.NotEqual(glyphs[1], glyphs[0]);      // page 1: not
+            }
+        }
+
+        [Fact]
+        public void TextAfterAColumnBreakStartsTheNextColumn()
+        {
+            using (TernWindow w = Open(Page + @"First\par\sect\cols2\colsx720\sbknone {\cf1 Same}\column {\cf2 Same}\par}"))
+            using (Bitmap bm = w.Shot())
+            {
+                Rectangle one = Find(bm, All(bm), Red), two = Find(bm, All(bm), Blue);
+                Assert.Equal(one.Top, two.Top);
+                Assert.InRange(two.Left - one.Left, 160, 176);   // a column (3 inches less the half-inch gap, halved) and the gap
+            }
+        }
+
         [Fact]
         public void BackgroundPictureShowsBehindTheText()
         {
@@ -218,10 +268,29 @@ namespace CalvoTia.TE.Tests
                 w.Pump(null, 300);
                 using (Bitmap bm = w.Shot())
                 {
-                    Rectangle teal = Find(bm, All(bm), c => c.R < 30 && c.G > 140 && c.G < 180 && c.B > 140 && c.B < 180);
+                    Rectangle teal = Find(bm, All(bm), Teal);
                     Rectangle text = Find(bm, Rectangle.Inflate(teal, -4, -4), Dark);
                     Assert.True(teal.Width > 300 && teal.Height > 200, "the picture does not fill the page");
                     Assert.False(text.IsEmpty, "no text over the picture");
+                }
+            }
+        }
+
+        [Fact]
+        public void BackgroundImageShowsBehindTheText()
+        {
+            using (TernWindow w = Open(Page + @"Over the background\par}"))
+            {
+                Bitmap pict = new Bitmap(640, 480);
+                using (Graphics gr = Graphics.FromImage(pict))
+                    gr.Clear(Color.FromArgb(0, 160, 160));
+                w.ter.BackgroundImage = pict;
+                w.Pump(null, 300);
+                using (Bitmap bm = w.Shot())
+                {
+                    Rectangle teal = Find(bm, All(bm), Teal);
+                    Assert.True(teal.Width > 300 && teal.Height > 200, "the picture does not show");
+                    Assert.False(Find(bm, Rectangle.Inflate(teal, -4, -4), Dark).IsEmpty, "no text over the picture");
                 }
             }
         }

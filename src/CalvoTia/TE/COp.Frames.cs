@@ -236,7 +236,7 @@ namespace CalvoTia.TE
                 AddEmptyFrame(TextW, top, 1, ht, tc.CLR_WHITE, FRAME_TO_RIGHT, s, page);
             }
 
-            bottom = BodyFrames(page, s, TextX, TextY, anchor);
+            bottom = BodyFrames(page, s, TextX, TextY, anchor, e.PageInfo[page].FirstLine, 0);
             FootnoteFrame(page, s, TextX, TextW, TextY + TextH, bottom);
             if (e.BorderShowing && e.ViewPageHdrFtr)
                 HdrFtrFrames(page, TextX, TextW, TextY, TextY + TextH, BoxY, BoxY + BoxH);
@@ -266,18 +266,19 @@ namespace CalvoTia.TE
             column, the cell frames of each table row, and empty frames for the rest
             of each column and the gaps between columns. Records where the lines of
             paragraph frames and framed pictures are anchored. Returns the lowest
-            content bottom (document pixels).
+            content bottom (document pixels). The lines from first on, of section s,
+            whose columns start BandTop below TextY; a continuous section that
+            follows on the page starts its columns below the lowest of these.
         ******************************************************************************/
-        internal int BodyFrames(int page, int s, int TextX, int TextY, int[] anchor)
+        internal int BodyFrames(int page, int s, int TextX, int TextY, int[] anchor, int first, int BandTop)
         {
-            int first, last, line, next, y = 0, h, col, RunFirst = -1, RunLast = -1, RunCol = 0, RunTop = 0, RunBot = 0;
-            int RowLast, i, ColHt, cols, ColW, gap, InBlock = 0, bottom = TextY, x, fid;
+            int last, line, next, y = BandTop, h, col, RunFirst = -1, RunLast = -1, RunCol = 0, RunTop = 0, RunBot = 0;
+            int RowLast, i, ColHt, cols, ColW, gap, InBlock = 0, bottom = TextY, x, fid, more = -1, BandEnd;
             int[] ColEnd, ColLast, ColX;
             tc.StrSect sect = e.TerSect[s];
             tc.StrLine t;
             char c;
 
-            first = e.PageInfo[page].FirstLine;
             last = Math.Min(e.PageInfo[page].LastLine, e.TotalLines - 1);
             ColHt = Math.Max(sect.TextHeight, 1);
             cols = Math.Max(sect.columns, 1);
@@ -289,9 +290,10 @@ namespace CalvoTia.TE
             for (i = 0; i < cols; i++)
             {
                 ColLast[i] = -1;
+                ColEnd[i] = BandTop;
                 ColX[i] = TextX + i * (ColW + gap);
             }
-            for (i = 0; i < anchor.Length; i++)
+            for (i = 0; i < anchor.Length && first == e.PageInfo[page].FirstLine; i++)
                 anchor[i] = -1;
 
             for (line = first; line <= last; line = next)
@@ -327,8 +329,9 @@ namespace CalvoTia.TE
                     RowLast = TableRowEnd(line, e.TotalLines - 1, 0);
                     h = TableRowHeight(line, RowLast, 0);
                     i = (y / ColHt) * ColHt;
-                    if (y > i && y + h > i + ColHt)
-                        y = i + ColHt;
+                    y = Math.Max(y, i + BandTop);
+                    if (y > i + BandTop && y + h > i + ColHt)
+                        y = i + ColHt + BandTop;
                     col = Math.Min(y / ColHt, cols - 1);
                     RowFrames(line, RowLast, 0, 0, ColX[col], TextY + y - col * ColHt, h, s, page, ColX[col], ColW);
                     y += h;
@@ -344,8 +347,9 @@ namespace CalvoTia.TE
                 if (h > 0)
                 {
                     i = (y / ColHt) * ColHt;
-                    if (y > i && y + h > i + ColHt)
-                        y = i + ColHt;
+                    y = Math.Max(y, i + BandTop);
+                    if (y > i + BandTop && y + h > i + ColHt)
+                        y = i + ColHt + BandTop;
                     col = Math.Min(y / ColHt, cols - 1);
                 }
                 if (RunFirst >= 0 && h > 0 && col != RunCol)
@@ -370,35 +374,46 @@ namespace CalvoTia.TE
                     ColLast[RunCol] = AddTextRun(RunFirst, line, ColX[RunCol], TextY + RunTop - RunCol * ColHt, ColW, RunBot - RunTop, s, page);
                     RunFirst = -1;
                     if (c == (char)tc.COL_CHAR)
-                        y = (y / ColHt + 1) * ColHt;
+                        y = (y / ColHt + 1) * ColHt + BandTop;
                     else if (line + 1 < e.TotalLines)
                     {
                         sect = e.TerSect[GetSection(line + 1)];
                         if (sect.BreakType == tc.SECT_BRK_COL && y > 0)
-                            y = (y / ColHt + 1) * ColHt;
+                            y = (y / ColHt + 1) * ColHt + BandTop;
+                        else if (sect.BreakType == tc.SECT_BRK_NONE && line < last)
+                        {
+                            more = line + 1;
+                            break;
+                        }
                     }
                 }
             }
             if (RunFirst >= 0)
                 ColLast[RunCol] = AddTextRun(RunFirst, last, ColX[RunCol], TextY + RunTop - RunCol * ColHt, ColW, RunBot - RunTop, s, page);
 
-            // the rest of each column: the last text run reaches the column's bottom, else an empty frame
+            // the rest of each column (to the page's bottom, or to the lowest text before a continuous
+            // section): the last text run reaches the column's bottom, else an empty frame
+            BandEnd = (more >= 0) ? BandTop : ColHt;
+            for (col = 0; col < cols && more >= 0; col++)
+                BandEnd = Math.Max(BandEnd, ColEnd[col]);
             for (col = 0; col < cols; col++)
             {
                 bottom = Math.Max(bottom, TextY + ColEnd[col]);
-                if (ColEnd[col] >= ColHt)
+                if (ColEnd[col] >= BandEnd)
                     continue;
                 if (ColLast[col] >= 0)
-                    e.frame[ColLast[col]].height = TextY + ColHt - e.frame[ColLast[col]].y;
+                    e.frame[ColLast[col]].height = TextY + BandEnd - e.frame[ColLast[col]].y;
                 else
-                    AddEmptyFrame(ColX[col], TextY + ColEnd[col], ColW, ColHt - ColEnd[col], tc.CLR_WHITE, 0, s, page);
+                    AddEmptyFrame(ColX[col], TextY + ColEnd[col], ColW, BandEnd - ColEnd[col], tc.CLR_WHITE, 0, s, page);
             }
             for (col = 0; col + 1 < cols; col++)
             {
                 x = ColX[col] + ColW;
                 if (gap > 0)
-                    AddEmptyFrame(x, TextY, gap, ColHt, tc.CLR_WHITE, 0, s, page);
+                    AddEmptyFrame(x, TextY + BandTop, gap, BandEnd - BandTop, tc.CLR_WHITE, 0, s, page);
             }
+            if (more >= 0)
+                bottom = Math.Max(bottom, BodyFrames(page, GetSection(more), TextX, TextY, anchor, more, BandEnd));
 
             // the anchors of frames whose lines lie on other pages are of no use here
             for (fid = 0; fid < anchor.Length; fid++)

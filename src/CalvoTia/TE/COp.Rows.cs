@@ -230,6 +230,7 @@ namespace CalvoTia.TE
             tc.StrFrame f = e.frame[FrameNo];
             int height, BaseHeight, before, after, indent, rindent, first, AreaX, W, a, b, BegCol, EndCol, pad, ShadeRight;
             bool FirstRow, LastRow, shaded, painted = false;
+            string ds;
 
             LayoutRow(line, FrameNo);
             AreaX = RowAreaX(FrameNo);
@@ -323,10 +324,15 @@ namespace CalvoTia.TE
                     b = a + 1;
                     continue;
                 }
-                for (b = a + 1; b < RowShowCount && !IsRowHiddenFont(RowFmt[b]); b++)
+                ds = DynFieldText(line, RowFmt[a], FrameNo, out tc.SkipInt);
+                for (b = a + 1; ds == null && b < RowShowCount && !IsRowHiddenFont(RowFmt[b])
+                    && DynFieldText(line, RowFmt[b], FrameNo, out tc.SkipInt) == null; b++)
                     ;
                 e.NextX = RowStartX + RowWidthTo(a);
-                e.draw.DisplayText(gr, a, y, height, BaseHeight, CopyArray(t.txt, a, b - a), b - a, line, !RowHasShown(b), 'T');
+                if (ds != null)
+                    PaintDynField(gr, line, a, ds, y, height, BaseHeight);
+                else
+                    e.draw.DisplayText(gr, a, y, height, BaseHeight, CopyArray(t.txt, a, b - a), b - a, line, !RowHasShown(b), 'T');
                 painted = true;
             }
             if (!painted)
@@ -383,6 +389,53 @@ namespace CalvoTia.TE
 
             e.pLineCharWidth = null;
             ResetRowState();
+            return true;
+        }
+
+        /*****************************************************************************
+            DynFieldText:
+            The text a page number field shows in a frame in place of the character
+            the reader stored (the number of the frame's page, or the number of
+            pages) and its width in the field's font; null for other characters.
+        ******************************************************************************/
+        internal string DynFieldText(int line, int font, int FrameNo, out int width)
+        {
+            string text;
+            int i;
+
+            width = 0;
+            if (!True(e.text[line].flags & (1073741824 | 134217728)) || !IsDynField(e.TerFont[font].FieldId))
+                return null;
+            if (e.TerFont[font].FieldId == tc.TF_PAGE)
+                text = e.PageInfo[e.TerArg.PageMode ? e.frame[FrameNo].page : e.text[line].page].DispNbr.ToString();
+            else
+                text = e.TotalPages.ToString();
+            for (i = 0; i < text.Length; i++)
+                width += LwrCharWidth(font, true, text[i]);
+            return text;
+        }
+
+        /*****************************************************************************
+            PaintDynField:
+            Draw a page number field (the character at col of the row laid out last)
+            as the text it shows, in its font, where the character goes.
+        ******************************************************************************/
+        internal bool PaintDynField(Graphics gr, int line, int col, string text, int y, int height, int BaseHeight)
+        {
+            ushort[] fmt = new ushort[col + text.Length], widths = new ushort[col + text.Length];
+            int i;
+
+            Array.Copy(RowFmt, fmt, col);
+            for (i = 0; i < text.Length; i++)
+            {
+                fmt[col + i] = RowFmt[col];
+                widths[col + i] = (ushort)LwrCharWidth(RowFmt[col], true, text[i]);
+            }
+            e.TempCfmt = fmt;
+            e.pLineCharWidth = widths;
+            e.draw.DisplayText(gr, col, y, height, BaseHeight, text.ToCharArray(), text.Length, line, !RowHasShown(col + 1), 'T');
+            e.TempCfmt = RowFmt;
+            e.pLineCharWidth = RowWidths;
             return true;
         }
 
@@ -585,7 +638,7 @@ namespace CalvoTia.TE
             {
                 if (i >= end || IsRowHiddenFont(RowFmt[i]))
                     w = 0;
-                else
+                else if (DynFieldText(line, RowFmt[i], FrameNo, out w) == null)
                     w = WrapCharWidth(t.txt, RowFmt, i, n, t.pfmt, x);
                 if (w < 0)
                     w = 0;

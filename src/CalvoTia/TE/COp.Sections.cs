@@ -453,11 +453,12 @@ namespace CalvoTia.TE
             a table row stays on one page with the height of its tallest cell; a page
             break, and a section break into a section that starts a new page, start a
             page (an odd/even start counts the blank page it skips); a column break
-            starts a column. Sets e.CurPage.
+            starts a column; a continuous section's columns start below the lowest
+            text of the columns before (BandTop). Sets e.CurPage.
         ******************************************************************************/
         internal bool PaginateLines()
         {
-            int line, NextLine, page = 0, y = 0, h, s, cols, ColHt, RestartNbr = -1, last, InBlock = 0;
+            int line, NextLine, page = 0, y = 0, h, s, cols, ColHt, RestartNbr = -1, last, InBlock = 0, BandTop = 0, BandBot = 0;
             bool NewPage = false;
             tc.StrLine t;
             tc.StrSect sect;
@@ -486,7 +487,7 @@ namespace CalvoTia.TE
                 {
                     NewPageAt(ref page, line, RestartNbr);
                     RestartNbr = -1;
-                    y = 0;
+                    y = BandTop = BandBot = 0;
                     NewPage = false;
                 }
                 t.page = page;
@@ -519,9 +520,14 @@ namespace CalvoTia.TE
                             RestartNbr = sect.FirstPageNo;
                         if (sect.BreakType == tc.SECT_BRK_COL && y > 0)
                         {
-                            y = (y / ColHt + 1) * ColHt;
+                            y = (y / ColHt + 1) * ColHt + BandTop;
                             if (y >= ColHt * cols)
                                 NewPage = true;
+                        }
+                        else if (sect.BreakType == tc.SECT_BRK_NONE)
+                        {
+                            y = BandTop = BandBot;
+                            NewPage = (y >= ColHt);
                         }
                         else if (sect.BreakType != tc.SECT_BRK_NONE && sect.BreakType != tc.SECT_BRK_COL)
                         {
@@ -538,7 +544,7 @@ namespace CalvoTia.TE
                 }
                 if (c == (char)tc.COL_CHAR)
                 {
-                    y = (y / ColHt + 1) * ColHt;
+                    y = (y / ColHt + 1) * ColHt + BandTop;
                     if (y >= ColHt * cols)
                         NewPage = true;
                     continue;
@@ -551,7 +557,7 @@ namespace CalvoTia.TE
                 {
                     last = TableRowEnd(line, e.TotalLines - 1, 0);
                     h = TableRowHeight(line, last, 0);
-                    PlaceOnPage(ref y, ref page, line, h, ColHt, cols);
+                    PlaceOnPage(ref y, ref page, line, h, ColHt, cols, ref BandTop, ref BandBot);
                     for (; line <= last; line++)
                     {
                         e.text[line].page = page;
@@ -562,7 +568,7 @@ namespace CalvoTia.TE
                 }
 
                 h = ScrLineHeight(line, true);
-                PlaceOnPage(ref y, ref page, line, h, ColHt, cols);
+                PlaceOnPage(ref y, ref page, line, h, ColHt, cols, ref BandTop, ref BandBot);
                 t.page = page;
             }
 
@@ -575,31 +581,34 @@ namespace CalvoTia.TE
 
         /*****************************************************************************
             PlaceOnPage:
-            Give room for h pixels at y in the columns of the page; moves to the next
-            column, or starts a new page at the line, when it does not fit where it is
-            (an item taller than an empty column stays).
+            Give room for h pixels at y in the columns of the page (each starting at
+            BandTop; BandBot: the lowest text of them); moves to the next column, or
+            starts a new page at the line, when it does not fit where it is (an item
+            taller than an empty column stays).
         ******************************************************************************/
-        internal bool PlaceOnPage(ref int y, ref int page, int line, int h, int ColHt, int cols)
+        internal bool PlaceOnPage(ref int y, ref int page, int line, int h, int ColHt, int cols, ref int BandTop, ref int BandBot)
         {
             int top;
 
             if (y >= ColHt * cols)
             {
                 NewPageAt(ref page, line, -1);
-                y = 0;
+                y = BandTop = BandBot = 0;
             }
 
             top = (y / ColHt) * ColHt;
-            if (y > top && y + h > top + ColHt)
+            y = Math.Max(y, top + BandTop);
+            if (y > top + BandTop && y + h > top + ColHt)
             {
-                y = top + ColHt;
+                y = top + ColHt + BandTop;
                 if (y >= ColHt * cols)
                 {
                     NewPageAt(ref page, line, -1);
-                    y = 0;
+                    y = BandTop = BandBot = 0;
                 }
             }
 
+            BandBot = Math.Max(BandBot, y + h - (y / ColHt) * ColHt);
             y += h;
             return true;
         }

@@ -104,6 +104,19 @@ namespace CalvoTia.TE
         }
 
         /*****************************************************************************
+            OnBackgroundImageChanged:
+            A picture the host sets as BackgroundImage becomes the window's background picture
+            (InitBkBM, which the next paint installs).
+        ******************************************************************************/
+        protected override void OnBackgroundImageChanged(EventArgs ev)
+        {
+            base.OnBackgroundImageChanged(ev);
+
+            if (BackgroundImage != null)
+                InitBkBM = new Bitmap(BackgroundImage);
+        }
+
+        /*****************************************************************************
             OnPaint:
             Paint the window through the painter; the first paint is followed by the evaluation notice.
         ******************************************************************************/
