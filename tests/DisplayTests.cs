@@ -327,16 +327,15 @@ namespace CalvoTia.TE.Tests
             }
         }
 
-        [Fact]
-        public void BackgroundPictureShowsBehindTheText()
+        /// A teal picture of a size, set as the window's background picture, shows behind the text.
+        private static void TealShowsBehindTheText(int width, int height, Action<Tern, Bitmap> set)
         {
             using (TernWindow w = Open(Page + @"Over the background\par}"))
             {
-                Bitmap pict = new Bitmap(20, 20);
+                Bitmap pict = new Bitmap(width, height);
                 using (Graphics gr = Graphics.FromImage(pict))
                     gr.Clear(Color.FromArgb(0, 160, 160));
-                int id = w.ter.TerPastePicture("", pict, 0, 0, false);
-                Assert.True(w.ter.TerSetBkPictId(id, COp.TiledBkPict, true));
+                set(w.ter, pict);
                 w.Pump(null, 300);
                 using (Bitmap bm = w.Shot())
                 {
@@ -349,22 +348,16 @@ namespace CalvoTia.TE.Tests
         }
 
         [Fact]
+        public void BackgroundPictureShowsBehindTheText()
+        {
+            TealShowsBehindTheText(20, 20, (ter, pict) =>
+                Assert.True(ter.TerSetBkPictId(ter.TerPastePicture("", pict, 0, 0, false), COp.TiledBkPict, true)));
+        }
+
+        [Fact]
         public void BackgroundImageShowsBehindTheText()
         {
-            using (TernWindow w = Open(Page + @"Over the background\par}"))
-            {
-                Bitmap pict = new Bitmap(640, 480);
-                using (Graphics gr = Graphics.FromImage(pict))
-                    gr.Clear(Color.FromArgb(0, 160, 160));
-                w.ter.BackgroundImage = pict;
-                w.Pump(null, 300);
-                using (Bitmap bm = w.Shot())
-                {
-                    Rectangle teal = Find(bm, All(bm), Teal);
-                    Assert.True(teal.Width > 300 && teal.Height > 200, "the picture does not show");
-                    Assert.False(Find(bm, Rectangle.Inflate(teal, -4, -4), Dark).IsEmpty, "no text over the picture");
-                }
-            }
+            TealShowsBehindTheText(640, 480, (ter, pict) => ter.BackgroundImage = pict);
         }
     }
 }

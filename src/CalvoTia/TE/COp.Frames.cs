@@ -329,10 +329,7 @@ namespace CalvoTia.TE
 
                     RowLast = TableRowEnd(line, e.TotalLines - 1, 0);
                     h = TableRowHeight(line, RowLast, 0);
-                    i = (y / ColHt) * ColHt;
-                    y = Math.Max(y, i + BandTop);
-                    if (y > i + BandTop && y + h > i + ColHt)
-                        y = i + ColHt + BandTop;
+                    FitInColumn(ref y, h, ColHt, BandTop);
                     col = Math.Min(y / ColHt, cols - 1);
                     RowFrames(line, RowLast, 0, 0, ColX[col], TextY + y - col * ColHt, h, s, page, ColX[col], ColW);
                     y += h;
@@ -347,10 +344,7 @@ namespace CalvoTia.TE
                 h = ScrLineHeight(line, true);
                 if (h > 0)
                 {
-                    i = (y / ColHt) * ColHt;
-                    y = Math.Max(y, i + BandTop);
-                    if (y > i + BandTop && y + h > i + ColHt)
-                        y = i + ColHt + BandTop;
+                    FitInColumn(ref y, h, ColHt, BandTop);
                     col = Math.Min(y / ColHt, cols - 1);
                 }
                 if (RunFirst >= 0 && h > 0 && col != RunCol)
@@ -880,11 +874,7 @@ namespace CalvoTia.TE
                 if (w <= 0)
                     w = TextW;
 
-                x = TextX + TwipsToScrX(pf.x);
-                if (True(pf.flags & tc.PM_ALIGNCRBX))
-                    x = TextX + TextW - w;
-                else if (True(pf.flags & tc.PM_INSIDEMARG))
-                    x = TextX + (TextW - w) / 2;
+                x = TextX + ParaFrameX(pf, TextW, w);
 
                 if (True(pf.flags & (1 << 5)))
                     y = BoxY + TwipsToScrY(pf.ParaY);
@@ -931,6 +921,20 @@ namespace CalvoTia.TE
                 e.ContainsParaFrames = true;
             }
             return true;
+        }
+
+        /*****************************************************************************
+            ParaFrameX:
+            Where a paragraph frame w pixels wide stands from the left of a text area
+            TextW wide: at its x, right-aligned or centred.
+        ******************************************************************************/
+        internal int ParaFrameX(tc.StrParaFrame pf, int TextW, int w)
+        {
+            if (True(pf.flags & tc.PM_ALIGNCRBX))
+                return TextW - w;
+            if (True(pf.flags & tc.PM_INSIDEMARG))
+                return (TextW - w) / 2;
+            return TwipsToScrX(pf.x);
         }
 
         /*****************************************************************************

@@ -588,28 +588,38 @@ namespace CalvoTia.TE
         ******************************************************************************/
         internal bool PlaceOnPage(ref int y, ref int page, int line, int h, int ColHt, int cols, ref int BandTop, ref int BandBot)
         {
-            int top;
-
             if (y >= ColHt * cols)
             {
                 NewPageAt(ref page, line, -1);
                 y = BandTop = BandBot = 0;
             }
 
-            top = (y / ColHt) * ColHt;
-            y = Math.Max(y, top + BandTop);
-            if (y > top + BandTop && y + h > top + ColHt)
+            FitInColumn(ref y, h, ColHt, BandTop);
+            if (y >= ColHt * cols)
             {
-                y = top + ColHt + BandTop;
-                if (y >= ColHt * cols)
-                {
-                    NewPageAt(ref page, line, -1);
-                    y = BandTop = BandBot = 0;
-                }
+                NewPageAt(ref page, line, -1);
+                y = BandTop = BandBot = 0;
             }
 
             BandBot = Math.Max(BandBot, y + h - (y / ColHt) * ColHt);
             y += h;
+            return true;
+        }
+
+        /*****************************************************************************
+            FitInColumn:
+            Where h pixels go from y in the page's columns (each ColHt high, their
+            text starting BandTop below the column's top): at the column's text top at
+            least, in the next column when they do not fit below y (an item taller
+            than an empty column stays).
+        ******************************************************************************/
+        internal bool FitInColumn(ref int y, int h, int ColHt, int BandTop)
+        {
+            int top = (y / ColHt) * ColHt;
+
+            y = Math.Max(y, top + BandTop);
+            if (y > top + BandTop && y + h > top + ColHt)
+                y = top + ColHt + BandTop;
             return true;
         }
 

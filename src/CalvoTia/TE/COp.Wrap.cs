@@ -314,11 +314,7 @@ namespace CalvoTia.TE
             w = TwipsToScrX(pf.width);
             if (w <= 0)
                 w = TextW;
-            x = TwipsToScrX(pf.x);
-            if (True(pf.flags & tc.PM_ALIGNCRBX))
-                x = TextW - w;
-            else if (True(pf.flags & tc.PM_INSIDEMARG))
-                x = (TextW - w) / 2;
+            x = ParaFrameX(pf, TextW, w);
             h = Math.Max(TwipsToScrY(pf.height), WrapNextHt + 2 * TwipsToScrX(pf.margin));
             dx = TwipsToScrX(pf.DistFromText);
             dy = TwipsToScrY(pf.DistFromText);
