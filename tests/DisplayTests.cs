@@ -77,6 +77,25 @@ namespace CalvoTia.TE.Tests
         }
 
         [Fact]
+        public void ARunsLastGlyphIsPaintedWhole()
+        {
+            // a red 'o' in Times New Roman 8 pt, against the same glyph drawn on its own
+            Func<Color, bool> inked = c => c.R > c.G + 4;
+            using (TernWindow w = Open(Page + @"{\fonttbl{\f1\froman Times New Roman;}}\f1\fs16\cf1 o\par}"))
+            using (Bitmap bm = w.Shot())
+            using (Bitmap whole = new Bitmap(40, 40))
+            using (Font font = new Font("Times New Roman", 160 * 96 / 1440f, GraphicsUnit.Pixel))
+            {
+                using (Graphics gr = Graphics.FromImage(whole))
+                {
+                    gr.Clear(Color.White);
+                    gr.DrawString("o", font, Brushes.Red, 10, 10, StringFormat.GenericTypographic);
+                }
+                Assert.Equal(Find(whole, All(whole), inked).Width, Find(bm, All(bm), inked).Width);
+            }
+        }
+
+        [Fact]
         public void RulerShowsTheInchesAndMarginsOfTheCurrentParagraph()
         {
             using (TernWindow w = Open(Page + @"{\cf2 Left}\par}"))

@@ -71,13 +71,16 @@ namespace CalvoTia.TE
 
         // How text output places the glyphs of a font: ascent and descent in pixels (rounded from the
         // cell ascent and descent, as CreateOneFont measures the fonts of the table), the distance from
-        // the y given to DrawString down to the base line it draws on, and the font without underline
-        // and strike-through that TerTextOut draws its runs with (it draws those lines itself).
+        // the y given to DrawString down to the base line it draws on, how many pixels right of a glyph's
+        // outline an unscaled DrawString puts its ink (and so past the advance it is laid out with), and the
+        // font without underline and strike-through that TerTextOut draws its runs with (it draws those
+        // lines itself).
         class FontMetrics
         {
             internal int ascent;
             internal int descent;
             internal int DrawBase;
+            internal int DrawLeft;
             internal Font PlainFont;
         }
 
@@ -273,7 +276,7 @@ namespace CalvoTia.TE
 
             plain = font.Style & ~(FontStyle.Underline | FontStyle.Strikeout);
             fm.PlainFont = (plain == font.Style) ? font : new Font(font.FontFamily, font.Size, plain, font.Unit);
-            fm.DrawBase = MeasureDrawBase(fm.PlainFont, size);
+            fm.DrawBase = MeasureDrawBase(fm.PlainFont, size, out fm.DrawLeft);
             if (fm.DrawBase < 0)
                 fm.DrawBase = fm.ascent;
             return fm;
@@ -293,12 +296,14 @@ namespace CalvoTia.TE
         /*****************************************************************************
             MeasureDrawBase:
             How far below the y given to DrawString the base line of a font falls, in pixels: the
-            row under the lowest ink of an "H" drawn at a known y; -1 when nothing is drawn.
+            row under the lowest ink of an "H" drawn at a known y; -1 when nothing is drawn. Left:
+            how far right of its outline's first pixel column the ink of that "H" starts (0 at least).
         ******************************************************************************/
-        static int MeasureDrawBase(Font font, float size)
+        static int MeasureDrawBase(Font font, float size, out int left)
         {
             int top, width, height, x, y;
             int[] pixels;
+            RectangleF outline;
 
             MakeTextFormats();
             top = (int)Math.Ceiling(size) + 4;
@@ -312,6 +317,11 @@ namespace CalvoTia.TE
                     g.Clear(Color.White);
                     g.DrawString("H", font, Brushes.Black, 4, top, TextFormat);
                 }
+                using (GraphicsPath path = new GraphicsPath())
+                {
+                    path.AddString("H", font.FontFamily, (int)font.Style, size, new PointF(4, top), TextFormat);
+                    outline = path.GetBounds();
+                }
 
                 BitmapData data = bm.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
                 pixels = new int[width * height];
@@ -319,6 +329,15 @@ namespace CalvoTia.TE
                     Marshal.Copy(data.Scan0 + y * data.Stride, pixels, y * width, width);
                 bm.UnlockBits(data);
             }
+
+            // the first column with any ink, against the outline's first column
+            left = -1;
+            for (x = 0; x < pixels.Length && outline.Width > 0; x++)
+            {
+                if (((pixels[x] >> 16) & 0xFF) < 250 && (left < 0 || x % width < left))
+                    left = x % width;
+            }
+            left = (left < 0) ? 0 : Math.Max(0, left - (int)Math.Floor(outline.Left));
 
             for (y = height - 1; y >= 0; y--)
             {
@@ -365,7 +384,8 @@ namespace CalvoTia.TE
             GraphicsState state;
             Rectangle box = ToRectangle(rect);
             bool rtl = True(options & (int)ExtTextOutOptions.ETO_RTLREADING);
-            int i, width, pos, w, DrawY;
+            int i, width, pos, w, DrawX, DrawY;
+            float[] elements;
             string s;
 
             if (gr == null)
@@ -409,19 +429,24 @@ namespace CalvoTia.TE
             }
 
             DrawY = y + fm.ascent - fm.DrawBase;
+            using (Matrix m = gr.Transform)     // scaled (as in preview), DrawString puts the ink on the outline
+            {
+                elements = m.Elements;
+                DrawX = (elements[0] == 1 && elements[3] == 1) ? x - fm.DrawLeft : x;
+            }
             using (SolidBrush brush = new SolidBrush(dc.TextColor))
             {
                 if (dx == null)
                 {
                     if (rtl)
-                        gr.DrawString(s, font, brush, new RectangleF(x, DrawY, width + 1, 2 * (fm.ascent + fm.descent)), RtlTextFormat);
+                        gr.DrawString(s, font, brush, new RectangleF(DrawX, DrawY, width + 1, 2 * (fm.ascent + fm.descent)), RtlTextFormat);
                     else
-                        gr.DrawString(s, font, brush, x, DrawY, TextFormat);
+                        gr.DrawString(s, font, brush, DrawX, DrawY, TextFormat);
                 }
                 else
                 {
                     // each character at the advance given; right to left from the run's right end
-                    pos = rtl ? x + width : x;
+                    pos = rtl ? DrawX + width : DrawX;
                     for (i = 0; i < count; i++)
                     {
                         w = dx[i];
