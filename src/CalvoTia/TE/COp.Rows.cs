@@ -589,7 +589,7 @@ namespace CalvoTia.TE
             if (end > 0)
             {
                 c = t.txt[end - 1];
-                if (c == e.ParaChar || c == e.CellChar || c == (char)11 || IsHardWrapChar(c))
+                if (IsLineEndChar(c) || IsHardWrapChar(c))
                     end--;
             }
             RowShowCount = end;

@@ -178,6 +178,16 @@ namespace CalvoTia.TE
         }
 
         /*****************************************************************************
+            IsLineEndChar:
+            True for the characters that end a line after them and take no room: the
+            paragraph and cell marks and the line break (\line).
+        ******************************************************************************/
+        internal bool IsLineEndChar(char c)
+        {
+            return c == e.ParaChar || c == e.CellChar || c == (char)11;
+        }
+
+        /*****************************************************************************
             BreakWrapUnit:
             Where the text of a wrap unit breaks into lines: the end (exclusive) of each
             new line, counted in characters from the unit's start; gaps: the room each
@@ -352,12 +362,12 @@ namespace CalvoTia.TE
                 {
                     l = BreakWrapLine(text, fmt, start, n, pfmt, xs, WrapGapLeft - xs);
                     c = text[l - 1];
-                    if (l < n && c != ' ' && c != '\t' && c != '-' && c != e.ParaChar && c != e.CellChar && c != (char)11 && !IsHardWrapChar(text[l]))
+                    if (l < n && c != ' ' && c != '\t' && c != '-' && !IsLineEndChar(c) && !IsHardWrapChar(text[l]))
                         l = start;
                 }
                 r = l;
                 c = (l > start) ? text[l - 1] : ' ';
-                if (RightRoom && l < n && c != e.ParaChar && c != e.CellChar && c != (char)11 && !IsHardWrapChar(text[l]))
+                if (RightRoom && l < n && !IsLineEndChar(c) && !IsHardWrapChar(text[l]))
                     r = BreakWrapLine(text, fmt, l, n, pfmt, WrapGapRight, RightX - WrapGapRight);
                 if (True(e.ParaFrame[WrapFid].flags & tc.PM_WRAPLEFT) || r == start)
                     push = WrapGapBot;
@@ -415,7 +425,7 @@ namespace CalvoTia.TE
                     return i;
                 if (i - start >= MAX_WRAP_CHARS)
                     return (LastBreak >= start) ? LastBreak + 1 : i;
-                if (c == e.ParaChar || c == e.CellChar || c == (char)11)
+                if (IsLineEndChar(c))
                     return i + 1;
 
                 w = WrapCharWidth(text, fmt, i, n, pfmt, xs + x);
@@ -440,7 +450,7 @@ namespace CalvoTia.TE
         {
             char c = text[i];
 
-            if (c == e.ParaChar || c == e.CellChar || c == (char)11)
+            if (IsLineEndChar(c))
                 return 0;
             if (c == '\t')
                 return WrapTabWidth(text, fmt, i, n, pfmt, x);
@@ -471,7 +481,7 @@ namespace CalvoTia.TE
                 for (j = i + 1; j < n; j++)
                 {
                     c = text[j];
-                    if (c == '\t' || c == e.ParaChar || c == e.CellChar || c == (char)11 || IsHardWrapChar(c))
+                    if (c == '\t' || IsLineEndChar(c) || IsHardWrapChar(c))
                         break;
                     seg += LwrCharWidth(WrapFont(fmt[j]), true, c);
                     if (seg >= w)
