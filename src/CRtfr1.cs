@@ -55,7 +55,7 @@ namespace CalvoTia.TE
 			sg = rtf.ShpGroup;
 			for (int i=rtf.ShpGroup; i <= rtf.GroupLevel; i++)
 			{
-				if (False(g[l].gflags & 536870912))
+				if (False(g[i].gflags & 536870912))
 				{
 					g[i].shape.LineWdth = 0;
 					g[i].shape.LineColor = Color.Black;
@@ -468,10 +468,9 @@ namespace CalvoTia.TE
 								{
 									if (!first)
 									{
-										e.ParaFrame[e.RtfParaFID].flags |= 262144;
 										if (e.RtfParaFID > 0)
 										{
-											tc.ResetUintFlag(ref e.ParaFrame[e.RtfParaFID].flags, 262144);
+											e.ParaFrame[e.RtfParaFID].flags |= 262144;
 										}
 									}
 								}
@@ -524,7 +523,7 @@ namespace CalvoTia.TE
 								if ((p=ReadRtfShapeParam(rtf, out name)) > 0 ) return p;
 								tc.ResetUintFlag(ref rtf.flags, 1 << 13);
 								StripSlashes(name, out param);
-								XlateRtfHex(param);
+								param = XlateRtfHex(param);
 								if (npict < 0)
 								{
 									npict = ReadRtfLinkedPicture(rtf, param);

@@ -172,6 +172,12 @@ namespace CalvoTia.TE.Tests
                 Assert.True(Near(bm, shade.Left + 60, shade.Top - 1, Dark) && Near(bm, shade.Left + 60, shade.Bottom, Dark), "no top, bottom border");
                 Assert.True(Near(bm, shade.Left - 120, mid, Dark) && White(bm.GetPixel(shade.Left - 60, shade.Bottom - 2)), "first cell");
             }
+
+            // a blue cell of a table nested in an orange cell keeps its own shading
+            using (TernWindow w = Open(Page + @"\trowd\clcbpat3\cellx3600\pard\intbl\itap2 N\nestcell{\*\nesttableprops\trowd\clcbpat2\cellx1800\nestrow}"
+                + @"{\nonesttables\par}\pard\intbl\cell\row\pard After\par}"))
+            using (Bitmap bm = w.Shot())
+                Assert.InRange(Find(bm, All(bm), Blue).Width, 100, 121);
         }
 
         /// Word's half-point border on every side of a cell; a 2 x 2 table of such cells: red A top left, blue D bottom right.
@@ -199,6 +205,19 @@ namespace CalvoTia.TE.Tests
             {
                 Rectangle boxed = Find(bm, All(bm), Red), after = Find(bm, All(bm), Blue);
                 Assert.False(Find(bm, Rectangle.FromLTRB(boxed.Left, boxed.Bottom, boxed.Right, after.Top), Dark).IsEmpty, "no bottom line");
+            }
+
+            // a top border alone, in HTML mode
+            using (TernWindow w = Open(Page + @"\pard\brdrt\brdrs\brdrw10 {\cf1 Top line}\par\pard Plain after\par}"))
+            {
+                w.ter.HtmlMode = true;
+                Assert.True(w.ter.TerRepaint(false));
+                w.Pump(null, 300);
+                using (Bitmap bm = w.Shot())
+                {
+                    Rectangle text = Find(bm, All(bm), Red);
+                    Assert.False(Find(bm, new Rectangle(text.Left, text.Top - 12, text.Width, 12), Dark).IsEmpty, "no top line");
+                }
             }
         }
 

@@ -170,6 +170,15 @@ namespace CalvoTia.TE.Tests
                 Assert.InRange(t.BeginLine, 30, 50);
                 Assert.Equal(t.BeginLine, TopLine(w));
             }
+
+            // the caret put on a tall last line below the view: the lines above it go out of view
+            using (TernWindow w = Open(Lines(79, @"\fs400 Tall\par "), false))
+            {
+                TestTern t = (TestTern)w.ter;
+                t.CurLine = 79;
+                Assert.True(t.TerQuickRepaint());
+                Assert.InRange(79, t.BeginLine, t.frame[0].ScrLastLine);
+            }
         }
 
         [Fact]
@@ -219,6 +228,14 @@ namespace CalvoTia.TE.Tests
                 Assert.True(t.draw.TrackingComment(t.MouseStopLine, t.MouseStopCol, out tip));
                 Assert.StartsWith("Alice\nInserted", tip);
             }
+
+            // following a link (Ctrl+click): to a bookmark moves the caret there; a program is not run
+            Tern e = new Tern();
+            Assert.True(e.InsertRtfBuf(@"{\rtf1\ansi {\field{\*\fldinst HYPERLINK \\l ""end""}{\fldrslt Back}}\par The {\*\bkmkstart end}end.\par "
+                + @"{\field{\*\fldinst HYPERLINK ""/bin/true""}{\fldrslt Run}}\par }", 0, 0, false));
+            Assert.True(e.draw.InvokeTextLink(true, 0, 1));
+            Assert.Equal((1, 4), (e.CurLine, e.CurCol));
+            Assert.False(e.draw.InvokeTextLink(true, 2, 1));
         }
 
         [Fact]

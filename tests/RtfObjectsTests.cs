@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using Xunit;
@@ -180,6 +181,13 @@ namespace CalvoTia.TE.Tests
             tc.StrFont link = PictBefore(e, "Linked");
             Assert.Equal(Path.GetFullPath(DataFile("objects-link.png")), link.LinkFile);
             Assert.Equal((2, 3, 30, 45), (link.image.Width, link.image.Height, link.PictWidth, link.PictHeight));
+
+            // a shape's picture named by pibName, a character of the name written as an escaped hex escape
+            string name = Path.GetFullPath(DataFile("objects-link.png")).Replace("-", @"\\'2d");
+            e = new Tern();
+            Assert.True(e.InsertRtfBuf(@"{\rtf1 {\shp{\*\shpinst\shpleft0\shptop0\shpright600\shpbottom900{\sp{\sn shapeType}{\sv 75}}"
+                + @"{\sp{\sn pibName}{\sv " + name + @"}}}}Shape\par}", 0, 0, false));
+            Assert.Contains(Enumerable.Range(1, e.TotalFonts - 1), i => e.TerFont[i].InUse && e.TerFont[i].LinkFile == Path.GetFullPath(DataFile("objects-link.png")));
         }
 
         [Fact]

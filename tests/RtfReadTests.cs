@@ -76,10 +76,11 @@ namespace CalvoTia.TE.Tests
         [Fact]
         public void OldStyleNumberedParagraphsCountUpFromTheirStart()
         {
+            // the second list names a font (\pnf) that the font table does not hold
             Tern e = new Tern();
             Assert.True(e.InsertRtfBuf(@"{\rtf1{\fonttbl{\f0 Arial;}}\pard{\pntext 1.\tab}{\*\pn\pnlvlbody\pndec\pnstart1{\pntxta.}}"
                 + @"\fi-360\li720 one\par{\pntext 2.\tab}two\par{\pntext 3.\tab}three\par"
-                + @"\pard{\*\pn\pnlvlbody\pnucltr\pnstart1{\pntxta)}}\fi-360\li720 four\par five\par}", 0, 0, false));
+                + @"\pard{\*\pn\pnlvlbody\pnucltr\pnf31507\pnstart1{\pntxta)}}\fi-360\li720 four\par five\par}", 0, 0, false));
 
             string[] numbers = new string[5];
             for (int line = 0; line < 5; line++)

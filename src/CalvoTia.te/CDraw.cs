@@ -205,6 +205,7 @@ namespace CalvoTia.TE
                 e.TerWinRect.right - 1 - e.TerWinRect.left,
                 e.TerRect.bottom - e.TerWinRect.top));
             e.TerGr.Clip = oldregion;
+            oldregion.Dispose();        // the Graphics keeps a copy
 
             e.TerCurFont = e.StatusFont;
 
@@ -325,7 +326,7 @@ namespace CalvoTia.TE
                     if (s < 0) {
                         HdrFtr.FirstLine = HdrFtr.LastLine = -1;
                     }
-                    HdrCt = HdrFtr.LastLine - HdrFtr.FirstLine + 1 - 2;
+                    HdrCt = (s < 0) ? 0 : HdrFtr.LastLine - HdrFtr.FirstLine + 1 - 2;
 
                     if (HdrCt == 1 && HdrFtr.FirstLine >= 0 && HdrFtr.FirstLine + 1 < e.TotalLines && e.text[HdrFtr.FirstLine + 1].len == 1 && !e.EditPageHdrFtr) {
                         HdrCt = 0;

@@ -535,6 +535,7 @@ namespace CalvoTia.TE
 
             while (true)
             {
+                totaldt = 0;        /* the timings of this pass */
                 save_PaintFlag = e.PaintFlag;
                 MaxLinesHere = e.WinHeight + 10;
                 /* extra for deleted lines */
@@ -977,8 +978,9 @@ namespace CalvoTia.TE
                 if (e.TerFont[pictId].ImageType == ImageFormat.Wmf.Guid
                     || e.TerFont[pictId].ImageType == ImageFormat.Emf.Guid)
                 {
-                    pictGr.FillRectangle(new SolidBrush(PageColor()), new Rectangle(0,0,
-                        w, e.PendPict[i].height));
+                    using (SolidBrush brush = new SolidBrush(PageColor()))
+                        pictGr.FillRectangle(brush, new Rectangle(0,0,
+                            w, e.PendPict[i].height));
                 }
 
 
@@ -996,9 +998,9 @@ namespace CalvoTia.TE
 
                     Win32.SelectObject(e.hMemDC, hOldBM);
                     Win32.DeleteObject(pBitmap);
-                    pictGr.Dispose();
-                    pictBM.Dispose();
                 }
+                pictGr.Dispose();
+                pictBM.Dispose();
 
             }
         }

@@ -132,6 +132,7 @@ namespace CalvoTia.TE
 				p = new Pen(e.ParaFrame[ParaFrameId].LineColor, LineWidth);
 				p.DashStyle = DashStyle;
 				OurEllipse(gr, fill, BrushColor, p, r);
+				p.Dispose();
 				return true;
 			}
 

@@ -550,6 +550,8 @@ namespace CalvoTia.TE
             for (i = fr; i < e.TotalFrames; i++)
             {
                 f = e.frame[i];
+                if (f.CellId > 0)
+                    continue;       // a frame of a nested table's cell keeps its own cell
                 f.CellId = cell;
                 f.RowId = c.row;
                 f.shading = c.shading / 100;

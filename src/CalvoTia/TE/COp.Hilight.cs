@@ -1101,11 +1101,14 @@ namespace CalvoTia.TE
 
         /*****************************************************************************
             InvokeTextLink:
-            The link at a line and column (followed when 'run').
+            The link at a line and column (followed when 'run': a bookmark in the document, or a
+            web or mail address); false when there is none or it is not followed.
         ******************************************************************************/
         internal bool InvokeTextLink(bool run, int line, int col)
         {
             string target = LinkTarget(line, col);
+            Uri uri;
+            int tag;
 
             if (target == null)
                 return false;
@@ -1119,10 +1122,35 @@ namespace CalvoTia.TE
                 return true;
             }
 
-            // follow it: the program the system opens such targets with
+            // a place in this document ("#name"): the caret goes to the bookmark of that name
+            if (target.StartsWith("#", StringComparison.Ordinal))
+            {
+                for (line = 0; line < e.TotalLines; line++)
+                {
+                    for (col = 0; e.text[line].ctid != null && col < e.text[line].len; col++)
+                    {
+                        for (tag = e.text[line].ctid[col]; tag > 0 && tag < e.CharTag.Length; tag = e.CharTag[tag].next)
+                        {
+                            if (e.CharTag[tag].InUse && e.CharTag[tag].type == 1 && strcmpi(e.CharTag[tag].name ?? "", target.Substring(1)) == 0)
+                            {
+                                TerPosLine(line + 1);
+                                e.CurCol = col;
+                                return PaintTer();
+                            }
+                        }
+                    }
+                }
+                return false;
+            }
+
+            // follow it: a web or mail address, with the program the system opens such
+            // addresses with; a file or program that the document names is not run
+            if (!Uri.TryCreate(target, UriKind.Absolute, out uri) || (uri.Scheme != Uri.UriSchemeHttp
+                && uri.Scheme != Uri.UriSchemeHttps && uri.Scheme != Uri.UriSchemeMailto))
+                return false;
             try
             {
-                System.Diagnostics.Process.Start(target);
+                System.Diagnostics.Process.Start(uri.AbsoluteUri);
             }
             catch (Exception ex) when (ex is System.ComponentModel.Win32Exception || ex is InvalidOperationException
                 || ex is System.IO.FileNotFoundException)

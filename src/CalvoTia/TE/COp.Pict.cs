@@ -234,6 +234,7 @@ namespace CalvoTia.TE
 
             if (f.ctl != null)
             {
+                HideControl(pict);
                 f.ctl.Parent = null;
                 f.ctl.Dispose();
             }

@@ -325,7 +325,7 @@ namespace CalvoTia.TE
             if (w <= 0)
                 w = TextW;
             x = ParaFrameX(pf, TextW, w);
-            h = Math.Max(TwipsToScrY(pf.height), WrapNextHt + 2 * TwipsToScrX(pf.margin));
+            h = Math.Max(TwipsToScrY(pf.height), WrapNextHt + 2 * TwipsToScrY(pf.margin));
             dx = TwipsToScrX(pf.DistFromText);
             dy = TwipsToScrY(pf.DistFromText);
 

@@ -100,7 +100,8 @@ namespace CalvoTia.TE
             }
             TerFont[prev].anim.NextAnim = first;
 
-            TerFont[pict].image = TerFont[first].image;
+            image.Dispose();        // each frame has its own copy
+            TerFont[pict].image = PrtFont[pict].image = TerFont[first].image;
             TerFont[pict].anim = new tc.StrAnim();
             TerFont[pict].anim.delay = TerFont[first].anim.delay;
             TerFont[pict].anim.NextAnim = TerFont[first].anim.NextAnim;
@@ -173,7 +174,7 @@ namespace CalvoTia.TE
             }
             else
             {
-                width = draw.MulDiv(bm.Width, 1440, OrigScrResY);
+                width = draw.MulDiv(bm.Width, 1440, OrigScrResX);
                 height = draw.MulDiv(bm.Height, 1440, OrigScrResY);
             }
 

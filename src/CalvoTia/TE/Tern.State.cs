@@ -85,7 +85,8 @@ namespace CalvoTia.TE
         internal int VerScrollPos;
         internal int ScrResX = 96;              // screen pixels per inch
         internal int ScrResY = 96;
-        internal int OrigScrResY = 96;          // unzoomed
+        internal int OrigScrResX = 96;          // unzoomed
+        internal int OrigScrResY = 96;
         internal int UnitResX = 96;             // layout units per inch
         internal int UnitResY = 96;
         internal int ImgDenX = 96;              // image density of the picture being read

@@ -509,7 +509,7 @@ namespace CalvoTia.TE
                 InUse = false;
                 FirstCell = LastCell = -1;
                 PrevRow = NextRow = -1;
-                flags = indent = AddedIndent = CellMargin = 0;
+                flags = indent = AddedIndent = CellMargin = MinHeight = align = 0;
                 return this;
             }
 

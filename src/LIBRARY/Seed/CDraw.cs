@@ -206,6 +206,7 @@ namespace CalvoTia.TE
             if (this.True(BkGr))
             {
                 BkGr.Dispose();
+                BkBM.Dispose();
             }
             return true;
         }
@@ -278,7 +279,7 @@ namespace CalvoTia.TE
             r.Height = (e.TerWinRect.bottom - e.TerWinRect.top);
             if (!this.OpDCIsOpen(e.TerGr))
             {
-                e.TerGr.Clip = new System.Drawing.Region(r);
+                e.TerGr.SetClip(r);
             }
             return true;
         }

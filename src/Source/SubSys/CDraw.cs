@@ -139,7 +139,7 @@ internal bool DisplayText(Graphics gr, int col, int RowUnits, int height,
             i = 1;
 
             // Patch to fix problem with bold italic characters on white screen.
-            if (OldBold && !Bold && i < count && ptr[i] == ' ')
+            if (OldBold && !Bold && i < count && ptr[s] == ' ')
             {
                 e.NextX += LwrCharWidth(CurFont, true, ' ');
                 ++i;
@@ -177,7 +177,8 @@ internal bool DisplayText(Graphics gr, int col, int RowUnits, int height,
                   || (FramePos == col + i) || ((col + i) >= MaxSegX)
                   || (e.ScrRtl && (SegLtr != false)
                   && ((ptr[i - 1] == ' ') || (next == ' ')))
-                  || (TblBorder && col + i - 1 > 0 && True(e.text[line].tabw.CharFlags[col + i - 1] & 2))))
+                  || (TblBorder && col + i - 1 > 0 && (col + i - 1) < e.text[line].tabw.CharFlagsLen
+                      && True(e.text[line].tabw.CharFlags[col + i - 1] & 2))))
                 {
                     SetFont(gr, CurFont, area);
                     y = RowUnits + BaseHeight - e.TerFont[CurFont].BaseHeight + e.TerFont[CurFont].BaseHeightAdj;
@@ -645,7 +646,8 @@ internal bool PictOut(Graphics gr, int CurX, int CurY, int width, int height,
         if (e.TerFont[pict].ImageType == System.Drawing.Imaging.ImageFormat.Wmf.Guid
          || e.TerFont[pict].ImageType == System.Drawing.Imaging.ImageFormat.Emf.Guid)
         {
-            gr2.FillRectangle(new SolidBrush(PageColor()),
+            using (SolidBrush brush = new SolidBrush(PageColor()))
+                gr2.FillRectangle(brush,
                         new Rectangle(SrcLeft, SrcTop, RectW, PrintH));
         }
 
@@ -696,8 +698,9 @@ internal bool PictOut(Graphics gr, int CurX, int CurY, int width, int height,
             {
                 if (e.TerFont[pict].ImageType == System.Drawing.Imaging.ImageFormat.Gif.Guid)
                 {
-                    gr2.FillRectangle(new SolidBrush(PageColor()),
-                       new Rectangle(SrcLeft, SrcTop, PrintW, PrintH));
+                    using (SolidBrush brush = new SolidBrush(PageColor()))
+                        gr2.FillRectangle(brush,
+                           new Rectangle(SrcLeft, SrcTop, PrintW, PrintH));
                 }
                 gr2.DrawImage(e.TerFont[pict].image,
                     new Rectangle(SrcLeft, SrcTop, PrintW, PrintH));

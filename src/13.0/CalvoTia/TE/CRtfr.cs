@@ -27,6 +27,9 @@ namespace CalvoTia.TE
 
             mat[4, 0] = mat[4, 1] = mat[4, 2] = tb;   //RGB offsets in row 4 used to handle Brightness
 
+            // adjust contrast (65536 = unchanged): the RGB scale factors on the diagonal
+            mat[0, 0] = mat[1, 1] = mat[2, 2] = contrast / 65536f;
+
             e.WmImageAttr.SetColorMatrix(mat);
 
             return true;
@@ -568,7 +571,7 @@ namespace CalvoTia.TE
                         else
                         {
                             pict.OrigHeight = MulDiv(image.Height,1440,e.OrigScrResY);
-                            pict.OrigWidth = MulDiv(image.Width,1440,e.OrigScrResY);
+                            pict.OrigWidth = MulDiv(image.Width,1440,e.OrigScrResX);
                         }
 
                         pict.type = 0;  //show native when saving to RTF
@@ -930,6 +933,8 @@ namespace CalvoTia.TE
                                     break;
                             }
                         }
+                        if (font >= next.MaxRtfFonts)
+                            continue;       // a font that the font table does not hold
 
                         if (group.blt.IsBullet)
                         {

@@ -451,22 +451,26 @@ namespace CalvoTia.TE
 
             pen = new System.Drawing.Pen(black);
 
-            gr.FillEllipse( new System.Drawing.SolidBrush(white),
+            System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(white);
+            gr.FillEllipse( brush,
                     x-size, y-size, 2*size, 2*size );
             gr.DrawEllipse( pen,x-size, y-size, 2*size, 2*size );
             pen.Dispose();
+            brush.Dispose();
 
-            gr.FillEllipse( new System.Drawing.SolidBrush( black ),
+            brush = new System.Drawing.SolidBrush( black );
+            gr.FillEllipse( brush,
                     x-2, y-2, 5, 5 );
 
             pts[0].X = x;           pts[0].Y = y-(size-2);
             pts[1].X = x-(size-6);  pts[1].Y = y-4;
             pts[2].X = x+(size-6);  pts[2].Y = y-4;
-            gr.FillPolygon( new System.Drawing.SolidBrush( black ), pts );
+            gr.FillPolygon( brush, pts );
             pts[0].X = x;           pts[0].Y = y+(size-3);
             pts[1].X = x-(size-7);  pts[1].Y = y+4;
             pts[2].X = x+(size-7);  pts[2].Y = y+4;
-            gr.FillPolygon( new System.Drawing.SolidBrush( black ), pts );
+            gr.FillPolygon( brush, pts );
+            brush.Dispose();
             return true;
         }
 
@@ -1009,7 +1013,7 @@ namespace CalvoTia.TE
                 ty = by = rc.top + sb1;
                 DrawShadowLine( gr, lx, ty, rx, by, pen1, null );
                 if( e.HtmlMode && !drawBot )
-                    DrawShadowLine( gr, lx, ty, rx, by, System.Drawing.Pens.White, null );
+                    DrawShadowLine( gr, lx, ty + 1, rx, by + 1, System.Drawing.Pens.White, null );
             }
             if( drawBot )
             {	// keep the horizontal line within the text rectangle
