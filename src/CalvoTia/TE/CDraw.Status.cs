@@ -10,7 +10,6 @@ using System;
 using System.Drawing;
 using System.Drawing.Text;
 using System.Windows.Forms;
-using CalvoTia.TE;
 
 namespace CalvoTia.TE
 {

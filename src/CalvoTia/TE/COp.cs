@@ -9,10 +9,6 @@ namespace CalvoTia.TE
     {
         internal Tern e;
 
-        // the editor under the names two of the files give it
-        internal Tern ter { get { return e; } }
-        internal Tern TagEditor { get { return e; } }
-
         internal struct RECT { internal int left, top, right, bottom; }
         internal struct SIZE { internal int cx, cy; }
         internal struct POINT { internal int x, y; }

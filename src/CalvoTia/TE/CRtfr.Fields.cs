@@ -1,14 +1,12 @@
-using CalvoTia.TE;
 using System;
 using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Text;
 using System.Windows.Forms;
-using tc = CalvoTia.TE.tc;
 
 namespace CalvoTia.TE
 {
-    internal partial class CRtfr : CalvoTia.TE.COp
+    internal partial class CRtfr : COp
     {
         
         internal int ReadRtfFontTable(tc.ClsRtf rtf)
@@ -212,7 +210,7 @@ namespace CalvoTia.TE
                                     // Strip semicolon
                                     fontlist[prev_index].name = fontlist[prev_index].name.Substring(0, pos - 1);
                                     fontlist[prev_index].name = fontlist[prev_index].name.Trim();
-                                    GetCharSet(ter.TerGr, fontlist[prev_index].name, ref IsValid);
+                                    GetCharSet(e.TerGr, fontlist[prev_index].name, ref IsValid);
                                     if (!IsValid)
                                     {
                                         string fchar_list = "Western,Greek,Cyr,CE,(Hebrew),(Arabic),(Baltic)";
@@ -263,7 +261,7 @@ namespace CalvoTia.TE
                     {
                         bool IsExcl = false;
                         string fname = fontlist[prev_index].name.ToLower();
-                        GetCharSet(ter.TerGr, fontlist[prev_index].name, ref IsExcl);
+                        GetCharSet(e.TerGr, fontlist[prev_index].name, ref IsExcl);
                         if (IsExcl || fname == "arial" || fname == "courier" || fname == "courier new" || fname == "times new roman")
                         {
                             if (rtf.GroupLevel > count)
@@ -290,14 +288,14 @@ namespace CalvoTia.TE
             }
             GetRtfDefaultFont(rtf);
             // Make sure that application default font is set first time RTF is read
-            if (ter.RtfInput < 2)
+            if (e.RtfInput < 2)
             {
-                if (tgrp[rtf.GroupLevel].TypeFace != ter.TerFont[0].TypeFace
-                        || tgrp[rtf.GroupLevel].PointSize2 != ter.TerFont[0].TwipsSize/10
-                        || tgrp[rtf.GroupLevel].style != ter.TerFont[0].style)
+                if (tgrp[rtf.GroupLevel].TypeFace != e.TerFont[0].TypeFace
+                        || tgrp[rtf.GroupLevel].PointSize2 != e.TerFont[0].TwipsSize/10
+                        || tgrp[rtf.GroupLevel].style != e.TerFont[0].style)
                 {
-                    ter.SetTerDefaultFont(tgrp[rtf.GroupLevel].TypeFace, tgrp[rtf.GroupLevel].PointSize2/2, 
-                            tgrp[rtf.GroupLevel].style, ter.TerFont[0].TextColor, false);
+                    e.SetTerDefaultFont(tgrp[rtf.GroupLevel].TypeFace, tgrp[rtf.GroupLevel].PointSize2/2, 
+                            tgrp[rtf.GroupLevel].style, e.TerFont[0].TextColor, false);
                 }
             }
             return 0;
@@ -321,11 +319,11 @@ namespace CalvoTia.TE
             Pict = new tc.StrRtfPict();
             Pict.type = 6;
             Pict.FormId = -1;
-            Pict.width = ter.TerFont[0].TwipsSize/10;
-            Pict.height = ter.TerFont[0].TwipsSize/10;
+            Pict.width = e.TerFont[0].TwipsSize/10;
+            Pict.height = e.TerFont[0].TwipsSize/10;
             Form = new tc.ClsForm();
             Form.FontId = -1;
-            Form.TextBkColor = ter.StatusBkColor;
+            Form.TextBkColor = e.StatusBkColor;
             Form.name = "";
             while (true)
             {
@@ -434,13 +432,13 @@ namespace CalvoTia.TE
                 grp[grp_level].FieldId = 2;
                 rtf.FieldCode = Form.MaxLen + "|" + Form.name;
                 int MaxAuxId = 70000;
-                for (i = 0; i < ter.TotalFonts; i++)
+                for (i = 0; i < e.TotalFonts; i++)
                 {
-                    if (ter.TerFont[i].FieldId == 2)
+                    if (e.TerFont[i].FieldId == 2)
                     {
-                        if (ter.TerFont[i].AuxId >= MaxAuxId)
+                        if (e.TerFont[i].AuxId >= MaxAuxId)
                         {
-                            MaxAuxId = ter.TerFont[i].AuxId + 1;
+                            MaxAuxId = e.TerFont[i].AuxId + 1;
                         }
                     }
                 }
@@ -502,17 +500,17 @@ namespace CalvoTia.TE
                     // Allocate a new bookmark
                     return 0;
                 }
-                ter.CharTag[i].InUse = true;
-                ter.CharTag[i].type = 1;
-                ter.CharTag[i].name = name;
+                e.CharTag[i].InUse = true;
+                e.CharTag[i].type = 1;
+                e.CharTag[i].name = name;
                 if (True(rtf.TagId))
                 {
                     int j = rtf.TagId;
-                    for (; ter.CharTag[j].next > 0; j = ter.CharTag[j].next)
+                    for (; e.CharTag[j].next > 0; j = e.CharTag[j].next)
                     {
                         ;
                     }
-                    ter.CharTag[j].next = i;
+                    e.CharTag[j].next = i;
                 }
                 else
                 {
@@ -585,19 +583,19 @@ namespace CalvoTia.TE
                     // Allocate a new tag
                     return 0;
                 }
-                ter.CharTag[i].InUse = true;
-                ter.CharTag[i].type = 0;
-                ter.CharTag[i].AuxInt = taginfo;
-                ter.CharTag[i].AuxText = taginfo_text;
-                ter.CharTag[i].name = name;
+                e.CharTag[i].InUse = true;
+                e.CharTag[i].type = 0;
+                e.CharTag[i].AuxInt = taginfo;
+                e.CharTag[i].AuxText = taginfo_text;
+                e.CharTag[i].name = name;
                 if (True(rtf.TagId))
                 {
                     int j = rtf.TagId;
-                    for (; ter.CharTag[j].next > 0; j = ter.CharTag[j].next)
+                    for (; e.CharTag[j].next > 0; j = e.CharTag[j].next)
                     {
                         ;
                     }
-                    ter.CharTag[j].next = i;
+                    e.CharTag[j].next = i;
                 }
                 else
                 {
@@ -808,8 +806,8 @@ namespace CalvoTia.TE
                                                 }
                                             }
                                             // Symbol is numeric
-                                            ter.TempString = tmp2;
-                                            CharToInsert = (char)ToInt(ter.TempString);
+                                            e.TempString = tmp2;
+                                            CharToInsert = (char)ToInt(e.TempString);
                                             rtf.group[tmp3].TypeFace = "Symbol";
                                             rtf.group[tmp3].FontFamily = "";
                                             style = rtf.group[tmp3].style;
@@ -845,7 +843,7 @@ namespace CalvoTia.TE
                                     }
                                     continue;
                                 }
-                                else if (strcmpi(tmp2, "PAGE") == 0 && !ter.HtmlMode)
+                                else if (strcmpi(tmp2, "PAGE") == 0 && !e.HtmlMode)
                                 {
                                     int Page_level = rtf.GroupLevel;
                                     if (rtf.OutBufLen > 0)
@@ -869,7 +867,7 @@ namespace CalvoTia.TE
                                 else if (strcmpi(tmp2, "NUMPAGES") == 0 
                                         || strcmpi(tmp2, "SECTIONPAGES") == 0)
                                 {
-                                    if (!ter.HtmlMode)
+                                    if (!e.HtmlMode)
                                     {
                                         int grp = rtf.GroupLevel;
                                         if (rtf.OutBufLen > 0)
@@ -895,7 +893,7 @@ namespace CalvoTia.TE
                                 else if (strcmpi(tmp2, "TIME") == 0 || strcmpi(tmp2, "DATE") == 0 || strcmpi(tmp2, "PRINTDATE") == 0)
                                 {
                                     // Read date format:
-                                    if (!ter.HtmlMode)
+                                    if (!e.HtmlMode)
                                     {
                                         string tmps = "";
                                         int tmp3 = rtf.GroupLevel;
@@ -990,7 +988,7 @@ namespace CalvoTia.TE
                                     }
                                     continue;
                                 }
-                                else if ((strcmpi(tmp2, "TOC") == 0 && !ter.HtmlMode) 
+                                else if ((strcmpi(tmp2, "TOC") == 0 && !e.HtmlMode) 
                                         || strcmpi(tmp2, "LISTNUM") == 0 
                                         || strcmpi(tmp2, "AUTONUMLGL") == 0 
                                         || strcmpi(tmp2, "PAGEREF") == 0 
@@ -1043,7 +1041,7 @@ namespace CalvoTia.TE
                                 }
                                 else if (strcmpi(tmp2, "EQ") == 0)
                                 {
-                                    ter.RtfInEquation = true;
+                                    e.RtfInEquation = true;
                                     GetFormField = true;
                                 }
                                 else if (strcmpi(tmp2, "INCLUDEPICTURE") == 0)
@@ -1082,7 +1080,7 @@ namespace CalvoTia.TE
                                 {
                                     ProcessedField = true;
                                 }
-                                else if (ter.RtfInEquation && strcmpi(tmp2, "X(") == 0)
+                                else if (e.RtfInEquation && strcmpi(tmp2, "X(") == 0)
                                 {
                                     // Don't send field content when in equation mode.
                                     int i1 = rtf.GroupLevel;
@@ -1111,7 +1109,7 @@ namespace CalvoTia.TE
                                         {
                                             InMergeField = true;
                                         }
-                                        else if (strcmpi(tmp2, "MERGEFIELD") != 0 && (!GetFormField && !ter.HtmlMode))
+                                        else if (strcmpi(tmp2, "MERGEFIELD") != 0 && (!GetFormField && !e.HtmlMode))
                                         {
                                             break;
                                         }
@@ -1245,7 +1243,7 @@ namespace CalvoTia.TE
                             return 1;
                         }
                     }
-                    if (ter.RtfInEquation)
+                    if (e.RtfInEquation)
                     {
                         break;
                     }
@@ -1295,19 +1293,19 @@ namespace CalvoTia.TE
                 return -1;
             }
             // Insert picture
-            tp = ter.TerInsertPictureFile(PictFile, false, 0, false);
+            tp = e.TerInsertPictureFile(PictFile, false, 0, false);
             if (tp <= 0)
             {
                 // Bad picture file
                 return -1;
             }
-            ter.TerFont[tp].style |= t[GrpLevel].style;
+            e.TerFont[tp].style |= t[GrpLevel].style;
             if (True(t[GrpLevel].FieldId))
             {
-                ter.TerFont[tp].FieldId = t[GrpLevel].FieldId;
+                e.TerFont[tp].FieldId = t[GrpLevel].FieldId;
                 if (True(rtf.FieldCode))
                 {
-                    ter.TerFont[tp].FieldCode = rtf.FieldCode;
+                    e.TerFont[tp].FieldCode = rtf.FieldCode;
                 }
             }
             Pict = new tc.StrRtfPict();
@@ -1315,7 +1313,7 @@ namespace CalvoTia.TE
             this.ImportRtfData(6, ref rtf.group[rtf.GroupLevel], null, Pict, tc.SkipRtfObject);
             if (t[GrpLevel].LinkPictWidth > 0 || t[GrpLevel].LinkPictHeight > 0)
             {
-                ter.TerSetPictSize(tp, TwipsToScrX(t[GrpLevel].LinkPictWidth), TwipsToScrY(t[GrpLevel].LinkPictHeight));
+                e.TerSetPictSize(tp, TwipsToScrX(t[GrpLevel].LinkPictWidth), TwipsToScrY(t[GrpLevel].LinkPictHeight));
             }
             return tp;
         }
@@ -1327,28 +1325,28 @@ namespace CalvoTia.TE
                              || System.IO.Path.IsPathRooted(PictFile);
             if (!IsFullPath)
             {
-                if (ter.LinkPictDir.Length > 0)
+                if (e.LinkPictDir.Length > 0)
                 {
                     // Linked picture directory has been set: use that:
-                    PictFile = ter.LinkPictDir + "\\" + PictFile;
+                    PictFile = e.LinkPictDir + "\\" + PictFile;
                 }
                 else
                 {
                     string newpath = "";
                     char C1;
                     int count;
-                    if (ter.UserDir.Length > 0)
+                    if (e.UserDir.Length > 0)
                     {
                         // Use the user directory
-                        newpath = ter.UserDir;
+                        newpath = e.UserDir;
                     }
-                    else if (ter.DocName.Length > 0 && ter.DocName[0] == '\\' 
-                            || ter.DocName.Length > 1 && ter.DocName[1] == ':'
-                            || System.IO.Path.IsPathRooted(ter.DocName))
+                    else if (e.DocName.Length > 0 && e.DocName[0] == '\\' 
+                            || e.DocName.Length > 1 && e.DocName[1] == ':'
+                            || System.IO.Path.IsPathRooted(e.DocName))
                     {
                         // Full path for document: get new path:
-                        count = ter.DocName.Length;
-                        newpath = ter.DocName;
+                        count = e.DocName.Length;
+                        newpath = e.DocName;
                         int i = count - 1;
                         for (; i > 0; i--)
                         {
@@ -1377,6 +1375,5 @@ namespace CalvoTia.TE
             return PictFile;
         }
     }
-
 
 }

@@ -3,8 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using Microsoft.Win32;
 
-using ts = CalvoTia.TE.tc;
-
 namespace CalvoTia.TE
 {
 	/////////////////////////////////////////////////////////////////////////////
@@ -198,15 +196,15 @@ namespace CalvoTia.TE
 				}
 				SetHdrFtrLineFlags(fstP, c);
 				if ((int)c == e.ParaChar || (int)c == e.CellChar)
-					e.text[fstP].flags |= ts.TX_ENDPAR; // Update EndPar  flag also
+					e.text[fstP].flags |= tc.TX_ENDPAR; // Update EndPar  flag also
 				if (rtfFid == tc.TF_NOTE)
-					e.text[fstP].flags |= ts.TX_NOTE; // Update footnote flag also
+					e.text[fstP].flags |= tc.TX_NOTE; // Update footnote flag also
 				if (rtfFid == tc.TF_PAGE_XY)
 					e.text[fstP].flags |= 134217728;
 				if (rtfFid == tc.TF_PAGE)
 					e.text[fstP].flags |= 1073741824;
 				if (rtfFid == tc.TF_FTNOTE_MRK)
-					e.text[fstP].flags2 |= ts.TW_FOOTNOTEMARK; 
+					e.text[fstP].flags2 |= tc.TW_FOOTNOTEMARK; 
 				rtf.PrevField = rtfFid;
 				if ((int)c == tc.TXO_PAGE || (int)c == tc.TXO_ENDPAR || (int)c == 22 || (int)c == tc.TXO_ENDROW || IsHdrFtrChar(c))
 					e.text[fstP].flags |= 2;
@@ -214,25 +212,25 @@ namespace CalvoTia.TE
 					e.text[fstP].flags |= 2048;
 				if (True(e.TerFont[id].style & tc.WF_RTF_MISC))
 				{
-					e.text[fstP].flags2 |= ts.TW_RTFMISCFIELD;
+					e.text[fstP].flags2 |= tc.TW_RTFMISCFIELD;
 					e.TerOpFlags |= 1073741824;
 				}
 				else if (True(e.TerFont[id].style & tc.efFootnote))
 					e.text[fstP].flags |= 65536;
-				if (True(e.TerFont[id].style & tc.efFootnote) && True(e.text[fstP].flags & ts.TX_ENDPAR) && fstP > 0)
+				if (True(e.TerFont[id].style & tc.efFootnote) && True(e.text[fstP].flags & tc.TX_ENDPAR) && fstP > 0)
 				{
 					for (i2 = fstP - 1; i2 >= 0; --i2)
 					{
-						if (True(e.text[i2].flags & ts.TX_ENDPAR))
+						if (True(e.text[i2].flags & tc.TX_ENDPAR))
 						{
 							e.text[fstP].pfmt = e.text[i2].pfmt;
 							break;
 						}
 					}
 				}
-				if (True(e.text[fstP].flags & ts.TX_ENDPAR))
+				if (True(e.text[fstP].flags & tc.TX_ENDPAR))
 				{
-					for (i2 = fstP - 1; i2 >= 0 && False(e.text[i2].flags & (ts.TX_ENDPAR | 2)); --i2)
+					for (i2 = fstP - 1; i2 >= 0 && False(e.text[i2].flags & (tc.TX_ENDPAR | 2)); --i2)
 						e.text[i2].pfmt = e.text[fstP].pfmt;
 				}
 				if (fstP > 0 && (int)c == e.CellChar && e.text[fstP].cid > 0 && e.cell[e.text[fstP].cid].PrevCell > 0)

@@ -1,7 +1,6 @@
 using System; using System.IO;
 
 using System.Collections; using System.Windows.Forms; using System.Drawing;
-using tc = CalvoTia.TE.tc;
 namespace CalvoTia.TE {
 internal partial class CRtfr:COp {
   #region InitGroupFromStyle

@@ -20,9 +20,9 @@ namespace CalvoTia.TE
             GetRtfGroup(rtf, out GroupIndex);
 
             color = group[GroupIndex].color;
-            for (i = 0; i < TagEditor.MaxRtfColors; i++)
+            for (i = 0; i < e.MaxRtfColors; i++)
             {
-                color[i].color = TagEditor.TerFont[0].TextColor;
+                color[i].color = e.TerFont[0].TextColor;
                 if (color[i].color == Color.Black)
                     color[i].color = tc.CLR_AUTO;
             }
@@ -65,11 +65,11 @@ namespace CalvoTia.TE
                 else if (strcmpi(rtf.CurWord, ";") == 0)
                 {
                     colorIdx++;
-                    if (colorIdx >= TagEditor.MaxRtfColors)
+                    if (colorIdx >= e.MaxRtfColors)
                     {
                         int Cnt = 50;
-                        color = group[GroupIndex].color = ReAlloc(color, TagEditor.MaxRtfColors + Cnt);
-                        TagEditor.MaxRtfColors += Cnt;
+                        color = group[GroupIndex].color = ReAlloc(color, e.MaxRtfColors + Cnt);
+                        e.MaxRtfColors += Cnt;
                     }
                 }
             }
@@ -252,7 +252,7 @@ namespace CalvoTia.TE
             bool Update = false;
 
             Level = rtf.GroupLevel;
-            TagEditor.CurObject = -1;
+            e.CurObject = -1;
             while (true)
             {
                 if (!GetRtfWord(rtf))
@@ -360,7 +360,7 @@ namespace CalvoTia.TE
                 }
             }
 
-            if (DataDone == true && TagEditor.CurObject > 0)
+            if (DataDone == true && e.CurObject > 0)
             {
                 if (ObjType == 1 ||
                     ObjType == 2 ||
@@ -382,7 +382,7 @@ namespace CalvoTia.TE
             result.ObjectSize = ObjectSize;
             result.ObjectAspect = ObjectAspect;
             result.ObjectUpdate = ObjectUpdate;
-            result.pict = TagEditor.CurObject;
+            result.pict = e.CurObject;
             result.data = data;
 
             ImportRtfData(8, ref rtf.group[rtf.GroupLevel], null, tc.SkipRtfPict, result);

@@ -3,10 +3,6 @@ using System.IO;
 using System.Drawing;
 using System.Windows.Forms;
 
-using tc = CalvoTia.TE.tc;
-
-using init = CalvoTia.TE.InitTer;
-
 namespace CalvoTia.TE {
     internal partial class CRtfr:COp {
         internal CRtfr(Tern Tern) :
@@ -621,7 +617,7 @@ namespace CalvoTia.TE {
 		    if (e.RtfInput == 0 || e.RtfInput == 1) {                      
                         
 			for (i = 0; i < e.TotalLines; i++)
-			    init.FreeLine(i);
+			    InitTer.FreeLine(i);
 			e.TotalLines = 0;
 
 			e.FileFormat = 2;

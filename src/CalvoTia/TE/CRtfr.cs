@@ -3,10 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Drawing.Printing;
 
-using tc = CalvoTia.TE.tc;
-
-
-
 namespace CalvoTia.TE
 {
     partial class CRtfr : COp

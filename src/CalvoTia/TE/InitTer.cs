@@ -2,7 +2,7 @@ using System;
 
 namespace CalvoTia.TE
 {
-    /// Static helpers that reach the editor without an op object (the RTF reader calls them as init.X).
+    /// Static helpers that reach the editor without an op object (the RTF reader calls them).
     internal class InitTer
     {
         // The editor that is reading RTF on this thread, null when none: Tern.InRtfRead sets and
