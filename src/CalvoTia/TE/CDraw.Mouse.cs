@@ -84,7 +84,7 @@ namespace CalvoTia.TE
                     ScrollText();
                     e.PaintEnabled = true;
                     e.MouseLine = e.CurLine;
-                    if( False(e.text[e.CurLine].flags2 & (int)FLAGS2.PAGEHEADER_FOOTER) )
+                    if( False(e.text[e.CurLine].flags2 & (int)TXTF2.PAGEHEADER_FOOTER) )
                     {
                         e.MouseCol = e.CurCol;
                     }
@@ -208,23 +208,23 @@ namespace CalvoTia.TE
 
                             e.PaintBegLine = y1 - 1;
                             e.PaintEndLine = y2 + 1;
-                            e.PaintFlag = (int)PaintFlags.PAINT_BETWEEN;
+                            e.PaintFlag = PAINT_W_PAGE_BREAK;
                             if( (e.TerFlags2 & (int)TerFlags2.TF2_PERM_BUBBLE_SELECT)!=0 )
-                                e.PaintFlag = (int)PaintFlags.PAINT_ALL;
+                                e.PaintFlag = PAINT_NON_SPECIAL;
                             if( y1 == y2 )
-                                e.PaintFlag = (int)PaintFlags.PAINT_NONDAMAGED;
+                                e.PaintFlag = PAINT_ONE_LINE;
                             if( e.text[e.HilightBegRow].cid != e.text[e.HilightEndRow].cid )
-                                e.PaintFlag = (int)PaintFlags.PAINT_ALL;
+                                e.PaintFlag = PAINT_NON_SPECIAL;
                             else if( e.text[e.HilightEndRow].cid != textId )
-                                e.PaintFlag = (int)PaintFlags.PAINT_ALL;
+                                e.PaintFlag = PAINT_NON_SPECIAL;
                             else if( True(e.text[e.HilightBegRow].flags & 0x4000) )
-                                e.PaintFlag = (int)PaintFlags.PAINT_ALL;
+                                e.PaintFlag = PAINT_NON_SPECIAL;
                             else if( e.HasOverlayingFrames )
-                                e.PaintFlag = (int)PaintFlags.PAINT_ALL;
+                                e.PaintFlag = PAINT_NON_SPECIAL;
                             else if( LineInfo(e.HilightBegRow, 0x400) )
-                                e.PaintFlag = (int)PaintFlags.PAINT_ALL;
+                                e.PaintFlag = PAINT_NON_SPECIAL;
                             else if( LineTextAngle(e.HilightBegRow) > 0 )
-                                e.PaintFlag = (int)PaintFlags.PAINT_ALL;
+                                e.PaintFlag = PAINT_NON_SPECIAL;
                             e.WrapFlag = 0;
                             PaintTer();
                         }
@@ -232,7 +232,7 @@ namespace CalvoTia.TE
                         {
                             e.CurLine   = e.MouseLine;
                             e.CurRow    = e.CurLine-e.BeginLine;
-                            e.PaintFlag = (int)PaintFlags.PAINT_ALL;
+                            e.PaintFlag = PAINT_NON_SPECIAL;
                             e.WrapFlag = 0;
                             PaintTer();
                         }

@@ -488,7 +488,7 @@ namespace CalvoTia.TE
             }
 
             if (e.HilightBegRow >= e.TotalLines || e.HilightEndRow >= e.TotalLines)
-                e.HilightType = NoHilight;
+                e.HilightType = (int)HilightEnums.HILIGHT_NORMAL;
 
 
             if (e.FontsReleased)
@@ -658,7 +658,7 @@ namespace CalvoTia.TE
                 if (e.WinYOffsetLine == -1)
                     e.WinYOffset = 0;
 
-                if (e.HilightType != NoHilight && e.StretchHilight)
+                if (e.HilightType != (int)HilightEnums.HILIGHT_NORMAL && e.StretchHilight)
                 {
                     if (e.TblSelCursShowing == false ||
                         InSameTable(e.text[e.HilightBegRow].cid, e.text[e.HilightEndRow].cid) == false)
@@ -667,10 +667,10 @@ namespace CalvoTia.TE
                         e.PaintFlag = PAINT_NON_SPECIAL;
                 }
 
-                if (e.HilightType != NoHilight && e.StretchHilight == false &&
+                if (e.HilightType != (int)HilightEnums.HILIGHT_NORMAL && e.StretchHilight == false &&
                     e.HilightBegRow == e.HilightEndRow
                     && e.HilightBegCol == e.HilightEndCol)
-                    e.HilightType = NoHilight;
+                    e.HilightType = (int)HilightEnums.HILIGHT_NORMAL;
 
                 if (e.TerArg.PageMode == false)
                 {
@@ -902,7 +902,7 @@ namespace CalvoTia.TE
                 e.OnWmPaint = false;
                 e.PaintId++;
 
-                if (e.HilightType != HilightLongDist
+                if (e.HilightType != (int)HilightEnums.HILIGHT_COL
                     || e.StretchHilight == false)
                     e.HilightAtCurPos = false;
                 if (e.TerArg.PageMode == false && e.CurLine > (e.frame[0].ScrLastLine)

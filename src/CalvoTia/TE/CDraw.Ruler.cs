@@ -13,15 +13,15 @@ namespace CalvoTia.TE
             }
             if (!e.TerArg.ruler)
                 return;
-            if (!(e.CaretEngaged || e.RepaintRuler || e.MessageId == (int)WM.WM_HSCROLL 
+            if (!(e.CaretEngaged || e.RepaintRuler || e.MessageId == WM_HSCROLL 
                 || e.HilightType != 0))
             {
                 e.RulerPending = true;
                 return;
             }
             if (CanPostpone && e.RulerLineX == e.text[e.CurLine].x)
-                if (PeekMessage(out MSG m, e.hTerWnd, (int)WM.WM_CHAR, (int)WM.WM_CHAR, 2)
-                    || PeekMessage(out m, e.hTerWnd, (int)WM.WM_KEYDOWN, (int)WM.WM_KEYDOWN, 2))
+                if (PeekMessage(out MSG m, e.hTerWnd, WM_CHAR, WM_CHAR, 2)
+                    || PeekMessage(out m, e.hTerWnd, WM_KEYDOWN, WM_KEYDOWN, 2))
                 {		// to prevent flickering ruler on fast scrolling
                     e.RulerPending = true;
                     return;
@@ -73,7 +73,7 @@ namespace CalvoTia.TE
             lo.ResetTransform();
             lo.TranslateTransform(-Rct.left, 0);
             SetTextColor(lo, System.Drawing.Color.Black);
-            SetBkMode(lo, WinDef.TRANSPARENT);
+            SetBkMode(lo, TRANSPARENT);
             darkPen = System.Drawing.Pens.Black;
             lightPen = System.Drawing.Pens.White;
             OurSetFont(lo, e.hRulerFont);

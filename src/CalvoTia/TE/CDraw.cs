@@ -28,7 +28,7 @@ namespace CalvoTia.TE
             {
                 return;
             }
-            if (!e.CaretEngaged && !e.RepaintRuler && e.MessageId != WM_HSCROLL && e.HilightType == (int)HiliteRow.NoHilite)
+            if (!e.CaretEngaged && !e.RepaintRuler && e.MessageId != WM_HSCROLL && e.HilightType == (int)HilightEnums.HILIGHT_NORMAL)
             {
                 e.RulerPending = true;
                 return;
@@ -46,7 +46,7 @@ namespace CalvoTia.TE
 
             e.RulerSection = GetSection(e.CurLine);
             e.RulerLineX = e.text[e.CurLine].x;
-            if (e.HilightType != (int)HiliteRow.NoHilite)
+            if (e.HilightType != (int)HilightEnums.HILIGHT_NORMAL)
             {
                 e.CurPfmt = e.text[e.HilightBegRow].pfmt;
             }
@@ -55,7 +55,7 @@ namespace CalvoTia.TE
                 e.CurPfmt = e.text[e.CurLine].pfmt;
             }
 
-            DeleteDragObjects((int)DragTypes.left_indent, (int)DragTypes.left_tab);
+            DeleteDragObjects((int)DragObjectType.DOT_LeftIndent, (int)DragObjectType.DOT_TabPos);
 
             fw = e.ScrResX;
             section = GetSection(e.CurLine);
@@ -98,7 +98,7 @@ namespace CalvoTia.TE
             gr.ResetTransform();
             gr.TranslateTransform(-Rect.left, 0);
             SetTextColor(gr, System.Drawing.Color.Black);
-            SetBkMode(gr, (int)BkModes.TRANSPARENT);
+            SetBkMode(gr, TRANSPARENT);
 
             blackpen = System.Drawing.Pens.Black;
             whitepen = System.Drawing.Pens.White;
@@ -111,11 +111,11 @@ namespace CalvoTia.TE
             y = Rect.top + e.RulerFontHeight;
             DrawShadowLine(gr, Rect.left, y, Rect.right, y, blackpen, whitepen);
 
-            e.ScrRtl = True(e.text[e.CurLine].flags2 & (int)Line2Flags.BidiReadOrder);
+            e.ScrRtl = True(e.text[e.CurLine].flags2 & (int)TXTF2.PARA_IS_RTL);
             e.pScrSeg = null;
             dist = LeftUpper;
             dist1 = fw;
-            if (True(e.TerFlags & (int)TFlags.MetricRuler))
+            if (True(e.TerFlags & (int)TFlags.TFLAG_METRIC))
             {
                 dist1 = dist1 * 10 / InchesToMm(1);
             }
@@ -140,7 +140,7 @@ namespace CalvoTia.TE
             }
 
             dist1 = fw / 2f;
-            if (True(e.TerFlags & (int)TFlags.MetricRuler))
+            if (True(e.TerFlags & (int)TFlags.TFLAG_METRIC))
             {
                 dist1 = dist1 * 10 / InchesToMm(1);
             }
@@ -154,7 +154,7 @@ namespace CalvoTia.TE
             }
 
             dist1 = fw / 8f;
-            if (True(e.TerFlags & (int)TFlags.MetricRuler))
+            if (True(e.TerFlags & (int)TFlags.TFLAG_METRIC))
             {
                 dist1 = dist1 * 20 / InchesToMm(1);
             }
@@ -185,7 +185,7 @@ namespace CalvoTia.TE
                 {
                     yy = y + e.RulerFontHeight * 3 / 4;
                 }
-                else if (tx.type[i] == (int)TabType.Bar)
+                else if (tx.type[i] == (int)TabType.Decimal)
                 {
                     yy = y + e.RulerFontHeight * 2 / 3 - 1;
                 }
@@ -200,7 +200,7 @@ namespace CalvoTia.TE
                     {
                         xtab = e.ScrRtl ? RtlX(pos, 0, frame, default(tc.StrLineSeg)) : pos;
                         e.DragObj[index].InUse = true;
-                        e.DragObj[index].type = (int)DragTypes.left_tab;
+                        e.DragObj[index].type = (int)DragObjectType.DOT_TabPos;
                         e.DragObj[index].id1 = i;
                         e.DragObj[index].HotRectCount = 1;
                         e.DragObj[index].HotRect[0].left = xtab - TwipsToScrX(60);
@@ -226,7 +226,7 @@ namespace CalvoTia.TE
                 {
                     DrawShadowLine(gr, pos, yy, pos - e.RulerFontHeight / 3, yy, blackpen, null);
                 }
-                else if (tx.type[i] == (int)TabType.Bar)
+                else if (tx.type[i] == (int)TabType.Decimal)
                 {
                     DrawShadowLine(gr, pos, yy, pos, yy + 2, blackpen, null);
                 }
@@ -248,7 +248,7 @@ namespace CalvoTia.TE
                 {
                     break;
                 }
-                if (True(e.TerFlags & (int)TFlags.MetricRuler))
+                if (True(e.TerFlags & (int)TFlags.TFLAG_METRIC))
                 {
                     yy = y + e.RulerFontHeight;
                     DrawShadowLine(gr, x, y + e.RulerFontHeight / 2, x, yy, blackpen, whitepen);
@@ -291,7 +291,7 @@ namespace CalvoTia.TE
                 if ((index = GetDragObjectSlot()) >= 0)
                 {
                     e.DragObj[index].InUse = true;
-                    e.DragObj[index].type = (int)DragTypes.left_indent;
+                    e.DragObj[index].type = (int)DragObjectType.DOT_LeftIndent;
                     e.DragObj[index].id1 = e.CurPfmt;
                     e.DragObj[index].HotRectCount = 1;
                     e.DragObj[index].HotRect[0].left = pts[0].X;
@@ -339,7 +339,7 @@ namespace CalvoTia.TE
                 if ((index = GetDragObjectSlot()) >= 0)
                 {
                     e.DragObj[index].InUse = true;
-                    e.DragObj[index].type = (int)DragTypes.first_indent;
+                    e.DragObj[index].type = (int)DragObjectType.DOT_FirstIndent;
                     e.DragObj[index].id1 = e.CurPfmt;
                     e.DragObj[index].HotRectCount = 1;
                     e.DragObj[index].HotRect[0].left = pts[0].X;
@@ -387,7 +387,7 @@ namespace CalvoTia.TE
                 if ((index = GetDragObjectSlot()) >= 0)
                 {
                     e.DragObj[index].InUse = true;
-                    e.DragObj[index].type = (int)DragTypes.right_indent;
+                    e.DragObj[index].type = (int)DragObjectType.DOT_RightIndent;
                     e.DragObj[index].id1 = e.CurPfmt;
                     e.DragObj[index].HotRectCount = 1;
                     e.DragObj[index].HotRect[0].left = pts[2].X;
@@ -406,7 +406,7 @@ namespace CalvoTia.TE
                 }
             }
 
-            SetBkMode(gr, (int)BkModes.OPAQUE);
+            SetBkMode(gr, OPAQUE);
             e.TerGr.DrawImage(MyBitmap, new System.Drawing.Rectangle(Rect.left, e.TerWinOrgY + Rect.top - (e.TerWinRect.top - e.RulerRect.top), TopUpper, Rect.bottom - Rect.top),
                 new System.Drawing.Rectangle(0, Rect.top, TopUpper, Rect.bottom - Rect.top), System.Drawing.GraphicsUnit.Pixel);
 
@@ -690,7 +690,7 @@ namespace CalvoTia.TE
                     rc.right = e.TerWinOrgX;
                     rc.top = e.TerWinOrgY - e.TerWinRect.top;
                     rc.bottom = rc.top + e.TerRect.bottom;
-                    ExtTextOut(e.TerGr, rc.left, rc.top, (int)ExtTextOutOptions.ETO_OPAQUE, rc, (char[])null, 0, null);
+                    ExtTextOut(e.TerGr, rc.left, rc.top, ETO_OPAQUE, rc, (char[])null, 0, null);
                 }
                 if (True(spill & 2))
                 {
@@ -698,7 +698,7 @@ namespace CalvoTia.TE
                     rc.right = rc.left + TwipsToScrX(75) + 1;
                     rc.top = e.TerWinOrgY - e.TerWinRect.top;
                     rc.bottom = rc.top + e.TerRect.bottom;
-                    ExtTextOut(e.TerGr, rc.left, rc.top, (int)ExtTextOutOptions.ETO_OPAQUE, rc, (char[])null, 0, null);
+                    ExtTextOut(e.TerGr, rc.left, rc.top, ETO_OPAQUE, rc, (char[])null, 0, null);
                 }
                 if (True(spill & 4))
                 {
@@ -706,7 +706,7 @@ namespace CalvoTia.TE
                     rc.right = rc.left + e.TerRect.right;
                     rc.top = e.TerWinOrgY - TwipsToScrY(75);
                     rc.bottom = e.TerWinOrgY;
-                    ExtTextOut(e.TerGr, rc.left, rc.top, (int)ExtTextOutOptions.ETO_OPAQUE, rc, (char[])null, 0, null);
+                    ExtTextOut(e.TerGr, rc.left, rc.top, ETO_OPAQUE, rc, (char[])null, 0, null);
                 }
                 if (True(spill & 8))
                 {
@@ -714,7 +714,7 @@ namespace CalvoTia.TE
                     rc.right = rc.left + e.TerRect.right;
                     rc.top = e.TerWinOrgY + e.TerWinHeight;
                     rc.bottom = rc.top + TwipsToScrY(75);
-                    ExtTextOut(e.TerGr, rc.left, rc.top, (int)ExtTextOutOptions.ETO_OPAQUE, rc, (char[])null, 0, null);
+                    ExtTextOut(e.TerGr, rc.left, rc.top, ETO_OPAQUE, rc, (char[])null, 0, null);
                 }
                 SetBkColor(e.TerGr, OldColor);
             }

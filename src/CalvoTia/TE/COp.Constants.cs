@@ -22,10 +22,6 @@ namespace CalvoTia.TE
         internal const int WRAP_CONTENT_FLAGS = tc.TX_NOTE | 134217728 | 1073741824;    // line flags WordWrap sets from the text
         internal const int WRAP_CONTENT_FLAGS2 = tc.TW_FOOTNOTEMARK | tc.TW_RTFMISCFIELD; // flags2 WordWrap sets from the text
 
-        // Hilight types (e.HilightType).
-        internal const int NoHilight = 0;
-        internal const int HilightLongDist = 2;         // character range
-
         // Timer ids; animated pictures use TIMER_ANIM + picture id.
         internal const int TIMER_HILIGHT = 1;
         internal const int TIMER_WHEEL_UP = 2;
@@ -34,11 +30,16 @@ namespace CalvoTia.TE
         internal const int TIMER_ANIM = 100;
 
         // Window messages and GDI values.
+        internal const int WM_KEYDOWN = 0x100;
         internal const int WM_KEYUP = 0x101;            // also the underline font styles (1 | 256)
         internal const int WM_CHAR = 0x102;
         internal const int WM_HSCROLL = 0x114;
         internal const int WM_VSCROLL = 0x115;
-        internal const int ETO_OPAQUE = 2;
+        internal const int TRANSPARENT = 1;             // background modes (SetBkMode)
+        internal const int OPAQUE = 2;
+        internal const int ETO_OPAQUE = 2;              // ExtTextOut options
+        internal const int ETO_CLIPPED = 4;
+        internal const int ETO_RTLREADING = 128;
         internal const int SRCCOPY = 0xCC0020;
 
         // Messages to the parent window.

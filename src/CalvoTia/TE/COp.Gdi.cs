@@ -65,7 +65,7 @@ namespace CalvoTia.TE
         {
             internal Color TextColor = tc.CLR_BLACK;
             internal Color BkColor = tc.CLR_WHITE;
-            internal int BkMode = (int)BkModes.OPAQUE;
+            internal int BkMode = OPAQUE;
             internal Font font;             // null: the default font (e.TerFont[0])
         }
 
@@ -145,10 +145,10 @@ namespace CalvoTia.TE
             int old;
 
             if (gr == null)
-                return (int)BkModes.OPAQUE;
+                return OPAQUE;
             dc = GetDCState(gr);
             old = dc.BkMode;
-            if (mode == (int)BkModes.TRANSPARENT || mode == (int)BkModes.OPAQUE)
+            if (mode == TRANSPARENT || mode == OPAQUE)
                 dc.BkMode = mode;
             return old;
         }
@@ -383,7 +383,7 @@ namespace CalvoTia.TE
             FontMetrics fm;
             GraphicsState state;
             Rectangle box = ToRectangle(rect);
-            bool rtl = True(options & (int)ExtTextOutOptions.ETO_RTLREADING);
+            bool rtl = True(options & ETO_RTLREADING);
             int i, width, pos, w, DrawX, DrawY;
             float[] elements;
             string s;
@@ -419,10 +419,10 @@ namespace CalvoTia.TE
                 width = MeasureText(gr, font, s);
 
             state = gr.Save();
-            if (True(options & (int)ExtTextOutOptions.ETO_CLIPPED))
+            if (True(options & ETO_CLIPPED))
                 gr.IntersectClip(box);
 
-            if (dc.BkMode == (int)BkModes.OPAQUE && width > 0)
+            if (dc.BkMode == OPAQUE && width > 0)
             {
                 using (SolidBrush brush = new SolidBrush(dc.BkColor))
                     gr.FillRectangle(brush, x, y, width, fm.ascent + fm.descent);
@@ -513,7 +513,7 @@ namespace CalvoTia.TE
         ******************************************************************************/
         internal bool TerTextOut(Graphics gr, int x, int y, RECT rect, char[] text, int count, ushort[] widths, int BaseHeight)
         {
-            int options = (int)ExtTextOutOptions.ETO_CLIPPED, font = e.CurFmtId, i, width = 0, SaveBkMode = 0;
+            int options = ETO_CLIPPED, font = e.CurFmtId, i, width = 0, SaveBkMode = 0;
             bool ToEOL = True(e.TerOpFlags & 0x20000000), BkPict, clear;
             Color SaveBkColor = tc.CLR_WHITE;
             Font SaveFont = null;
@@ -564,7 +564,7 @@ namespace CalvoTia.TE
                 // the run, with the font's underline and strike-through left to the lines below
                 SaveFont = OurSetFont(gr, GetFontMetrics(gr, SelectedFont(dc)).PlainFont);
                 if (BkPict)
-                    SaveBkMode = SetBkMode(gr, (int)BkModes.TRANSPARENT);
+                    SaveBkMode = SetBkMode(gr, TRANSPARENT);
                 e.draw.OurExtTextOut(gr, x, y, options, rect, text, count, dx);
                 if (BkPict)
                     SetBkMode(gr, SaveBkMode);

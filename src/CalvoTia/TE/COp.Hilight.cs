@@ -24,7 +24,7 @@ namespace CalvoTia.TE
             int BegCell, EndCell, row;
             bool reversed;
 
-            if (e.HilightType == NoHilight || beg < 0 || end < 0 || beg >= e.TotalLines || end >= e.TotalLines)
+            if (e.HilightType == (int)HilightEnums.HILIGHT_NORMAL || beg < 0 || end < 0 || beg >= e.TotalLines || end >= e.TotalLines)
                 return false;
 
             // in the order of the text
@@ -115,7 +115,7 @@ namespace CalvoTia.TE
             while (last < e.TotalLines - 1 && e.text[last + 1].cid == cid)
                 last++;
 
-            if (!extend || e.HilightType == NoHilight)
+            if (!extend || e.HilightType == (int)HilightEnums.HILIGHT_NORMAL)
             {
                 e.HilightBegRow = first;
                 e.HilightBegCol = 0;
@@ -139,7 +139,7 @@ namespace CalvoTia.TE
         {
             int beg = e.HilightBegRow, BegCol = e.HilightBegCol, end = e.HilightEndRow, EndCol = e.HilightEndCol, last;
 
-            if (e.HilightType == NoHilight || e.TotalLines <= 0)
+            if (e.HilightType == (int)HilightEnums.HILIGHT_NORMAL || e.TotalLines <= 0)
                 return false;
             if (end < beg || (end == beg && EndCol < BegCol))
             {
@@ -606,7 +606,7 @@ namespace CalvoTia.TE
 
             // shown at the caret while the caret is engaged (placed by a click) and nothing is selected
             if (!e.CaretEnabled || !e.CaretEngaged || e.CaretHidden || Win32.CaretHidden(e.hTerWnd)
-                || e.HilightType != NoHilight || e.WheelShowing || e.InPrintPreview || !e.UseWin
+                || e.HilightType != (int)HilightEnums.HILIGHT_NORMAL || e.WheelShowing || e.InPrintPreview || !e.UseWin
                 || e.TerGr == null || !e.IsHandleCreated || line < 0 || line >= e.TotalLines)
                 return true;
             if (e.TerArg.PageMode && GetFrame(line) < 0)

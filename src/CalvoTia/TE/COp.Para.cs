@@ -360,7 +360,7 @@ namespace CalvoTia.TE
                 return -1;
             for (i = 0; i < tab.count && i < tab.pos.Length; i++)
             {
-                if (tab.type != null && i < tab.type.Length && tab.type[i] == (int)global::CalvoTia.TE.TabType.Bar)
+                if (tab.type != null && i < tab.type.Length && tab.type[i] == (int)global::CalvoTia.TE.TabType.Decimal)
                     continue;
                 if (TwipsToScrX(tab.pos[i]) == stop)
                 {

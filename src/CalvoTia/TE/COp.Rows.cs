@@ -461,7 +461,7 @@ namespace CalvoTia.TE
             int BegRow = e.HilightBegRow, bc = e.HilightBegCol, EndRow = e.HilightEndRow, ec = e.HilightEndCol;
 
             BegCol = EndCol = 0;
-            if (e.HilightType == NoHilight || BegRow < 0 || EndRow < 0)
+            if (e.HilightType == (int)HilightEnums.HILIGHT_NORMAL || BegRow < 0 || EndRow < 0)
                 return false;
             if (BegRow > EndRow || (BegRow == EndRow && bc > ec))
             {

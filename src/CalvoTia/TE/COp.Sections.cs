@@ -979,7 +979,7 @@ namespace CalvoTia.TE
                     ;
                 e.CurLine = line;
                 e.CurCol = 0;
-                e.HilightType = NoHilight;
+                e.HilightType = (int)HilightEnums.HILIGHT_NORMAL;
             }
 
             if (!e.repaginating)

@@ -518,7 +518,7 @@ namespace CalvoTia.TE
             {
                 for (i = 0; i < tab.count && i < tab.pos.Length; i++)
                 {
-                    if (tab.type != null && i < tab.type.Length && tab.type[i] == (int)TabType.Bar)
+                    if (tab.type != null && i < tab.type.Length && tab.type[i] == (int)TabType.Decimal)
                         continue;
                     pos = TwipsToScrX(tab.pos[i]);
                     if (pos > x && pos < stop)

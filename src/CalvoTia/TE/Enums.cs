@@ -1,42 +1,5 @@
 namespace CalvoTia.TE
 {
-    /// Window messages.
-    internal enum WM
-    {
-        WM_KEYDOWN = 0x100,
-        WM_CHAR = 0x102,
-        WM_HSCROLL = 0x114,
-    }
-
-    /// Windows definitions used as plain ints.
-    internal static class WinDef
-    {
-        internal const int TRANSPARENT = 1;
-    }
-
-    /// Background modes (SetBkMode).
-    internal enum BkModes
-    {
-        TRANSPARENT = 1,
-        OPAQUE = 2,
-    }
-
-    /// ExtTextOut options.
-    internal enum ExtTextOutOptions
-    {
-        ETO_OPAQUE = 2,
-        ETO_CLIPPED = 4,
-        ETO_RTLREADING = 128,
-    }
-
-    /// Paint requests (e.PaintFlag), as COp.PAINT_*.
-    internal enum PaintFlags
-    {
-        PAINT_NONDAMAGED = 2,
-        PAINT_BETWEEN = 3,
-        PAINT_ALL = 4,
-    }
-
     /// Hilight types (e.HilightType).
     internal enum HilightEnums
     {
@@ -45,22 +8,7 @@ namespace CalvoTia.TE
         HILIGHT_COL = 2,        // character range
     }
 
-    /// Hilight types (e.HilightType), as used by the old ruler.
-    internal enum HiliteRow
-    {
-        NoHilite = 0,
-    }
-
     /// Ruler drag objects (e.DragObj[].type).
-    internal enum DragTypes
-    {
-        left_indent = 5,
-        first_indent = 6,
-        right_indent = 7,
-        left_tab = 8,
-    }
-
-    /// Ruler drag objects (e.DragObj[].type), as DragTypes.
     internal enum DragObjectType
     {
         DOT_LeftIndent = 5,
@@ -75,7 +23,6 @@ namespace CalvoTia.TE
         Left = 0,
         Right = 1,
         Center = 2,
-        Bar = 3,                // drawn with a dot on the ruler
         Decimal = 3,            // decimal tab (\tqdec): the stop the ruler draws with a dot
     }
 
@@ -83,7 +30,6 @@ namespace CalvoTia.TE
     internal enum TFlags
     {
         TFLAG_METRIC = 4,       // metric ruler
-        MetricRuler = TFLAG_METRIC,
     }
 
     /// Editor flags (e.TerFlags2).
@@ -102,17 +48,6 @@ namespace CalvoTia.TE
     internal enum TXTF2
     {
         PARA_IS_RTL = 32,
-    }
-
-    /// Line flags (e.text[].flags2), as TXTF2.
-    internal enum Line2Flags
-    {
-        BidiReadOrder = 32,
-    }
-
-    /// Line flags (e.text[].flags2).
-    internal enum FLAGS2
-    {
         PAGEHEADER_FOOTER = 64,
     }
 

@@ -117,7 +117,7 @@ namespace CalvoTia.TE
 
             // the caret goes there, the old selection goes
             StretchHilight = false;
-            HilightType = COp.NoHilight;
+            HilightType = (int)HilightEnums.HILIGHT_NORMAL;
             PictureClicked = FrameClicked = false;
             CaretEngaged = true;
             CurLine = MouseLine;
@@ -205,9 +205,9 @@ namespace CalvoTia.TE
             draw.AdjustHilight();
 
             // a click without a drag leaves no selection: show the caret
-            if (HilightType != COp.NoHilight && HilightBegRow == HilightEndRow && HilightBegCol == HilightEndCol)
+            if (HilightType != (int)HilightEnums.HILIGHT_NORMAL && HilightBegRow == HilightEndRow && HilightBegCol == HilightEndCol)
             {
-                HilightType = COp.NoHilight;
+                HilightType = (int)HilightEnums.HILIGHT_NORMAL;
                 draw.PaintTer();
             }
         }

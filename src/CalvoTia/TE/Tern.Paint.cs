@@ -65,7 +65,7 @@ namespace CalvoTia.TE
             int SaveCommandId = CommandId;
 
             MessageId = m.Msg;
-            if (m.Msg == 0x100)     // WM_KEYDOWN: page up, page down, line up, line down
+            if (m.Msg == COp.WM_KEYDOWN)     // page up, page down, line up, line down
             {
                 switch ((Keys)(int)(long)m.WParam)
                 {

@@ -819,7 +819,7 @@ namespace CalvoTia.TE
         internal class StrDragObj
         {
             internal bool InUse;
-            internal int type;              // DragTypes / DragObjectType value
+            internal int type;              // DragObjectType value
             internal int id1;
             internal int HotRectCount;
             internal COp.RECT[] HotRect;    // document pixels
