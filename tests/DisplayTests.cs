@@ -325,7 +325,7 @@ namespace CalvoTia.TE.Tests
         [Fact]
         public void BodyTextRunsBesideAParagraphFrameInTheViewAndInPreview()
         {
-            // the paragraph frame (\pvpara, 3000 twips from the left margin, 2000 wide) over thirty blue words,
+            // a paragraph frame (\pvpara, 3000 twips from the left margin, 2000 wide) over thirty blue words,
             // on a page that fits the window (6 inches wide, half-inch margins)
             string words = "";
             for (int i = 1; i <= 30; i++)
