@@ -1,7 +1,5 @@
 using System;
-
-using LEER_HDC = System.Drawing.Graphics;
-using LEER_HBITMAP = System.Drawing.Bitmap;
+using System.Drawing;
 
 namespace CalvoTia.TE
 {
@@ -91,9 +89,9 @@ namespace CalvoTia.TE
 
             TopLower = e.TerWinOrgY + e.RulerRect.top - e.TerWinRect.top;
 
-            LEER_HDC gr;
-            LEER_HBITMAP MyBitmap = new LEER_HBITMAP(Rect.right - Rect.left + 1, Rect.bottom - Rect.top + 1, e.TerGr);
-            gr = LEER_HDC.FromImage(MyBitmap);
+            Graphics gr;
+            Bitmap MyBitmap = new Bitmap(Rect.right - Rect.left + 1, Rect.bottom - Rect.top + 1, e.TerGr);
+            gr = Graphics.FromImage(MyBitmap);
 
             gr.ResetTransform();
             gr.TranslateTransform(-Rect.left, 0);
@@ -417,7 +415,7 @@ namespace CalvoTia.TE
         }
 
         // Save hilite seg (logical to target) for word-wrapped line.
-        internal bool SaveHlLine(LEER_HDC gr, int LineNo, int HiBegCol, int HiEndCol, int y, int height)
+        internal bool SaveHlLine(Graphics gr, int LineNo, int HiBegCol, int HiEndCol, int y, int height)
         {
             int i, n;
             int save_seg = e.CurScrSeg;
@@ -480,7 +478,7 @@ namespace CalvoTia.TE
         }
 
         // Add a rectangular highlight area
-        internal bool AddHlSeg(LEER_HDC gr, int DestX, int DestY, int DestWidth, int DestHeight)
+        internal bool AddHlSeg(Graphics gr, int DestX, int DestY, int DestWidth, int DestHeight)
         {
             int n;
             RECT rc;
@@ -541,8 +539,8 @@ namespace CalvoTia.TE
         }
 
         // We've got to draw using this so we can do embedded frames
-        internal bool OurBitBlt(LEER_HDC gr, int DestX, int DestY, int DestWidth,
-            int DestHeight, LEER_HDC SrcGr, LEER_HBITMAP SrcBM, int SrcX, int SrcY, int rop)
+        internal bool OurBitBlt(Graphics gr, int DestX, int DestY, int DestWidth,
+            int DestHeight, Graphics SrcGr, Bitmap SrcBM, int SrcX, int SrcY, int rop)
         {
             RECT rc;
             int x, y;
@@ -587,7 +585,7 @@ namespace CalvoTia.TE
         }
 
         // We've got to draw using this so we can do embedded frames
-        internal int OurExtTextOut(LEER_HDC gr, int x, int y, int options, RECT rect, Char[] txt, int count, int[] pDX)
+        internal int OurExtTextOut(Graphics gr, int x, int y, int options, RECT rect, Char[] txt, int count, int[] pDX)
         {
             int p, q;
             RECT rc;
@@ -725,7 +723,7 @@ namespace CalvoTia.TE
             return true;
         }
 
-        internal bool WriteBreakLine(LEER_HDC gr, string BreakString, int x, int y, int width, System.Drawing.Pen pen)
+        internal bool WriteBreakLine(Graphics gr, string BreakString, int x, int y, int width, System.Drawing.Pen pen)
         {
             int n;
             SIZE size;
