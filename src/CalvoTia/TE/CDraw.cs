@@ -12,15 +12,15 @@ namespace CalvoTia.TE
         {
             int i, lm, x, y, yy, pos, xtab, frame, section;
             int index, fw, TxtWid;
-            int TopUpper, LeftUpper, TopLower;
+            int RulerWidth, LeftUpper, TopLower;
             float dist, dist1;
             string str;
             RECT Rect;
-            System.Drawing.Pen blackpen, whitepen;
-            System.Drawing.Brush brush;
+            Pen blackpen, whitepen;
+            Brush brush;
             MSG msg;
             tc.StrTab tx;
-            System.Drawing.Point[] pts = new System.Drawing.Point[3];
+            Point[] pts = new Point[3];
 
             if (!e.TerArg.ruler)
             {
@@ -59,11 +59,11 @@ namespace CalvoTia.TE
             section = GetSection(e.CurLine);
             if (e.BorderShowing)
             {
-                TxtWid = (int)((float)fw * e.TerSect1[section].PgWidth) + 2 * UnitToScrX(e.LeftBorderWidth);
+                TxtWid = (int)(fw * e.TerSect1[section].PgWidth) + 2 * UnitToScrX(e.LeftBorderWidth);
             }
             else
             {
-                TxtWid = (int)((float)fw * (e.TerSect1[section].PgWidth - e.TerSect[section].LeftMargin - e.TerSect[section].RightMargin));
+                TxtWid = (int)(fw * (e.TerSect1[section].PgWidth - e.TerSect[section].LeftMargin - e.TerSect[section].RightMargin));
             }
 
             if (TxtWid < e.TerWinOrgX + e.TerWinWidth)
@@ -83,7 +83,7 @@ namespace CalvoTia.TE
             Rect = default(RECT);
             Rect.left = e.TerWinOrgX + (e.RulerRect.left - e.TerWinRect.left);
             Rect.right = e.TerWinOrgX + e.TerWinWidth + (e.RulerRect.right - e.TerWinRect.right);
-            TopUpper = Rect.right - Rect.left;
+            RulerWidth = Rect.right - Rect.left;
             Rect.top = 0;
             Rect.bottom = e.RulerRect.bottom - e.RulerRect.top;
 
@@ -95,14 +95,14 @@ namespace CalvoTia.TE
 
             gr.ResetTransform();
             gr.TranslateTransform(-Rect.left, 0);
-            SetTextColor(gr, System.Drawing.Color.Black);
+            SetTextColor(gr, Color.Black);
             SetBkMode(gr, (int)BkModes.TRANSPARENT);
 
-            blackpen = System.Drawing.Pens.Black;
-            whitepen = System.Drawing.Pens.White;
+            blackpen = Pens.Black;
+            whitepen = Pens.White;
             OurSetFont(gr, e.hRulerFont);
-            brush = new System.Drawing.SolidBrush(e.StatusBkColor);
-            gr.FillRectangle(brush, new System.Drawing.Rectangle(Rect.left, 0, Rect.right + 2 - Rect.left, Rect.bottom + 1 - Rect.top));
+            brush = new SolidBrush(e.StatusBkColor);
+            gr.FillRectangle(brush, new Rectangle(Rect.left, 0, Rect.right + 2 - Rect.left, Rect.bottom + 1 - Rect.top));
             brush.Dispose();
 
             DrawShadowLine(gr, Rect.left, Rect.top, Rect.right, Rect.top, blackpen, whitepen);
@@ -131,7 +131,7 @@ namespace CalvoTia.TE
                 }
                 if (dist > LeftUpper)
                 {
-                    gr.DrawString(str, e.RulerFont, System.Drawing.Brushes.Black, x, yy);
+                    gr.DrawString(str, e.RulerFont, Brushes.Black, x, yy);
                 }
                 dist += dist1;
                 index++;
@@ -283,7 +283,7 @@ namespace CalvoTia.TE
                 }
             }
 
-            gr.FillPolygon(System.Drawing.Brushes.Black, pts);
+            gr.FillPolygon(Brushes.Black, pts);
             if (e.CurSID < 0 || e.EditingParaStyle)
             {
                 if ((index = GetDragObjectSlot()) >= 0)
@@ -331,7 +331,7 @@ namespace CalvoTia.TE
                 }
             }
 
-            gr.FillPolygon(System.Drawing.Brushes.Black, pts);
+            gr.FillPolygon(Brushes.Black, pts);
             if (e.CurSID < 0 || e.EditingParaStyle)
             {
                 if ((index = GetDragObjectSlot()) >= 0)
@@ -379,7 +379,7 @@ namespace CalvoTia.TE
                 }
             }
 
-            gr.FillPolygon(System.Drawing.Brushes.Black, pts);
+            gr.FillPolygon(Brushes.Black, pts);
             if (e.CurSID < 0 || e.EditingParaStyle)
             {
                 if ((index = GetDragObjectSlot()) >= 0)
@@ -405,8 +405,8 @@ namespace CalvoTia.TE
             }
 
             SetBkMode(gr, (int)BkModes.OPAQUE);
-            e.TerGr.DrawImage(MyBitmap, new System.Drawing.Rectangle(Rect.left, e.TerWinOrgY + Rect.top - (e.TerWinRect.top - e.RulerRect.top), TopUpper, Rect.bottom - Rect.top),
-                new System.Drawing.Rectangle(0, Rect.top, TopUpper, Rect.bottom - Rect.top), System.Drawing.GraphicsUnit.Pixel);
+            e.TerGr.DrawImage(MyBitmap, new Rectangle(Rect.left, e.TerWinOrgY + Rect.top - (e.TerWinRect.top - e.RulerRect.top), RulerWidth, Rect.bottom - Rect.top),
+                new Rectangle(0, Rect.top, RulerWidth, Rect.bottom - Rect.top), GraphicsUnit.Pixel);
 
             gr.Dispose();
             MyBitmap.Dispose();
@@ -613,7 +613,7 @@ namespace CalvoTia.TE
                         }
                         SIZE size;
                         int factor = 2;             // Make sure we are within 2..
-                        GetTextExtentPoint(gr, e.TerFont[e.CurFmtId].hFont, ((object)txt).ToString(), count, out size);
+                        GetTextExtentPoint(gr, e.TerFont[e.CurFmtId].hFont, txt.ToString(), count, out size);
                         if (e.InPrinting)
                         {
                             factor = ScrToUnitX(factor);
@@ -655,7 +655,7 @@ namespace CalvoTia.TE
 
         internal bool RedrawNonText(int spill)
         {
-            System.Drawing.Color OldColor;
+            Color OldColor;
 
             if (!e.UseWin)
             {
@@ -688,7 +688,7 @@ namespace CalvoTia.TE
                     rc.right = e.TerWinOrgX;
                     rc.top = e.TerWinOrgY - e.TerWinRect.top;
                     rc.bottom = rc.top + e.TerRect.bottom;
-                    ExtTextOut(e.TerGr, rc.left, rc.top, (int)ExtTextOutOptions.ETO_OPAQUE, rc, (char[])null, 0, null);
+                    ExtTextOut(e.TerGr, rc.left, rc.top, (int)ExtTextOutOptions.ETO_OPAQUE, rc, null, 0, null);
                 }
                 if (True(spill & 2))
                 {
@@ -696,7 +696,7 @@ namespace CalvoTia.TE
                     rc.right = rc.left + TwipsToScrX(75) + 1;
                     rc.top = e.TerWinOrgY - e.TerWinRect.top;
                     rc.bottom = rc.top + e.TerRect.bottom;
-                    ExtTextOut(e.TerGr, rc.left, rc.top, (int)ExtTextOutOptions.ETO_OPAQUE, rc, (char[])null, 0, null);
+                    ExtTextOut(e.TerGr, rc.left, rc.top, (int)ExtTextOutOptions.ETO_OPAQUE, rc, null, 0, null);
                 }
                 if (True(spill & 4))
                 {
@@ -704,7 +704,7 @@ namespace CalvoTia.TE
                     rc.right = rc.left + e.TerRect.right;
                     rc.top = e.TerWinOrgY - TwipsToScrY(75);
                     rc.bottom = e.TerWinOrgY;
-                    ExtTextOut(e.TerGr, rc.left, rc.top, (int)ExtTextOutOptions.ETO_OPAQUE, rc, (char[])null, 0, null);
+                    ExtTextOut(e.TerGr, rc.left, rc.top, (int)ExtTextOutOptions.ETO_OPAQUE, rc, null, 0, null);
                 }
                 if (True(spill & 8))
                 {
@@ -712,7 +712,7 @@ namespace CalvoTia.TE
                     rc.right = rc.left + e.TerRect.right;
                     rc.top = e.TerWinOrgY + e.TerWinHeight;
                     rc.bottom = rc.top + TwipsToScrY(75);
-                    ExtTextOut(e.TerGr, rc.left, rc.top, (int)ExtTextOutOptions.ETO_OPAQUE, rc, (char[])null, 0, null);
+                    ExtTextOut(e.TerGr, rc.left, rc.top, (int)ExtTextOutOptions.ETO_OPAQUE, rc, null, 0, null);
                 }
                 SetBkColor(e.TerGr, OldColor);
             }
@@ -723,7 +723,7 @@ namespace CalvoTia.TE
             return true;
         }
 
-        internal bool WriteBreakLine(Graphics gr, string BreakString, int x, int y, int width, System.Drawing.Pen pen)
+        internal bool WriteBreakLine(Graphics gr, string BreakString, int x, int y, int width, Pen pen)
         {
             int n;
             SIZE size;
@@ -755,8 +755,8 @@ namespace CalvoTia.TE
                 n = 0;
             }
 
-            System.Drawing.Color c;
-            c = SetTextColor(gr, System.Drawing.Color.Black);
+            Color c;
+            c = SetTextColor(gr, Color.Black);
             if (size.cx > 0)
             {
                 TextOut(gr, x + n, y - size.cy / 2, BreakString, BreakString.Length);
@@ -770,8 +770,8 @@ namespace CalvoTia.TE
             }
             else
             {
-                DrawDottedLine(gr, x, y, x + n, y, System.Drawing.Color.Black);
-                DrawDottedLine(gr, x + n + size.cx, y, x + width, y, System.Drawing.Color.Black);
+                DrawDottedLine(gr, x, y, x + n, y, Color.Black);
+                DrawDottedLine(gr, x + n + size.cx, y, x + width, y, Color.Black);
             }
             e.ScrRtl = SaveRtl;
             return true;
