@@ -1,6 +1,6 @@
 //////////////////////////////////////////////////////////////////////
 //
-//  CDraw.cs
+//  CDraw.Status.cs
 //
 //  Subsystem for TerEdit display methods
 //
@@ -8,8 +8,6 @@
 
 using System;
 using System.Drawing;
-using System.Drawing.Text;
-using System.Windows.Forms;
 
 namespace CalvoTia.TE
 {
@@ -31,8 +29,8 @@ namespace CalvoTia.TE
         {
             string s;
             int r, x, y, y2, xbase, right, width, exWidth, rWidth, cWidth, xright, yOrg, xOrg, xMin, xMax;
-            System.Drawing.Color oldtextcol, oldbackcol;
-            System.Drawing.Pen darkpen, lightpen;
+            Color oldtextcol, oldbackcol;
+            Pen darkpen, lightpen;
             RECT rect = new RECT();
             bool InPrinting = e.InPrinting;
            
@@ -80,12 +78,12 @@ namespace CalvoTia.TE
             r = TerTextExtentX(e.TerGr, e.MsgString[207], e.MsgString[207].Length);
             if (r > width) width = r;
 
-            y = (int)yOrg + 2 * e.StatusLineWidth;						// Top status line y-coord
+            y = yOrg + 2 * e.StatusLineWidth;						// Top status line y-coord
 
             y2 = y + e.StatusFontHeight + e.StatusLineWidth;	// Bot 
             xbase = x;											// Left
             right = x + width + 2 * e.StatusLineWidth;			// Right
-            DrawShadowBox(e.TerGr, xbase, (int)y, right, y2, darkpen, lightpen);
+            DrawShadowBox(e.TerGr, xbase, y, right, y2, darkpen, lightpen);
 
             if (InPrinting)
                 s = e.MsgString[218] + "0000";
@@ -171,7 +169,7 @@ namespace CalvoTia.TE
             }
 
             right = cWidth + TerTextExtentX(e.TerGr, "00000", 5) + 1;
-            DrawShadowBox(e.TerGr, xbase, (int)y, right, y2, darkpen, lightpen);
+            DrawShadowBox(e.TerGr, xbase, y, right, y2, darkpen, lightpen);
 
             SetTextColor(e.TerGr, oldtextcol);
             SetBkColor(e.TerGr, oldbackcol);
@@ -230,7 +228,7 @@ namespace CalvoTia.TE
                 for (r = e.TempString.Length; r < 4; r++) e.TempString += ' ';
                 rect.left = e.TerWinOrgX + e.StatusRowPos;
                 rect.right = rect.left + 4 * widths[0];
-                ExtTextOut(e.TerGr, e.TerWinOrgX + e.StatusRowPos, (int)y, ETO_OPAQUE, rect, e.TempString.ToCharArray(), 4, widths);
+                ExtTextOut(e.TerGr, e.TerWinOrgX + e.StatusRowPos, y, ETO_OPAQUE, rect, e.TempString.ToCharArray(), 4, widths);
             }
             else
             {
@@ -249,7 +247,7 @@ namespace CalvoTia.TE
                     for (r = e.TempString.Length; r < 4; r++) e.TempString += ' ';
                     rect.left = e.TerWinOrgX + e.StatusRowPos;
                     rect.right = rect.left + 4 * widths[0];
-                    ExtTextOut(e.TerGr, e.TerWinOrgX + e.StatusRowPos, (int)y, ETO_OPAQUE, rect, e.TempString.ToCharArray(), 4, widths);
+                    ExtTextOut(e.TerGr, e.TerWinOrgX + e.StatusRowPos, y, ETO_OPAQUE, rect, e.TempString.ToCharArray(), 4, widths);
                 }
 
                 e.TempString = GetStatusLineNo().ToString();
@@ -257,14 +255,14 @@ namespace CalvoTia.TE
                 for (r = e.TempString.Length; r < 5; r++) e.TempString += ' ';
                 rect.left = e.TerWinOrgX + e.StatusLinePos;
                 rect.right = rect.left + 5 * widths[0];
-                ExtTextOut(e.TerGr, e.TerWinOrgX + e.StatusLinePos, (int)y, ETO_OPAQUE, rect, e.TempString.ToCharArray(), 5, widths);
+                ExtTextOut(e.TerGr, e.TerWinOrgX + e.StatusLinePos, y, ETO_OPAQUE, rect, e.TempString.ToCharArray(), 5, widths);
 			    
                 e.TempString = (e.CurCol + 1).ToString();  			// Column number
 
                 for (r = e.TempString.Length; r < 4; r++) e.TempString += ' ';
                 rect.left = e.TerWinOrgX + e.StatusColPos;
                 rect.right = rect.left + 4 * widths[0];
-                ExtTextOut(e.TerGr, e.TerWinOrgX + e.StatusColPos, (int)y, ETO_OPAQUE, rect, e.TempString.ToCharArray(), 4, widths);
+                ExtTextOut(e.TerGr, e.TerWinOrgX + e.StatusColPos, y, ETO_OPAQUE, rect, e.TempString.ToCharArray(), 4, widths);
             }
 
             SetTextColor(e.TerGr, oldTextColor);
@@ -331,12 +329,12 @@ namespace CalvoTia.TE
                         HdrCt = 0;
                     }
 
-                    if (True(e.PfmtId[e.text[e.CurLine].pfmt].flags & 4096))
+                    if (True(e.PfmtId[e.text[e.CurLine].pfmt].flags & tc.PARA_HDR))
                     {
                         StatLine = 0;
                         for (i = e.CurLine; i >= 0 && False(e.text[i].flags & LFLAG_HDRS_FTRS); i--) StatLine++;
                     }
-                    else if (True(e.PfmtId[e.text[e.CurLine].pfmt].flags & 8192))
+                    else if (True(e.PfmtId[e.text[e.CurLine].pfmt].flags & tc.PARA_FTR))
                     {
                         StatLine = HdrCt + PageLines;
                         for (i = e.CurLine; i >= 0 && False(e.text[i].flags & LFLAG_HDRS_FTRS); i--) StatLine++;
