@@ -14,7 +14,7 @@ namespace CalvoTia.TE
             if (!e.TerArg.ruler)
                 return;
             if (!(e.CaretEngaged || e.RepaintRuler || e.MessageId == (int)WM.WM_HSCROLL 
-                || e.HilightType != 0))
+                || e.HilightType != NoHilight))
             {
                 e.RulerPending = true;
                 return;
@@ -29,33 +29,33 @@ namespace CalvoTia.TE
             e.RulerPending = e.RepaintRuler = false;
             e.RulerSection = GetSection(e.CurLine);
             e.RulerLineX = e.text[e.CurLine].x;
-            if (e.HilightType != 0)
+            if (e.HilightType != NoHilight)
                 e.CurPfmt = e.text[e.HilightBegRow].pfmt;
             else
                 e.CurPfmt = e.text[e.CurLine].pfmt;
             DeleteDragObjects(5, (int)DragObjectType.DOT_TabPos);		// LeftIndent up to TabPos
 
-            int i, k, m1, n, x, y, y0, yd, z, xt, tabId, half, nPage, nSectW, x0;
+            int i, k, frame, n, x, y, y0, yd, z, xt, tabId, half, TxtWid, PixPerInch, x0;
             float xp, wp;
             string s;
             RECT Rct, R;
             Pen darkPen, lightPen;
             Brush bkContentBrush;
 
-            nSectW = e.ScrResX;
+            PixPerInch = e.ScrResX;
             n = GetSection(e.CurLine);
             if (e.BorderShowing)
-                nPage = (int)(nSectW * e.TerSect1[n].PgWidth) + 2 * UnitToScrX(e.LeftBorderWidth);
+                TxtWid = (int)(PixPerInch * e.TerSect1[n].PgWidth) + 2 * UnitToScrX(e.LeftBorderWidth);
             else
-                nPage = (int)(nSectW * (e.TerSect1[n].PgWidth - e.TerSect[n].LeftMargin
+                TxtWid = (int)(PixPerInch * (e.TerSect1[n].PgWidth - e.TerSect[n].LeftMargin
                     - e.TerSect[n].RightMargin));
-            if (nPage < e.TerWinOrgX + e.TerWinWidth)
-                nPage = e.TerWinOrgX + e.TerWinWidth;
-            m1 = GetFrame(e.CurLine);
-            if (m1 < 0)
-                m1 = 0;
-            e.CurFrame = m1;
-            x0 = e.frame[m1].x + e.frame[m1].SpaceLeft;
+            if (TxtWid < e.TerWinOrgX + e.TerWinWidth)
+                TxtWid = e.TerWinOrgX + e.TerWinWidth;
+            frame = GetFrame(e.CurLine);
+            if (frame < 0)
+                frame = 0;
+            e.CurFrame = frame;
+            x0 = e.frame[frame].x + e.frame[frame].SpaceLeft;
             TerResetClipRgn();
             Rct = default(RECT);
             Rct.left = e.TerWinOrgX + (e.RulerRect.left - e.TerWinRect.left);
@@ -66,99 +66,99 @@ namespace CalvoTia.TE
             y0 = e.TerWinOrgY + e.RulerRect.top - e.TerWinRect.top;
 
             tc.StrTab strTab;
-            int j2, j3;
+            int xScr, BandHeight;
 
             Bitmap bmp = new Bitmap(Rct.right - Rct.left + 1, Rct.bottom - Rct.top + 1, e.TerGr);
-            System.Drawing.Graphics lo = System.Drawing.Graphics.FromImage(bmp);
-            lo.ResetTransform();
-            lo.TranslateTransform(-Rct.left, 0);
-            SetTextColor(lo, System.Drawing.Color.Black);
-            SetBkMode(lo, WinDef.TRANSPARENT);
-            darkPen = System.Drawing.Pens.Black;
-            lightPen = System.Drawing.Pens.White;
-            OurSetFont(lo, e.hRulerFont);
+            Graphics gr = Graphics.FromImage(bmp);
+            gr.ResetTransform();
+            gr.TranslateTransform(-Rct.left, 0);
+            SetTextColor(gr, Color.Black);
+            SetBkMode(gr, WinDef.TRANSPARENT);
+            darkPen = Pens.Black;
+            lightPen = Pens.White;
+            OurSetFont(gr, e.hRulerFont);
 
             if (IsSameColor(e.TextDefBkColor, tc.CLR_WHITE))
-                bkContentBrush = System.Drawing.Brushes.White;
+                bkContentBrush = Brushes.White;
             else
-                bkContentBrush = new System.Drawing.SolidBrush(e.TextDefBkColor);
-            lo.FillRectangle(bkContentBrush, new System.Drawing.Rectangle
+                bkContentBrush = new SolidBrush(e.TextDefBkColor);
+            gr.FillRectangle(bkContentBrush, new Rectangle
                 (Rct.left, 0, Rct.right + 2 - Rct.left, Rct.bottom + 1 - Rct.top));
             if (!IsSameColor(e.TextDefBkColor, tc.CLR_WHITE))
                 bkContentBrush.Dispose();
 
-            bkContentBrush = (e.ToolbarBrush != null ? e.ToolbarBrush : System.Drawing.Brushes.LightGray);		// fill ruler background with toolbar color
+            bkContentBrush = (e.ToolbarBrush != null ? e.ToolbarBrush : Brushes.LightGray);		// fill ruler background with toolbar color
 
-            j3 = e.RulerFontHeight / 2;
+            BandHeight = e.RulerFontHeight / 2;
             R = Rct;
-            R.bottom = R.top + j3;
-            lo.FillRectangle(bkContentBrush, new System.Drawing.Rectangle(R.left, R.top, R.right + 2 - R.left, R.bottom + 1 - R.top));
+            R.bottom = R.top + BandHeight;
+            gr.FillRectangle(bkContentBrush, new Rectangle(R.left, R.top, R.right + 2 - R.left, R.bottom + 1 - R.top));
             R = Rct;
-            R.top = R.bottom - j3;
-            lo.FillRectangle(bkContentBrush, new System.Drawing.Rectangle(R.left, R.top, R.right + 2 - R.left, R.bottom + 1 - R.top));
-            bkContentBrush = System.Drawing.Brushes.Gray;
+            R.top = R.bottom - BandHeight;
+            gr.FillRectangle(bkContentBrush, new Rectangle(R.left, R.top, R.right + 2 - R.left, R.bottom + 1 - R.top));
+            bkContentBrush = Brushes.Gray;
             R = Rct;
-            R.top = R.top + j3;
-            R.bottom = R.bottom - j3;
+            R.top = R.top + BandHeight;
+            R.bottom = R.bottom - BandHeight;
             R.right = x0;
-            lo.FillRectangle(bkContentBrush, new System.Drawing.Rectangle(R.left, R.top, R.right + 2 - R.left, R.bottom + 1 - R.top));
+            gr.FillRectangle(bkContentBrush, new Rectangle(R.left, R.top, R.right + 2 - R.left, R.bottom + 1 - R.top));
             R.right = Rct.right;
             R.left = x0 + TerWrapWidth(e.CurLine, -1);
-            lo.FillRectangle(bkContentBrush, new System.Drawing.Rectangle(R.left, R.top, R.right + 2 - R.left, R.bottom + 1 - R.top));
+            gr.FillRectangle(bkContentBrush, new Rectangle(R.left, R.top, R.right + 2 - R.left, R.bottom + 1 - R.top));
 
-            DrawShadowLine(lo, Rct.left, Rct.top, Rct.right, Rct.top, darkPen, null);
+            DrawShadowLine(gr, Rct.left, Rct.top, Rct.right, Rct.top, darkPen, null);
 
             e.ScrRtl = True(e.text[e.CurLine].flags2 & (int)TXTF2.PARA_IS_RTL);
             e.pScrSeg = null;
 
             y = Rct.top + e.RulerFontHeight;
             xp = x0 - 5f;
-            wp = nSectW;
+            wp = PixPerInch;
             if (True(e.TerFlags & (int)TFlags.TFLAG_METRIC))
                 wp = wp * 10 / InchesToMm(1f);
-            z = Rct.top + j3;
+            z = Rct.top + BandHeight;
             i = 0;
-            while (xp <= nPage)
+            while (xp <= TxtWid)
             {
                 xt = RoundInt((int)(xp * 10), 10) / 10;
                 s = i.ToString();
-                j2 = xt;
+                xScr = xt;
                 if (e.ScrRtl)
-                    j2 = RtlX(j2 - 5, 0, m1);
+                    xScr = RtlX(xScr - 5, 0, frame);
                 if (xp > x0)
-                    lo.DrawString(s, e.RulerFont, System.Drawing.Brushes.Black, j2, z);
+                    gr.DrawString(s, e.RulerFont, Brushes.Black, xScr, z);
                 xp += wp;
                 i++;
             }
-            wp = nSectW / 2f;
+            wp = PixPerInch / 2f;
             if (True(e.TerFlags & (int)TFlags.TFLAG_METRIC))
                 wp = wp * 10 / InchesToMm(1f);
             xp = x0 + wp;
             z = y - e.RulerFontHeight / 3;
             i = 0;
-            while (xp < nPage)
+            while (xp < TxtWid)
             {
                 i++;
                 if (i % 2 != 0)
                 {
                     xt = RoundInt((int)(xp * 10), 10) / 10;
-                    DrawShadowLine(lo, xt, z + 2, xt, z + 6, darkPen, lightPen);
+                    DrawShadowLine(gr, xt, z + 2, xt, z + 6, darkPen, lightPen);
                 }
                 xp += wp;
             }
-            wp = nSectW / 8f;
+            wp = PixPerInch / 8f;
             if (True(e.TerFlags & (int)TFlags.TFLAG_METRIC))
                 wp = wp * 20 / InchesToMm(1f);
             xp = x0 + wp;
             z = y - e.RulerFontHeight / 3;
             i = 0;
-            while (xp < nPage)
+            while (xp < TxtWid)
             {
                 i++;
                 if (i % 4 != 0)
                 {
                     xt = RoundInt((int)(xp * 10), 10) / 10;
-                    DrawShadowLine(lo, xt, z + 3, xt, z + 5, darkPen, lightPen);
+                    DrawShadowLine(gr, xt, z + 3, xt, z + 5, darkPen, lightPen);
                 }
                 xp += wp;
             }
@@ -170,18 +170,18 @@ namespace CalvoTia.TE
             strTab = e.TerTab[tabId];
             for (k = 0; k < strTab.count; k++)
             {
-                yd = j3 - 2;
+                yd = BandHeight - 2;
                 x = strTab.pos[k];
                 x = TwipsToScrX(x);
                 x += x0;
-                z = Rct.bottom - j3;
-                DrawShadowLine(lo, x, y + 1, x, z, darkPen, darkPen);
+                z = Rct.bottom - BandHeight;
+                DrawShadowLine(gr, x, y + 1, x, z, darkPen, darkPen);
                 if (e.CurSID < 0 || e.EditingParaStyle)
                 {
                     int sco = GetDragObjectSlot();
                     if (sco >= 0)
                     {
-                        int nRtlX = e.ScrRtl ? RtlX(x, 0, m1) : x;
+                        int nRtlX = e.ScrRtl ? RtlX(x, 0, frame) : x;
                         e.DragObj[sco].InUse = true;
                         e.DragObj[sco].type = (int)DragObjectType.DOT_TabPos;
                         e.DragObj[sco].id1 = k;
@@ -199,34 +199,34 @@ namespace CalvoTia.TE
                 }
                 x++;
                 if (strTab.type[k] == 0)
-                    DrawShadowLine(lo, x - 1, z, x + yd + 1, z, darkPen, darkPen);
+                    DrawShadowLine(gr, x - 1, z, x + yd + 1, z, darkPen, darkPen);
                 else if (strTab.type[k] == 1)
-                    DrawShadowLine(lo, x, z, x - yd - 1, z, darkPen, darkPen);
+                    DrawShadowLine(gr, x, z, x - yd - 1, z, darkPen, darkPen);
                 else
-                    DrawShadowLine(lo, x - yd, z, x + yd, z, darkPen, darkPen);
+                    DrawShadowLine(gr, x - yd, z, x + yd, z, darkPen, darkPen);
                 if (strTab.type[k] == 3)
                 {
                     z = (y + z) / 2 + 1;
-                    DrawShadowLine(lo, x + (yd / 2), z, x + (yd / 2) + 2, z, darkPen, darkPen);
+                    DrawShadowLine(gr, x + (yd / 2), z, x + (yd / 2) + 2, z, darkPen, darkPen);
                 }
             }
             if (strTab.count == 0)
                 x = 0;
             else
-                x = strTab.pos[strTab.count * 1 - 1];
+                x = strTab.pos[strTab.count - 1];
             x = ((x + 60) / e.DefTabWidth + 1) * e.DefTabWidth;
             do
             {
-                j2 = TwipsToScrX(x);
-                j2 += x0;
-                if (j2 >= nPage)
+                xScr = TwipsToScrX(x);
+                xScr += x0;
+                if (xScr >= TxtWid)
                     break;
-                z = Rct.bottom - j3;
-                DrawShadowLine(lo, j2, z + 2, j2, z + 5, lightPen, null);
+                z = Rct.bottom - BandHeight;
+                DrawShadowLine(gr, xScr, z + 2, xScr, z + 5, lightPen, null);
                 x += e.DefTabWidth;
             }
             while (x >= 0);
-            System.Drawing.Point[] p = new System.Drawing.Point[3];
+            Point[] p = new Point[3];
             if (!e.TerArg.BorderMargin && (!e.ShowPageBorder || e.TerArg.FittedView))
             {
                 if (e.EditingParaStyle)
@@ -242,10 +242,10 @@ namespace CalvoTia.TE
                 if (e.ScrRtl)
                 {
                     for (k = 0; k < 3; k++)
-                        p[k].X = RtlX(p[k].X, 0, m1);
+                        p[k].X = RtlX(p[k].X, 0, frame);
                 }
-                lo.FillPolygon(System.Drawing.Brushes.LightGray, p);
-                lo.DrawPolygon(System.Drawing.Pens.Black, p);
+                gr.FillPolygon(Brushes.LightGray, p);
+                gr.DrawPolygon(Pens.Black, p);
                 if (e.CurSID < 0 || e.EditingParaStyle)
                 {
                     int sro = GetDragObjectSlot();
@@ -280,10 +280,10 @@ namespace CalvoTia.TE
                 if (e.ScrRtl)
                 {
                     for (k = 0; k < 3; k++)
-                        p[k].X = RtlX(p[k].X, 0, m1);
+                        p[k].X = RtlX(p[k].X, 0, frame);
                 }
-                lo.FillPolygon(System.Drawing.Brushes.LightGray, p);
-                lo.DrawPolygon(System.Drawing.Pens.Black, p);
+                gr.FillPolygon(Brushes.LightGray, p);
+                gr.DrawPolygon(Pens.Black, p);
                 if (e.CurSID < 0 || e.EditingParaStyle)
                 {
                     int sro = GetDragObjectSlot();
@@ -318,10 +318,10 @@ namespace CalvoTia.TE
                 if (e.ScrRtl)
                 {
                     for (k = 0; k < 3; k++)
-                        p[k].X = RtlX(p[k].X, 0, m1);
+                        p[k].X = RtlX(p[k].X, 0, frame);
                 }
-                lo.FillPolygon(System.Drawing.Brushes.LightGray, p);
-                lo.DrawPolygon(System.Drawing.Pens.Black, p);
+                gr.FillPolygon(Brushes.LightGray, p);
+                gr.DrawPolygon(Pens.Black, p);
                 if (e.CurSID < 0 || e.EditingParaStyle)
                 {
                     int sro = GetDragObjectSlot();
@@ -345,8 +345,8 @@ namespace CalvoTia.TE
             }
             else
             {
-                System.Drawing.Point[] q = new System.Drawing.Point[5];
-                half = j3 / 2 + 1;
+                Point[] q = new Point[5];
+                half = BandHeight / 2 + 1;
                 if (e.EditingParaStyle)
                     q[0].X = TwipsToScrX(e.StyleId[e.CurSID].LeftIndentTwips);
                 else
@@ -356,7 +356,7 @@ namespace CalvoTia.TE
                 q[1].X = q[0].X - half;
                 q[1].Y = q[0].Y + half;
                 q[2].X = q[1].X;
-                q[2].Y = Rct.bottom - j3;
+                q[2].Y = Rct.bottom - BandHeight;
                 q[3].X = q[0].X + half;
                 q[3].Y = q[2].Y;
                 q[4].X = q[3].X;
@@ -364,10 +364,10 @@ namespace CalvoTia.TE
                 if (e.ScrRtl)
                 {
                     for (k = 0; k < 5; k++)
-                        q[k].X = RtlX(q[k].X, 0, m1);
+                        q[k].X = RtlX(q[k].X, 0, frame);
                 }
-                lo.FillPolygon(System.Drawing.Brushes.LightGray, q);
-                lo.DrawPolygon(System.Drawing.Pens.Black, q);
+                gr.FillPolygon(Brushes.LightGray, q);
+                gr.DrawPolygon(Pens.Black, q);
                 if (e.CurSID < 0 || e.EditingParaStyle)
                 {
                     int sro = GetDragObjectSlot();
@@ -396,7 +396,7 @@ namespace CalvoTia.TE
                 q[1].X = q[0].X - half;
                 q[1].Y = q[0].Y - half;
                 q[2].X = q[1].X;
-                q[2].Y = Rct.top + j3;
+                q[2].Y = Rct.top + BandHeight;
                 q[3].X = q[0].X + half;
                 q[3].Y = q[2].Y;
                 q[4].X = q[3].X;
@@ -404,10 +404,10 @@ namespace CalvoTia.TE
                 if (e.ScrRtl)
                 {
                     for (k = 0; k < 5; k++)
-                        q[k].X = RtlX(q[k].X, 0, m1);
+                        q[k].X = RtlX(q[k].X, 0, frame);
                 }
-                lo.FillPolygon(System.Drawing.Brushes.LightGray, q);
-                lo.DrawPolygon(System.Drawing.Pens.Black, q);
+                gr.FillPolygon(Brushes.LightGray, q);
+                gr.DrawPolygon(Pens.Black, q);
                 if (e.CurSID < 0 || e.EditingParaStyle)
                 {
                     int sro = GetDragObjectSlot();
@@ -436,7 +436,7 @@ namespace CalvoTia.TE
                 q[1].X = q[0].X - half;
                 q[1].Y = q[0].Y + half;
                 q[2].X = q[1].X;
-                q[2].Y = Rct.bottom - j3;
+                q[2].Y = Rct.bottom - BandHeight;
                 q[3].X = q[0].X + half;
                 q[3].Y = q[2].Y;
                 q[4].X = q[3].X;
@@ -444,10 +444,10 @@ namespace CalvoTia.TE
                 if (e.ScrRtl)
                 {
                     for (k = 0; k < 5; k++)
-                        q[k].X = RtlX(q[k].X, 0, m1);
+                        q[k].X = RtlX(q[k].X, 0, frame);
                 }
-                lo.FillPolygon(System.Drawing.Brushes.LightGray, q);
-                lo.DrawPolygon(System.Drawing.Pens.Black, q);
+                gr.FillPolygon(Brushes.LightGray, q);
+                gr.DrawPolygon(Pens.Black, q);
                 if (e.CurSID < 0 || e.EditingParaStyle)
                 {
                     int sro = GetDragObjectSlot();
@@ -468,15 +468,15 @@ namespace CalvoTia.TE
                 }
             }
 
-            SetBkMode(lo, 2);
+            SetBkMode(gr, 2);
             k = Rct.right - Rct.left;      // the ruler's width again: k was the loop counter of the marks above
             e.TerGr.DrawImage(bmp,
-                new System.Drawing.Rectangle(Rct.left, e.TerWinOrgY + Rct.top - (e.TerWinRect.top - e.RulerRect.top), k, Rct.bottom - Rct.top),
-                new System.Drawing.Rectangle(0, Rct.top, k, Rct.bottom - Rct.top),
-                System.Drawing.GraphicsUnit.Pixel
+                new Rectangle(Rct.left, e.TerWinOrgY + Rct.top - (e.TerWinRect.top - e.RulerRect.top), k, Rct.bottom - Rct.top),
+                new Rectangle(0, Rct.top, k, Rct.bottom - Rct.top),
+                GraphicsUnit.Pixel
             );
 
-            lo.Dispose();
+            gr.Dispose();
             bmp.Dispose();
             TerResetClipRgn();
             e.ScrRtl = false;
