@@ -1,11 +1,7 @@
 using System;
-using System.Resources;
 using System.Windows.Forms;
 using System.Drawing;
-using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;
-using System.Runtime.Serialization.Formatters.Binary;
-using System.Configuration.Assemblies;
 
 namespace CalvoTia.TE
 {
@@ -29,7 +25,7 @@ namespace CalvoTia.TE
 			int ParaFrameId = e.frame[FrameNo].ParaFrameId;
 			PictNo = e.ParaFrame[ParaFrameId].pict;
 
-			if (False(e.TerFont[PictNo].InUse) || False(e.TerFont[PictNo].style & 128))
+			if (False(e.TerFont[PictNo].InUse) || False(e.TerFont[PictNo].style & tc.WF_PICT_OBJ))
 				return true;
 
 			r.top = top;
@@ -139,7 +135,7 @@ namespace CalvoTia.TE
 			if (e.ParaFrame[ParaFrameId].FillPattern > 0 && BrushColor != PageColor())
 				OurFillRectangle(gr, BrushColor, r);
 
-			if (True(e.ParaFrame[ParaFrameId].flags & 8388608))
+			if (True(e.ParaFrame[ParaFrameId].flags & tc.FRM_DRAWINGTYPES))
 				if (e.ParaFrame[ParaFrameId].FillPict > 0)
 					PictOut(gr, r.left, r.top, r.right - r.left, r.bottom - r.top, e.ParaFrame[ParaFrameId].FillPict, 1, -1, true);
 
@@ -259,7 +255,7 @@ namespace CalvoTia.TE
 					break;
 
 				if (e.text[i].page != page ||
-					(e.text[i].flags & 65536) == 0)
+					(e.text[i].flags & tc.TX_NOTE) == 0)
 					continue;
 
 				y += ExtractFootnote(gr, x, y, i, GetSection(i), screen, true);
@@ -299,11 +295,11 @@ namespace CalvoTia.TE
 			int index;
 			int start = 0;
 			int end, ChWdth, ThisWidth, UnitWidth, count, h, BaseHeight, tw;
-			int LineWidth = 0;
+			int LineCount = 0;
 			int NewWidth = 0;
 			bool SpaceFound = false;
 
-			ushort[] WidthBuf = new ushort[1000 + 1];
+			ushort[] WidthBuf = new ushort[MAX_WRAP_CHARS + 1];
 
 			e.TerOpFlags2 |= 8;
 
@@ -313,7 +309,7 @@ namespace CalvoTia.TE
 				ChWdth = -1;
 				ThisWidth = 0;
 
-				if (LineWidth > 0)
+				if (LineCount > 0)
 					ThisWidth = NewWidth;
 
 				while (true)
@@ -323,7 +319,7 @@ namespace CalvoTia.TE
 					UnitWidth = screen ? ScrToUnitX(tw) : tw;
 					WidthBuf[end - start] = (ushort)tw;
 
-					if (LineWidth == 0 && !SpaceFound)
+					if (LineCount == 0 && !SpaceFound)
 						NewWidth += tw;
 
 					if (e.wrap[end] == ' ')
@@ -331,7 +327,7 @@ namespace CalvoTia.TE
 
 					if (e.wrap[end] == e.ParaChar || e.wrap[end] == 15 || // control char after this letter
 						(ThisWidth + UnitWidth >= WrapWidth) || // no room to add this letter
-						(end - start >= 1000) || // wrap buffers full
+						(end - start >= MAX_WRAP_CHARS) || // wrap buffers full
 						(end + 1 >= BufLen)) // end of section
 						break;
 
@@ -342,7 +338,7 @@ namespace CalvoTia.TE
 					end++;
 				}
 
-				LineWidth++;
+				LineCount++;
 
 				if (ChWdth >= 0 && ThisWidth + UnitWidth > WrapWidth) // all one word
 					end = ChWdth;
@@ -392,7 +388,7 @@ namespace CalvoTia.TE
 								CopyArray(e.WrapCfmt, start, count), count, true,
 								out BaseHeight, out ChWdth);
 
-						if (LineWidth > 1)
+						if (LineCount > 1)
 							e.NextX += UnitToScrX(NewWidth);
 
 						DisplayText(gr, 0, y, UnitToScrY(h), BaseHeight,
@@ -403,7 +399,7 @@ namespace CalvoTia.TE
 					}
 					else
 					{
-						if (LineWidth > 1) // line already started
+						if (LineCount > 1) // line already started
 							e.NextX += NewWidth;
 
 						PrintOneLine(line, gr, e.NextX, y,
@@ -484,7 +480,7 @@ namespace CalvoTia.TE
 			{
 				SIZE sz;
 				GetTextExtentPoint(gr, e.TerCurFont, temp, temp.Length, out sz);
-				x = RtlX(x, sz.cx, (int)e.CurFrame, default(tc.StrLineSeg));
+				x = RtlX(x, sz.cx, e.CurFrame, default(tc.StrLineSeg));
 			}
 
 			ExtTextOut(gr, x, y, RtlFlag, temp.ToCharArray(), cnt, null);
@@ -505,7 +501,7 @@ namespace CalvoTia.TE
 			if (e.frame[FrameNo].empty)
 				return -1;
 
-			if ((e.frame[FrameNo].flags & 4096) > 0)
+			if ((e.frame[FrameNo].flags & FRAME_HDR_FTR) > 0)
 				return -1;
 
 			if (e.frame[FrameNo].ParaFrameId > 0)
@@ -583,7 +579,7 @@ namespace CalvoTia.TE
 			if (PictNo < 0 || PictNo >= e.TotalFonts)
 				return false;
 
-			if (!e.TerFont[PictNo].InUse || False(e.TerFont[PictNo].style & 128))
+			if (!e.TerFont[PictNo].InUse || False(e.TerFont[PictNo].style & tc.WF_PICT_OBJ))
 				return false;
 
 			if (False(e.TerFont[PictNo].anim))
@@ -596,7 +592,7 @@ namespace CalvoTia.TE
 
 			NewPictNo = e.TerFont[PictNo].anim.NextAnim;
 
-			if (!e.TerFont[NewPictNo].InUse || False(e.TerFont[NewPictNo].style & 128))
+			if (!e.TerFont[NewPictNo].InUse || False(e.TerFont[NewPictNo].style & tc.WF_PICT_OBJ))
 				return false;
 
 			TerSetClipRgn();
@@ -705,8 +701,8 @@ namespace CalvoTia.TE
 				{
 					if (e.ScrRtl)
 					{
-						x1 = RtlX(x1, 0, (int)e.CurFrame, default(tc.StrLineSeg));
-						x2 = RtlX(x2, 0, (int)e.CurFrame, default(tc.StrLineSeg));
+						x1 = RtlX(x1, 0, e.CurFrame, default(tc.StrLineSeg));
+						x2 = RtlX(x2, 0, e.CurFrame, default(tc.StrLineSeg));
 					}
 
 					if (x1 > x2)
@@ -740,18 +736,18 @@ namespace CalvoTia.TE
 
 				if (e.ScrRtl)
 				{
-					x1 = RtlX(x1, 0, (int)e.CurFrame, (True(e.pScrSeg) ? e.pScrSeg[(int)e.CurScrSeg] : default(tc.StrLineSeg)));
-					x2 = RtlX(x2, 0, (int)e.CurFrame, (True(e.pScrSeg) ? e.pScrSeg[(int)e.CurScrSeg] : default(tc.StrLineSeg)));
+					x1 = RtlX(x1, 0, e.CurFrame, (True(e.pScrSeg) ? e.pScrSeg[e.CurScrSeg] : default(tc.StrLineSeg)));
+					x2 = RtlX(x2, 0, e.CurFrame, (True(e.pScrSeg) ? e.pScrSeg[e.CurScrSeg] : default(tc.StrLineSeg)));
 				}
 
 				if (e.ScrFrameAngle != 0)
 				{
-					xx = FrameRotateX(x1, y1, (int)e.CurFrame);
-					yy = FrameRotateY(x1, y1, (int)e.CurFrame);
+					xx = FrameRotateX(x1, y1, e.CurFrame);
+					yy = FrameRotateY(x1, y1, e.CurFrame);
 					x1 = xx;
 					y1 = yy;
-					xx = FrameRotateX(x2, y2, (int)e.CurFrame);
-					yy = FrameRotateY(x2, y2, (int)e.CurFrame);
+					xx = FrameRotateX(x2, y2, e.CurFrame);
+					yy = FrameRotateY(x2, y2, e.CurFrame);
 					x2 = xx;
 					y2 = yy;
 				}
@@ -883,8 +879,8 @@ namespace CalvoTia.TE
 
 				if (e.ScrRtl)
 				{
-					x1 = RtlX(x1, 0, (int)e.CurFrame, (True(e.pScrSeg) ? e.pScrSeg[(int)e.CurScrSeg] : default(tc.StrLineSeg)));
-					x2 = RtlX(x2, 0, (int)e.CurFrame, (True(e.pScrSeg) ? e.pScrSeg[(int)e.CurScrSeg] : default(tc.StrLineSeg)));
+					x1 = RtlX(x1, 0, e.CurFrame, (True(e.pScrSeg) ? e.pScrSeg[e.CurScrSeg] : default(tc.StrLineSeg)));
+					x2 = RtlX(x2, 0, e.CurFrame, (True(e.pScrSeg) ? e.pScrSeg[e.CurScrSeg] : default(tc.StrLineSeg)));
 				}
 
 				if (tc.OSCanRotate)
@@ -896,10 +892,10 @@ namespace CalvoTia.TE
 				}
 				else
 				{
-					xx1 = FrameRotateX(x1, y1, (int)e.CurFrame);
-					yy1 = FrameRotateY(x1, y1, (int)e.CurFrame);
-					xx2 = FrameRotateX(x2, y2, (int)e.CurFrame);
-					yy2 = FrameRotateY(x2, y2, (int)e.CurFrame);
+					xx1 = FrameRotateX(x1, y1, e.CurFrame);
+					yy1 = FrameRotateY(x1, y1, e.CurFrame);
+					xx2 = FrameRotateX(x2, y2, e.CurFrame);
+					yy2 = FrameRotateY(x2, y2, e.CurFrame);
 				}
 
 				gr.DrawLine(pen, xx1, yy1, xx2, yy2);
@@ -993,7 +989,7 @@ namespace CalvoTia.TE
 					return MoveToEx(hDC, x, y, pPt);
 
 			if (e.ScrRtl)
-				x = RtlX(x, 0, (int)e.CurFrame, (True(e.pScrSeg) ? e.pScrSeg[(int)e.CurScrSeg] : default(tc.StrLineSeg)));
+				x = RtlX(x, 0, e.CurFrame, (True(e.pScrSeg) ? e.pScrSeg[e.CurScrSeg] : default(tc.StrLineSeg)));
 
 			int xx, yy;
 
@@ -1004,8 +1000,8 @@ namespace CalvoTia.TE
 			}
 			else
 			{
-				xx = FrameRotateX(x, y, (int)e.CurFrame);
-				yy = FrameRotateY(x, y, (int)e.CurFrame);
+				xx = FrameRotateX(x, y, e.CurFrame);
+				yy = FrameRotateY(x, y, e.CurFrame);
 			}
 
 			return MoveToEx(hDC, xx, yy, pPt);
@@ -1018,7 +1014,7 @@ namespace CalvoTia.TE
 					return LineTo(hDC, x, y);
 
 			if (e.ScrRtl)
-				x = RtlX(x, 0, (int)e.CurFrame, (True(e.pScrSeg) ? e.pScrSeg[(int)e.CurScrSeg] : default(tc.StrLineSeg)));
+				x = RtlX(x, 0, e.CurFrame, (True(e.pScrSeg) ? e.pScrSeg[e.CurScrSeg] : default(tc.StrLineSeg)));
 
 			int xx, yy;
 
@@ -1029,8 +1025,8 @@ namespace CalvoTia.TE
 			}
 			else
 			{
-				xx = FrameRotateX(x, y, (int)e.CurFrame);
-				yy = FrameRotateY(x, y, (int)e.CurFrame);
+				xx = FrameRotateX(x, y, e.CurFrame);
+				yy = FrameRotateY(x, y, e.CurFrame);
 			}
 
 			return LineTo(hDC, xx, yy);
