@@ -1,15 +1,8 @@
 using System;
-using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Imaging;
-using System.Drawing.Printing;
-using System.Reflection.Emit;
-using System.Resources;
-using System.Runtime.InteropServices;
-using System.Windows.Forms;
 namespace CalvoTia.TE
 {
-    using System.Diagnostics.CodeAnalysis;
     internal partial class CDraw : COp
     {
         internal bool TextSegmentExists(int x, int y, RECT rect)
@@ -28,7 +21,7 @@ namespace CalvoTia.TE
                 {
                     this.PageColor();
                     Color color = this.SetBkColor(e.BufGr, this.PageColor());
-                    this.ExtTextOut(e.BufGr, 0, 0, 2, rect, null, 0, null);
+                    this.ExtTextOut(e.BufGr, 0, 0, ETO_OPAQUE, rect, null, 0, null);
                     this.SetBkColor(e.BufGr, color);
                 }
             }
@@ -77,7 +70,7 @@ namespace CalvoTia.TE
                 {
                     RtlRect(ref rect, e.CurFrame, e.pScrSeg[e.CurScrSeg]);
                 }
-                BitBlt(gr, rect.left, rect.top, (rect.right - rect.left), (rect.bottom - rect.top), e.hBkPictDC, (rect.left - e.TerWinOrgX), (rect.top - e.TerWinOrgY), 13369376);
+                BitBlt(gr, rect.left, rect.top, (rect.right - rect.left), (rect.bottom - rect.top), e.hBkPictDC, (rect.left - e.TerWinOrgX), (rect.top - e.TerWinOrgY), SRCCOPY);
             }
             if ((e.CaretEnabled && !e.CaretHidden))
             {
@@ -118,7 +111,7 @@ namespace CalvoTia.TE
                                 this.PaintBkPict(bm);
                             }
                             e.BkPictGr = bm;
-                            e.hBkPictDC = Win32.GetGraphicsDC(e.BkPictGr);     // Win32 stand-in: no HDC held
+                            e.hBkPictDC = Win32.GetGraphicsDC(e.BkPictGr);     // a device context that draws on BkPictGr
                             e.hBkPictBM = e.BkPictBM.GetHbitmap();
                             e.hPrevBkPictBM = SelectObject(e.hBkPictDC, e.hBkPictBM);
                             if ((e.CaretEnabled && !e.CaretHidden))
@@ -129,7 +122,7 @@ namespace CalvoTia.TE
                     }
                 }
             }
-            e.PaintFlag = 4;
+            e.PaintFlag = PAINT_NON_SPECIAL;
             return true;
         }
         internal bool PaintBkPict(Graphics gr)
@@ -145,13 +138,13 @@ namespace CalvoTia.TE
             }
             if (e.TerFont[e.BkPictId].ImageType == ImageFormat.Wmf.Guid)
             {
-                if (((object)gr == (object)e.TerGr) || ((object)gr == (object)e.BufGr))
+                if ((gr == e.TerGr) || (gr == e.BufGr))
                 {
                     if ((BkBM = new Bitmap(e.TerWinWidth, e.TerWinHeight, e.TerGr)) == null)
                     {
                         return false;
                     }
-                    if ((BkGr = System.Drawing.Graphics.FromImage(BkBM)) == null)
+                    if ((BkGr = Graphics.FromImage(BkBM)) == null)
                     {
                         return false;
                     }
@@ -161,9 +154,9 @@ namespace CalvoTia.TE
                 rect.right = (rect.left + e.TerWinWidth);
                 rect.bottom = (rect.top + e.TerWinHeight);
                 this.SetBkColor(BufGr, this.PageColor());
-                this.ExtTextOut(BufGr, 0, 0, 2, rect, null, 0, null);
+                this.ExtTextOut(BufGr, 0, 0, ETO_OPAQUE, rect, null, 0, null);
             }
-            if (((object)BufGr == (object)e.TerGr) || ((object)BufGr == (object)e.BufGr))
+            if ((BufGr == e.TerGr) || (BufGr == e.BufGr))
             {
                 if ((e.CaretEnabled && !e.CaretHidden))
                 {
@@ -189,7 +182,7 @@ namespace CalvoTia.TE
                 e.TerWinOrgY = savedTerWinOrgY;
                 if ((this.True(BkGr) && this.True(BkBM)))
                 {
-                    if (((object)gr == (object)e.TerGr) || ((object)gr == (object)e.BufGr))
+                    if ((gr == e.TerGr) || (gr == e.BufGr))
                     {
                         if ((e.CaretEnabled && !e.CaretHidden))
                         {
@@ -221,7 +214,7 @@ namespace CalvoTia.TE
             }
             else
             {
-                if (e.BkPictFlag == 2)
+                if (e.BkPictFlag == TiledBkPict)
                 {
                     int xx = x + e.TerWinWidth;
                     int yy = y + e.TerWinHeight;
@@ -244,7 +237,7 @@ namespace CalvoTia.TE
                 else
                 {
                     this.PictOut(gr, x, y, CharWidth, CharHeight, e.BkPictId, 1, -1, false);
-                    if (((object)gr == (object)e.TerGr) || ((object)gr == (object)e.BufGr))
+                    if ((gr == e.TerGr) || (gr == e.BufGr))
                     {
                         RECT rr;
                         if (CharWidth < e.TerWinWidth)
@@ -254,7 +247,7 @@ namespace CalvoTia.TE
                             rr.top = y;
                             rr.bottom = (y + CharHeight);
                             this.SetBkColor(gr, this.PageColor());
-                            this.ExtTextOut(gr, 0, 0, 2, rr, null, 0, null);
+                            this.ExtTextOut(gr, 0, 0, ETO_OPAQUE, rr, null, 0, null);
                         }
                         if (CharHeight < e.TerWinHeight)
                         {
@@ -263,7 +256,7 @@ namespace CalvoTia.TE
                             rr.top = (y + CharHeight);
                             rr.bottom = (y + e.TerWinHeight);
                             this.SetBkColor(gr, this.PageColor());
-                            this.ExtTextOut(gr, 0, 0, 2, rr, null, 0, null);
+                            this.ExtTextOut(gr, 0, 0, ETO_OPAQUE, rr, null, 0, null);
                         }
                     }
                 }
@@ -292,22 +285,22 @@ namespace CalvoTia.TE
         {
             if (area != 'N')
             {
-                this.SetColor(gr, area, (int)fmt);
+                this.SetColor(gr, area, fmt);
             }
             e.CurFmtId = fmt;
-            if (this.True(e.TerFont[(int)fmt].style & 128))
+            if (this.True(e.TerFont[fmt].style & tc.WF_PICT_OBJ))
             {
                 return true;
             }
             if (e.InPrinting)
             {
-                e.TerCurFont = e.PrtFont[(int)fmt].font;
-                e.hTerCurFont = e.PrtFont[(int)fmt].hFont;
+                e.TerCurFont = e.PrtFont[fmt].font;
+                e.hTerCurFont = e.PrtFont[fmt].hFont;
             }
             else
             {
-                e.TerCurFont = e.TerFont[(int)fmt].font;
-                e.hTerCurFont = e.TerFont[(int)fmt].hFont;
+                e.TerCurFont = e.TerFont[fmt].font;
+                e.hTerCurFont = e.TerFont[fmt].hFont;
             }
             this.OurSetFont(gr, e.hTerCurFont);
             return true;
@@ -446,7 +439,7 @@ namespace CalvoTia.TE
                         TextColor = this.XOrColor(TextColor, tc.PROTECT_COLOR);
                     }
                 }
-                else if (((this.True(e.TerFont[font].style & 512) && e.ModifyProtectColor) || ((e.TerArg.ReadOnly && this.True(e.TerFlags3 & 16)) || (this.True(e.TerOpFlags & 1024) || (((this.True(e.frame[e.CurFrame].flags & 16384) && e.ModifyProtectColor) || (((e.ViewPageHdrFtr && !e.EditPageHdrFtr) && this.True(e.PfmtId[e.CurPfmt].flags & PAGE_HDR_FTR)) || (e.CurSID >= 0))))))))
+                else if (((this.True(e.TerFont[font].style & tc.STYLE_PROTECT) && e.ModifyProtectColor) || ((e.TerArg.ReadOnly && this.True(e.TerFlags3 & 16)) || (this.True(e.TerOpFlags & 1024) || (((this.True(e.frame[e.CurFrame].flags & 16384) && e.ModifyProtectColor) || (((e.ViewPageHdrFtr && !e.EditPageHdrFtr) && this.True(e.PfmtId[e.CurPfmt].flags & PAGE_HDR_FTR)) || (e.CurSID >= 0))))))))
                 {
                     TextColor = this.XOrColor(TextColor, ToColor(63, 63, 63));
                 }
@@ -455,7 +448,7 @@ namespace CalvoTia.TE
             {
                 if ((area == 'H'))
                 {
-                    if ((this.True(e.TerFont[font].style & 512) && e.ModifyProtectColor))
+                    if ((this.True(e.TerFont[font].style & tc.STYLE_PROTECT) && e.ModifyProtectColor))
                     {
                         TextColor = this.ReverseColor(this.XOrColor(TextColor, tc.PROTECT_COLOR));
                     }
@@ -559,7 +552,7 @@ namespace CalvoTia.TE
             {
                 this.HideControl(-1);
                 TotalRect.top = (TotalRect.top + e.ToolBarHeight);
-                this.ExtTextOut(e.TerGr, 0, 0, 2, TotalRect, null, 0, null);
+                this.ExtTextOut(e.TerGr, 0, 0, ETO_OPAQUE, TotalRect, null, 0, null);
             }
             else
             {
@@ -578,7 +571,7 @@ namespace CalvoTia.TE
                     {
                         r = TotalRect;
                         r.bottom = e.TerWinRect.top;
-                        this.ExtTextOut(e.TerGr, 0, 0, 2, r, null, 0, null);
+                        this.ExtTextOut(e.TerGr, 0, 0, ETO_OPAQUE, r, null, 0, null);
                     }
                 }
                 if ((TotalRect.bottom > e.TerWinRect.bottom))
@@ -587,7 +580,7 @@ namespace CalvoTia.TE
                     {
                         r = TotalRect;
                         r.top = e.TerWinRect.bottom;
-                        this.ExtTextOut(e.TerGr, 0, 0, 2, r, null, 0, null);
+                        this.ExtTextOut(e.TerGr, 0, 0, ETO_OPAQUE, r, null, 0, null);
                     }
                 }
                 if ((TotalRect.left < e.TerWinRect.left))
@@ -596,7 +589,7 @@ namespace CalvoTia.TE
                     {
                         r = TotalRect;
                         r.right = e.TerWinRect.left;
-                        this.ExtTextOut(e.TerGr, 0, 0, 2, r, null, 0, null);
+                        this.ExtTextOut(e.TerGr, 0, 0, ETO_OPAQUE, r, null, 0, null);
                     }
                 }
                 if ((TotalRect.right > e.TerWinRect.right))
@@ -605,7 +598,7 @@ namespace CalvoTia.TE
                     {
                         r = TotalRect;
                         r.left = e.TerWinRect.right;
-                        this.ExtTextOut(e.TerGr, 0, 0, 2, r, null, 0, null);
+                        this.ExtTextOut(e.TerGr, 0, 0, ETO_OPAQUE, r, null, 0, null);
                     }
                 }
             }
@@ -616,8 +609,8 @@ namespace CalvoTia.TE
         }
         internal bool DrawHtmlCellBorder(Graphics gr, int CellId, int x1, int y1, int x2, int y2, int[] BorderWidth, bool screen)
         {
-            System.Drawing.Pen penBlack = Pens.Black;
-            System.Drawing.Pen penWhite = Pens.White;
+            Pen penBlack = Pens.Black;
+            Pen penWhite = Pens.White;
             Color OldBkColor = Color.White;
             bool doneWhite = false;
             bool doneBlack = false;
@@ -625,10 +618,10 @@ namespace CalvoTia.TE
             RECT r;
             int i;
             int k;
-            int thickWidth;
-            int thickHeight;
-            int thickBottom;
+            int thickLeft;
+            int thickRight;
             int thickTop;
+            int thickBottom;
             bool isFirstRow = false;
             bool isLastRow = false;
             bool NoLeft = false;
@@ -657,24 +650,24 @@ namespace CalvoTia.TE
             if (e.TerArg.ReadOnly)
             {
                 int SectLine = e.frame[e.CurFrame].PageFirstLine;
-                if (this.True(e.text[SectLine].tabw) && this.True(e.text[SectLine].tabw.type & 16) && e.text[SectLine].len == 1 && !hasFirstCellOnPrevPage)
+                if (this.True(e.text[SectLine].tabw) && this.True(e.text[SectLine].tabw.type & tc.PM_USESECT) && e.text[SectLine].len == 1 && !hasFirstCellOnPrevPage)
                 {
                     blackLine = false;
                 }
             }
             if (screen)
             {
-                thickWidth = this.TwipsToScrX((BorderWidth[2]));
-                thickHeight = this.TwipsToScrX((BorderWidth[3]));
-                thickBottom = this.TwipsToScrY((BorderWidth[0]));
-                thickTop = this.TwipsToScrY((BorderWidth[1]));
+                thickLeft = this.TwipsToScrX((BorderWidth[2]));
+                thickRight = this.TwipsToScrX((BorderWidth[3]));
+                thickTop = this.TwipsToScrY((BorderWidth[0]));
+                thickBottom = this.TwipsToScrY((BorderWidth[1]));
             }
             else
             {
-                thickWidth = this.TwipsToUnitX((BorderWidth[2]));
-                thickHeight = this.TwipsToUnitX((BorderWidth[3]));
-                thickBottom = this.TwipsToUnitY((BorderWidth[0]));
-                thickTop = this.TwipsToUnitY((BorderWidth[1]));
+                thickLeft = this.TwipsToUnitX((BorderWidth[2]));
+                thickRight = this.TwipsToUnitX((BorderWidth[3]));
+                thickTop = this.TwipsToUnitY((BorderWidth[0]));
+                thickBottom = this.TwipsToUnitY((BorderWidth[1]));
             }
             k = e.cell[CellId].row;
             if (this.IsFirstTableRow(k))
@@ -704,20 +697,20 @@ namespace CalvoTia.TE
             {
                 OldBkColor = this.SetBkColor(gr, this.PageColor());
             }
-            SetRect(out r, x1, y1, x2, (y1 + thickBottom));
+            SetRect(out r, x1, y1, x2, (y1 + thickTop));
             if (!hasFirstCellOnPrevPage)
             {
-                ExtTextOut(gr, 0, 0, 2, r, null, 0, null);
+                ExtTextOut(gr, 0, 0, ETO_OPAQUE, r, null, 0, null);
             }
-            SetRect(out r, x1, (y2 - thickTop), x2, y2);
+            SetRect(out r, x1, (y2 - thickBottom), x2, y2);
             if (!hasFirstCellOnNextPage)
             {
-                ExtTextOut(gr, 0, 0, 2, r, null, 0, null);
+                ExtTextOut(gr, 0, 0, ETO_OPAQUE, r, null, 0, null);
             }
-            SetRect(out r, x1, y1, (x1 + thickWidth), y2);
-            ExtTextOut(gr, 0, 0, 2, r, null, 0, null);
-            SetRect(out r, (x2 - thickHeight), y1, x2, y2);
-            ExtTextOut(gr, 0, 0, 2, r, null, 0, null);
+            SetRect(out r, x1, y1, (x1 + thickLeft), y2);
+            ExtTextOut(gr, 0, 0, ETO_OPAQUE, r, null, 0, null);
+            SetRect(out r, (x2 - thickRight), y1, x2, y2);
+            ExtTextOut(gr, 0, 0, ETO_OPAQUE, r, null, 0, null);
             if (screen)
             {
                 SetBkColor(gr, OldBkColor);
@@ -807,7 +800,7 @@ namespace CalvoTia.TE
             RECT r = new RECT();
             int ParaFrameId;
             Color TextColor = Color.Black;
-            System.Drawing.Pen BorderPen;
+            Pen BorderPen;
             int CellId = e.frame[e.CurFrame].CellId;
             int LastPage = e.CurFrame >= e.FirstPage2Frame ? e.FirstFramePage + 1 : e.FirstFramePage;
             bool save = e.ScrRtl;
@@ -1069,7 +1062,7 @@ namespace CalvoTia.TE
                     }
                     else
                     {
-                        BorderPen = new System.Drawing.Pen(TextColor, 1.0f);
+                        BorderPen = new Pen(TextColor, 1.0f);
                     }
                     this.DrawShadowLine(gr, x1, y1, x2, y2, BorderPen, null);
                     if ((TextColor != Color.Black))
