@@ -532,7 +532,7 @@ namespace CalvoTia.TE
             {
                 e.transparent = false;
             }
-            this.SetBkMode(gr, (e.transparent ? 1 : 2));
+            this.SetBkMode(gr, (e.transparent ? TRANSPARENT : OPAQUE));
             return true;
         }
         internal bool TerDrawBorder()
@@ -544,7 +544,7 @@ namespace CalvoTia.TE
             RECT r;
             var save = e.TerGr.Save();
             e.TerGr.ResetTransform();
-            this.SetBkMode(e.TerGr, 2);
+            this.SetBkMode(e.TerGr, OPAQUE);
             this.SetBkColor(e.TerGr, e.TextBorderColor);
             this.TerResetClipRgn();
             RECT TotalRect = e.TerRect;

@@ -473,7 +473,7 @@ namespace CalvoTia.TE
 
 			if (e.InPrinting)
 			{
-				SaveBkMode = SetBkMode(gr, 1);
+				SaveBkMode = SetBkMode(gr, TRANSPARENT);
 			}
 
 			if (e.ScrRtl && True(e.pScrSeg))

@@ -468,7 +468,7 @@ namespace CalvoTia.TE
                 }
             }
 
-            SetBkMode(gr, 2);
+            SetBkMode(gr, OPAQUE);
             k = Rct.right - Rct.left;      // the ruler's width again: k was the loop counter of the marks above
             e.TerGr.DrawImage(bmp,
                 new Rectangle(Rct.left, e.TerWinOrgY + Rct.top - (e.TerWinRect.top - e.RulerRect.top), k, Rct.bottom - Rct.top),

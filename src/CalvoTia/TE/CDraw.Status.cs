@@ -209,7 +209,7 @@ namespace CalvoTia.TE
             oldTextColor = SetTextColor(e.TerGr, e.StatusColor);
             oldBackColor = SetBkColor(e.TerGr, e.StatusBkColor);
 
-            OldBkMode = SetBkMode(e.TerGr, 2);
+            OldBkMode = SetBkMode(e.TerGr, OPAQUE);
 
             e.TempString = "0123456789";
             GetTextExtentPoint(e.TerGr, e.TerCurFont, e.TempString, e.TempString.Length, out size);

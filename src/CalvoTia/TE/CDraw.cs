@@ -33,8 +33,8 @@ namespace CalvoTia.TE
             }
             if (CanPostpone && e.RulerLineX == e.text[e.CurLine].x)
             {
-                // 0x102 = WM_CHAR, 0x100 = WM_KEYDOWN, 2 = PM_NOYIELD
-                if (PeekMessage(out msg, e.hTerWnd, 0x102, 0x102, 2) || PeekMessage(out msg, e.hTerWnd, 0x100, 0x100, 2))
+                // 2 = PM_NOYIELD
+                if (PeekMessage(out msg, e.hTerWnd, WM_CHAR, WM_CHAR, 2) || PeekMessage(out msg, e.hTerWnd, WM_KEYDOWN, WM_KEYDOWN, 2))
                 {
                     e.RulerPending = true;
                     return;
