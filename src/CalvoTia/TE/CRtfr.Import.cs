@@ -1,7 +1,5 @@
 using System;
 using System.Drawing;
-using System.Windows.Forms;
-using Microsoft.Win32;
 
 namespace CalvoTia.TE
 {
@@ -60,7 +58,7 @@ namespace CalvoTia.TE
 			{
 				for (j=0; j<i; j ++)
 				{
-					if ((int)text[j] >= (int)tc.SPAN_8BIT)
+					if ((int)text[j] >= tc.SPAN_8BIT)
 						break;
 				}
 				if (j < i)
@@ -68,7 +66,7 @@ namespace CalvoTia.TE
 					string tmp = text.Substring(0, j);
 					for (; j<i; j ++)
 					{
-						if ((int)text[j] < (int)tc.SPAN_8BIT)
+						if ((int)text[j] < tc.SPAN_8BIT)
 							tmp += new string(text[j], 1);
 						else
 						{
@@ -206,17 +204,17 @@ namespace CalvoTia.TE
 				if (rtfFid == tc.TF_FTNOTE_MRK)
 					e.text[fstP].flags2 |= tc.TW_FOOTNOTEMARK; 
 				rtf.PrevField = rtfFid;
-				if ((int)c == tc.TXO_PAGE || (int)c == tc.TXO_ENDPAR || (int)c == 22 || (int)c == tc.TXO_ENDROW || IsHdrFtrChar(c))
+				if ((int)c == tc.TXO_PAGE || (int)c == tc.TXO_ENDPAR || (int)c == tc.TXO_DELPAR || (int)c == tc.TXO_ENDROW || IsHdrFtrChar(c))
 					e.text[fstP].flags |= 2;
 				if ((int)c == tc.TXO_ENDPAR)
-					e.text[fstP].flags |= 2048;
+					e.text[fstP].flags |= tc.TX_ENDPAR;
 				if (True(e.TerFont[id].style & tc.WF_RTF_MISC))
 				{
 					e.text[fstP].flags2 |= tc.TW_RTFMISCFIELD;
 					e.TerOpFlags |= 1073741824;
 				}
 				else if (True(e.TerFont[id].style & tc.efFootnote))
-					e.text[fstP].flags |= 65536;
+					e.text[fstP].flags |= tc.TX_NOTE;
 				if (True(e.TerFont[id].style & tc.efFootnote) && True(e.text[fstP].flags & tc.TX_ENDPAR) && fstP > 0)
 				{
 					for (i2 = fstP - 1; i2 >= 0; --i2)
@@ -317,7 +315,7 @@ namespace CalvoTia.TE
 			{
 				sid = e.WrapSect;
 				key = "Section" + sid.ToString();
-				SetTag(fstP, 0, tc.TAG_SECT_PROP_EXT, key, null, (int)e.WrapSect);
+				SetTag(fstP, 0, tc.TAG_SECT_PROP_EXT, key, null, e.WrapSect);
 			}
 			rtf.SomeTextRead = true;
 			e.CurLine++;
@@ -331,7 +329,7 @@ namespace CalvoTia.TE
 			int iFontSize;
 			int gStyle;
 			string tf;
-			string FieldFm;
+			string family;
 			byte b;
 			if (True(group.style & 4096) && False(group.style & tc.efFootnote) && e.FootnoteRestFont > 0 && e.FootnoteRestFont < e.TotalFonts)
 			{
@@ -348,15 +346,15 @@ namespace CalvoTia.TE
 				tf = e.TerArg.FontTypeFace;
 			// if not defined, points are 12
 			// use pt2  (group.PointSize * 10) has round off error
-			iFontSize = (int)((group.PointSize2 != 0) ? group.PointSize2 * 10 : 240);
+			iFontSize = (group.PointSize2 != 0) ? group.PointSize2 * 10 : 240;
 			if (group.CharScaleX > 0)
-				iFontSize = MulDiv((int)iFontSize, group.CharScaleX, 100);
+				iFontSize = MulDiv(iFontSize, group.CharScaleX, 100);
 			gStyle = group.style;
 			int fieldSlot;
 			if (rtf.InitFieldId > 0)
-				fieldSlot = (int)rtf.InitFieldId;
+				fieldSlot = rtf.InitFieldId;
 			else
-				fieldSlot = (int)group.FieldId;
+				fieldSlot = group.FieldId;
 			if (group.lang == e.DefLang)
 				group.lang = 0;
 			Color backClr;
@@ -458,16 +456,16 @@ namespace CalvoTia.TE
 						e.TerFont[savedFontId].FieldCode = rtf.FieldCode;
 					else
 						e.TerFont[savedFontId].FieldCode = null;
-					FieldFm = group.FontFamily;
-					if (strcmpi(FieldFm, "Roman") == 0)
+					family = group.FontFamily;
+					if (strcmpi(family, "Roman") == 0)
 						b = tc.FF_ROMAN;
-					else if (strcmpi(FieldFm, "swiss") == 0)
+					else if (strcmpi(family, "swiss") == 0)
 						b = tc.FF_SWISS;
-					else if (strcmpi(FieldFm, "modern") == 0)
+					else if (strcmpi(family, "modern") == 0)
 						b = tc.FF_MODERN;
-					else if (strcmpi(FieldFm, "script") == 0)
+					else if (strcmpi(family, "script") == 0)
 						b = tc.FF_SCRIPT;
-					else if (strcmpi(FieldFm, "decor") == 0)
+					else if (strcmpi(family, "decor") == 0)
 						b = tc.FF_DECORATIVE;
 					else
 						b = tc.FF_DONTCARE;
@@ -496,10 +494,10 @@ namespace CalvoTia.TE
 				e.CurObject = pFid = pic.PictId;
 			else
 			{
-				if ((int)(pFid = FindOpenSlot()) == -1)
+				if ((pFid = FindOpenSlot()) == -1)
 					return false;
 				else
-					 e.CurObject = (int)pFid;
+					 e.CurObject = pFid;
 				if (True(group.gflags & tc.RFF_ANIMATION))
 				{
 					if (!BuildRtfAnimSeq(ref group, pic, pFid))
@@ -507,7 +505,7 @@ namespace CalvoTia.TE
 					return true;
 				}
 			}
-			if ((int)((fstP = GetRtfInsertionLine(rtf))) == -1)
+			if ((fstP = GetRtfInsertionLine(rtf)) == -1)
 				return false;	// can't allocate
 			SetRtfParaFID(fstP, ref group);
 			LineAlloc(fstP, 0, 1);
@@ -551,7 +549,7 @@ namespace CalvoTia.TE
 			int EndId, RtfId;
 			int StartId = 0;
 			int i2;
-			string Sep = "";
+			string name = "";
 			StartId = EndId = rtf.GroupLevel;
 			for (i = 0; i < e.TotalReviewers; i ++)
 				e.reviewer[i].RtfId = i;	// init re-ids
@@ -564,7 +562,7 @@ namespace CalvoTia.TE
 				{
 					EndId = rtf.GroupLevel;
 					RtfId++;
-					Sep = "";
+					name = "";
 				}
 				else
 				{
@@ -577,20 +575,20 @@ namespace CalvoTia.TE
 							if (RtfId < 0)
 								continue;
 							// strip ending ';'
-							i2 = Sep.Length;
-							if (i2 > 0 && ((int)Sep[i2 - 1]) == (int)';')
-								Sep = Sep.Substring(0, i2 - 1);
-							if (string.Compare(Sep, "unknown", true) == 0)
-								Sep = "";
+							i2 = name.Length;
+							if (i2 > 0 && name[i2 - 1] == ';')
+								name = name.Substring(0, i2 - 1);
+							if (string.Compare(name, "unknown", true) == 0)
+								name = "";
 							for (i = 0; i < e.TotalReviewers; i ++)
 							{
-								if (string.Compare(e.reviewer[i].name, Sep, true) == 0)
+								if (string.Compare(e.reviewer[i].name, name, true) == 0)
 									break;
 							}
 							if (i == e.TotalReviewers)
 							{
 								i = trk.GetReviewerSlot();
-								e.reviewer[i].name = Sep;
+								e.reviewer[i].name = name;
 							}
 							e.reviewer[i].RtfId = RtfId;
 							continue;
@@ -598,7 +596,7 @@ namespace CalvoTia.TE
 					}
 					if (!rtf.IsControlWord)
 					{
-						Sep += rtf.CurWord;
+						name += rtf.CurWord;
 					}
 				}
 			}
@@ -617,14 +615,14 @@ namespace CalvoTia.TE
 			for (i = 0; i < p2Bytes; i ++)
 			{
 				ushort c = text[i];
-				if ((int)c > 0xFF)
+				if (c > 0xFF)
 					return false;
 				p2Temp[i] = (byte)c;
 			}
-			IsMbcsCharSet(CharSet, out int fid);
+			IsMbcsCharSet(CharSet, out int CodePage);
 			if (tc.RES_MAC == CharSet)
-				fid = 10000; // Mac Roman code page
-			return (True(MultiByteToWideChar(fid, p2Temp, out UniText)));
+				CodePage = 10000; // Mac Roman code page
+			return (True(MultiByteToWideChar(CodePage, p2Temp, out UniText)));
 		}
 		// ============================================================================ 
 		internal bool ApplyRtfTagId(tc.ClsRtf rtf, int InsLine)
@@ -707,7 +705,7 @@ namespace CalvoTia.TE
 						RestoreXPosition = true;
 						newFrameInfo.x = rtf.group[hpage].ParaFrameInfo.x - (int)InchesToTwips(rtf.sect.LeftMargin);
 					}
-					if (newFrameInfo.width == 0 && False(group.FrmFlags & 256))
+					if (newFrameInfo.width == 0 && False(group.FrmFlags & tc.PFLAGS_LINE))
 					{
 						if (True(group.FrmFlags & (tc.PM_ALIGNCRBX | tc.PM_INSIDEMARG)))
 							newFrameInfo.width = orgFrameWidth;
@@ -719,7 +717,7 @@ namespace CalvoTia.TE
 					}
 					if (True(group.FrmFlags & (tc.PM_ALIGNCRBX | tc.PM_INSIDEMARG)))
 					{
-						newFrameInfo.x = orgFrameWidth - (int)newFrameInfo.width;
+						newFrameInfo.x = orgFrameWidth - newFrameInfo.width;
 						if (newFrameInfo.width <= 0)
 							newFrameInfo.x = orgFrameWidth;
 						if (True(group.FrmFlags & tc.PM_INSIDEMARG))
@@ -810,7 +808,7 @@ namespace CalvoTia.TE
 				if (rtf.XlateLs[group.RtfLs] == 0)
 					rtf.XlateLs[group.RtfLs] = MakeRtfHiddenList(rtf);
 			}
-			group.blt.ls = (int)rtf.XlateLs[group.RtfLs];
+			group.blt.ls = rtf.XlateLs[group.RtfLs];
 			group.blt.lvl = group.ListLvl;		// for word import of LFO's
 			bltid = NewBltId(0, group.blt);
 			e.text[line].tabw = null;
