@@ -8,7 +8,7 @@ namespace CalvoTia.TE
 internal partial class CRtfr: COp{
 
 //*********************************************************************
-//CRtfr LeReg
+//ReadRtfGroupText: the text of the current group, trimmed
 //*********************************************************************
 internal bool ReadRtfGroupText(ClsRtf rtf, out string str){//stops at group end
     int plevel = rtf.GroupLevel;
@@ -28,7 +28,7 @@ internal bool ReadRtfGroupText(ClsRtf rtf, out string str){//stops at group end
     return true;
     }
 //*********************************************************************
-//CRtfr LeReg
+//SetRtfFootnote: give the characters of a footnote line a footnote font
 //*********************************************************************
 internal bool SetRtfFootnote(ref StrRtfGroup pGroup, int line){
 
@@ -45,8 +45,8 @@ internal bool SetRtfFootnote(ref StrRtfGroup pGroup, int line){
     if(False(e.TerFont[nfnfont].style & FNOTEALL)){
 
         e.InputFontId = nfnfont;
-        e.HilightType = 0;
-        e.SetTerCharStyle(0x400, true, false);//only change fnote font
+        e.HilightType = NoHilight;
+        e.SetTerCharStyle(efFootnote, true, false);//only change fnote font
         //copy resulting font id to the line's characters
         for(n = 0; n < len; n++)
             pfonts[n] = (ushort)e.InputFontId;
@@ -70,7 +70,7 @@ internal bool SetRtfFootnote(ref StrRtfGroup pGroup, int line){
     return true;
     }
 //*********************************************************************
-//CRtfr LeReg
+//FmtRtfFootnoteNbr: a footnote number in the given number format
 //*********************************************************************
 internal bool FmtRtfFootnoteNbr(ClsRtf rtf, out string str, int nbr, int NumFmt)
     {
