@@ -1,11 +1,9 @@
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
-using System.Drawing.Text;
-using System.Windows.Forms;
 using System.IO;
 
-/*  This class contains Regular Text File methods from CRtf.cs  */
+/*  RTF reader: insertion line, groups, table levels, pictures and bullets  */
 
 namespace CalvoTia.TE
 {
@@ -18,9 +16,9 @@ namespace CalvoTia.TE
             if (e.WmImageAttr != null)
                 e.WmImageAttr.Dispose();
 
-            e.WmImageAttr = new System.Drawing.Imaging.ImageAttributes();
+            e.WmImageAttr = new ImageAttributes();
 
-            System.Drawing.Imaging.ColorMatrix mat = new System.Drawing.Imaging.ColorMatrix();
+            ColorMatrix mat = new ColorMatrix();
 
             // adjust brightness
             tb = bright / 32768f;
@@ -244,7 +242,7 @@ namespace CalvoTia.TE
 
             if (CurGroup.InTable && e.RtfCurCellId > 0 &&
                 True(e.CellAux[e.RtfCurCellId].flags & tc.CELL_LASTCELL) &&
-                    op != 18 )
+                    op != tc.TXO_ENDROW )
             {
                 if (e.cell[e.RtfCurCellId].NextCell <= 0)
                 {
@@ -258,7 +256,7 @@ namespace CalvoTia.TE
             /* Create a new row if we don't have a cell. */
             if (rtf.CurTblLevel == 1 && CurGroup.InTable && 
                         e.RtfCurCellId == 0 && 
-                        op != 18) 
+                        op != tc.TXO_ENDROW) 
             {
                 if (e.RtfCurRowId == 0)
                     SetRtfRowDefault(rtf,rtf.group,rtf.GroupLevel);
@@ -516,8 +514,7 @@ namespace CalvoTia.TE
                         pict.form.CtlClass = "";
                         for (j = 0; j < pos; j++)
                         {
-                            var razma = pict.data[j];
-                            char c = (char)razma;
+                            char c = (char)pict.data[j];
                             if (c == '\0')
                                 break;
 
@@ -564,8 +561,8 @@ namespace CalvoTia.TE
 
                             if (pict.hMeta == (IntPtr)0)
                             {
-                                pict.OrigWidth = (int)((float)image.Width * 1440f / image.HorizontalResolution);
-                                pict.OrigHeight = (int)((float)image.Height * 1440f / image.VerticalResolution);
+                                pict.OrigWidth = (int)(image.Width * 1440f / image.HorizontalResolution);
+                                pict.OrigHeight = (int)(image.Height * 1440f / image.VerticalResolution);
                             }
                         }
                         else
@@ -865,7 +862,7 @@ namespace CalvoTia.TE
         {
             int level,font,RtfFont,CurLevel;
             tc.StrRtfGroup group;
-            tc.StrRtfGroup next;
+            tc.StrRtfGroup FontGroup;
             tc.StrRtfGroup[] pGroup;
             bool ReadingBefAft = false;
             bool ReadingAft = false;
@@ -920,36 +917,36 @@ namespace CalvoTia.TE
                     }
                     else if ( strcmpi( rtf.CurWord, "pnf") == 0 )
                     {
-                        next = GetRtfGroup(rtf);
+                        FontGroup = GetRtfGroup(rtf);
         
                         RtfFont = rtf.IntParam;
                         if (RtfFont >= 0 && RtfFont < tc.RTF_FONTID)
                             font = RtfFont;
                         else
                         {
-                            for (font = tc.RTF_FONTID; font < next.MaxRtfFonts; font++)
+                            for (font = tc.RTF_FONTID; font < FontGroup.MaxRtfFonts; font++)
                             {
-                                if (next.font[font].InUse && next.font[font].FontId == RtfFont)
+                                if (FontGroup.font[font].InUse && FontGroup.font[font].FontId == RtfFont)
                                     break;
                             }
                         }
-                        if (font >= next.MaxRtfFonts)
+                        if (font >= FontGroup.MaxRtfFonts)
                             continue;       // a font that the font table does not hold
 
                         if (group.blt.IsBullet)
                         {
-                            if (strcmpi(next.font[font].name,"symbol") == 0)
+                            if (strcmpi(FontGroup.font[font].name,"symbol") == 0)
                                 group.blt.font = tc.GREEK_FONT;
-                            else if (strcmpi(next.font[font].name,"wingdings") == 0)
+                            else if (strcmpi(FontGroup.font[font].name,"wingdings") == 0)
                                 group.blt.font = tc.WING_FONT;
                             else
                                 group.blt.font = tc.NORMAL_FONT;
                         }
 
                         CurLevel = rtf.GroupLevel;
-                        pGroup[CurLevel].TypeFace = next.font[font].name;
-                        pGroup[CurLevel].FontFamily = next.font[font].family;
-                        pGroup[CurLevel].CharSet = next.font[font].CharSet;
+                        pGroup[CurLevel].TypeFace = FontGroup.font[font].name;
+                        pGroup[CurLevel].FontFamily = FontGroup.font[font].family;
+                        pGroup[CurLevel].CharSet = FontGroup.font[font].CharSet;
                     }
                     else if (strcmpi(rtf.CurWord,"pnfs") == 0)
                     {
