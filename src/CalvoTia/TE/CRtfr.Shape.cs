@@ -31,9 +31,9 @@ namespace CalvoTia.TE
 			string w;
 			int svfid = e.RtfParaFID;
 			int fill = 1;
-			bool fl2;
+			bool inTable;
 			bool fillblip;
-			bool first=true;
+			bool fLine=true;
 			int fBrightness=0;
 			int originalContrast = 65536;
 			int relLeft = 0;
@@ -46,7 +46,7 @@ namespace CalvoTia.TE
 			n = l = rtf.GroupLevel;
 			g = rtf.group;
 			fillblip = True(g[l].gflags & 65536);
-			fl2 = g[l].InTable;
+			inTable = g[l].InTable;
 			if (!fillblip) rtf.flags |= 16384;
 
 			tc.ResetUintFlag(ref rtf.flags1, 4);		//fLineNofill
@@ -55,7 +55,7 @@ namespace CalvoTia.TE
 			sg = rtf.ShpGroup;
 			for (int i=rtf.ShpGroup; i <= rtf.GroupLevel; i++)
 			{
-				if (False(g[i].gflags & 536870912))
+				if (False(g[i].gflags & tc.RGFLAGS_SHPGRP))
 				{
 					g[i].shape.LineWdth = 0;
 					g[i].shape.LineColor = Color.Black;
@@ -152,7 +152,7 @@ namespace CalvoTia.TE
 						{
 							iflow = rtf.IntParam;
 							tc.ResetUintFlag(ref g[n].shape.FrmFlags, 1<<27);
-							if (True((int)iflow))
+							if (True(iflow))
 							{
 								g[n].shape.FrmFlags |= (1 << 27);
 							}
@@ -202,7 +202,7 @@ namespace CalvoTia.TE
 
 									g[n].shape.type = type;
 
-									if (type == 75 || type == 201)
+									if (type == tc.gsWord97FrmIBeam || type == tc.gsWord97FrmInBeam)
 									{
 										tc.ResetUintFlag(ref rtf.flags, 1 << 15);
 									}
@@ -210,14 +210,14 @@ namespace CalvoTia.TE
 									{															//LineType
 										int ll = rtf.GroupLevel;
 										fVertLine = (type == 20);
-										g[n].shape.FrmFlags |= (fVertLine ? 256 : 512);
+										g[n].shape.FrmFlags |= (fVertLine ? tc.PFLAGS_LINE : 512);
 										g[n].FrmFlags |= g[n].shape.FrmFlags;
-										g[n].gflags |= 1 << 23;
+										g[n].gflags |= tc.RFF_SHAPE_DATA;
 										g[n].HPageGroup = n;
 										g[n].shape.LineWdth = 15;
 										g[n].shape.FrmFlags |= 1024;
 
-										if (True(g[n].gflags & ((1 << 7) | (1 << 29))) || fl2 || type == 3 || type == 20 || type == 1)
+										if (True(g[n].gflags & ((1 << 7) | (1 << 29))) || inTable || type == 3 || type == 20 || type == 1)
 										{
 											tc.StrRtfPict pict=new tc.StrRtfPict();
 											pict.type = pict.PictType = 11;
@@ -226,13 +226,13 @@ namespace CalvoTia.TE
 											g[n].gflags2 |= 1;
 											e.RtfParaFID = g[n].ParaFID;
 											rtf.GroupLevel = n;
-											ImportRtfData(6, ref rtf.group[rtf.GroupLevel],
+											ImportRtfData(tc.RTF_READPICT, ref rtf.group[rtf.GroupLevel],
 														  null, pict, tc.SkipRtfObject);
 											rtf.GroupLevel = ll;
 										}
 										else
 										{
-											g[n].FrmFlags |= 2;
+											g[n].FrmFlags |= tc.PM_USEABSY;
 											rtf.flags |= 1 << 15;
 											rtf.flags |= 1 << 6;
 											rtf.OutBuf += new string(e.ParaChar, 1);
@@ -251,11 +251,11 @@ namespace CalvoTia.TE
 										}
 										tc.ResetUintFlag(ref rtf.flags, (1<<15) | (1<<14));
 									}
-									else if (type == 202 && !fl2 && False(g[n].gflags & 128))
+									else if (type == 202 && !inTable && False(g[n].gflags & 128))
 									{												//rect box
-										g[n].FrmFlags |= 2 | 128;
+										g[n].FrmFlags |= tc.PM_USEABSY | tc.PM_USEABSX;
 										g[n].FrmFlags |= g[n].shape.FrmFlags;
-										g[n].gflags |= 1 << 23;
+										g[n].gflags |= tc.RFF_SHAPE_DATA;
 										g[n].HPageGroup = n;
 										g[n].shape.FrmFlags = 1024;
 										g[n].shape.LineWdth = 15;
@@ -267,7 +267,7 @@ namespace CalvoTia.TE
 									{
 										type = 0;
 									}
-									first = true; //clear
+									fLine = true; //clear
 									continue;
 								}
 							}
@@ -318,16 +318,16 @@ namespace CalvoTia.TE
 									}
 									else if (x == 2)
 									{
-										e.ParaFrame[fid].flags |= (1 << 3);
+										e.ParaFrame[fid].flags |= tc.PM_INSIDEMARG;
 									}
 									else if (x == 3)
 									{
-										e.ParaFrame[fid].flags |= (1 << 2);
+										e.ParaFrame[fid].flags |= tc.PM_ALIGNCRBX;
 									}
 								}
 								if (x == 1) g[n].shape.x = 0;
-								else if (x == 2) g[n].shape.FrmFlags |= (1 << 3);
-								else if (x == 3) g[n].shape.FrmFlags |= (1 << 2);
+								else if (x == 2) g[n].shape.FrmFlags |= tc.PM_INSIDEMARG;
+								else if (x == 3) g[n].shape.FrmFlags |= tc.PM_ALIGNCRBX;
 							}																	//ends posh
 							else if (strcmpi(propName, "posrelv") == 0)
 							{
@@ -421,7 +421,7 @@ namespace CalvoTia.TE
 							}																	//ends fLayoutInCell
 							else if (strcmpi(propName, "lineWidth") == 0)
 							{
-								if (first)
+								if (fLine)
 								{
 									if ((p=ReadRtfShapeParam(rtf, out param)) > 0) return p;
 									z = ToInt(param);
@@ -444,10 +444,10 @@ namespace CalvoTia.TE
 							else if (strcmpi(propName, "fLine") == 0)
 							{
 								if ((p=ReadRtfShapeParam(rtf, out param)) > 0) return p;
-								first = True(ToInt(param));
+								fLine = True(ToInt(param));
 								if (type == 202 || type == 1)
 								{
-									if (first)
+									if (fLine)
 									{
 										if (g[n].shape.LineWdth == 0)
 										{
@@ -466,7 +466,7 @@ namespace CalvoTia.TE
 								}
 								else if (type == 20)
 								{
-									if (!first)
+									if (!fLine)
 									{
 										if (e.RtfParaFID > 0)
 										{
@@ -498,7 +498,7 @@ namespace CalvoTia.TE
 							{
 								for (int i = n; i <= rtf.GroupLevel; i++)
 								{
-									g[i].shape.FrmFlags |= (1 << 23);	//HasFillBlip
+									g[i].shape.FrmFlags |= tc.FRM_DRAWINGTYPES;	//HasFillBlip
 								}
 								if (!fillblip) rtf.flags |= 16384;
 								fBkFill = false;
@@ -511,7 +511,7 @@ namespace CalvoTia.TE
 								{	//picture
 									for (int i = n; i <= rtf.GroupLevel; i++)
 									{
-										g[i].shape.FrmFlags |= (1 << 23);	//HasFillBlip
+										g[i].shape.FrmFlags |= tc.FRM_DRAWINGTYPES;	//HasFillBlip
 									}
 									if (!fillblip) rtf.flags |= 16384;
 									fBkFill = true;
@@ -702,7 +702,7 @@ namespace CalvoTia.TE
 							{
 								p = ReadRtfPicture(rtf);
 								if (True(p)) return p;
-								if (True(g[rtf.GroupLevel].shape.FrmFlags & (1 << 23)) && // HasFillBlip
+								if (True(g[rtf.GroupLevel].shape.FrmFlags & tc.FRM_DRAWINGTYPES) && // HasFillBlip
 									g[rtf.GroupLevel].shape.FillPict > 0)
 								{
 									for (int i = n; i < rtf.GroupLevel; i++)
@@ -713,7 +713,7 @@ namespace CalvoTia.TE
 									{
 										if (e.RtfParaFID > 0)
 										{
-											e.ParaFrame[e.RtfParaFID].flags |= (1 << 23);
+											e.ParaFrame[e.RtfParaFID].flags |= tc.FRM_DRAWINGTYPES;
 											e.ParaFrame[e.RtfParaFID].FillPict = g[n].shape.FillPict;
 										}
 									}
@@ -789,7 +789,7 @@ namespace CalvoTia.TE
 												ushort[] sz1 = OpenCfmt(ln);
 												int f1 = sz1[0];
 												CloseCfmt(ln);
-												if (True(e.TerFont[f1].style & (1 << 7)) &&
+												if (True(e.TerFont[f1].style & tc.WF_PICT_OBJ) &&
 													e.TerFont[f1].ParaFID == e.RtfParaFID)
 												{
 													MoveLineData(ln, 0, 1, 'D');
@@ -818,9 +818,9 @@ namespace CalvoTia.TE
 									tc.ResetUintFlag(ref g[n].FrmFlags, 512);
 									tc.ResetUintFlag(ref g[n].shape.FrmFlags, 512);
 									tc.ResetUintFlag(ref g[n].gflags2, 1);
-									g[n].FrmFlags |= 130;
+									g[n].FrmFlags |= tc.PM_USEABSY | tc.PM_USEABSX;
 									g[n].FrmFlags |= g[n].shape.FrmFlags;
-									g[n].gflags |= 1 << 23;
+									g[n].gflags |= tc.RFF_SHAPE_DATA;
 									g[n].HPageGroup = n;
 									for (int i = n + 1; i <= rtf.GroupLevel; i++)
 									{
