@@ -1,5 +1,3 @@
-using System.Runtime.CompilerServices;
-
 using System.Drawing;
 
 namespace CalvoTia.TE
@@ -13,7 +11,7 @@ namespace CalvoTia.TE
             int colorIdx = 0;
             int level;
 
-            int GroupIndex, Cstatus, Rstatus, Bstatus;
+            int GroupIndex, green, red, blue;
 
             tc.StrRtfGroup[] group = rtf.group;
 
@@ -44,23 +42,23 @@ namespace CalvoTia.TE
 
                 if (rtf.IsControlWord)
                 {
-                    Rstatus = color[colorIdx].color.R;
-                    Cstatus = color[colorIdx].color.G;
-                    Bstatus = color[colorIdx].color.B;
+                    red = color[colorIdx].color.R;
+                    green = color[colorIdx].color.G;
+                    blue = color[colorIdx].color.B;
 
                     if (strcmpi(rtf.CurWord, "red") == 0)
                     {
-                        Rstatus = (byte)(rtf.IntParam);
+                        red = (byte)(rtf.IntParam);
                     }
                     else if (strcmpi(rtf.CurWord, "green") == 0)
                     {
-                        Cstatus = (byte)(rtf.IntParam);
+                        green = (byte)(rtf.IntParam);
                     }
                     else if (strcmpi(rtf.CurWord, "blue") == 0)
                     {
-                        Bstatus = (byte)(rtf.IntParam);
+                        blue = (byte)(rtf.IntParam);
                     }
-                    color[colorIdx].color = ToColor(Rstatus, Cstatus, Bstatus);
+                    color[colorIdx].color = ToColor(red, green, blue);
                 }
                 else if (strcmpi(rtf.CurWord, ";") == 0)
                 {
@@ -82,15 +80,15 @@ namespace CalvoTia.TE
             if (BorderType == 12)
                 group.flags |= PARA_BOX;
             if (BorderType == 2)
-                group.flags |= 64;
+                group.flags |= tc.PARA_BOX_LEFT;
             if (BorderType == 3)
-                group.flags |= 128;
+                group.flags |= tc.PARA_BOX_RIGHT;
             if (BorderType == 0)
-                group.flags |= 16;
+                group.flags |= tc.PARA_BOX_TOP;
             if (BorderType == 1)
-                group.flags |= 32;
+                group.flags |= tc.PARA_BOX_BOT;
             if (BorderType == 18)
-                group.flags |= 65536;
+                group.flags |= tc.PARA_BOX_BETWEEN;
             return true;
         }
 
@@ -393,12 +391,12 @@ namespace CalvoTia.TE
         internal byte[] ReadRtfObjBytes(tc.ClsRtf rtf, out int size)
         {
             byte[] data;
-            int FtfBufIdx, ObjSize;
+            int BufSize, ObjSize;
             int GrowBy = 16384;
 
             ObjSize = size = 0;
             data = new byte[GrowBy];
-            FtfBufIdx = GrowBy;
+            BufSize = GrowBy;
 
             while (true)
             {
@@ -421,10 +419,10 @@ namespace CalvoTia.TE
                     return null;
                 }
 
-                if (ObjSize >= FtfBufIdx)
+                if (ObjSize >= BufSize)
                 {
-                    FtfBufIdx += GrowBy;
-                    data = ReAlloc(data, FtfBufIdx);
+                    BufSize += GrowBy;
+                    data = ReAlloc(data, BufSize);
                 }
                 data[ObjSize] = (byte)rtf.CurChar;
                 ObjSize++;
@@ -469,7 +467,7 @@ namespace CalvoTia.TE
             int Level = 0;
 
             Level = rtf.GroupLevel;
-            rtf.group[Level].gflags |= 8388608;
+            rtf.group[Level].gflags |= tc.RFF_SHAPE_DATA;
             while (true)
             {
                 if (!GetRtfWord(rtf))
@@ -756,8 +754,7 @@ namespace CalvoTia.TE
                         {
                             if ((ret = ReadRtfShapeParam(rtf, out str)) > 0)
                                 return ret;
-                            Color result = ToColor(ToInt(str));
-                            group[j].shape.BackColor = result;
+                            group[j].shape.BackColor = ToColor(ToInt(str));
                             group[j].shape.FillPattern = FillPattern;
                         }
                         else if (strcmpi(name, "fFilled") == 0)
@@ -775,8 +772,7 @@ namespace CalvoTia.TE
                         {
                             if ((ret = ReadRtfShapeParam(rtf, out str)) > 0)
                                 return ret;
-                            Color result = ToColor(ToInt(str));
-                            group[j].shape.LineColor = result;
+                            group[j].shape.LineColor = ToColor(ToInt(str));
                         }
                         else if (strcmpi(name, "fBehindDocument") == 0)
                         {
