@@ -783,10 +783,10 @@ namespace CalvoTia.TE
 			//frame ID can't be applied
 			if (e.RtfCurCellId > 0)
 			{
-				bool hasFid = false;
+				bool prevCellNoFrame = false;
 				if (e.CurLine > 0 && e.text[e.CurLine - 1].cid > 0 && e.text[e.CurLine - 1].fid == 0)
-					hasFid = true;
-				if (hasFid && (e.ParaFrame[e.RtfParaFID].pict == 0))
+					prevCellNoFrame = true;
+				if (prevCellNoFrame && (e.ParaFrame[e.RtfParaFID].pict == 0))
 					e.RtfParaFID = group.ParaFID = 0;
 			}
 			return true;
