@@ -45,7 +45,7 @@ internal bool SetRtfFootnote(ref StrRtfGroup pGroup, int line){
     if(False(e.TerFont[nfnfont].style & FNOTEALL)){
 
         e.InputFontId = nfnfont;
-        e.HilightType = NoHilight;
+        e.HilightType = (int)HilightEnums.HILIGHT_NORMAL;
         e.SetTerCharStyle(efFootnote, true, false);//only change fnote font
         //copy resulting font id to the line's characters
         for(n = 0; n < len; n++)
