@@ -136,16 +136,16 @@ namespace CalvoTia.TE
 			SetRtfParaId(fstP, ref group);
 			if (text.Length == 1)
 			{
-				if ((int)text[0] == tc.TXO_ENDPAR && AllocTabw(fstP))
+				if ((int)text[0] == tc.SECT_CHAR && AllocTabw(fstP))
 				{
 					e.text[fstP].tabw.type = tc.PM_USESECT;
 					e.text[fstP].tabw.section = e.WrapSect;
 					e.text[fstP].tabw.count = 0;
 					TabNeeded = true;
 				}
-				if ((int)text[0] == tc.TXO_ENDPAR && fstP > 0)
+				if ((int)text[0] == tc.SECT_CHAR && fstP > 0)
 					e.text[fstP].pfmt = e.text[fstP - 1].pfmt;
-				if ((int)text[0] == tc.TXO_ENDPAR || (int)text[0] == tc.TXO_PAGE)
+				if ((int)text[0] == tc.SECT_CHAR || (int)text[0] == tc.TXO_PAGE)
 					e.text[fstP].fid = 0;
 				if ((int)text[0] == tc.TXO_ENDROW && fstP > 0 && e.text[fstP].fid != e.text[fstP - 1].fid)
 				{
@@ -204,9 +204,9 @@ namespace CalvoTia.TE
 				if (rtfFid == tc.TF_FTNOTE_MRK)
 					e.text[fstP].flags2 |= tc.TW_FOOTNOTEMARK; 
 				rtf.PrevField = rtfFid;
-				if ((int)c == tc.TXO_PAGE || (int)c == tc.TXO_ENDPAR || (int)c == tc.TXO_DELPAR || (int)c == tc.TXO_ENDROW || IsHdrFtrChar(c))
+				if ((int)c == tc.TXO_PAGE || (int)c == tc.SECT_CHAR || (int)c == tc.TXO_DELPAR || (int)c == tc.TXO_ENDROW || IsHdrFtrChar(c))
 					e.text[fstP].flags |= 2;
-				if ((int)c == tc.TXO_ENDPAR)
+				if ((int)c == tc.SECT_CHAR)
 					e.text[fstP].flags |= tc.TX_ENDPAR;
 				if (True(e.TerFont[id].style & tc.WF_RTF_MISC))
 				{
@@ -527,7 +527,7 @@ namespace CalvoTia.TE
 				if (group.shape.type == tc.gsWord97FrmIBeam || group.shape.type == tc.gsWord97FrmInBeam)
 					inFrame = true;
 			}
-			if (e.TerFont[pFid].PictType == tc.TPT_WMF)
+			if (e.TerFont[pFid].PictType == tc.WMETAFILE)
 				inFrame = true;
 			if (inFrame)
 			{

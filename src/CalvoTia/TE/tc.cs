@@ -36,7 +36,6 @@ namespace CalvoTia.TE
 
         // ---------------------------------------------------------------- characters of the text store
 
-        internal const int TXO_ENDPAR = 20;         // section-break line (= SECT_CHAR): ImportRtfTextLine gives it PM_USESECT and its section
         internal const int TXO_PAGE = 12;           // page break
         internal const int TXO_ENDROW = 18;         // end of table row
         internal const int TXO_DELPAR = 22;         // deleted paragraph marker
@@ -181,7 +180,6 @@ namespace CalvoTia.TE
         internal const int EMFBLIP = 5;
         internal const int JPEGBLIP = 7;
         internal const int PNGBLIP = 8;
-        internal const int TPT_WMF = WMETAFILE;
 
         // ---------------------------------------------------------------- RTF reader
 
