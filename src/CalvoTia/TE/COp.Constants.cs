@@ -2,7 +2,7 @@ using System;
 
 namespace CalvoTia.TE
 {
-    /// The constants that op-class code (CDraw, CRtfr) reads unqualified.
+    /// Constants of the op classes: paint and wrap requests, timers, messages, and the flags of fonts, paragraphs, lines and frames.
     internal partial class COp
     {
         // Paint requests (e.PaintFlag); partial paints are below PAINT_NON_SPECIAL.

@@ -185,9 +185,9 @@ namespace CalvoTia.TE
 
         /*****************************************************************************
             GetOpDC:
-            The device context of a Graphics held open for GDI drawing: none under the Win32
-            stand-in (GDI device contexts do not exist there and nothing opens one into
-            e.OpGr[]), so IntPtr.Zero, and every drawing primitive takes its managed branch.
+            The device context of a Graphics held open for GDI drawing: none (Win32 opens no GDI
+            device contexts and nothing opens one into e.OpGr[]), so IntPtr.Zero, and every
+            drawing primitive takes its managed branch.
         ******************************************************************************/
         internal IntPtr GetOpDC(Graphics gr)
         {
@@ -769,9 +769,9 @@ namespace CalvoTia.TE
 
         /*****************************************************************************
             BitBlt:
-            Copy a block of a device context to a Graphics (rop: SRCCOPY): a memory DC of the Win32
-            stand-in gives its bitmap; the background picture's DC (e.hBkPictDC, the stand-in's DC of
-            e.BkPictGr) gives the background picture's bitmap (e.BkPictBM).
+            Copy a block of a device context to a Graphics (rop: SRCCOPY): a memory DC of Win32
+            gives its bitmap; the background picture's DC (e.hBkPictDC, Win32's DC of e.BkPictGr)
+            gives the background picture's bitmap (e.BkPictBM).
         ******************************************************************************/
         internal bool BitBlt(Graphics gr, int DestX, int DestY, int width, int height, IntPtr hSrcDC, int SrcX, int SrcY, int rop)
         {

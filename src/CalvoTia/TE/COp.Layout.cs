@@ -10,8 +10,8 @@ namespace CalvoTia.TE
             ScrLineHeight:
             The height in pixels a line takes in its frame: its height as WordWrap
             set it plus its spacing before and after (GetRowHeight + GetLineSpacing).
-            Layout units are screen pixels, so both forms of the callers (true in the
-            layout sums, false in the one-line check) give the same height. A line
+            Layout units are screen pixels, so 'screen' true and false give the same
+            height. A line
             that takes no room in the page flow (page, section and column breaks,
             row ends, header/footer delimiters: IsHardWrapLine) has none.
         ******************************************************************************/

@@ -350,7 +350,7 @@ namespace CalvoTia.TE
         {
             int i, stop, type;
 
-            // (callers may pass one variable, tc.SkipInt, for both TabPos and TabType)
+            // (TabPos and TabType may be one variable, tc.SkipInt: the stop is found in locals first)
             NextTabStop(pfmt, x, out stop, out type);
             TabPos = stop;
             TabType = type;

@@ -764,7 +764,7 @@ namespace CalvoTia.TE
             Where the text of a paragraph's first row starts (pixels from the text
             area's left): the left indent plus the first-line indent; after a bullet
             or list number, at the next tab stop after it (the hanging indent when it
-            fits before it). WordWrap should break the first row from the same x.
+            fits before it). WordWrap breaks the first row from the same x.
         ******************************************************************************/
         internal int ParaFirstRowIndent(int line, int pfmt)
         {

@@ -2,7 +2,7 @@ using System;
 
 namespace CalvoTia.TE
 {
-    /// The RTF reader's tokenizer and dispatcher, fields, tags and bookmarks.
+    /// Character tags, and the strings of fields: dates, quoted text, escapes and hex escapes.
     internal partial class COp
     {
         /*****************************************************************************

@@ -205,7 +205,7 @@ namespace CalvoTia.TE
             LevelCell:
             The cell at a nesting level that holds a cell (the cell itself at its own level, its
             parent cells above it); 0 when the cell is not in a table at that level. A negative
-            id counts as its absolute value (the callers pass -e.text[line].cid).
+            id (-e.text[line].cid) counts as its absolute value.
         ******************************************************************************/
         internal int LevelCell(int level, int cell)
         {

@@ -3,7 +3,7 @@ using System.Drawing;
 
 namespace CalvoTia.TE
 {
-    /// The Windows API functions that op-class code calls unqualified on handles: forwarders to the stand-in Win32.
+    /// Windows API functions on handles (timers, caret, keys, messages, pens, lines): each forwards to Win32.
     internal partial class COp
     {
         /*****************************************************************************
