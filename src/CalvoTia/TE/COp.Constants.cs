@@ -1,5 +1,3 @@
-using System;
-
 namespace CalvoTia.TE
 {
     /// Constants of the op classes: paint and wrap requests, timers, messages, and the flags of fonts, paragraphs, lines and frames.

@@ -353,7 +353,7 @@ namespace CalvoTia.TE
             f = screen ? e.TerFont[font] : e.PrtFont[font];
             if (True(e.TerFont[font].style & tc.WF_PICT_OBJ))
                 return (f.CharWidth[24] > 0) ? f.CharWidth[24] : e.TerFont[font].CharWidth[24];
-            if (c < (char)tc.ASPACE)
+            if (c < tc.ASPACE)
                 return 0;
 
             if (f.font == null)

@@ -364,11 +364,11 @@ namespace CalvoTia.TE
                 ColEnd[RunCol] = Math.Max(ColEnd[RunCol], RunBot - RunCol * ColHt);
 
                 // a column break, a section break: the run ends here
-                if (c == (char)tc.COL_CHAR || c == (char)tc.SECT_CHAR)
+                if (c == tc.COL_CHAR || c == tc.SECT_CHAR)
                 {
                     ColLast[RunCol] = AddTextRun(RunFirst, line, ColX[RunCol], TextY + RunTop - RunCol * ColHt, ColW, RunBot - RunTop, s, page);
                     RunFirst = -1;
-                    if (c == (char)tc.COL_CHAR)
+                    if (c == tc.COL_CHAR)
                         y = (y / ColHt + 1) * ColHt + BandTop;
                     else if (line + 1 < e.TotalLines)
                     {

@@ -94,7 +94,7 @@ namespace CalvoTia.TE
         ******************************************************************************/
         internal bool IsRowEndLine(int line)
         {
-            return e.text[line].len == 1 && e.text[line].txt[0] == (char)tc.TXO_ENDROW;
+            return e.text[line].len == 1 && e.text[line].txt[0] == tc.TXO_ENDROW;
         }
 
         /*****************************************************************************

@@ -216,7 +216,7 @@ namespace CalvoTia.TE
 
             if (IsHdrFtrLine(line))
                 return 0;
-            if (t.len == 1 && t.txt[0] == (char)tc.TXO_PAGE)
+            if (t.len == 1 && t.txt[0] == tc.TXO_PAGE)
                 return GetRowHeight(line);
             return ScrLineHeight(line, true);
         }
@@ -302,7 +302,7 @@ namespace CalvoTia.TE
                 e.draw.ClearEOL(gr, Math.Max(a, left), y, Math.Min(RowStartX, right), h, false);
 
             // a page break in non-page mode
-            if (!e.TerArg.PageMode && t.len == 1 && t.txt[0] == (char)tc.TXO_PAGE)
+            if (!e.TerArg.PageMode && t.len == 1 && t.txt[0] == tc.TXO_PAGE)
             {
                 e.draw.ClearEOL(gr, RowStartX, y, right, h, false);
                 e.draw.WriteBreakLine(gr, e.MsgString[145], AreaX, y + h / 2, Math.Max(W, 1), null);

@@ -263,22 +263,22 @@ namespace CalvoTia.TE
                 c = e.text[line].txt[0];
                 if (open >= 0 && c == OpenChar)
                 {
-                    if (c == (char)tc.HDR_CHAR && sect.hdr.FirstLine < 0)
+                    if (c == tc.HDR_CHAR && sect.hdr.FirstLine < 0)
                     {
                         sect.hdr.FirstLine = open;
                         sect.hdr.LastLine = line;
                     }
-                    else if (c == (char)tc.FTR_CHAR && sect.ftr.FirstLine < 0)
+                    else if (c == tc.FTR_CHAR && sect.ftr.FirstLine < 0)
                     {
                         sect.ftr.FirstLine = open;
                         sect.ftr.LastLine = line;
                     }
-                    else if (c == (char)tc.FHDR_CHAR && sect.fhdr.FirstLine < 0)
+                    else if (c == tc.FHDR_CHAR && sect.fhdr.FirstLine < 0)
                     {
                         sect.fhdr.FirstLine = open;
                         sect.fhdr.LastLine = line;
                     }
-                    else if (c == (char)tc.FFTR_CHAR && sect.fftr.FirstLine < 0)
+                    else if (c == tc.FFTR_CHAR && sect.fftr.FirstLine < 0)
                     {
                         sect.fftr.FirstLine = open;
                         sect.fftr.LastLine = line;
@@ -303,7 +303,7 @@ namespace CalvoTia.TE
         {
             tc.StrLine t = e.text[line];
 
-            return t.len == 1 && t.txt[0] == (char)tc.SECT_CHAR;
+            return t.len == 1 && t.txt[0] == tc.SECT_CHAR;
         }
 
         /*****************************************************************************
@@ -503,12 +503,12 @@ namespace CalvoTia.TE
                     continue;
 
                 c = (t.len == 1) ? t.txt[0] : '\0';
-                if (c == (char)tc.TXO_PAGE)
+                if (c == tc.TXO_PAGE)
                 {
                     NewPage = true;
                     continue;
                 }
-                if (c == (char)tc.SECT_CHAR)
+                if (c == tc.SECT_CHAR)
                 {
                     if (line + 1 < e.TotalLines)
                     {
@@ -542,14 +542,14 @@ namespace CalvoTia.TE
                     }
                     continue;
                 }
-                if (c == (char)tc.COL_CHAR)
+                if (c == tc.COL_CHAR)
                 {
                     y = (y / ColHt + 1) * ColHt + BandTop;
                     if (y >= ColHt * cols)
                         NewPage = true;
                     continue;
                 }
-                if (c == (char)tc.TXO_ENDROW)
+                if (c == tc.TXO_ENDROW)
                     continue;
 
                 // a table row: all its lines on one page

@@ -140,7 +140,7 @@ namespace CalvoTia.TE
         /*****************************************************************************
             MoveLineData:
             Delete count characters of a line at a column. 'D': with their formats and tags (the line gets
-            shorter). (char)tc.TXA_TEXTONLY: the characters only: the following characters move left, the
+            shorter). tc.TXA_TEXTONLY: the characters only: the following characters move left, the
             formats and the length stay, the freed positions at the end become spaces.
         ******************************************************************************/
         internal bool MoveLineData(int line, int col, int count, char mode)
@@ -158,7 +158,7 @@ namespace CalvoTia.TE
                 count = ln.len - col;
             tail = ln.len - col - count;
 
-            if (mode == (char)tc.TXA_TEXTONLY)
+            if (mode == tc.TXA_TEXTONLY)
             {
                 Array.Copy(ln.txt, col + count, ln.txt, col, tail);
                 for (i = ln.len - count; i < ln.len; i++)
@@ -456,13 +456,13 @@ namespace CalvoTia.TE
                     info |= LI_CELL;
                 else if (c == (char)11)
                     info |= LI_LINEBREAK;
-                else if (c == (char)tc.TXO_PAGE)
+                else if (c == tc.TXO_PAGE)
                     info |= LI_PAGE;
-                else if (c == (char)tc.SECT_CHAR)
+                else if (c == tc.SECT_CHAR)
                     info |= LI_SECT;
-                else if (c == (char)tc.COL_CHAR)
+                else if (c == tc.COL_CHAR)
                     info |= LI_COLBREAK;
-                else if (c == (char)tc.TXO_ENDROW)
+                else if (c == tc.TXO_ENDROW)
                     info |= LI_ROW;
 
                 if (IsBreakChar(c))

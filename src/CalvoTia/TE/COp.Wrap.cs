@@ -174,7 +174,7 @@ namespace CalvoTia.TE
         ******************************************************************************/
         internal bool IsHardWrapChar(char c)
         {
-            return IsBreakChar(c) || c == (char)tc.TXO_ENDROW || IsHdrFtrChar(c);
+            return IsBreakChar(c) || c == tc.TXO_ENDROW || IsHdrFtrChar(c);
         }
 
         /*****************************************************************************

@@ -1,7 +1,3 @@
-using System;
-using System.Drawing;
-using System.Windows.Forms;
-
 namespace CalvoTia.TE
 {
     /// Base of the op classes (CDraw, CRtfr, the print class): the editor and the shared helpers.
