@@ -59,13 +59,13 @@ namespace CalvoTia.TE
 
         // Font styles (e.TerFont[].style, group.style).
         internal const int CF_HTML_CTL = 128;           // picture or control
-        internal const int FNOTEALL = tc.efFootnote | 0x800;    // footnote bits
+        internal const int FNOTEALL = tc.efFootnote | tc.efEndnote;    // footnote bits
         internal const int FNOTENONE = ~FNOTEALL;
         internal const int MAX_FONTS = 0x10000;         // font ids are ushort; also the thick-border frame bit
 
         // Paragraph flags (e.PfmtId[].flags, group.flags, e.TextBorder) and pflags.
-        internal const int PARA_BOX = 0xF0;             // borders on all four sides
-        internal const int PAGE_HDR_FTR = 4096 | 8192;  // header, footer paragraph
+        internal const int PARA_BOX = tc.PARA_BOX_TOP | tc.PARA_BOX_BOT | tc.PARA_BOX_LEFT | tc.PARA_BOX_RIGHT;    // borders on all four sides
+        internal const int PAGE_HDR_FTR = tc.PARA_HDR | tc.PARA_FTR;    // header, footer paragraph
         internal const int PFLAG_STYLES = 0xFF;         // pflags carried by styles
 
         // Line flags (e.text[].flags) and line information (LineInfo).
@@ -83,7 +83,7 @@ namespace CalvoTia.TE
         internal const int LI_PICT = 0x400;             // LineInfo: the line holds a picture or object
 
         // Frame flags (e.frame[].flags) and paragraph frame flags (e.ParaFrame[].flags, group.FrmFlags).
-        internal const int FRAME_BORDER = 0x1E0 | MAX_FONTS;    // border sides 0x20..0x100, thick border
+        internal const int FRAME_BORDER = FRAME_BORDER_RIGHT | FRAME_BORDER_LEFT | FRAME_BORDER_BOT | FRAME_BORDER_TOP | MAX_FONTS;    // border sides, thick border
         internal const int FF_FLTANCHOR = 0x40000;      // anchor of a floating frame
         internal const int PARA_FRAME_OBJECT = 256 | 512;   // line or box drawing object
         internal const int ID_INSERT_CHECKBOX = 1 << 27;    // frame behind the text

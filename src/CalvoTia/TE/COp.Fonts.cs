@@ -143,9 +143,9 @@ namespace CalvoTia.TE
                 fs |= FontStyle.Bold;
             if (True(f.style & tc.STYLE_ITALIC))
                 fs |= FontStyle.Italic;
-            if (True(f.style & (1 | 256)))
+            if (True(f.style & (tc.STYLE_ULINE | tc.STYLE_ULINED)))
                 fs |= FontStyle.Underline;
-            if (True(f.style & 8))
+            if (True(f.style & tc.STYLE_STRIKE))
                 fs |= FontStyle.Strikeout;
 
             NewFont = MakeFont(face, size, fs);

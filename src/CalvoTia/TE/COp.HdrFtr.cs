@@ -2,8 +2,8 @@ namespace CalvoTia.TE
 {
     /// Header and footer blocks in the text store: their delimiter characters and line flags.
     /// A section's header/footer blocks are lines at the start of the section: an opening delimiter line
-    /// (one of the four characters below, alone), the block's paragraphs (paragraph flags 4096 header,
-    /// 8192 footer), and a closing delimiter line with the same character.
+    /// (one of the four characters below, alone), the block's paragraphs (paragraph flags tc.PARA_HDR
+    /// header, tc.PARA_FTR footer), and a closing delimiter line with the same character.
     internal partial class COp
     {
         /*****************************************************************************

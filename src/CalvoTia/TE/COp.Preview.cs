@@ -148,7 +148,7 @@ namespace CalvoTia.TE
 
                 if (!f.empty && True(f.flags & FRAME_DRAW_OBJECT))
                 {
-                    if (True(e.ParaFrame[pf].flags & 256))
+                    if (True(e.ParaFrame[pf].flags & tc.PFLAGS_LINE))
                         e.draw.DrawLineObject(gr, p);
                     else if (True(e.ParaFrame[pf].flags & 512))
                         e.draw.DrawRectObject(gr, p);

@@ -69,7 +69,7 @@ namespace CalvoTia.TE
         /*****************************************************************************
             RecreateSections:
             Rebuild the sections from the text: the lines of each section (each
-            section-break line (20) ends the section whose slot its tabw.section holds;
+            section-break line (SECT_CHAR) ends the section whose slot its tabw.section holds;
             the lines after the last break belong to the remaining section), the
             header and footer blocks of each section (hdr/ftr/fhdr/fftr: the opening
             and closing delimiter lines), and free the slots no line uses.
@@ -297,7 +297,7 @@ namespace CalvoTia.TE
 
         /*****************************************************************************
             IsSectBreakLine:
-            True for a section-break line (char 20 alone).
+            True for a section-break line (SECT_CHAR alone).
         ******************************************************************************/
         internal bool IsSectBreakLine(int line)
         {
@@ -677,7 +677,7 @@ namespace CalvoTia.TE
         /*****************************************************************************
             TableRowEnd:
             The last line of the table row at a nesting level that starts at a line:
-            its row-end line (18) of that level, or the line before the first line
+            its row-end line (TXO_ENDROW) of that level, or the line before the first line
             that is in no table.
         ******************************************************************************/
         internal int TableRowEnd(int line, int last, int level)

@@ -489,7 +489,7 @@ namespace CalvoTia.TE
 
         /*****************************************************************************
             IsHiddenLine:
-            True when a line holds hidden text only (font style 64), not counting a paragraph or cell mark at its end.
+            True when a line holds hidden text only (STYLE_HIDDEN), not counting a paragraph or cell mark at its end.
         ******************************************************************************/
         internal bool IsHiddenLine(int line)
         {
@@ -509,7 +509,7 @@ namespace CalvoTia.TE
             for (i = 0; i < n; i++)
             {
                 int font = GetCurCfmt(line, i);
-                if (font >= e.TotalFonts || False(e.TerFont[font].style & 64))
+                if (font >= e.TotalFonts || False(e.TerFont[font].style & tc.STYLE_HIDDEN))
                     return false;
             }
             return true;
