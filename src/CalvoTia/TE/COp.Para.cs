@@ -346,21 +346,21 @@ namespace CalvoTia.TE
             of the stop in tab, -1 when it is not one of tab's stops. Screen and printer positions are
             the same (layout units are pixels).
         ******************************************************************************/
-        internal int GetTabPos(int pfmt, tc.StrTab tab, int x, out int TabPos, out int TabType, out byte TabFlags, bool screen)
+        internal int GetTabPos(int pfmt, tc.StrTab tab, int x, out int TabPos, out int StopType, out byte TabFlags, bool screen)
         {
             int i, stop, type;
 
-            // (TabPos and TabType may be one variable, tc.SkipInt: the stop is found in locals first)
+            // (TabPos and StopType may be one variable, tc.SkipInt: the stop is found in locals first)
             NextTabStop(pfmt, x, out stop, out type);
             TabPos = stop;
-            TabType = type;
+            StopType = type;
             TabFlags = 0;
 
             if (tab == null || tab.pos == null)
                 return -1;
             for (i = 0; i < tab.count && i < tab.pos.Length; i++)
             {
-                if (tab.type != null && i < tab.type.Length && tab.type[i] == (int)global::CalvoTia.TE.TabType.Bar)
+                if (tab.type != null && i < tab.type.Length && tab.type[i] == (int)TabType.Bar)
                     continue;
                 if (TwipsToScrX(tab.pos[i]) == stop)
                 {
