@@ -1195,8 +1195,8 @@ namespace CalvoTia.TE
 
         /*****************************************************************************
             FrameRotateRect:
-            A rectangle of a rotated-text frame: both corners turned (the callers
-            take the smaller of each pair).
+            A rectangle of a rotated-text frame: both corners turned (left may end up
+            right of right, top below bottom: the corners are not reordered).
         ******************************************************************************/
         internal bool FrameRotateRect(ref RECT rect, int frame)
         {

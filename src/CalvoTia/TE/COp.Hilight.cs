@@ -524,7 +524,7 @@ namespace CalvoTia.TE
         /*****************************************************************************
             TerPosLine:
             Put the caret at the start of a line numbered from 1 and, in normal mode,
-            bring that line into view (the caller paints).
+            bring that line into view; does not paint.
         ******************************************************************************/
         internal bool TerPosLine(int line)
         {

@@ -184,10 +184,10 @@ namespace CalvoTia.TE
             PrintOneLine:
             Print a piece of a line (text with its font ids cfmt and pixel widths,
             count characters) with its cell top at y, from x on, height high with the
-            ascent BaseHeight, in the frame given, through DisplayText. The caller has
-            placed the piece (DrawFootnote adds the printer's left margin to x); the
-            other arguments (columns, tag ids, paragraph, width, margins, flags) ask
-            for nothing more of a piece already laid out.
+            ascent BaseHeight, in the frame given, through DisplayText. The piece is
+            placed already (DrawFootnote adds the printer's left margin to x); the
+            other arguments (columns, tag ids, paragraph, width, margins, flags) are
+            not used.
         ******************************************************************************/
         internal bool PrintOneLine(int line, Graphics gr, int x, int y, char[] text, ushort[] cfmt, int count, int height, int BaseHeight, ushort[] ctid, int pfmt, int FirstCol, int LastCol, int width, int frame, int LeftMarg, int PageX, ushort[] widths, bool last, int flags, int flags2)
         {

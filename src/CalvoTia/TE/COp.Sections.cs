@@ -432,7 +432,7 @@ namespace CalvoTia.TE
             Lay the document out again now that something it depends on changed (the
             window width in fitted view, the cells in HTML mode, a newly read document):
             wrap it again when asked (and the control wraps), then paginate. Does not
-            paint: its callers paint.
+            paint.
         ******************************************************************************/
         internal bool RequestPagination(bool wrap)
         {
