@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Drawing.Drawing2D;
 
 namespace CalvoTia.TE
 {
@@ -1138,7 +1139,7 @@ namespace CalvoTia.TE
         //---------------------------------------------------------------------------
 
         // the transform of the Graphics before FrameRotateDC rotated it
-        System.Drawing.Drawing2D.Matrix NoRotateTransform;
+        Matrix NoRotateTransform;
 
         /*****************************************************************************
             FrameAngle:
@@ -1220,7 +1221,7 @@ namespace CalvoTia.TE
         ******************************************************************************/
         internal bool FrameRotateDC(Graphics gr, int frame)
         {
-            System.Drawing.Drawing2D.Matrix m;
+            Matrix m;
             tc.StrFrame f;
             int angle = FrameAngle(frame);
 
@@ -1231,11 +1232,11 @@ namespace CalvoTia.TE
             if (NoRotateTransform == null)
                 NoRotateTransform = gr.Transform;
             if (angle == 90)
-                m = new System.Drawing.Drawing2D.Matrix(0, -1, 1, 0, f.x - f.y, f.x + f.y + f.height);
+                m = new Matrix(0, -1, 1, 0, f.x - f.y, f.x + f.y + f.height);
             else
-                m = new System.Drawing.Drawing2D.Matrix(0, 1, -1, 0, f.x + f.y + f.width, f.y - f.x);
+                m = new Matrix(0, 1, -1, 0, f.x + f.y + f.width, f.y - f.x);
             gr.Transform = NoRotateTransform;
-            gr.MultiplyTransform(m, System.Drawing.Drawing2D.MatrixOrder.Prepend);
+            gr.MultiplyTransform(m, MatrixOrder.Prepend);
             m.Dispose();
             return true;
         }

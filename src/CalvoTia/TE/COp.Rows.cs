@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Text;
 
 namespace CalvoTia.TE
 {
@@ -921,7 +922,7 @@ namespace CalvoTia.TE
         ******************************************************************************/
         internal string ListNumberText(int ls, int lvl, tc.StrListLevel level, int[] count)
         {
-            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            StringBuilder sb = new StringBuilder();
             tc.StrListLevel PlLevel;
             int i, len, k, n;
             char c;

@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using System.Text;
 
 namespace CalvoTia.TE
 {
@@ -161,8 +163,8 @@ namespace CalvoTia.TE
         ******************************************************************************/
         internal bool GetDateString(string picture, out string result, int date)
         {
-            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
-            System.Text.StringBuilder text = new System.Text.StringBuilder();
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            StringBuilder text = new StringBuilder();
             DateTime when = (date == -1) ? DateTime.Now : DateTime.FromOADate(date);
             int i, j, n;
             char c;
@@ -247,7 +249,7 @@ namespace CalvoTia.TE
         ******************************************************************************/
         internal string ExtractQuotedText(string text)
         {
-            System.Text.StringBuilder result = new System.Text.StringBuilder();
+            StringBuilder result = new StringBuilder();
             int i, start;
 
             if (text == null)
@@ -272,7 +274,7 @@ namespace CalvoTia.TE
         ******************************************************************************/
         internal bool StripSlashes(string text, out string result)
         {
-            System.Text.StringBuilder stripped = new System.Text.StringBuilder();
+            StringBuilder stripped = new StringBuilder();
             bool found = false;
             int i;
 
@@ -299,7 +301,7 @@ namespace CalvoTia.TE
         ******************************************************************************/
         internal string XlateRtfHex(string text)
         {
-            System.Text.StringBuilder result = new System.Text.StringBuilder();
+            StringBuilder result = new StringBuilder();
             int i, hi, lo;
 
             if (text == null)
