@@ -336,7 +336,7 @@ namespace CalvoTia.TE
 
         /*****************************************************************************
             LwrCharWidth:
-            THE width of a character in pixels with a font of the table (screen or printer entry:
+            The width of a character in pixels with a font of the table (screen or printer entry:
             the same metrics), the measure that WordWrap and the painter share: the advance width
             of the character plus the font's character spacing (expand); cached in CharWidth[] for
             c < 256 and in WideCharWidth above. Control characters (below a space: tab, breaks,
