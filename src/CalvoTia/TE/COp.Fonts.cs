@@ -143,9 +143,9 @@ namespace CalvoTia.TE
                 fs |= FontStyle.Bold;
             if (True(f.style & tc.STYLE_ITALIC))
                 fs |= FontStyle.Italic;
-            if (True(f.style & (1 | 256)))
+            if (True(f.style & (tc.STYLE_ULINE | tc.STYLE_ULINED)))
                 fs |= FontStyle.Underline;
-            if (True(f.style & 8))
+            if (True(f.style & tc.STYLE_STRIKE))
                 fs |= FontStyle.Strikeout;
 
             NewFont = MakeFont(face, size, fs);
@@ -336,7 +336,7 @@ namespace CalvoTia.TE
 
         /*****************************************************************************
             LwrCharWidth:
-            THE width of a character in pixels with a font of the table (screen or printer entry:
+            The width of a character in pixels with a font of the table (screen or printer entry:
             the same metrics), the measure that WordWrap and the painter share: the advance width
             of the character plus the font's character spacing (expand); cached in CharWidth[] for
             c < 256 and in WideCharWidth above. Control characters (below a space: tab, breaks,
@@ -353,7 +353,7 @@ namespace CalvoTia.TE
             f = screen ? e.TerFont[font] : e.PrtFont[font];
             if (True(e.TerFont[font].style & tc.WF_PICT_OBJ))
                 return (f.CharWidth[24] > 0) ? f.CharWidth[24] : e.TerFont[font].CharWidth[24];
-            if (c < (char)tc.ASPACE)
+            if (c < tc.ASPACE)
                 return 0;
 
             if (f.font == null)

@@ -94,7 +94,7 @@ namespace CalvoTia.TE
         ******************************************************************************/
         internal bool IsRowEndLine(int line)
         {
-            return e.text[line].len == 1 && e.text[line].txt[0] == (char)tc.TXO_ENDROW;
+            return e.text[line].len == 1 && e.text[line].txt[0] == tc.TXO_ENDROW;
         }
 
         /*****************************************************************************
@@ -524,7 +524,7 @@ namespace CalvoTia.TE
         /*****************************************************************************
             TerPosLine:
             Put the caret at the start of a line numbered from 1 and, in normal mode,
-            bring that line into view (the caller paints).
+            bring that line into view; does not paint.
         ******************************************************************************/
         internal bool TerPosLine(int line)
         {

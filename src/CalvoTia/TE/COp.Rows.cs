@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Text;
 
 namespace CalvoTia.TE
 {
@@ -216,7 +217,7 @@ namespace CalvoTia.TE
 
             if (IsHdrFtrLine(line))
                 return 0;
-            if (t.len == 1 && t.txt[0] == (char)tc.TXO_PAGE)
+            if (t.len == 1 && t.txt[0] == tc.TXO_PAGE)
                 return GetRowHeight(line);
             return ScrLineHeight(line, true);
         }
@@ -302,7 +303,7 @@ namespace CalvoTia.TE
                 e.draw.ClearEOL(gr, Math.Max(a, left), y, Math.Min(RowStartX, right), h, false);
 
             // a page break in non-page mode
-            if (!e.TerArg.PageMode && t.len == 1 && t.txt[0] == (char)tc.TXO_PAGE)
+            if (!e.TerArg.PageMode && t.len == 1 && t.txt[0] == tc.TXO_PAGE)
             {
                 e.draw.ClearEOL(gr, RowStartX, y, right, h, false);
                 e.draw.WriteBreakLine(gr, e.MsgString[145], AreaX, y + h / 2, Math.Max(W, 1), null);
@@ -764,7 +765,7 @@ namespace CalvoTia.TE
             Where the text of a paragraph's first row starts (pixels from the text
             area's left): the left indent plus the first-line indent; after a bullet
             or list number, at the next tab stop after it (the hanging indent when it
-            fits before it). WordWrap should break the first row from the same x.
+            fits before it). WordWrap breaks the first row from the same x.
         ******************************************************************************/
         internal int ParaFirstRowIndent(int line, int pfmt)
         {
@@ -921,7 +922,7 @@ namespace CalvoTia.TE
         ******************************************************************************/
         internal string ListNumberText(int ls, int lvl, tc.StrListLevel level, int[] count)
         {
-            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            StringBuilder sb = new StringBuilder();
             tc.StrListLevel PlLevel;
             int i, len, k, n;
             char c;

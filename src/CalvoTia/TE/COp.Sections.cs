@@ -69,7 +69,7 @@ namespace CalvoTia.TE
         /*****************************************************************************
             RecreateSections:
             Rebuild the sections from the text: the lines of each section (each
-            section-break line (20) ends the section whose slot its tabw.section holds;
+            section-break line (SECT_CHAR) ends the section whose slot its tabw.section holds;
             the lines after the last break belong to the remaining section), the
             header and footer blocks of each section (hdr/ftr/fhdr/fftr: the opening
             and closing delimiter lines), and free the slots no line uses.
@@ -263,22 +263,22 @@ namespace CalvoTia.TE
                 c = e.text[line].txt[0];
                 if (open >= 0 && c == OpenChar)
                 {
-                    if (c == (char)tc.HDR_CHAR && sect.hdr.FirstLine < 0)
+                    if (c == tc.HDR_CHAR && sect.hdr.FirstLine < 0)
                     {
                         sect.hdr.FirstLine = open;
                         sect.hdr.LastLine = line;
                     }
-                    else if (c == (char)tc.FTR_CHAR && sect.ftr.FirstLine < 0)
+                    else if (c == tc.FTR_CHAR && sect.ftr.FirstLine < 0)
                     {
                         sect.ftr.FirstLine = open;
                         sect.ftr.LastLine = line;
                     }
-                    else if (c == (char)tc.FHDR_CHAR && sect.fhdr.FirstLine < 0)
+                    else if (c == tc.FHDR_CHAR && sect.fhdr.FirstLine < 0)
                     {
                         sect.fhdr.FirstLine = open;
                         sect.fhdr.LastLine = line;
                     }
-                    else if (c == (char)tc.FFTR_CHAR && sect.fftr.FirstLine < 0)
+                    else if (c == tc.FFTR_CHAR && sect.fftr.FirstLine < 0)
                     {
                         sect.fftr.FirstLine = open;
                         sect.fftr.LastLine = line;
@@ -297,13 +297,13 @@ namespace CalvoTia.TE
 
         /*****************************************************************************
             IsSectBreakLine:
-            True for a section-break line (char 20 alone).
+            True for a section-break line (SECT_CHAR alone).
         ******************************************************************************/
         internal bool IsSectBreakLine(int line)
         {
             tc.StrLine t = e.text[line];
 
-            return t.len == 1 && t.txt[0] == (char)tc.SECT_CHAR;
+            return t.len == 1 && t.txt[0] == tc.SECT_CHAR;
         }
 
         /*****************************************************************************
@@ -432,7 +432,7 @@ namespace CalvoTia.TE
             Lay the document out again now that something it depends on changed (the
             window width in fitted view, the cells in HTML mode, a newly read document):
             wrap it again when asked (and the control wraps), then paginate. Does not
-            paint: its callers paint.
+            paint.
         ******************************************************************************/
         internal bool RequestPagination(bool wrap)
         {
@@ -503,12 +503,12 @@ namespace CalvoTia.TE
                     continue;
 
                 c = (t.len == 1) ? t.txt[0] : '\0';
-                if (c == (char)tc.TXO_PAGE)
+                if (c == tc.TXO_PAGE)
                 {
                     NewPage = true;
                     continue;
                 }
-                if (c == (char)tc.SECT_CHAR)
+                if (c == tc.SECT_CHAR)
                 {
                     if (line + 1 < e.TotalLines)
                     {
@@ -542,14 +542,14 @@ namespace CalvoTia.TE
                     }
                     continue;
                 }
-                if (c == (char)tc.COL_CHAR)
+                if (c == tc.COL_CHAR)
                 {
                     y = (y / ColHt + 1) * ColHt + BandTop;
                     if (y >= ColHt * cols)
                         NewPage = true;
                     continue;
                 }
-                if (c == (char)tc.TXO_ENDROW)
+                if (c == tc.TXO_ENDROW)
                     continue;
 
                 // a table row: all its lines on one page
@@ -677,7 +677,7 @@ namespace CalvoTia.TE
         /*****************************************************************************
             TableRowEnd:
             The last line of the table row at a nesting level that starts at a line:
-            its row-end line (18) of that level, or the line before the first line
+            its row-end line (TXO_ENDROW) of that level, or the line before the first line
             that is in no table.
         ******************************************************************************/
         internal int TableRowEnd(int line, int last, int level)
