@@ -959,7 +959,7 @@ namespace CalvoTia.TE
 			}
 
 			Brush hBrush = new SolidBrush(BrushColor);
-			gr.FillRectangle(hBrush, FromRect(rect));
+			gr.FillRectangle(hBrush, ToRectangle(rect));
 			hBrush.Dispose();
 		}
 

@@ -46,15 +46,6 @@ namespace CalvoTia.TE
             return Rectangle.FromLTRB(rect.left, rect.top, rect.right, rect.bottom);
         }
 
-        /*****************************************************************************
-            FromRect:
-            The Rectangle of a RECT (as ToRectangle).
-        ******************************************************************************/
-        internal Rectangle FromRect(RECT rect)
-        {
-            return ToRectangle(rect);
-        }
-
         //---------------------------------------------------------------------------
         // Device context state
         //---------------------------------------------------------------------------
