@@ -95,7 +95,7 @@ namespace CalvoTia.TE
         {
             int CurGroup = rtf.GroupLevel;
 
-            int mask, i;
+            int i;
             bool InNote = True(group[CurGroup].style & FNOTEALL);
 
             // table stuff
@@ -130,12 +130,11 @@ namespace CalvoTia.TE
             if (False(rtf.flags1 & 128) & !InNote)
                 group[CurGroup].level = e.RtfInitLevel;
 
-            mask = PFLAG_STYLES;
-            True(group[CurGroup].pflags &= ~mask);
+            group[CurGroup].pflags &= ~PFLAG_STYLES;
             if (rtf.SetWidowOrphan)
-                group[CurGroup].pflags |= 32;
+                group[CurGroup].pflags |= tc.PMF_WIDOW;
 
-            if (rtf.InitialParaFID == 0 && False(group[CurGroup].gflags & 33554436) && !InNote)
+            if (rtf.InitialParaFID == 0 && False(group[CurGroup].gflags & (tc.RGFLAGS_SHAPE | tc.RGFLAGS_TEXTBOX)) && !InNote)
             {
                 group[CurGroup].ParaFrameInfo = new tc.StrRtfParaFrameInfo();
                 group[CurGroup].FrmFlags = 0;
@@ -237,7 +236,7 @@ namespace CalvoTia.TE
                 CopyCell(CellId, i);
                 e.cell[i].row = NewRowId;
                 e.cell[i].RowSpan = e.cell[i].ColSpan = 1;
-                tc.ResetUintFlag(ref e.CellAux[i].flags, 8);
+                tc.ResetUintFlag(ref e.CellAux[i].flags, tc.CELL_LASTCELL);
                 if (e.cell[i].level > 0)
                     tc.ResetUintFlag(ref e.cell[i].flags, 4);
                 InsertCell(i, PrevId, NewRowId, 'A');
@@ -473,7 +472,7 @@ namespace CalvoTia.TE
             }
 
             // cell margin
-            if (True(group[CurGroup].gflags & 1048576))
+            if (True(group[CurGroup].gflags & tc.RGFLAGS_CELLPAD))
             {
                 margin = group[CurGroup].CellMargin;
                 e.cell[CellId].flags |= 32768;
@@ -533,7 +532,7 @@ namespace CalvoTia.TE
 
             // General
             group[CurGroup].CellMargin = 0;
-            tc.ResetUintFlag(ref group[CurGroup].gflags, 1048576);
+            tc.ResetUintFlag(ref group[CurGroup].gflags, tc.RGFLAGS_CELLPAD);
             int mask = 94208;
             e.cell[CellId].flags = tc.ResetUintFlag(ref e.cell[CellId].flags, mask);
             e.cell[CellId].flags |= group[CurGroup].CellFlags & mask;
@@ -599,13 +598,13 @@ namespace CalvoTia.TE
                 return true;
             }
 
-            // skip deleted text
-            if (True(rtf.group[rtf.GroupLevel].gflags & 32))
+            // keep the text of a style definition: it is the style's name
+            if (True(rtf.group[rtf.GroupLevel].gflags & tc.RGFLAGS_STYLEDEF))
                 return true;
 
             // save the text in the picture wrapper if our textbox control
             if (True(group.gflags & 32768) && rtf.pict >= 0 && rtf.pict < e.TotalFonts
-                && e.TerFont[rtf.pict].InUse && True(e.TerFont[rtf.pict].style & 128))
+                && e.TerFont[rtf.pict].InUse && True(e.TerFont[rtf.pict].style & tc.WF_PICT_OBJ))
             {
                 tc.ClsForm form = e.TerFont[rtf.pict].form;
                 form.InitText += rtf.OutBuf;
@@ -619,7 +618,7 @@ namespace CalvoTia.TE
                 GetRtfDefaultFont(rtf);
 
             // send it
-            if (rtf.OutBufLen == 1 && rtf.OutBuf[0] == 20)
+            if (rtf.OutBufLen == 1 && rtf.OutBuf[0] == tc.SECT_CHAR)
                 ret = ImportRtfData(7, ref rtf.group[rtf.GroupLevel], rtf, tc.SkipRtfPict, tc.SkipRtfObject);
             else ret = ImportRtfData(4, ref rtf.group[rtf.GroupLevel], rtf.OutBuf, tc.SkipRtfPict, tc.SkipRtfObject);
             if (rtf.OutBufLen > 0) rtf.PrevChar = rtf.OutBuf[rtf.OutBufLen - 1];
@@ -632,16 +631,16 @@ namespace CalvoTia.TE
 
         internal bool GetRtfDefaultFont(tc.ClsRtf rtf)
         {
-            tc.StrRtfGroup form = GetRtfGroup(rtf);
+            tc.StrRtfGroup table = GetRtfGroup(rtf);
             int i, j, l = rtf.group[rtf.GroupLevel].DefFont;
 
-            if (False(form.gflags2 & 2))
+            if (False(table.gflags2 & 2))
             {
-                if (l >= 0 && l < 500) j = l;
+                if (l >= 0 && l < tc.RTF_FONTID) j = l;
                 else
                 {
-                    for (j = 500; j < form.MaxRtfFonts; j++)
-                        if (form.font[j].InUse && form.font[j].FontId == l) break;
+                    for (j = tc.RTF_FONTID; j < table.MaxRtfFonts; j++)
+                        if (table.font[j].InUse && table.font[j].FontId == l) break;
                 }
                 for (i = rtf.group[rtf.GroupLevel].RtfGroup; i <= rtf.GroupLevel; i++)
                 {
@@ -651,10 +650,10 @@ namespace CalvoTia.TE
             }
 
             j = rtf.group[rtf.GroupLevel].DefFont;
-            if (j < 0 || j >= form.MaxRtfFonts) return true;
-            rtf.group[rtf.GroupLevel].TypeFace = form.font[j].name;
-            rtf.group[rtf.GroupLevel].FontFamily = form.font[j].family;
-            rtf.group[rtf.GroupLevel].CharSet = form.font[j].CharSet;
+            if (j < 0 || j >= table.MaxRtfFonts) return true;
+            rtf.group[rtf.GroupLevel].TypeFace = table.font[j].name;
+            rtf.group[rtf.GroupLevel].FontFamily = table.font[j].family;
+            rtf.group[rtf.GroupLevel].CharSet = table.font[j].CharSet;
             return true;
         }
 
