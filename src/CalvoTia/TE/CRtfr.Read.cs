@@ -164,7 +164,7 @@ namespace CalvoTia.TE {
                 try {
                     fd = new FileStream(InFile, FileMode.Open, FileAccess.Read);
                 }
-                catch (System.IO.IOException) {
+                catch (IOException) {
                     return PrintError(28, "RtfRead");
                 }
             }
@@ -178,7 +178,7 @@ namespace CalvoTia.TE {
             for (i = 0; i < e.TotalCells; i++) {
                 if (e.cell[i].InUse) {
                     e.cell[i].flags |= 1024;
-                    tc.ResetUintFlag(ref e.CellAux[i].flags, 8);
+                    tc.ResetUintFlag(ref e.CellAux[i].flags, tc.CELL_LASTCELL);
                 }
             }
 
@@ -242,7 +242,7 @@ namespace CalvoTia.TE {
 	    e.PaintEnabled = false;
 	    status = false;
 
-            if (GetRtfWord(rtf) && True(rtf.GroupBegin) && GetRtfWord(rtf) && rtf.IsControlWord)
+            if (GetRtfWord(rtf) && rtf.GroupBegin && GetRtfWord(rtf) && rtf.IsControlWord)
             {
                 rtf.CurWord = rtf.CurWord.ToUpper();
                 if (strcmpi("RTF", rtf.CurWord) == 0)
@@ -335,12 +335,12 @@ namespace CalvoTia.TE {
             else
                 e.InRtfRead = false;
 
-            if ((object)OldCursor != null) { e.Cursor = OldCursor; }
+            if (OldCursor != null) { e.Cursor = OldCursor; }
 
-            if ((object)fd != null)
+            if (fd != null)
                 fd.Close();
 
-            if (e.RtfInput == 0 && True(e.TerFlags5 & 2) && (object)e.Parent != null)
+            if (e.RtfInput == 0 && True(e.TerFlags5 & 2) && e.Parent != null)
             {
                 e.Parent.Text = InFile;
             }
@@ -542,7 +542,7 @@ namespace CalvoTia.TE {
 		}
 
 		cfmt = GetCurCfmt(line, len - 1);
-                if (!end_of_section && True(e.TerFont[cfmt].style & 64)) {
+                if (!end_of_section && True(e.TerFont[cfmt].style & tc.STYLE_HIDDEN)) {
 		    bool hide_para_marker = true;
 		    if (e.text[line].cid == e.text[line + 1].cid && e.text[line].fid == e.text[line + 1].fid) {
 			if (e.text[line + 1].len > 0) {
@@ -588,7 +588,7 @@ namespace CalvoTia.TE {
 	    char ch;
 	    tc.ClsRtf rtf;
 	    int i, CfmtId, n;
-            bool truetype;
+            bool AllPages;
             bool repaginate = false;
 
 	    if (action != 1 && action != 2)
@@ -621,7 +621,7 @@ namespace CalvoTia.TE {
 			e.TotalLines = 0;
 
 			e.FileFormat = 2;
-			if (CurGroup.TextColor == System.Drawing.Color.Black)
+			if (CurGroup.TextColor == Color.Black)
 			    CurGroup.TextColor = tc.CLR_AUTO;
 
 			e.RtfInHdrFtr = 0;
@@ -681,7 +681,7 @@ namespace CalvoTia.TE {
 				e.RtfParaFrameInfo.DistFromText = e.ParaFrame[e.RtfParaFID].DistFromText;
 				e.RtfParaFrameInfo.ZOrder = e.ParaFrame[e.RtfParaFID].ZOrder;
 				CurGroup.ParaFrameInfo = e.RtfParaFrameInfo;
-				CurGroup.FrmFlags = CurGroup.FrmFlags | 2;
+				CurGroup.FrmFlags = CurGroup.FrmFlags | tc.PM_USEABSY;
 				rtf.flags1 |= 16384;
 			    }
 
@@ -764,37 +764,37 @@ namespace CalvoTia.TE {
 			if (e.TerArg.PageMode) {
 			    n = (e.TotalParaFrames > 500) ? 2 : 30;
 
-			    truetype = (e.BatchMode || e.TotalLines < 5000)
+			    AllPages = (e.BatchMode || e.TotalLines < 5000)
 				&& e.TotalParaFrames <= 500;
 
-                            if (!truetype)
+                            if (!AllPages)
                             {
 				    for (i = 0; i < e.TotalFonts; i++)
 				    {
 					    if (e.TerFont[i].InUse && e.TerFont[i].FieldId == 9)
 					    {
-						truetype = true;
+						AllPages = true;
 						break;
 					    }
 				    }
 			    }
 
-			    if (!truetype)
+			    if (!AllPages)
 			    {
 				    for (i = 0; i < e.TotalPfmts; i++)
 				    {
 					    if (e.TerBlt[e.PfmtId[i].BltId].ls > 0)
 					    {
-						truetype = true;
+						AllPages = true;
 						break;
 					    }
 				    }
 			    }
 
 			    if (True(e.TerFlags5 & 16384))
-				truetype = true;
+				AllPages = true;
 
-                            if (truetype)
+                            if (AllPages)
                             {
                                 Repaginate(false, false, 0, true);
                             }
@@ -807,7 +807,7 @@ namespace CalvoTia.TE {
 
 		        if (e.TerArg.PageMode) {
 			    for (i = 1; i < e.TotalParaFrames; i++) {
-			        if (e.ParaFrame[i].InUse && False(e.ParaFrame[i].flags & 16384)) {
+			        if (e.ParaFrame[i].InUse && False(e.ParaFrame[i].flags & tc.PM_PICTFRAM)) {
 				    repaginate = true;
 				    break;
 			        }
@@ -822,7 +822,7 @@ namespace CalvoTia.TE {
 		    if (e.TerArg.WordWrap)
 			ReposPageHdrFtr(false);
 
-		    if ((True(rtf.flags & 4096) || True(rtf.flags1 & 32768)) && !e.ViewPageHdrFtr && e.TerArg.PageMode &&
+		    if ((True(rtf.flags & 4096) || True(rtf.flags1 & tc.RTF1_HDRFTR)) && !e.ViewPageHdrFtr && e.TerArg.PageMode &&
 			False(e.TerFlags2 & 262144)) {
 			bool old_paint_enabled = e.PaintEnabled;
 			e.PaintEnabled = false;
@@ -837,7 +837,7 @@ namespace CalvoTia.TE {
 			if (e.ViewPageHdrFtr && e.TerArg.PageMode) {
 			    bool save = false;
 			    for (i = 0; i < e.TotalLines; i++) {
-				if (True(e.PfmtId[e.text[i].pfmt].flags & 4096)
+				if (True(e.PfmtId[e.text[i].pfmt].flags & tc.PARA_HDR)
 				    && False(e.text[i].flags & LFLAG_HDRS)) {
 
 				    if (!save)
@@ -900,7 +900,7 @@ namespace CalvoTia.TE {
 		case 4:
 		    return ImportRtfTextLine(ref CurGroup, (string) data);
 
-		case 6:
+		case tc.RTF_READPICT:
 		    return ImportRtfPicture(ref CurGroup, pic);
 
 		case 8:
