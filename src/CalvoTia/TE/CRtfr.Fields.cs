@@ -1,8 +1,5 @@
 using System;
-using System.Diagnostics;
 using System.Drawing;
-using System.Drawing.Text;
-using System.Windows.Forms;
 
 namespace CalvoTia.TE
 {
@@ -17,8 +14,8 @@ namespace CalvoTia.TE
             int entry_level = 0;
             int font_level = 0;
             int FontId = 0;
-            int prev_index = 0;
-            int count = 0;
+            int font_index = 0;
+            int name_level = 0;
             // Get group-level where font table begins.
             // Get section where font table is being read.
             entry_level = rtf.GroupLevel;
@@ -72,45 +69,45 @@ namespace CalvoTia.TE
                 }
                 FontId = rtf.IntParam;
                 // Get new font id where to store info
-                if (FontId >= 0 && FontId < 500)
+                if (FontId >= 0 && FontId < tc.RTF_FONTID)
                 {
-                    prev_index = FontId;
+                    font_index = FontId;
                 }
                 else
                 {
-                    if (tgrp[font_level].MaxRtfFonts < 500)
+                    if (tgrp[font_level].MaxRtfFonts < tc.RTF_FONTID)
                     {
-                        prev_index = 500;
+                        font_index = tc.RTF_FONTID;
                     }
                     else
                     {
-                        prev_index = 500;
-                        for (; prev_index < tgrp[font_level].MaxRtfFonts; prev_index++)
+                        font_index = tc.RTF_FONTID;
+                        for (; font_index < tgrp[font_level].MaxRtfFonts; font_index++)
                         {
-                            if (False(fontlist[prev_index].InUse))
+                            if (False(fontlist[font_index].InUse))
                             {
                                 break;
                             }
                         }
                     }
                 }
-                if (prev_index < 0 || prev_index >= 5000)
+                if (font_index < 0 || font_index >= 5000)
                 {
                     return 2;
                 }
                 // If entry with that id already exists, overwrite it.
                 // Otherwise - get new entry.
-                if (prev_index >= tgrp[font_level].MaxRtfFonts)
+                if (font_index >= tgrp[font_level].MaxRtfFonts)
                 {
                     // Get new entries.
-                    int NewMax = prev_index + 50;
+                    int NewMax = font_index + 50;
                     if (NewMax >= 5000)
                     {
                         NewMax = 5000 - 1;
                     }
-                    if (NewMax < prev_index + 1)
+                    if (NewMax < font_index + 1)
                     {
-                        NewMax = prev_index + 1;
+                        NewMax = font_index + 1;
                     }
                     tgrp[font_level].font = this.ReAlloc(tgrp[font_level].font, NewMax);
                     for (i = tgrp[font_level].MaxRtfFonts; i < NewMax; i++)
@@ -120,11 +117,11 @@ namespace CalvoTia.TE
                     tgrp[font_level].MaxRtfFonts = NewMax;
                     fontlist = tgrp[font_level].font; // Make sure that fontlist data are updated;
                 }
-                fontlist[prev_index].InUse = true;
-                fontlist[prev_index].FontId = FontId;
-                fontlist[prev_index].CharSet = 1;
-                fontlist[prev_index].family = "";
-                fontlist[prev_index].name = "";
+                fontlist[font_index].InUse = true;
+                fontlist[font_index].FontId = FontId;
+                fontlist[font_index].CharSet = 1;
+                fontlist[font_index].family = "";
+                fontlist[font_index].name = "";
                 // Read font family
                 bool get_next_word = false;
                 if (!this.GetRtfWord(rtf))
@@ -136,7 +133,7 @@ namespace CalvoTia.TE
                     // Check for "fcharset"
                     if (strcmpi(rtf.CurWord, "fcharset") == 0)
                     {
-                        fontlist[prev_index].CharSet = rtf.IntParam;
+                        fontlist[font_index].CharSet = rtf.IntParam;
                     }
                     else
                     {
@@ -153,23 +150,23 @@ namespace CalvoTia.TE
                         {
                             rtf.CurWord = rtf.CurWord.Substring(0, 29);
                         }
-                        fontlist[prev_index].family = rtf.CurWord;
+                        fontlist[font_index].family = rtf.CurWord;
                         if (HasFPrefix)
                         {
-                            fontlist[prev_index].family = fontlist[prev_index].family.Substring(1);
+                            fontlist[font_index].family = fontlist[font_index].family.Substring(1);
                         }
-                        else if (fontlist[prev_index].family.Length == 0)
+                        else if (fontlist[font_index].family.Length == 0)
                         {
-                            fontlist[prev_index].family = rtf.CurWord;
+                            fontlist[font_index].family = rtf.CurWord;
                         }
-                        fontlist[prev_index].family = fontlist[prev_index].family.Trim();
+                        fontlist[font_index].family = fontlist[font_index].family.Trim();
                     }
                 }
                 else
                 {
                     get_next_word = true;
                 }
-                count = rtf.GroupLevel;
+                name_level = rtf.GroupLevel;
                 // Check if font table should be used. Bail out if not.
                 bool add_data = true;
                 // Read font names.
@@ -180,10 +177,10 @@ namespace CalvoTia.TE
                         return 1;
                     }
                     get_next_word = false;
-                    if (rtf.GroupEnd && rtf.GroupLevel < count)
+                    if (rtf.GroupEnd && rtf.GroupLevel < name_level)
                     {
                         // Check for group end
-                        fontlist[prev_index].name = fontlist[prev_index].name.Trim();
+                        fontlist[font_index].name = fontlist[font_index].name.Trim();
                         // Trim name string
                         break;
                     }
@@ -196,55 +193,55 @@ namespace CalvoTia.TE
                         // Check for a name.
                         if (add_data)
                         {
-                            fontlist[prev_index].name += (rtf.CurWord);
+                            fontlist[font_index].name += (rtf.CurWord);
                         }
                         j = rtf.CurWord.Length;
                         if (j > 0)
                         {
                             if (rtf.CurWord[j - 1] == ';')
                             {
-                                int pos = fontlist[prev_index].name.Length;
+                                int pos = fontlist[font_index].name.Length;
                                 if (add_data && pos > 0)
                                 {
                                     bool IsValid = false;
                                     // Strip semicolon
-                                    fontlist[prev_index].name = fontlist[prev_index].name.Substring(0, pos - 1);
-                                    fontlist[prev_index].name = fontlist[prev_index].name.Trim();
-                                    GetCharSet(e.TerGr, fontlist[prev_index].name, ref IsValid);
+                                    fontlist[font_index].name = fontlist[font_index].name.Substring(0, pos - 1);
+                                    fontlist[font_index].name = fontlist[font_index].name.Trim();
+                                    GetCharSet(e.TerGr, fontlist[font_index].name, ref IsValid);
                                     if (!IsValid)
                                     {
                                         string fchar_list = "Western,Greek,Cyr,CE,(Hebrew),(Arabic),(Baltic)";
-                                        for (i = fontlist[prev_index].name.Length - 1; i >= 0; i--)
+                                        for (i = fontlist[font_index].name.Length - 1; i >= 0; i--)
                                         {
-                                            if (fontlist[prev_index].name[i] == ' ')
+                                            if (fontlist[font_index].name[i] == ' ')
                                             {
                                                 break;
                                             }
                                         }
                                         if (i > 0)
                                         {
-                                            string tmps = fontlist[prev_index].name.Substring(i + 1);
+                                            string tmps = fontlist[font_index].name.Substring(i + 1);
                                             if (fchar_list.IndexOf(tmps) >= 0)
                                             {
-                                                fontlist[prev_index].name = fontlist[prev_index].name.Substring(0, i);
-                                                fontlist[prev_index].name = fontlist[prev_index].name.Trim();
+                                                fontlist[font_index].name = fontlist[font_index].name.Substring(0, i);
+                                                fontlist[font_index].name = fontlist[font_index].name.Trim();
                                             }
                                         }
                                     }
-                                    string Upper_Font = fontlist[prev_index].name.ToUpper();
+                                    string Upper_Font = fontlist[font_index].name.ToUpper();
                                     if (Upper_Font.IndexOf("WINGDINGS") == 0)
                                     {
-                                        fontlist[prev_index].CharSet = 2;
+                                        fontlist[font_index].CharSet = 2;
                                     }
-                                    if (fontlist[prev_index].name.Length == 0)
+                                    if (fontlist[font_index].name.Length == 0)
                                     {
                                         // Font does not exist: use default
-                                        fontlist[prev_index].name = fontlist[0].name;
-                                        fontlist[prev_index].family = fontlist[0].family;
-                                        fontlist[prev_index].CharSet = fontlist[0].CharSet;
+                                        fontlist[font_index].name = fontlist[0].name;
+                                        fontlist[font_index].family = fontlist[0].family;
+                                        fontlist[font_index].CharSet = fontlist[0].CharSet;
                                     }
                                 }
-                                if (rtf.GroupLevel == count)
+                                if (rtf.GroupLevel == name_level)
                                 {
                                     break;
                                 }
@@ -260,27 +257,27 @@ namespace CalvoTia.TE
                     if (strcmpi(rtf.CurWord, "falt") == 0)
                     {
                         bool IsExcl = false;
-                        string fname = fontlist[prev_index].name.ToLower();
-                        GetCharSet(e.TerGr, fontlist[prev_index].name, ref IsExcl);
+                        string fname = fontlist[font_index].name.ToLower();
+                        GetCharSet(e.TerGr, fontlist[font_index].name, ref IsExcl);
                         if (IsExcl || fname == "arial" || fname == "courier" || fname == "courier new" || fname == "times new roman")
                         {
-                            if (rtf.GroupLevel > count)
+                            if (rtf.GroupLevel > name_level)
                             {
                                 this.SkipRtfGroup(rtf);
                             }
                         }
                         else
                         {
-                            fontlist[prev_index].name2 = fontlist[prev_index].name;
-                            fontlist[prev_index].name = "";
+                            fontlist[font_index].name2 = fontlist[font_index].name;
+                            fontlist[font_index].name = "";
                             add_data = true;
                         }
                     }
                     else if (strcmpi(rtf.CurWord, "fcharset") == 0)
                     {
-                        fontlist[prev_index].CharSet = rtf.IntParam;
+                        fontlist[font_index].CharSet = rtf.IntParam;
                     }
-                    else if (rtf.GroupLevel > count)
+                    else if (rtf.GroupLevel > name_level)
                     {
                         this.SkipRtfGroup(rtf);
                     }
@@ -305,7 +302,7 @@ namespace CalvoTia.TE
         {
             int level = 0;
             int i;
-            int count = 0;
+            int name_level = 0;
             tc.StrRtfPict Pict;
             tc.ClsForm Form;
             tc.StrRtfGroup[] grp;
@@ -334,7 +331,7 @@ namespace CalvoTia.TE
                 if (GetName)
                 {
                     // Check if name has ended
-                    if (rtf.GroupLevel < count)
+                    if (rtf.GroupLevel < name_level)
                     {
                         GetName = false;
                     }
@@ -407,7 +404,7 @@ namespace CalvoTia.TE
                     else if (strcmpi(rtf.CurWord, "ffname") == 0)
                     {
                         GetName= true;
-                        count = rtf.GroupLevel;
+                        name_level = rtf.GroupLevel;
                     }
                 }
                 else
@@ -446,7 +443,7 @@ namespace CalvoTia.TE
             }
             else
             {
-                this.ImportRtfData(6, ref rtf.group[rtf.GroupLevel], null, Pict, tc.SkipRtfObject);
+                this.ImportRtfData(tc.RTF_READPICT, ref rtf.group[rtf.GroupLevel], null, Pict, tc.SkipRtfObject);
             }
             return 0;
         }
@@ -608,7 +605,7 @@ namespace CalvoTia.TE
         internal int ReadRtfField(tc.ClsRtf rtf)
         {
             int level = 0;
-            int count = 0;
+            int InstLevel = 0;
             int i;
             string tmp2;
             string typeface = "";
@@ -673,11 +670,11 @@ namespace CalvoTia.TE
                         PostProcessField = true;
                         continue;
                     }
-                    count = rtf.GroupLevel;
+                    InstLevel = rtf.GroupLevel;
                     bool FieldEnded = false;
                     while (true)
                     {
-                        if (rtf.GroupEnd && rtf.GroupLevel < count)
+                        if (rtf.GroupEnd && rtf.GroupLevel < InstLevel)
                         {
                             // Group end and quit reading instructions.
                             FieldEnded = true;
@@ -695,7 +692,7 @@ namespace CalvoTia.TE
                         int j;
                         if (rtf.GroupEnd)
                         {
-                            if (rtf.GroupLevel < count)
+                            if (rtf.GroupLevel < InstLevel)
                             {
                                 FieldEnded = true;
                                 break;
@@ -786,15 +783,15 @@ namespace CalvoTia.TE
                                         ReadingFont = (ReadingPointSize = false);
                                         typeface = (ps = "");
                                         // Check if numeric:
-                                        int value = tmp2.Length;
-                                        for (j = 0; j < value; j++)
+                                        int len = tmp2.Length;
+                                        for (j = 0; j < len; j++)
                                         {
                                             if (tmp2[j] < '0' || tmp2[j] > '9')
                                             {
                                                 break;
                                             }
                                         }
-                                        if (j == value)
+                                        if (j == len)
                                         {
                                             int tmp3 = rtf.GroupLevel;
                                             if (rtf.OutBufLen > 0)
@@ -857,7 +854,7 @@ namespace CalvoTia.TE
                                     // Send actual page field:
                                     rtf.OutBuf = "1";
                                     rtf.OutBufLen = 1;
-                                    rtf.group[Page_level].FieldId = 1;
+                                    rtf.group[Page_level].FieldId = tc.TF_PAGE;
                                     if (!this.SendRtfText(rtf))
                                     {
                                         return 1;
@@ -881,7 +878,7 @@ namespace CalvoTia.TE
                                         // Send actual page field:
                                         rtf.OutBuf = "1";
                                         rtf.OutBufLen = 1;
-                                        rtf.group[grp].FieldId = strcmpi(tmp2, "NUMPAGES") == 0 ? 5 : 17;
+                                        rtf.group[grp].FieldId = strcmpi(tmp2, "NUMPAGES") == 0 ? tc.TF_PAGE_XY : 17;
                                         if (!this.SendRtfText(rtf))
                                         {
                                             return 1;
@@ -979,7 +976,7 @@ namespace CalvoTia.TE
                                                 // Printdate
                                             }
                                         }
-                                        if (rtf.GroupLevel >= count)
+                                        if (rtf.GroupLevel >= InstLevel)
                                         {
                                             continue;
                                         }
@@ -1032,7 +1029,7 @@ namespace CalvoTia.TE
                                         }
                                         rtf.group[i].style = cstyle;
                                     }
-                                    if (rtf.GroupLevel >= count)
+                                    if (rtf.GroupLevel >= InstLevel)
                                     {
                                         continue;
                                     }
@@ -1144,7 +1141,7 @@ namespace CalvoTia.TE
                                 return 1;
                             }
                         }
-                        for (i = count; i <= rtf.GroupLevel; i++)
+                        for (i = InstLevel; i <= rtf.GroupLevel; i++)
                         {
                             // FieldId = 6: raw field
                             rtf.group[i].FieldId = 6;
@@ -1263,8 +1260,7 @@ namespace CalvoTia.TE
                     if (FormText)
                     {
                         // Mark the field value
-                        int cs_level = rtf.GroupLevel;
-                        rtf.group[cs_level].gflags |= 32768;
+                        rtf.group[rtf.GroupLevel].gflags |= 32768;
                         break;
                     }
                     if (!GetFormField && PostProcessField || CheckNested)
@@ -1310,7 +1306,7 @@ namespace CalvoTia.TE
             }
             Pict = new tc.StrRtfPict();
             Pict.PictId = tp;
-            this.ImportRtfData(6, ref rtf.group[rtf.GroupLevel], null, Pict, tc.SkipRtfObject);
+            this.ImportRtfData(tc.RTF_READPICT, ref rtf.group[rtf.GroupLevel], null, Pict, tc.SkipRtfObject);
             if (t[GrpLevel].LinkPictWidth > 0 || t[GrpLevel].LinkPictHeight > 0)
             {
                 e.TerSetPictSize(tp, TwipsToScrX(t[GrpLevel].LinkPictWidth), TwipsToScrY(t[GrpLevel].LinkPictHeight));
