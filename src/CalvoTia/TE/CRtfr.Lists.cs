@@ -53,7 +53,7 @@ internal bool InitGroupFromStyle(tc.ClsRtf rtf,int id
 internal bool BuildRtfAnimSeq(ref tc.StrRtfGroup group,tc.StrRtfPict pic
  ,int pict) {
  tc.ClsRtf rtf=group.rtf; int font=rtf.FirstAnimPict;
- if(False(e.TerFont[font].InUse) || False(e.TerFont[font].style&128))
+ if(False(e.TerFont[font].InUse) || False(e.TerFont[font].style&tc.WF_PICT_OBJ))
   return true;
  if(!BuildRtfPicture(ref group,pic,pict)) return false;
  return true;
@@ -83,8 +83,8 @@ internal bool BuildRtfPictFrame(ref tc.StrRtfGroup group,int pict) {
  e.ParaFrame[i].height=e.TerFont[pict].PictHeight+2*e.ParaFrame[i].margin;
  e.ParaFrame[i].MinHeight=e.ParaFrame[i].height;
  j=group.shape.FrmFlags; 
- if(group.shape.WrapType==1) j|=8192;
- else if(group.shape.WrapType==3) j|=16512;
+ if(group.shape.WrapType==tc.PM_LEFTWRAPTEXT_FWRAPTYP) j|=tc.PM_WRAPLEFT;
+ else if(group.shape.WrapType==tc.PM_NONEWRAPTEXT_FWRAPTYP) j|=16512;
  e.ParaFrame[i].ParaY=group.shape.y; 
  e.ParaFrame[i].OrgY=group.shape.y; e.ParaFrame[i].GroupY=group.shape.y;
  e.ParaFrame[i].x=group.shape.x; e.ParaFrame[i].OrgX=group.shape.x;
@@ -107,7 +107,7 @@ internal bool BuildRtfPicture(ref tc.StrRtfGroup group,tc.StrRtfPict pic
  int i; tc.ClsRtf rtf=group.rtf;
  e.TerFont[pict].InUse=true; e.TerFont[pict].PictType=pic.type;
  e.TerFont[pict].ImageType=pic.ImageType; e.TerFont[pict].ObjectType=0;
- e.TerFont[pict].style=128|group.style;
+ e.TerFont[pict].style=tc.WF_PICT_OBJ|group.style;
  e.TerFont[pict].AuxId=group.AuxId; 
  e.TerFont[pict].PictAlign=pic.align;
  e.TerFont[pict].PictData=pic.data; e.TerFont[pict].offset=group.offset;
@@ -164,7 +164,7 @@ internal bool BuildRtfPicture(ref tc.StrRtfGroup group,tc.StrRtfPict pic
 internal bool UpdateRtfStylesheet(tc.ClsRtf rtf) {
  int j,id; int do_what=2; int i;//should be char or para
  tc.StrRtfGroup cgroup,group;
- cgroup=GetRtfGroup(rtf,out int cvalue);
+ cgroup=GetRtfGroup(rtf,out int cgroup_level);
  string name=rtf.OutBuf.Trim(); int length=name.Length; 
  if(length>0 && name[length-1]==';') length--; // remove the semi
  name=name.Substring(0,length); rtf.OutBufLen=0; rtf.OutBuf="";
@@ -177,7 +177,7 @@ internal bool UpdateRtfStylesheet(tc.ClsRtf rtf) {
    PrintError(108,"UpdateRtfStyleSheet"); return false;
   }
   for(i=cgroup.MaxRtfSID;i<=id;i++) cgroup.RtfSID[i]=-1;
-  cgroup.MaxRtfSID=id+1; rtf.group[cvalue]=cgroup;
+  cgroup.MaxRtfSID=id+1; rtf.group[cgroup_level]=cgroup;
  }
 // see if style already exists in our table
  for(j=0;j<e.TotalSID;j++) {
@@ -218,11 +218,11 @@ internal bool UpdateRtfStylesheet(tc.ClsRtf rtf) {
  if(do_what==1) e.StyleId[j].flags=1;
 // allocate lists and tabs
  if(group.RtfLs>0) {
-  group.flags|=8;
+  group.flags|=tc.RGFLAGS_RTFBULLET;
   tc.StrBlt blt=default; group.blt=blt.init(); group.blt.NumberType=5;
  }
  group.blt.ls=rtf.XlateLs[group.RtfLs]; group.blt.lvl=group.ListLvl;
- if(True(group.flags&8))
+ if(True(group.flags&tc.RGFLAGS_RTFBULLET))
   e.StyleId[j].BltId=NewBltId(0,group.blt);
  e.StyleId[j].TabId=NewTabId(0,group.tab); 
  rtf.group[rtf.GroupLevel]=group; return true;
@@ -238,7 +238,7 @@ internal int ReadRtfList(tc.ClsRtf rtf) {
  string temp_string; int j,length;
 // initialize
  level1=level1.init();
- group=rtf.GroupLevel; rtf.group[group].gflags|=16777216;
+ group=rtf.GroupLevel; rtf.group[group].gflags|=tc.RGFLAGS_LISTTABLE;
  for(;;) { // while loop
   if(!GetRtfWord(rtf)) return 1;
   if(!rtf.GroupBegin) {
@@ -365,7 +365,7 @@ internal int ReadRtfList(tc.ClsRtf rtf) {
       ch++;
      }
     }
-    for(i=rtf.group[rtf.GroupLevel].IgnoreCount;i<(int)rtf.WordLen;i++) {
+    for(i=rtf.group[rtf.GroupLevel].IgnoreCount;i<rtf.WordLen;i++) {
      if(ch<49) level1.text[ch]=rtf.CurWord[i];
      ch++;
     }
@@ -381,12 +381,12 @@ internal int ReadRtfList(tc.ClsRtf rtf) {
 internal int ReadRtfListOr(tc.ClsRtf rtf) {
  int i,j;int group=0;
  int ListGroup=0,level=0,TextGroup=0;
- bool OverLevel=false,override1=false,LevelGroup=false,text1=false;
- int LevelText=0,TextEnd=0,LevelCount=0; int ch=0;
+ bool OverLevel=false,text=false,ListLevel=false,ListOverride=false;
+ int OverLevelGroup=0,ListLevelGroup=0,LevelCount=0; int ch=0;
  tc.StrListOr list=new tc.StrListOr(); bool recnew=false;
  tc.StrListLevel level1=default; tc.StrList cur_list;
  level1=level1.init();
- group=rtf.GroupLevel; rtf.group[group].gflags|=16777216;
+ group=rtf.GroupLevel; rtf.group[group].gflags|=tc.RGFLAGS_LISTTABLE;
 // clear out ls array
  for(i=0;i<e.TotalListOr;i++) e.ListOr[i].RtfLs=0; 
 // group here
@@ -394,19 +394,19 @@ internal int ReadRtfListOr(tc.ClsRtf rtf) {
   if(!GetRtfWord(rtf)) return 1;
   if(!rtf.GroupBegin) {
    if(rtf.GroupEnd) {
-    if(rtf.GroupLevel<TextGroup) override1=false;
-    if(OverLevel && rtf.GroupLevel<LevelText) {
+    if(rtf.GroupLevel<TextGroup) text=false;
+    if(OverLevel && rtf.GroupLevel<OverLevelGroup) {
      OverLevel=false;
      if(level>=0) list.level[level]=level1; 
     }
-    if(LevelGroup && rtf.GroupLevel<TextEnd) {
-     LevelGroup=false; 
+    if(ListLevel && rtf.GroupLevel<ListLevelGroup) {
+     ListLevel=false; 
      j=GetRtfFontId(rtf,rtf.group[rtf.GroupLevel+1]);
      if(j>0) level1.FontId=j;
      level1.FontStylesOff=rtf.group[rtf.GroupLevel+1].StyleOff;    
     }
-    if(text1 && rtf.GroupLevel<ListGroup) {
-     text1=false;
+    if(ListOverride && rtf.GroupLevel<ListGroup) {
+     ListOverride=false;
      if(e.RtfInput>=2) {
       for(i=0;i<e.TotalListOr;i++) {
        if(e.ListOr[i].InUse && e.ListOr[i].RtfLs<=0 &&
@@ -426,7 +426,7 @@ internal int ReadRtfListOr(tc.ClsRtf rtf) {
     if(strcmpi(rtf.CurWord,"listoverride")==0) {
      list=new tc.StrListOr(); list.InUse=true;
      list.LevelCount=LevelCount=0; level=-1;
-     LevelGroup=false; text1=true; ListGroup=rtf.GroupLevel;
+     ListLevel=false; ListOverride=true; ListGroup=rtf.GroupLevel;
     }
     else if(strcmpi(rtf.CurWord,"listoverridecount")==0) {
      LevelCount=rtf.IntParam;
@@ -453,8 +453,8 @@ internal int ReadRtfListOr(tc.ClsRtf rtf) {
     else if(strcmpi(rtf.CurWord,"lfolevel")==0) {
      if(++level<0) continue;
      if(level>=LevelCount) continue;
-     OverLevel=true; LevelText=rtf.GroupLevel; level1=list.level[level];
-     override1=false; cur_list=e.list[list.ListIdx];
+     OverLevel=true; OverLevelGroup=rtf.GroupLevel; level1=list.level[level];
+     text=false; cur_list=e.list[list.ListIdx];
      if(level<cur_list.LevelCount)
       level1=cur_list.level[level].Copy();
      SetRtfFontDefault(rtf,rtf.group); recnew=false;
@@ -462,7 +462,7 @@ internal int ReadRtfListOr(tc.ClsRtf rtf) {
     else if(strcmpi(rtf.CurWord,"listlevel")==0) {
      if(level<0) continue;
      if(level>=LevelCount) continue;
-     LevelGroup=true; TextEnd=rtf.GroupLevel; 
+     ListLevel=true; ListLevelGroup=rtf.GroupLevel; 
      if(e.TotalSID<=0) continue;
      if(e.StyleId[0].TwipsSize==0) continue;
      rtf.group[rtf.GroupLevel].PointSize2=e.StyleId[0].TwipsSize/10;
@@ -504,7 +504,7 @@ internal int ReadRtfListOr(tc.ClsRtf rtf) {
     else if(strcmpi(rtf.CurWord,"leveltext")==0) {
      rtf.group[rtf.GroupLevel].gflags|=134217728;
      if(level<0) continue; if(level>=LevelCount) continue; 
-     override1=true; TextGroup=rtf.GroupLevel; ch=0;        
+     text=true; TextGroup=rtf.GroupLevel; ch=0;        
     }
     else if(strcmpi(rtf.CurWord,"levelnumbers")==0) {
      rtf.group[rtf.GroupLevel].gflags|=268435456;
@@ -513,14 +513,14 @@ internal int ReadRtfListOr(tc.ClsRtf rtf) {
      j=ProcessRtfControl(rtf); if(j==0) continue; return j;
     }
    }
-   else if(override1) { // group text
+   else if(text) { // group text
     if(rtf.OutBufLen>0) {
      for(i=0;i<rtf.OutBufLen;i++) {
       if(ch<49) level1.text[ch]=rtf.OutBuf[i]; 
       ch++;
      }
     }
-    for(i=rtf.group[rtf.GroupLevel].IgnoreCount;i<(int)rtf.WordLen;i++) {
+    for(i=rtf.group[rtf.GroupLevel].IgnoreCount;i<rtf.WordLen;i++) {
      if(ch<49) level1.text[ch]=rtf.CurWord[i];
      ch++;
     }
