@@ -144,7 +144,7 @@ namespace CalvoTia.TE
 
         /*****************************************************************************
             RtfDestWord:
-            Destinations: the tables and groups the existing readers read, header,
+            Destinations: the tables and groups that have readers of their own, header,
             footer and footnote groups, and the groups that hold no document text
             (skipped). -1 when the word is none of them.
         ******************************************************************************/

@@ -3,13 +3,14 @@ using System.Drawing;
 
 namespace CalvoTia.TE
 {
-    /// The control words of RTF reading part 2: tables, pictures, objects, shapes, frames,
-    /// drawing objects, fields, bookmarks, tags and form fields.
+    /// The control words of tables, pictures, objects, shapes, frames, drawing objects,
+    /// fields, bookmarks, tags and form fields.
     internal partial class CRtfr : COp
     {
         /*****************************************************************************
             RtfObjectWord:
-            The words of RTF reading part 2. -1 when the word is none of them.
+            The words of tables, frames, pictures, objects, shapes, drawing objects,
+            fields, form fields, bookmarks and tags. -1 when the word is none of them.
         ******************************************************************************/
         internal int RtfObjectWord(tc.ClsRtf rtf, string word)
         {
