@@ -1,6 +1,6 @@
-using System; using System.IO;
+using System;
 
-using System.Collections; using System.Windows.Forms; using System.Drawing;
+using System.Drawing;
 namespace CalvoTia.TE {
 internal partial class CRtfr:COp {
   #region InitGroupFromStyle

@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.Windows.Forms;
 using System.Drawing.Printing;
 
 namespace CalvoTia.TE
