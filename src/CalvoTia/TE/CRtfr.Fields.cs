@@ -793,7 +793,7 @@ namespace CalvoTia.TE
                                         }
                                         if (j == len)
                                         {
-                                            int tmp3 = rtf.GroupLevel;
+                                            int SymbolLevel = rtf.GroupLevel;
                                             if (rtf.OutBufLen > 0)
                                             {
                                                 // Clear all pending text:
@@ -805,11 +805,11 @@ namespace CalvoTia.TE
                                             // Symbol is numeric
                                             e.TempString = tmp2;
                                             CharToInsert = (char)ToInt(e.TempString);
-                                            rtf.group[tmp3].TypeFace = "Symbol";
-                                            rtf.group[tmp3].FontFamily = "";
-                                            style = rtf.group[tmp3].style;
-                                            TextColor = rtf.group[tmp3].TextColor;
-                                            TextBkColor = rtf.group[tmp3].TextBkColor;
+                                            rtf.group[SymbolLevel].TypeFace = "Symbol";
+                                            rtf.group[SymbolLevel].FontFamily = "";
+                                            style = rtf.group[SymbolLevel].style;
+                                            TextColor = rtf.group[SymbolLevel].TextColor;
+                                            TextBkColor = rtf.group[SymbolLevel].TextBkColor;
                                             GetFormField = true;
                                         }
                                     }
@@ -893,7 +893,7 @@ namespace CalvoTia.TE
                                     if (!e.HtmlMode)
                                     {
                                         string tmps = "";
-                                        int tmp3 = rtf.GroupLevel;
+                                        int DateLevel = rtf.GroupLevel;
                                         int id = strcmpi(tmp2, "PRINTDATE") == 0 ? 10 : 8;
                                         while (this.GetRtfWord(rtf))
                                         {
@@ -903,7 +903,7 @@ namespace CalvoTia.TE
                                             }
                                             if (rtf.GroupEnd)
                                             {
-                                                if (rtf.GroupLevel < tmp3)
+                                                if (rtf.GroupLevel < DateLevel)
                                                 {
                                                     break;
                                                 }
@@ -1080,7 +1080,7 @@ namespace CalvoTia.TE
                                 else if (e.RtfInEquation && strcmpi(tmp2, "X(") == 0)
                                 {
                                     // Don't send field content when in equation mode.
-                                    int i1 = rtf.GroupLevel;
+                                    int EqLevel = rtf.GroupLevel;
                                     if (rtf.OutBufLen > 0)
                                     {
                                         // Clear all pending text:
@@ -1089,7 +1089,7 @@ namespace CalvoTia.TE
                                             return 1;
                                         }
                                     }
-                                    rtf.group[i1].style |= 8192;
+                                    rtf.group[EqLevel].style |= 8192;
                                     // Don't show field text in eqn
                                     FieldEnded = true;
                                     break;

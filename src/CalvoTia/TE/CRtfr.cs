@@ -418,8 +418,8 @@ namespace CalvoTia.TE
 
         internal bool CreateRtfCell(tc.ClsRtf rtf, tc.StrRtfGroup[] group, int CurGroup)
         {
-            int CurRowId, CellId, margin, shading, ret, z;
-            Color bc, pc;
+            int CurRowId, CellId, margin, shading, i, z;
+            Color fore, back;
             bool notnew = false;
 
             if (True(rtf.flags & 24)) return true;
@@ -503,10 +503,10 @@ namespace CalvoTia.TE
             e.cell[CellId].BorderColor[1] = group[CurGroup].BorderColor[5];
             e.cell[CellId].BorderColor[2] = group[CurGroup].BorderColor[6];
             e.cell[CellId].BorderColor[3] = group[CurGroup].BorderColor[7];
-            for (ret = 0; ret < 4; ret++)
+            for (i = 0; i < 4; i++)
             {
-                group[CurGroup].BorderWidth[4 + ret] = 0;
-                group[CurGroup].BorderColor[4 + ret] = tc.CLR_AUTO;
+                group[CurGroup].BorderWidth[4 + i] = 0;
+                group[CurGroup].BorderColor[4 + i] = tc.CLR_AUTO;
             }
 
             // cell shading and angle
@@ -515,9 +515,9 @@ namespace CalvoTia.TE
             if (group[CurGroup].CellShading > 0 && group[CurGroup].CellPatFC != Color.Black)
             {
                 shading = group[CurGroup].CellShading;
-                bc = group[CurGroup].CellPatFC;
-                pc = group[CurGroup].CellPatBC;
-                e.cell[CellId].BackColor = GetShadedColor(bc, pc, shading);
+                fore = group[CurGroup].CellPatFC;
+                back = group[CurGroup].CellPatBC;
+                e.cell[CellId].BackColor = GetShadedColor(fore, back, shading);
                 e.cell[CellId].shading = 0;
             }
             if (group[CurGroup].CellColSpan > 0)
