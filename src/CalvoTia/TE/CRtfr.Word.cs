@@ -1,4 +1,6 @@
 using System;
+using System.Drawing;
+using System.Text;
 
 namespace CalvoTia.TE
 {
@@ -189,7 +191,7 @@ namespace CalvoTia.TE
             if (group.BorderWidth != null)
                 copy.BorderWidth = (int[])group.BorderWidth.Clone();
             if (group.BorderColor != null)
-                copy.BorderColor = (System.Drawing.Color[])group.BorderColor.Clone();
+                copy.BorderColor = (Color[])group.BorderColor.Clone();
             if (group.BorderSpace != null)
                 copy.BorderSpace = (int[])group.BorderSpace.Clone();
 
@@ -230,8 +232,8 @@ namespace CalvoTia.TE
         ******************************************************************************/
         internal bool ReadRtfControlWord(tc.ClsRtf rtf, char first)
         {
-            System.Text.StringBuilder word = new System.Text.StringBuilder(16);
-            System.Text.StringBuilder param = new System.Text.StringBuilder(8);
+            StringBuilder word = new StringBuilder(16);
+            StringBuilder param = new StringBuilder(8);
             bool more;
             char c = '\0';
 
@@ -318,7 +320,7 @@ namespace CalvoTia.TE
         ******************************************************************************/
         internal bool ReadRtfText(tc.ClsRtf rtf, char first)
         {
-            System.Text.StringBuilder word = new System.Text.StringBuilder(32);
+            StringBuilder word = new StringBuilder(32);
             char c, c2;
             int hex;
 
@@ -436,7 +438,7 @@ namespace CalvoTia.TE
             Add a character of the source to a text word: tabs and printable
             characters are kept, other control characters are dropped.
         ******************************************************************************/
-        internal void AppendRtfTextChar(System.Text.StringBuilder word, char c)
+        internal void AppendRtfTextChar(StringBuilder word, char c)
         {
             if (c >= ' ' || c == '\t')
                 word.Append(c);
