@@ -138,7 +138,7 @@ internal bool BuildRtfPicture(ref tc.StrRtfGroup group,tc.StrRtfPict pic
  if(pic.CropLeft!=0) pic.width-=pic.CropLeft;
  if(pic.CropRight!=0) pic.width-=pic.CropRight;
  e.TerFont[pict].PictHeight=pic.height; e.TerFont[pict].PictWidth=pic.width; 
- if(i==2) {
+ if(i==tc.SSFORM) {
   e.TerFont[pict].form=pic.form; RealizeControl(pict,null);
   XlateSizeForPrt(pict);  
  }
