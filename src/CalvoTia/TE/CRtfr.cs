@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.Windows.Forms;
 using System.Drawing.Printing;
 
 namespace CalvoTia.TE
@@ -95,7 +94,7 @@ namespace CalvoTia.TE
         {
             int CurGroup = rtf.GroupLevel;
 
-            int mask, i;
+            int i;
             bool InNote = True(group[CurGroup].style & FNOTEALL);
 
             // table stuff
@@ -130,12 +129,11 @@ namespace CalvoTia.TE
             if (False(rtf.flags1 & 128) & !InNote)
                 group[CurGroup].level = e.RtfInitLevel;
 
-            mask = PFLAG_STYLES;
-            True(group[CurGroup].pflags &= ~mask);
+            group[CurGroup].pflags &= ~PFLAG_STYLES;
             if (rtf.SetWidowOrphan)
-                group[CurGroup].pflags |= 32;
+                group[CurGroup].pflags |= tc.PMF_WIDOW;
 
-            if (rtf.InitialParaFID == 0 && False(group[CurGroup].gflags & 33554436) && !InNote)
+            if (rtf.InitialParaFID == 0 && False(group[CurGroup].gflags & (tc.RGFLAGS_SHAPE | tc.RGFLAGS_TEXTBOX)) && !InNote)
             {
                 group[CurGroup].ParaFrameInfo = new tc.StrRtfParaFrameInfo();
                 group[CurGroup].FrmFlags = 0;
@@ -237,7 +235,7 @@ namespace CalvoTia.TE
                 CopyCell(CellId, i);
                 e.cell[i].row = NewRowId;
                 e.cell[i].RowSpan = e.cell[i].ColSpan = 1;
-                tc.ResetUintFlag(ref e.CellAux[i].flags, 8);
+                tc.ResetUintFlag(ref e.CellAux[i].flags, tc.CELL_LASTCELL);
                 if (e.cell[i].level > 0)
                     tc.ResetUintFlag(ref e.cell[i].flags, 4);
                 InsertCell(i, PrevId, NewRowId, 'A');
@@ -420,8 +418,8 @@ namespace CalvoTia.TE
 
         internal bool CreateRtfCell(tc.ClsRtf rtf, tc.StrRtfGroup[] group, int CurGroup)
         {
-            int CurRowId, CellId, margin, shading, ret, z;
-            Color bc, pc;
+            int CurRowId, CellId, margin, shading, i, z;
+            Color fore, back;
             bool notnew = false;
 
             if (True(rtf.flags & 24)) return true;
@@ -473,7 +471,7 @@ namespace CalvoTia.TE
             }
 
             // cell margin
-            if (True(group[CurGroup].gflags & 1048576))
+            if (True(group[CurGroup].gflags & tc.RGFLAGS_CELLPAD))
             {
                 margin = group[CurGroup].CellMargin;
                 e.cell[CellId].flags |= 32768;
@@ -505,10 +503,10 @@ namespace CalvoTia.TE
             e.cell[CellId].BorderColor[1] = group[CurGroup].BorderColor[5];
             e.cell[CellId].BorderColor[2] = group[CurGroup].BorderColor[6];
             e.cell[CellId].BorderColor[3] = group[CurGroup].BorderColor[7];
-            for (ret = 0; ret < 4; ret++)
+            for (i = 0; i < 4; i++)
             {
-                group[CurGroup].BorderWidth[4 + ret] = 0;
-                group[CurGroup].BorderColor[4 + ret] = tc.CLR_AUTO;
+                group[CurGroup].BorderWidth[4 + i] = 0;
+                group[CurGroup].BorderColor[4 + i] = tc.CLR_AUTO;
             }
 
             // cell shading and angle
@@ -517,9 +515,9 @@ namespace CalvoTia.TE
             if (group[CurGroup].CellShading > 0 && group[CurGroup].CellPatFC != Color.Black)
             {
                 shading = group[CurGroup].CellShading;
-                bc = group[CurGroup].CellPatFC;
-                pc = group[CurGroup].CellPatBC;
-                e.cell[CellId].BackColor = GetShadedColor(bc, pc, shading);
+                fore = group[CurGroup].CellPatFC;
+                back = group[CurGroup].CellPatBC;
+                e.cell[CellId].BackColor = GetShadedColor(fore, back, shading);
                 e.cell[CellId].shading = 0;
             }
             if (group[CurGroup].CellColSpan > 0)
@@ -533,7 +531,7 @@ namespace CalvoTia.TE
 
             // General
             group[CurGroup].CellMargin = 0;
-            tc.ResetUintFlag(ref group[CurGroup].gflags, 1048576);
+            tc.ResetUintFlag(ref group[CurGroup].gflags, tc.RGFLAGS_CELLPAD);
             int mask = 94208;
             e.cell[CellId].flags = tc.ResetUintFlag(ref e.cell[CellId].flags, mask);
             e.cell[CellId].flags |= group[CurGroup].CellFlags & mask;
@@ -599,13 +597,13 @@ namespace CalvoTia.TE
                 return true;
             }
 
-            // skip deleted text
-            if (True(rtf.group[rtf.GroupLevel].gflags & 32))
+            // keep the text of a style definition: it is the style's name
+            if (True(rtf.group[rtf.GroupLevel].gflags & tc.RGFLAGS_STYLEDEF))
                 return true;
 
             // save the text in the picture wrapper if our textbox control
             if (True(group.gflags & 32768) && rtf.pict >= 0 && rtf.pict < e.TotalFonts
-                && e.TerFont[rtf.pict].InUse && True(e.TerFont[rtf.pict].style & 128))
+                && e.TerFont[rtf.pict].InUse && True(e.TerFont[rtf.pict].style & tc.WF_PICT_OBJ))
             {
                 tc.ClsForm form = e.TerFont[rtf.pict].form;
                 form.InitText += rtf.OutBuf;
@@ -619,7 +617,7 @@ namespace CalvoTia.TE
                 GetRtfDefaultFont(rtf);
 
             // send it
-            if (rtf.OutBufLen == 1 && rtf.OutBuf[0] == 20)
+            if (rtf.OutBufLen == 1 && rtf.OutBuf[0] == tc.SECT_CHAR)
                 ret = ImportRtfData(7, ref rtf.group[rtf.GroupLevel], rtf, tc.SkipRtfPict, tc.SkipRtfObject);
             else ret = ImportRtfData(4, ref rtf.group[rtf.GroupLevel], rtf.OutBuf, tc.SkipRtfPict, tc.SkipRtfObject);
             if (rtf.OutBufLen > 0) rtf.PrevChar = rtf.OutBuf[rtf.OutBufLen - 1];
@@ -632,16 +630,16 @@ namespace CalvoTia.TE
 
         internal bool GetRtfDefaultFont(tc.ClsRtf rtf)
         {
-            tc.StrRtfGroup form = GetRtfGroup(rtf);
+            tc.StrRtfGroup table = GetRtfGroup(rtf);
             int i, j, l = rtf.group[rtf.GroupLevel].DefFont;
 
-            if (False(form.gflags2 & 2))
+            if (False(table.gflags2 & 2))
             {
-                if (l >= 0 && l < 500) j = l;
+                if (l >= 0 && l < tc.RTF_FONTID) j = l;
                 else
                 {
-                    for (j = 500; j < form.MaxRtfFonts; j++)
-                        if (form.font[j].InUse && form.font[j].FontId == l) break;
+                    for (j = tc.RTF_FONTID; j < table.MaxRtfFonts; j++)
+                        if (table.font[j].InUse && table.font[j].FontId == l) break;
                 }
                 for (i = rtf.group[rtf.GroupLevel].RtfGroup; i <= rtf.GroupLevel; i++)
                 {
@@ -651,10 +649,10 @@ namespace CalvoTia.TE
             }
 
             j = rtf.group[rtf.GroupLevel].DefFont;
-            if (j < 0 || j >= form.MaxRtfFonts) return true;
-            rtf.group[rtf.GroupLevel].TypeFace = form.font[j].name;
-            rtf.group[rtf.GroupLevel].FontFamily = form.font[j].family;
-            rtf.group[rtf.GroupLevel].CharSet = form.font[j].CharSet;
+            if (j < 0 || j >= table.MaxRtfFonts) return true;
+            rtf.group[rtf.GroupLevel].TypeFace = table.font[j].name;
+            rtf.group[rtf.GroupLevel].FontFamily = table.font[j].family;
+            rtf.group[rtf.GroupLevel].CharSet = table.font[j].CharSet;
             return true;
         }
 
