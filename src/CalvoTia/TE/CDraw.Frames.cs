@@ -4,14 +4,14 @@ namespace CalvoTia.TE {
     internal partial class CDraw : COp {
         internal void PaintFrames(System.Drawing.Graphics gr, int PaintLine) {
             int l, n, p, s;
-            int x = 0;
-            int y, z, ar, @as, at, au, av, aw, ax, ay;
-            bool az = false;
-            bool ba = false;
-            int bb, bc, bd, be;
-            bool bf, bg, bh;
-            int bi;
-            int bj = e.PaintFlag;
+            int row = 0;
+            int LineHt, SaveFrame, TopBdr, LeftBdr, passes, FrameEndY, line, LastFitLine, LineY, pfid;
+            bool CaretBelow = false;
+            bool CaretAbove = false;
+            int left, right, top, bottom;
+            bool CaretInFrame, behind, rotated;
+            int SaveBorder;
+            int SavePaintFlag = e.PaintFlag;
             
             dm("PaintFrames");
             if (e.PaintFlag != 2 && e.PaintFlag != 3) {
@@ -19,14 +19,14 @@ namespace CalvoTia.TE {
                 DeleteDragObjects(11, 11);
                 DeleteDragObjects(10, 10);
                 if (e.WrapFlag != 1) {
-                    var bk = False(e.CommandId == 600 || e.CommandId == ID_PGDN || e.CommandId == ID_UP || e.CommandId == ID_DOWN || e.MessageId == WM_HSCROLL || e.MessageId == WM_VSCROLL || e.MessageId == 258);
-                    RefreshFrames(bk);
+                    var full = False(e.CommandId == 600 || e.CommandId == ID_PGDN || e.CommandId == ID_UP || e.CommandId == ID_DOWN || e.MessageId == WM_HSCROLL || e.MessageId == WM_VSCROLL || e.MessageId == 258);
+                    RefreshFrames(full);
                 }
             }
             if (e.OnWmPaint) {
-                var bl = PageTextWidth();
-                if (e.TerWinOrgX + e.TerWinWidth > bl) {
-                    e.TerWinOrgX = bl - e.TerWinWidth;
+                var width = PageTextWidth();
+                if (e.TerWinOrgX + e.TerWinWidth > width) {
+                    e.TerWinOrgX = width - e.TerWinWidth;
                     if (e.TerWinOrgX < 0) {
                         e.TerWinOrgX = 0;
                     }
@@ -46,63 +46,63 @@ namespace CalvoTia.TE {
                     e.CurClipRgn = null;
                 }
             }
-            av = e.CurLine;
-            if (av > 0 && True(e.text[av].flags & 2048) && e.CurPage > e.FirstFramePage && av == e.PageInfo[e.CurPage].FirstLine) {
-                av--;
+            line = e.CurLine;
+            if (line > 0 && True(e.text[line].flags & 2048) && e.CurPage > e.FirstFramePage && line == e.PageInfo[e.CurPage].FirstLine) {
+                line--;
             }
-            e.CurFrame = GetFrame(av);
+            e.CurFrame = GetFrame(line);
             if (e.CurFrame < 0) {
-                for (; av <= e.PageInfo[e.CurPage].LastLine; av++) {
-                    if ((e.CurFrame = GetFrame(av)) >= 0) {
+                for (; line <= e.PageInfo[e.CurPage].LastLine; line++) {
+                    if ((e.CurFrame = GetFrame(line)) >= 0) {
                         break;
                     }
                 }
-                if (av > e.PageInfo[e.CurPage].LastLine) {
+                if (line > e.PageInfo[e.CurPage].LastLine) {
                     return;
                 }
-                e.CurLine = av;
+                e.CurLine = line;
             }
-            ay = e.text[e.CurLine].fid;
-            bf = ay > 0 && True(e.ParaFrame[ay].flags & 8);
-            if (!bf && True(e.text[e.CurLine].flags & 16384)) {
-                var bm = GetCurCfmt(e.CurLine, e.CurCol);
-                if (e.TerFont[bm].ParaFID > 0) {
-                    bf = true;
+            pfid = e.text[e.CurLine].fid;
+            CaretInFrame = pfid > 0 && True(e.ParaFrame[pfid].flags & 8);
+            if (!CaretInFrame && True(e.text[e.CurLine].flags & 16384)) {
+                var cfmt = GetCurCfmt(e.CurLine, e.CurCol);
+                if (e.TerFont[cfmt].ParaFID > 0) {
+                    CaretInFrame = true;
                 }
             }
-            ax = e.frame[e.CurFrame].y + e.frame[e.CurFrame].SpaceTop;
-            au = e.frame[e.CurFrame].y + e.frame[e.CurFrame].height - e.frame[e.CurFrame].SpaceTop;
-            aw = -1;
-            av = e.frame[e.CurFrame].PageFirstLine;
-            for (; av <= e.CurLine; av++) {
-                if (TableLevel(av) == e.frame[e.CurFrame].level) {
-                    y = ScrLineHeight(av, true);
-                    if (ax + y / 4 >= au && aw < 0 && av > e.frame[e.CurFrame].PageFirstLine) {
-                        aw = av - 1;
+            LineY = e.frame[e.CurFrame].y + e.frame[e.CurFrame].SpaceTop;
+            FrameEndY = e.frame[e.CurFrame].y + e.frame[e.CurFrame].height - e.frame[e.CurFrame].SpaceTop;
+            LastFitLine = -1;
+            line = e.frame[e.CurFrame].PageFirstLine;
+            for (; line <= e.CurLine; line++) {
+                if (TableLevel(line) == e.frame[e.CurFrame].level) {
+                    LineHt = ScrLineHeight(line, true);
+                    if (LineY + LineHt / 4 >= FrameEndY && LastFitLine < 0 && line > e.frame[e.CurFrame].PageFirstLine) {
+                        LastFitLine = line - 1;
                     }
-                    if (av >= e.CurLine) {
+                    if (line >= e.CurLine) {
                         break;
                     }
-                    ax += y;
+                    LineY += LineHt;
                 }
             }
-            if (ax > e.TerWinOrgY + e.TerWinHeight - ScrLineHeight(e.CurLine, true)) {
-                az = true;
+            if (LineY > e.TerWinOrgY + e.TerWinHeight - ScrLineHeight(e.CurLine, true)) {
+                CaretBelow = true;
             }
-            if (ax < e.TerWinOrgY) {
-                ba = true;
+            if (LineY < e.TerWinOrgY) {
+                CaretAbove = true;
             }
-            ax += ScrLineHeight(av, true);
-            if (True(e.TerFlags3 & 32) && e.CurLine > aw && aw >= 0) {
-                e.CurLine = aw;
+            LineY += ScrLineHeight(line, true);
+            if (True(e.TerFlags3 & 32) && e.CurLine > LastFitLine && LastFitLine >= 0) {
+                e.CurLine = LastFitLine;
                 e.CurCol = e.text[e.CurLine].len - 1;
                 if (e.CurCol < 0) {
                     e.CurCol = 0;
                 }
-            } else if (e.CaretEngaged && !bf && False(e.ScrollBM) && !e.InDragDrop && (ax <= e.TerWinOrgY || ax > e.TerWinOrgY + e.TerWinHeight)) {
+            } else if (e.CaretEngaged && !CaretInFrame && False(e.ScrollBM) && !e.InDragDrop && (LineY <= e.TerWinOrgY || LineY > e.TerWinOrgY + e.TerWinHeight)) {
                 SetYOrigin(e.CurLine);
             } else {
-                e.CurLineY = ax - e.TerWinOrgY;
+                e.CurLineY = LineY - e.TerWinOrgY;
             }
             if (True(e.TerFlags3 & 128) && e.TerWinOrgY != 0) {
                 e.TerWinOrgY = 0;
@@ -112,21 +112,21 @@ namespace CalvoTia.TE {
                 return;
             }
             if (e.WinYOffsetLine < 0) {
-                if (ba && e.CaretEngaged && !bf && False(e.ScrollBM) && !e.InDragDrop && False(e.TerFlags3 & 128) && e.frame[e.CurFrame].y + e.frame[e.CurFrame].SpaceTop < e.TerWinOrgY && e.frame[e.CurFrame].y + e.frame[e.CurFrame].height > e.TerWinOrgY) {
-                    ax = e.frame[e.CurFrame].y + e.frame[e.CurFrame].SpaceTop;
-                    av = e.frame[e.CurFrame].PageFirstLine;
-                    for (; av < e.CurLine; av++) {
-                        if (TableLevel(av) == e.frame[e.CurFrame].level) {
-                            y = ScrLineHeight(av, true);
-                            if (!az && ax + y / 2 > e.TerWinOrgY || ax > e.TerWinOrgY) {
+                if (CaretAbove && e.CaretEngaged && !CaretInFrame && False(e.ScrollBM) && !e.InDragDrop && False(e.TerFlags3 & 128) && e.frame[e.CurFrame].y + e.frame[e.CurFrame].SpaceTop < e.TerWinOrgY && e.frame[e.CurFrame].y + e.frame[e.CurFrame].height > e.TerWinOrgY) {
+                    LineY = e.frame[e.CurFrame].y + e.frame[e.CurFrame].SpaceTop;
+                    line = e.frame[e.CurFrame].PageFirstLine;
+                    for (; line < e.CurLine; line++) {
+                        if (TableLevel(line) == e.frame[e.CurFrame].level) {
+                            LineHt = ScrLineHeight(line, true);
+                            if (!CaretBelow && LineY + LineHt / 2 > e.TerWinOrgY || LineY > e.TerWinOrgY) {
                                 break;
                             }
-                            ax += y;
+                            LineY += LineHt;
                         }
                     }
-                    if (ax != e.TerWinOrgY) {
-                        e.CurLineY -= ax - e.TerWinOrgY;
-                        e.TerWinOrgY = ax;
+                    if (LineY != e.TerWinOrgY) {
+                        e.CurLineY -= LineY - e.TerWinOrgY;
+                        e.TerWinOrgY = LineY;
                         SetTerWindowOrg();
                         if (e.BkPictId > 0) {
                             DeleteTextMap(true);
@@ -134,10 +134,10 @@ namespace CalvoTia.TE {
                     }
                 }
             }
-            if (e.PaintFlag == 4 && e.PaintFlag != bj) {
+            if (e.PaintFlag == 4 && e.PaintFlag != SavePaintFlag) {
                 ClearScrForXparentWrite(gr);
             }
-            z = e.CurFrame;
+            SaveFrame = e.CurFrame;
             if (e.CaretEnabled && !e.CaretHidden) {
                 HideCaret(e.hTerWnd);
             }
@@ -148,37 +148,37 @@ namespace CalvoTia.TE {
                 p = 0;
                 for (; p < e.TotalFrames; p++) {
                     if (!False(e.frame[p].flags & 2097152) && e.frame[p].ScrX < e.TerWinOrgX + e.TerWinWidth && e.frame[p].ScrX + e.frame[p].ScrWidth > e.TerWinOrgX && e.frame[p].y < e.TerWinOrgY + e.TerWinHeight && e.frame[p].ScrY + e.frame[p].ScrHeight > e.TerWinOrgY) {
-                        ay = e.frame[p].ParaFrameId;
-                        var bn = e.ParaFrame[ay].pict;
-                        if (bn > 0) {
-                            PictOut(gr, e.frame[p].ScrX, e.frame[p].ScrY, e.frame[p].width, e.frame[p].height, bn, 1, 0, true);
+                        pfid = e.frame[p].ParaFrameId;
+                        var pict = e.ParaFrame[pfid].pict;
+                        if (pict > 0) {
+                            PictOut(gr, e.frame[p].ScrX, e.frame[p].ScrY, e.frame[p].width, e.frame[p].height, pict, 1, 0, true);
                         }
                     }
                 }
             }
-            at = e.FramesSorted ? 1 : 5;
-            for (n = 0; n < at; n++) {
+            passes = e.FramesSorted ? 1 : 5;
+            for (n = 0; n < passes; n++) {
                 for (l = 0; l < e.TotalFrames; l++) {
                     p = e.frame[l].DispFrame;
                     if (!True(e.frame[p].flags & 2097152)) {
-                        ay = e.frame[p].ParaFrameId;
+                        pfid = e.frame[p].ParaFrameId;
                         if (!e.FramesSorted) {
-                            if (n == 0 && ay != 0 || n > 0 && ay == 0 && False(e.frame[p].flags & 66016) || n == 1 && !e.frame[p].empty && e.CurLine >= e.frame[p].PageFirstLine && e.CurLine <= e.frame[p].PageLastLine || n > 1 && e.frame[p].empty && e.frame[p].BoxFrame == p && ay > 0 || n == 2 && !e.frame[p].empty && (e.CurLine < e.frame[p].PageFirstLine || e.CurLine > e.frame[p].PageLastLine)) {
+                            if (n == 0 && pfid != 0 || n > 0 && pfid == 0 && False(e.frame[p].flags & 66016) || n == 1 && !e.frame[p].empty && e.CurLine >= e.frame[p].PageFirstLine && e.CurLine <= e.frame[p].PageLastLine || n > 1 && e.frame[p].empty && e.frame[p].BoxFrame == p && pfid > 0 || n == 2 && !e.frame[p].empty && (e.CurLine < e.frame[p].PageFirstLine || e.CurLine > e.frame[p].PageLastLine)) {
                                 continue;
                             }
-                            bg = True(e.ParaFrame[ay].flags & ID_INSERT_CHECKBOX);
-                            if (bg && True(e.ParaFrame[ay].flags & 512) && e.ParaFrame[ay].FillPattern > 0) {
-                                bg = false;
+                            behind = True(e.ParaFrame[pfid].flags & ID_INSERT_CHECKBOX);
+                            if (behind && True(e.ParaFrame[pfid].flags & 512) && e.ParaFrame[pfid].FillPattern > 0) {
+                                behind = false;
                             }
-                            if (n != 3 && bg != false || n == 3 && !bg || n != 4 && True(e.frame[p].flags & 66016) || n == 4 && False(e.frame[p].flags & 66016)) {
+                            if (n != 3 && behind != false || n == 3 && !behind || n != 4 && True(e.frame[p].flags & 66016) || n == 4 && False(e.frame[p].flags & 66016)) {
                                 continue;
                             }
                         }
                         e.CurFrame = p;
                         e.EnableTransparent = True(e.frame[e.CurFrame].flags & 16) || True(e.TerFlags2 & 32);
                         if (True(e.TerOpFlags & 4) && !e.repaginating && e.frame[p].ParaFrameId == 0 && e.frame[p].PageFirstLine < e.frame[p].PageLastLine) {
-                            var bo = e.frame[p].PageFirstLine;
-                            if (bo >= 0 && bo < e.TotalLines && e.text[bo].fid > 0) {
+                            var first = e.frame[p].PageFirstLine;
+                            if (first >= 0 && first < e.TotalLines && e.text[first].fid > 0) {
                                 e.frame[p].PageFirstLine++;
                             }
                         }
@@ -191,36 +191,36 @@ namespace CalvoTia.TE {
                             e.frame[p].ScrLastLine = -1;
                         }
                         e.frame[p].flags = tc.ResetUintFlag(ref e.frame[p].flags, 4);
-                        bi = e.frame[p].border;
-                        bh = false;
+                        SaveBorder = e.frame[p].border;
+                        rotated = false;
                         if (e.frame[p].ParaFrameId > 0) {
-                            bh = e.ParaFrame[e.frame[p].ParaFrameId].TextAngle > 0;
+                            rotated = e.ParaFrame[e.frame[p].ParaFrameId].TextAngle > 0;
                         } else if (e.frame[p].CellId > 0) {
-                            bh = e.cell[e.frame[p].CellId].TextAngle > 0;
+                            rotated = e.cell[e.frame[p].CellId].TextAngle > 0;
                         }
-                        if (e.frame[p].ScrX < e.TerWinOrgX + e.TerWinWidth || bh) {
-                            if (e.frame[p].ScrX + e.frame[p].ScrWidth > e.TerWinOrgX || bh) {
+                        if (e.frame[p].ScrX < e.TerWinOrgX + e.TerWinWidth || rotated) {
+                            if (e.frame[p].ScrX + e.frame[p].ScrWidth > e.TerWinOrgX || rotated) {
                                 if (e.frame[p].y < e.TerWinOrgY + e.TerWinHeight) {
-                                    if (e.frame[p].ScrY + e.frame[p].ScrHeight > e.TerWinOrgY || bh) {
+                                    if (e.frame[p].ScrY + e.frame[p].ScrHeight > e.TerWinOrgY || rotated) {
                                         if (e.frame[p].CellId <= 0 || !True(e.cell[e.frame[p].CellId].flags & 16) || !False(e.frame[p].flags & 32768)) {
                                             e.frame[p].flags |= 4;
                                             if (!e.frame[p].empty && True(e.frame[p].flags & 8)) {
                                                 e.frame[p].ScrFirstLine = e.frame[p].ScrLastLine = e.frame[p].PageFirstLine;
                                                 if (e.PaintFlag != 2 && e.PaintFlag != 3) {
                                                     e.frame[p].ScrFirstLine = e.frame[p].ScrLastLine = e.frame[p].PageFirstLine;
-                                                    e.frame[p].RowOffset = x;
-                                                    e.RowX[x] = 0;
-                                                    e.RowY[x] = e.frame[p].ScrY;
-                                                    e.RowHeight[x] = 0;
-                                                    x += 2;
-                                                    if (x >= e.MaxLinesPerWin) {
-                                                        ExpandRowArrays(x);
+                                                    e.frame[p].RowOffset = row;
+                                                    e.RowX[row] = 0;
+                                                    e.RowY[row] = e.frame[p].ScrY;
+                                                    e.RowHeight[row] = 0;
+                                                    row += 2;
+                                                    if (row >= e.MaxLinesPerWin) {
+                                                        ExpandRowArrays(row);
                                                     }
                                                 }
                                                 if (e.PaintFlag != 2) {
-                                                    if (True(e.ParaFrame[ay].flags & 256)) {
+                                                    if (True(e.ParaFrame[pfid].flags & 256)) {
                                                         DrawLineObject(gr, p);
-                                                    } else if (True(e.ParaFrame[ay].flags & 512)) {
+                                                    } else if (True(e.ParaFrame[pfid].flags & 512)) {
                                                         DrawRectObject(gr, p);
                                                     }
                                                 }
@@ -232,75 +232,75 @@ namespace CalvoTia.TE {
                                                 e.FrameShading = e.frame[p].shading;
                                                 e.FrameBkColor = e.frame[p].BackColor;
                                                 e.PaintFrameFlags = e.frame[p].flags;
-                                                if (True(e.ParaFrame[ay].flags & 131200)) {
+                                                if (True(e.ParaFrame[pfid].flags & 131200)) {
                                                     if (IsSameColor(e.FrameBkColor, tc.CLR_WHITE) || e.frame[p].CellId == 0) {
-                                                        if (e.ParaFrame[ay].FillPattern > 0) {
-                                                            e.FrameBkColor = e.ParaFrame[ay].BackColor;
+                                                        if (e.ParaFrame[pfid].FillPattern > 0) {
+                                                            e.FrameBkColor = e.ParaFrame[pfid].BackColor;
                                                         }
                                                         e.FrameShading = -1;
                                                     }
                                                 }
-                                                ar = @as = 0;
+                                                TopBdr = LeftBdr = 0;
                                                 if (True(e.frame[p].border & 1)) {
-                                                    ar = TwipsToScrY(e.frame[p].BorderWidth[0]);
+                                                    TopBdr = TwipsToScrY(e.frame[p].BorderWidth[0]);
                                                 }
                                                 if (True(e.frame[p].border & 4)) {
-                                                    @as = TwipsToScrY(e.frame[p].BorderWidth[2]);
+                                                    LeftBdr = TwipsToScrY(e.frame[p].BorderWidth[2]);
                                                 }
-                                                if (e.PaintFlag >= 4 && FrameToDraw(p, PaintLine) && e.frame[p].SpaceTop - ar > 0 && e.frame[p].ScrY > e.TerWinOrgY && e.frame[p].y < e.TerWinOrgY + e.TerWinHeight) {
-                                                    SetRect(out var bp, e.frame[p].ScrX + @as, e.frame[p].y + ar, e.frame[p].ScrX + e.frame[p].ScrWidth - @as + 1, e.frame[p].ScrY);
+                                                if (e.PaintFlag >= 4 && FrameToDraw(p, PaintLine) && e.frame[p].SpaceTop - TopBdr > 0 && e.frame[p].ScrY > e.TerWinOrgY && e.frame[p].y < e.TerWinOrgY + e.TerWinHeight) {
+                                                    SetRect(out var rect, e.frame[p].ScrX + LeftBdr, e.frame[p].y + TopBdr, e.frame[p].ScrX + e.frame[p].ScrWidth - LeftBdr + 1, e.frame[p].ScrY);
                                                     SetColor(gr, 'T', 0);
                                                     if (True(e.BkPictId)) {
                                                         e.transparent = true;
                                                     }
-                                                    TerTextOut(gr, bp.left, bp.top, bp, null, 0, null, 0);
+                                                    TerTextOut(gr, rect.left, rect.top, rect, null, 0, null, 0);
                                                 }
                                                 e.frame[p].ScrFirstLine = e.frame[p].PageFirstLine;
                                                 if (e.PaintFlag != 2 && e.PaintFlag != 3) {
                                                     e.frame[p].ScrLastLine = e.frame[p].PageLastLine;
                                                 }
-                                                bb = e.frame[p].ScrX;
-                                                bc = e.frame[p].ScrX + e.frame[p].ScrWidth;
-                                                bd = e.frame[p].y;
-                                                be = bd + e.frame[p].height;
+                                                left = e.frame[p].ScrX;
+                                                right = e.frame[p].ScrX + e.frame[p].ScrWidth;
+                                                top = e.frame[p].y;
+                                                bottom = top + e.frame[p].height;
                                                 if (e.frame[p].empty && e.frame[p].CellId > 0 && e.cell[e.frame[p].CellId].NextCell == -1 && True(e.frame[p].flags & 1048576)) {
                                                     if (True(e.frame[p].flags & 131072)) {
-                                                        bb++;
+                                                        left++;
                                                     } else {
-                                                        bc--;
+                                                        right--;
                                                     }
                                                 }
-                                                if (!e.frame[p].empty && e.frame[p].ScrY < e.TerWinOrgY && !bh) {
-                                                    ax = e.frame[p].ScrY;
-                                                    av = e.frame[p].ScrFirstLine;
+                                                if (!e.frame[p].empty && e.frame[p].ScrY < e.TerWinOrgY && !rotated) {
+                                                    LineY = e.frame[p].ScrY;
+                                                    line = e.frame[p].ScrFirstLine;
                                                     while (true) {
-                                                        if (TableLevel(av) != e.frame[p].level) {
-                                                            y = 0;
+                                                        if (TableLevel(line) != e.frame[p].level) {
+                                                            LineHt = 0;
                                                         } else {
-                                                            y = ScrLineHeight(av, true);
+                                                            LineHt = ScrLineHeight(line, true);
                                                         }
-                                                        if (ax + y > e.TerWinOrgY || av == e.frame[p].ScrLastLine) {
+                                                        if (LineY + LineHt > e.TerWinOrgY || line == e.frame[p].ScrLastLine) {
                                                             break;
                                                         }
-                                                        ax += y;
-                                                        av++;
+                                                        LineY += LineHt;
+                                                        line++;
                                                     }
-                                                    e.frame[p].ScrHeight = e.frame[p].height - (ax - e.frame[p].ScrY);
-                                                    e.frame[p].ScrY = ax;
-                                                    e.frame[p].ScrFirstLine = av;
+                                                    e.frame[p].ScrHeight = e.frame[p].height - (LineY - e.frame[p].ScrY);
+                                                    e.frame[p].ScrY = LineY;
+                                                    e.frame[p].ScrFirstLine = line;
                                                     if (e.BeginLine < 0) {
-                                                        e.BeginLine = av;
+                                                        e.BeginLine = line;
                                                     }
                                                     e.frame[p].border &= -2;
                                                 }
-                                                if (e.frame[p].ScrY + e.frame[p].ScrHeight > e.TerWinOrgY + e.TerWinHeight && !bh) {
+                                                if (e.frame[p].ScrY + e.frame[p].ScrHeight > e.TerWinOrgY + e.TerWinHeight && !rotated) {
                                                     e.frame[p].ScrHeight = e.TerWinOrgY + e.TerWinHeight - e.frame[p].ScrY;
                                                     e.frame[p].border &= -3;
                                                 }
-                                                if (p < e.TotalFrames - 1 && True(e.frame[p].flags & 1) && !bh) {
+                                                if (p < e.TotalFrames - 1 && True(e.frame[p].flags & 1) && !rotated) {
                                                     e.frame[p].ScrWidth = e.TerWinOrgX + e.TerWinWidth - e.frame[p].ScrX;
                                                 }
-                                                if (p == e.TotalFrames - 1 && !bh) {
+                                                if (p == e.TotalFrames - 1 && !rotated) {
                                                     e.frame[p].ScrWidth = e.TerWinOrgX + e.TerWinWidth - e.frame[p].ScrX;
                                                     e.frame[p].ScrHeight = e.TerWinOrgY + e.TerWinHeight - e.frame[p].ScrY;
                                                 }
@@ -323,47 +323,47 @@ namespace CalvoTia.TE {
                                                     }
                                                 }
                                                 if (e.PaintFlag != 2 && e.PaintFlag != 3) {
-                                                    e.frame[e.CurFrame].RowOffset = x;
+                                                    e.frame[e.CurFrame].RowOffset = row;
                                                     if (False(e.frame[p].flags & 65536)) {
                                                         PaintRows(gr, 0, 9999);
                                                     }
                                                     if (e.frame[e.CurFrame].CellId > 0) {
                                                         if (e.HilightType == 0 || !e.StretchHilight) {
                                                             if (False(e.frame[e.CurFrame].flags & 528384) && False(e.TerFlags3 & 2)) {
-                                                                var bq = e.frame[e.CurFrame].RowId;
-                                                                var br = True(e.frame[e.CurFrame].flags & 131072);
+                                                                var RowId = e.frame[e.CurFrame].RowId;
+                                                                var rtl = True(e.frame[e.CurFrame].flags & 131072);
                                                                 if (False(e.TerFlags5 & 1048576)) {
-                                                                    if (e.TableRow[bq].FirstCell == e.frame[e.CurFrame].CellId) {
-                                                                        CreateCellDragObj(10, e.frame[p].RowId, br ? bc : bb, bd, be);
+                                                                    if (e.TableRow[RowId].FirstCell == e.frame[e.CurFrame].CellId) {
+                                                                        CreateCellDragObj(10, e.frame[p].RowId, rtl ? right : left, top, bottom);
                                                                     }
-                                                                    CreateCellDragObj(9, e.frame[p].CellId, br ? bb : bc, bd, be);
+                                                                    CreateCellDragObj(9, e.frame[p].CellId, rtl ? left : right, top, bottom);
                                                                 }
                                                                 if (False(e.TerFlags5 & 131072)) {
-                                                                    CreateRowDragObj(11, e.frame[p].CellId, br ? bc : bb, br ? bb : bc, be);
+                                                                    CreateRowDragObj(11, e.frame[p].CellId, rtl ? right : left, rtl ? left : right, bottom);
                                                                 }
                                                             }
                                                         }
                                                     }
                                                     if (!e.frame[p].empty) {
                                                         s = e.frame[p].ScrLastLine - e.frame[p].ScrFirstLine + 1;
-                                                        x += s + 1;
-                                                        if (x >= e.MaxLinesPerWin) {
-                                                            ExpandRowArrays(x);
+                                                        row += s + 1;
+                                                        if (row >= e.MaxLinesPerWin) {
+                                                            ExpandRowArrays(row);
                                                         }
                                                     }
                                                     if (True(e.frame[p].flags & 2) && !e.TerArg.FittedView && False(e.TerFlags2 & 8192)) {
-                                                        var bs = e.frame[p].y + e.frame[p].height - 2;
-                                                        if (bs >= e.TerWinOrgY && bs < e.TerWinOrgY + e.TerWinHeight) {
+                                                        var BreakY = e.frame[p].y + e.frame[p].height - 2;
+                                                        if (BreakY >= e.TerWinOrgY && BreakY < e.TerWinOrgY + e.TerWinHeight) {
                                                             if (p == e.TotalFrames - 1 && e.LastFramePage + 1 < e.TotalPages) {
                                                                 if (!e.BorderShowing) {
-                                                                    WriteBreakLine(gr, e.MsgString[145], e.TerWinOrgX, bs, e.TerWinWidth, null);
+                                                                    WriteBreakLine(gr, e.MsgString[145], e.TerWinOrgX, BreakY, e.TerWinWidth, null);
                                                                 }
                                                             } else if (p == e.FirstPage2Frame - 1) {
                                                                 if (e.frame[p].height > 0 && !e.BorderShowing) {
-                                                                    DrawDottedLine(gr, e.frame[p].x, bs, e.frame[p].x + e.frame[p].width, bs, Color.Black);
+                                                                    DrawDottedLine(gr, e.frame[p].x, BreakY, e.frame[p].x + e.frame[p].width, BreakY, Color.Black);
                                                                 }
                                                             } else if (e.EditPageHdrFtr) {
-                                                                DrawLightDottedLine(gr, e.frame[p].x, bs, e.frame[p].x + e.frame[p].width, bs);
+                                                                DrawLightDottedLine(gr, e.frame[p].x, BreakY, e.frame[p].x + e.frame[p].width, BreakY);
                                                             }
                                                         }
                                                     }
@@ -374,7 +374,7 @@ namespace CalvoTia.TE {
                                                 if (True(e.frame[p].flags & 65536)) {
                                                     DrawPageBorderBox(gr, p);
                                                 }
-                                                e.frame[p].border = bi;
+                                                e.frame[p].border = SaveBorder;
                                                 if (!e.frame[p].empty) {
                                                     e.WinHeight += e.frame[p].ScrLastLine - e.frame[p].ScrFirstLine + 1;
                                                 }
@@ -387,7 +387,7 @@ namespace CalvoTia.TE {
                     }
                 }
             }
-            e.CurFrame = z;
+            e.CurFrame = SaveFrame;
             if (e.BeginLine < 0) {
                 e.BeginLine = e.CurLine;
             }
