@@ -2,7 +2,7 @@ using System.Drawing;
 
 namespace CalvoTia.TE {
     internal partial class CDraw : COp {
-        internal void PaintFrames(System.Drawing.Graphics gr, int PaintLine) {
+        internal void PaintFrames(Graphics gr, int PaintLine) {
             int l, n, p, s;
             int row = 0;
             int LineHt, SaveFrame, TopBdr, LeftBdr, passes, FrameEndY, line, LastFitLine, LineY, pfid;
@@ -14,12 +14,12 @@ namespace CalvoTia.TE {
             int SavePaintFlag = e.PaintFlag;
             
             dm("PaintFrames");
-            if (e.PaintFlag != 2 && e.PaintFlag != 3) {
+            if (e.PaintFlag != PAINT_ONE_LINE && e.PaintFlag != PAINT_W_PAGE_BREAK) {
                 DeleteDragObjects(9, 9);
                 DeleteDragObjects(11, 11);
                 DeleteDragObjects(10, 10);
                 if (e.WrapFlag != 1) {
-                    var full = False(e.CommandId == 600 || e.CommandId == ID_PGDN || e.CommandId == ID_UP || e.CommandId == ID_DOWN || e.MessageId == WM_HSCROLL || e.MessageId == WM_VSCROLL || e.MessageId == 258);
+                    var full = False(e.CommandId == 600 || e.CommandId == ID_PGDN || e.CommandId == ID_UP || e.CommandId == ID_DOWN || e.MessageId == WM_HSCROLL || e.MessageId == WM_VSCROLL || e.MessageId == WM_CHAR);
                     RefreshFrames(full);
                 }
             }
@@ -33,7 +33,7 @@ namespace CalvoTia.TE {
                     if (e.UseWin) {
                         ReleaseOpDC(e.TerGr, true);
                         e.TerGr.ResetTransform();
-                        e.TerGr.TranslateTransform((float)(-e.TerWinOrgX + e.TerWinRect.left), (float)(-e.TerWinOrgY + e.TerWinRect.top));
+                        e.TerGr.TranslateTransform(-e.TerWinOrgX + e.TerWinRect.left, -e.TerWinOrgY + e.TerWinRect.top);
                     }
                     if (True(e.BufGr)) {
                         ReleaseOpDC(e.BufGr, true);
@@ -47,7 +47,7 @@ namespace CalvoTia.TE {
                 }
             }
             line = e.CurLine;
-            if (line > 0 && True(e.text[line].flags & 2048) && e.CurPage > e.FirstFramePage && line == e.PageInfo[e.CurPage].FirstLine) {
+            if (line > 0 && True(e.text[line].flags & tc.TX_ENDPAR) && e.CurPage > e.FirstFramePage && line == e.PageInfo[e.CurPage].FirstLine) {
                 line--;
             }
             e.CurFrame = GetFrame(line);
@@ -134,7 +134,7 @@ namespace CalvoTia.TE {
                     }
                 }
             }
-            if (e.PaintFlag == 4 && e.PaintFlag != SavePaintFlag) {
+            if (e.PaintFlag == PAINT_NON_SPECIAL && e.PaintFlag != SavePaintFlag) {
                 ClearScrForXparentWrite(gr);
             }
             SaveFrame = e.CurFrame;
@@ -144,10 +144,10 @@ namespace CalvoTia.TE {
             TerSetClipRgn();
             e.BeginLine = -1;
             e.WinHeight = 0;
-            if (e.WmParaFID > 0 && e.PaintFlag >= 4) {
+            if (e.WmParaFID > 0 && e.PaintFlag >= PAINT_NON_SPECIAL) {
                 p = 0;
                 for (; p < e.TotalFrames; p++) {
-                    if (!False(e.frame[p].flags & 2097152) && e.frame[p].ScrX < e.TerWinOrgX + e.TerWinWidth && e.frame[p].ScrX + e.frame[p].ScrWidth > e.TerWinOrgX && e.frame[p].y < e.TerWinOrgY + e.TerWinHeight && e.frame[p].ScrY + e.frame[p].ScrHeight > e.TerWinOrgY) {
+                    if (!False(e.frame[p].flags & FRAME_WATERMARK) && e.frame[p].ScrX < e.TerWinOrgX + e.TerWinWidth && e.frame[p].ScrX + e.frame[p].ScrWidth > e.TerWinOrgX && e.frame[p].y < e.TerWinOrgY + e.TerWinHeight && e.frame[p].ScrY + e.frame[p].ScrHeight > e.TerWinOrgY) {
                         pfid = e.frame[p].ParaFrameId;
                         var pict = e.ParaFrame[pfid].pict;
                         if (pict > 0) {
@@ -160,17 +160,17 @@ namespace CalvoTia.TE {
             for (n = 0; n < passes; n++) {
                 for (l = 0; l < e.TotalFrames; l++) {
                     p = e.frame[l].DispFrame;
-                    if (!True(e.frame[p].flags & 2097152)) {
+                    if (!True(e.frame[p].flags & FRAME_WATERMARK)) {
                         pfid = e.frame[p].ParaFrameId;
                         if (!e.FramesSorted) {
-                            if (n == 0 && pfid != 0 || n > 0 && pfid == 0 && False(e.frame[p].flags & 66016) || n == 1 && !e.frame[p].empty && e.CurLine >= e.frame[p].PageFirstLine && e.CurLine <= e.frame[p].PageLastLine || n > 1 && e.frame[p].empty && e.frame[p].BoxFrame == p && pfid > 0 || n == 2 && !e.frame[p].empty && (e.CurLine < e.frame[p].PageFirstLine || e.CurLine > e.frame[p].PageLastLine)) {
+                            if (n == 0 && pfid != 0 || n > 0 && pfid == 0 && False(e.frame[p].flags & FRAME_BORDER) || n == 1 && !e.frame[p].empty && e.CurLine >= e.frame[p].PageFirstLine && e.CurLine <= e.frame[p].PageLastLine || n > 1 && e.frame[p].empty && e.frame[p].BoxFrame == p && pfid > 0 || n == 2 && !e.frame[p].empty && (e.CurLine < e.frame[p].PageFirstLine || e.CurLine > e.frame[p].PageLastLine)) {
                                 continue;
                             }
                             behind = True(e.ParaFrame[pfid].flags & ID_INSERT_CHECKBOX);
                             if (behind && True(e.ParaFrame[pfid].flags & 512) && e.ParaFrame[pfid].FillPattern > 0) {
                                 behind = false;
                             }
-                            if (n != 3 && behind != false || n == 3 && !behind || n != 4 && True(e.frame[p].flags & 66016) || n == 4 && False(e.frame[p].flags & 66016)) {
+                            if (n != 3 && behind != false || n == 3 && !behind || n != 4 && True(e.frame[p].flags & FRAME_BORDER) || n == 4 && False(e.frame[p].flags & FRAME_BORDER)) {
                                 continue;
                             }
                         }
@@ -187,7 +187,7 @@ namespace CalvoTia.TE {
                         e.frame[p].ScrWidth = e.frame[p].width;
                         e.frame[p].ScrHeight = e.frame[p].height - e.frame[p].SpaceTop;
                         e.frame[p].ScrFirstLine = -1;
-                        if (e.PaintFlag != 2 && e.PaintFlag != 3) {
+                        if (e.PaintFlag != PAINT_ONE_LINE && e.PaintFlag != PAINT_W_PAGE_BREAK) {
                             e.frame[p].ScrLastLine = -1;
                         }
                         e.frame[p].flags = tc.ResetUintFlag(ref e.frame[p].flags, 4);
@@ -204,9 +204,9 @@ namespace CalvoTia.TE {
                                     if (e.frame[p].ScrY + e.frame[p].ScrHeight > e.TerWinOrgY || rotated) {
                                         if (e.frame[p].CellId <= 0 || !True(e.cell[e.frame[p].CellId].flags & 16) || !False(e.frame[p].flags & 32768)) {
                                             e.frame[p].flags |= 4;
-                                            if (!e.frame[p].empty && True(e.frame[p].flags & 8)) {
+                                            if (!e.frame[p].empty && True(e.frame[p].flags & FRAME_DRAW_OBJECT)) {
                                                 e.frame[p].ScrFirstLine = e.frame[p].ScrLastLine = e.frame[p].PageFirstLine;
-                                                if (e.PaintFlag != 2 && e.PaintFlag != 3) {
+                                                if (e.PaintFlag != PAINT_ONE_LINE && e.PaintFlag != PAINT_W_PAGE_BREAK) {
                                                     e.frame[p].ScrFirstLine = e.frame[p].ScrLastLine = e.frame[p].PageFirstLine;
                                                     e.frame[p].RowOffset = row;
                                                     e.RowX[row] = 0;
@@ -217,16 +217,16 @@ namespace CalvoTia.TE {
                                                         ExpandRowArrays(row);
                                                     }
                                                 }
-                                                if (e.PaintFlag != 2) {
-                                                    if (True(e.ParaFrame[pfid].flags & 256)) {
+                                                if (e.PaintFlag != PAINT_ONE_LINE) {
+                                                    if (True(e.ParaFrame[pfid].flags & tc.PFLAGS_LINE)) {
                                                         DrawLineObject(gr, p);
                                                     } else if (True(e.ParaFrame[pfid].flags & 512)) {
                                                         DrawRectObject(gr, p);
                                                     }
                                                 }
-                                            } else if (!e.frame[p].empty && True(e.frame[p].flags & 2048)) {
+                                            } else if (!e.frame[p].empty && True(e.frame[p].flags & FRAME_PICT)) {
                                                 DrawPictFrame(gr, p);
-                                            } else if (True(e.frame[p].flags & 8192)) {
+                                            } else if (True(e.frame[p].flags & FRAME_FOOTNOTES)) {
                                                 DrawFootnote(gr, p, true);
                                             } else {
                                                 e.FrameShading = e.frame[p].shading;
@@ -247,7 +247,7 @@ namespace CalvoTia.TE {
                                                 if (True(e.frame[p].border & 4)) {
                                                     LeftBdr = TwipsToScrY(e.frame[p].BorderWidth[2]);
                                                 }
-                                                if (e.PaintFlag >= 4 && FrameToDraw(p, PaintLine) && e.frame[p].SpaceTop - TopBdr > 0 && e.frame[p].ScrY > e.TerWinOrgY && e.frame[p].y < e.TerWinOrgY + e.TerWinHeight) {
+                                                if (e.PaintFlag >= PAINT_NON_SPECIAL && FrameToDraw(p, PaintLine) && e.frame[p].SpaceTop - TopBdr > 0 && e.frame[p].ScrY > e.TerWinOrgY && e.frame[p].y < e.TerWinOrgY + e.TerWinHeight) {
                                                     SetRect(out var rect, e.frame[p].ScrX + LeftBdr, e.frame[p].y + TopBdr, e.frame[p].ScrX + e.frame[p].ScrWidth - LeftBdr + 1, e.frame[p].ScrY);
                                                     SetColor(gr, 'T', 0);
                                                     if (True(e.BkPictId)) {
@@ -256,7 +256,7 @@ namespace CalvoTia.TE {
                                                     TerTextOut(gr, rect.left, rect.top, rect, null, 0, null, 0);
                                                 }
                                                 e.frame[p].ScrFirstLine = e.frame[p].PageFirstLine;
-                                                if (e.PaintFlag != 2 && e.PaintFlag != 3) {
+                                                if (e.PaintFlag != PAINT_ONE_LINE && e.PaintFlag != PAINT_W_PAGE_BREAK) {
                                                     e.frame[p].ScrLastLine = e.frame[p].PageLastLine;
                                                 }
                                                 left = e.frame[p].ScrX;
@@ -297,7 +297,7 @@ namespace CalvoTia.TE {
                                                     e.frame[p].ScrHeight = e.TerWinOrgY + e.TerWinHeight - e.frame[p].ScrY;
                                                     e.frame[p].border &= -3;
                                                 }
-                                                if (p < e.TotalFrames - 1 && True(e.frame[p].flags & 1) && !rotated) {
+                                                if (p < e.TotalFrames - 1 && True(e.frame[p].flags & FRAME_TO_RIGHT) && !rotated) {
                                                     e.frame[p].ScrWidth = e.TerWinOrgX + e.TerWinWidth - e.frame[p].ScrX;
                                                 }
                                                 if (p == e.TotalFrames - 1 && !rotated) {
@@ -305,13 +305,13 @@ namespace CalvoTia.TE {
                                                     e.frame[p].ScrHeight = e.TerWinOrgY + e.TerWinHeight - e.frame[p].ScrY;
                                                 }
                                                 e.SectLine = GetSectDisplayLine(e.CurFrame);
-                                                if (e.PaintFlag == 2) {
+                                                if (e.PaintFlag == PAINT_ONE_LINE) {
                                                     if (!e.frame[p].empty && TableLevel(PaintLine) == e.frame[p].level && PaintLine >= e.frame[p].ScrFirstLine && PaintLine <= e.frame[p].ScrLastLine) {
                                                         PaintRows(gr, PaintLine - e.frame[p].ScrFirstLine, PaintLine - e.frame[p].ScrFirstLine);
                                                         break;
                                                     }
                                                 }
-                                                if (e.PaintFlag == 3) {
+                                                if (e.PaintFlag == PAINT_W_PAGE_BREAK) {
                                                     PaintLine = e.PaintBegLine;
                                                     for (; PaintLine <= e.PaintEndLine; PaintLine++) {
                                                         if (!e.frame[p].empty && TableLevel(PaintLine) == e.frame[p].level && PaintLine >= e.frame[p].ScrFirstLine && PaintLine <= e.frame[p].ScrLastLine) {
@@ -322,9 +322,9 @@ namespace CalvoTia.TE {
                                                         break;
                                                     }
                                                 }
-                                                if (e.PaintFlag != 2 && e.PaintFlag != 3) {
+                                                if (e.PaintFlag != PAINT_ONE_LINE && e.PaintFlag != PAINT_W_PAGE_BREAK) {
                                                     e.frame[e.CurFrame].RowOffset = row;
-                                                    if (False(e.frame[p].flags & 65536)) {
+                                                    if (False(e.frame[p].flags & FRAME_PAGE_BORDER)) {
                                                         PaintRows(gr, 0, 9999);
                                                     }
                                                     if (e.frame[e.CurFrame].CellId > 0) {
@@ -351,7 +351,7 @@ namespace CalvoTia.TE {
                                                             ExpandRowArrays(row);
                                                         }
                                                     }
-                                                    if (True(e.frame[p].flags & 2) && !e.TerArg.FittedView && False(e.TerFlags2 & 8192)) {
+                                                    if (True(e.frame[p].flags & FRAME_PAGE_END) && !e.TerArg.FittedView && False(e.TerFlags2 & 8192)) {
                                                         var BreakY = e.frame[p].y + e.frame[p].height - 2;
                                                         if (BreakY >= e.TerWinOrgY && BreakY < e.TerWinOrgY + e.TerWinHeight) {
                                                             if (p == e.TotalFrames - 1 && e.LastFramePage + 1 < e.TotalPages) {
@@ -371,7 +371,7 @@ namespace CalvoTia.TE {
                                                         DrawPageBorder(gr, p);
                                                     }
                                                 }
-                                                if (True(e.frame[p].flags & 65536)) {
+                                                if (True(e.frame[p].flags & FRAME_PAGE_BORDER)) {
                                                     DrawPageBorderBox(gr, p);
                                                 }
                                                 e.frame[p].border = SaveBorder;
@@ -396,11 +396,11 @@ namespace CalvoTia.TE {
 
         internal bool FrameToDraw(int FrameNo, int PaintLine) {
             dm("FrameToDraw");
-            if (e.PaintFlag == 2) {
+            if (e.PaintFlag == PAINT_ONE_LINE) {
                 if (!e.frame[FrameNo].empty && TableLevel(PaintLine) == e.frame[FrameNo].level && PaintLine >= e.frame[FrameNo].ScrFirstLine && PaintLine <= e.frame[FrameNo].ScrLastLine) {
                     return true;
                 }
-            } else if (e.PaintFlag == 3) {
+            } else if (e.PaintFlag == PAINT_W_PAGE_BREAK) {
                 PaintLine = e.PaintBegLine;
                 for (; PaintLine <= e.PaintEndLine; PaintLine++) {
                     if (!e.frame[FrameNo].empty && TableLevel(PaintLine) == e.frame[FrameNo].level && PaintLine >= e.frame[FrameNo].ScrFirstLine && PaintLine <= e.frame[FrameNo].ScrLastLine) {
@@ -414,9 +414,9 @@ namespace CalvoTia.TE {
             return false;
         }
 
-        internal bool ClearScrForXparentWrite(System.Drawing.Graphics gr) {
+        internal bool ClearScrForXparentWrite(Graphics gr) {
             if (True(e.TerFlags2 & 32)) {
-                if (e.PaintFlag == 4 || e.PaintFlag == 6) {
+                if (e.PaintFlag == PAINT_NON_SPECIAL || e.PaintFlag == PAINT_ALL_NO_BK) {
                     e.CurFrame = 0;
                     ClearEOL(gr, e.TerWinOrgX, e.TerWinOrgY, e.TerWinOrgX + e.TerWinWidth, e.TerWinOrgY + e.TerWinHeight, true);
                 }
