@@ -23,10 +23,10 @@ namespace CalvoTia.TE
             int textId = 0;
             MSG msg;
             bool hilightTimer = false;
-            bool oldAllowNoSelection, oldAllowEnd;
-            bool StretchToEnd = false;
+            bool oldStretchHilight, oldFrameRefresh;
+            bool dragged = false;
             bool hilightingOK = False(e.TerFlags3 & 0x40000000);
-            bool hilightToEnd = e.HilightType == (int)HilightEnums.HILIGHT_NORMAL;
+            bool hadNoHilight = e.HilightType == (int)HilightEnums.HILIGHT_NORMAL;
             if (!hilightingOK)
             {
                 return true;
@@ -55,9 +55,9 @@ namespace CalvoTia.TE
                 // a drag-hilight - in addition, it must be at least 1/8 line apart
                 x1 = Math.Abs( (short)LOWORD( lParam ) - e.MouseX );
                 y1 = Math.Abs( (short)HIWORD( lParam ) - e.MouseY );
-                StretchToEnd = x1 > e.TerTextMet.tmAveCharWidth/4
+                dragged = x1 > e.TerTextMet.tmAveCharWidth/4
                     || y1 > (e.TerTextMet.tmHeight + e.TerTextMet.tmExternalLeading)/8;
-                if( e.VerySmallMovement && StretchToEnd )
+                if( e.VerySmallMovement && dragged )
                 {
                     e.VerySmallMovement = false;
                 }
@@ -72,7 +72,7 @@ namespace CalvoTia.TE
                 }
             }
 
-            if (StretchToEnd)
+            if (dragged)
                 e.FrameClicked = false;
 
             if( button == MouseButtons.Left || button == MouseButtons.Right
@@ -148,7 +148,7 @@ namespace CalvoTia.TE
             if (!hilightTimer && (endCol == (e.text[e.MouseLine].len - 1))
                 && (e.TerOpFlags & 0x80000) != 0)
             {	// allow endCol to extend past end of text
-                if (!hilightToEnd || !AllowNoSelection)
+                if (!hadNoHilight || !AllowNoSelection)
                     endCol++;
             }
             if( e.DblClickHilight && e.MouseLine != e.DblClickEndRow )
@@ -194,9 +194,9 @@ namespace CalvoTia.TE
                         {
                             y1=e.MouseLine; y2=e.CurLine;
                         }
-                        oldAllowNoSelection = e.StretchHilight;
+                        oldStretchHilight = e.StretchHilight;
                         e.StretchHilight = false;
-                        oldAllowEnd = e.FrameRefreshEnabled;
+                        oldFrameRefresh = e.FrameRefreshEnabled;
                         e.FrameRefreshEnabled = false;
                         if( e.TerArg.PageMode )
                         {
@@ -236,8 +236,8 @@ namespace CalvoTia.TE
                             e.WrapFlag = 0;
                             PaintTer();
                         }
-                        e.StretchHilight = oldAllowNoSelection;
-                        e.FrameRefreshEnabled = oldAllowEnd;
+                        e.StretchHilight = oldStretchHilight;
+                        e.FrameRefreshEnabled = oldFrameRefresh;
                         e.CurLine    = e.MouseLine;
                         e.CurCol     = endCol;
                         if( (e.CurLine+1) == e.TotalLines
@@ -627,14 +627,14 @@ namespace CalvoTia.TE
         {
             int    lineHt, boxWd;
             System.Drawing.Pen pen1 = System.Drawing.Pens.White, pen2 = System.Drawing.Pens.Black;
-            bool black1 = false, white1 = false;
+            bool ownPen1 = false, moveAside = false;
             System.Drawing.Brush brush;
             COp.RECT rc = new COp.RECT();
             int     pad = 5;
             COp.SIZE size = new COp.SIZE();
             int    ii, begPos;
             int numLines = 0;
-            string[] lins = new string[10];
+            string[] lines = new string[10];
 
             if( e.InPrintPreview )
             {
@@ -644,7 +644,7 @@ namespace CalvoTia.TE
             {
                 if( ii == text.Length || text[ii] == '\n' )
                 {
-                    lins[numLines] = text.Substring( begPos, ii - begPos );
+                    lines[numLines] = text.Substring( begPos, ii - begPos );
                     numLines++;
                     begPos = ii+1;
                     if( numLines >= 10 )
@@ -657,8 +657,8 @@ namespace CalvoTia.TE
                 boxWd = 0;
                 for( ii=0; ii < numLines; ii++ )
                 {
-                    GetTextExtentPoint( gr, e.RulerFontBold, lins[ii],
-                                lins[ii].Length, out size );
+                    GetTextExtentPoint( gr, e.RulerFontBold, lines[ii],
+                                lines[ii].Length, out size );
                     if( size.cx > boxWd )
                         boxWd = size.cx;
                 }
@@ -666,21 +666,21 @@ namespace CalvoTia.TE
                 if( boxWd < e.TerWinWidth )
                 {
                     rc.top = e.TerWinOrgY + (e.MouseStopY - e.TerWinRect.top - lineHt - 10 );
-                    white1 = false;
+                    moveAside = false;
                     if( rc.top <= e.TerWinOrgY )
                     {
                         rc.top = e.TerWinOrgY + 1;
-                        white1 = true;
+                        moveAside = true;
                     }
                     rc.bottom = rc.top + lineHt;
                     if( rc.bottom >= e.TerWinOrgY + e.TerWinHeight )
                     {
                         rc.bottom = e.TerWinOrgY + e.TerWinHeight - 1;
                         rc.top = rc.bottom - lineHt;
-                        white1 = true;
+                        moveAside = true;
                     }
                     rc.left = e.TerWinOrgX + ( e.MouseStopX - e.TerWinRect.left - boxWd/2 );
-                    if( white1 )
+                    if( moveAside )
                     {   // below page - move left or right of cursor
                         if( e.MouseStopX - e.TerWinRect.left < e.TerWinWidth/2 )
                             rc.left += (boxWd/2 + 2*pad);
@@ -699,7 +699,7 @@ namespace CalvoTia.TE
                     if( PageColor() == System.Drawing.Color.White )
                     {
                         pen1 = new System.Drawing.Pen( ToColor( 175, 175, 175 ));
-                        black1=true;
+                        ownPen1=true;
                     }
                     brush = new System.Drawing.SolidBrush( ToColor( 255, 255, 225 ) );
                     gr.FillRectangle( brush, ToRectangle(rc) );
@@ -709,14 +709,14 @@ namespace CalvoTia.TE
                     for( ii=0; ii < numLines; ii++ )
                     {
                         System.Drawing.Font font = (ii % 2) > 0 ? e.RulerFont : e.RulerFontBold;
-                        gr.DrawString( lins[ii], font,
+                        gr.DrawString( lines[ii], font,
                             System.Drawing.Brushes.Black,
                             (float)(rc.left+pad), (float)y );
                         y+=e.RulerFontHeight;
                     }
                 }
             }
-            if( black1 )
+            if( ownPen1 )
                 pen1.Dispose();
             e.MouseStopMsgOn = true;
             return true;
@@ -772,13 +772,13 @@ namespace CalvoTia.TE
             System.Drawing.Pen pen1, penx;
             int     x, y, wd, ht;
             int     border, sect;
-            int     n, spc, nSpc, ySpc, oldSpc;
+            int     n, leftSpc, topSpc, botSpc, rightSpc;
             int     lineGap = 30;
-            bool[]  toSwitch = new bool[5] {false,false,false,false,false};
+            bool[]  thin = new bool[5] {false,false,false,false,false};
             bool    shadowPen = false;
-            int     ii, selectNo, totalSelectNo, widTo;
-            float   widFrom;
-            int[]   pens = new int[5];
+            int     ii, lineCount, widthParts, linesWidth;
+            float   unitWidth;
+            int[]   penWidths = new int[5];
             COp.RECT rc;
 
             x = e.frame[FrameNo].x;
@@ -788,17 +788,17 @@ namespace CalvoTia.TE
             sect = e.frame[FrameNo].sect;
 
             border = e.TerSect[sect].border;
-            selectNo = 1;
-            totalSelectNo = 2;
+            lineCount = 1;
+            widthParts = 2;
             if( e.TerSect[sect].BorderType == 1 )
             {
-                selectNo = 2;
-                totalSelectNo = 4;
+                lineCount = 2;
+                widthParts = 4;
             }
             else if( e.TerSect[sect].BorderType == 2 )
             {
-                selectNo = 3;
-                totalSelectNo = 6;
+                lineCount = 3;
+                widthParts = 6;
             }
             else if( e.TerSect[sect].BorderType == 3 )
             {
@@ -806,42 +806,42 @@ namespace CalvoTia.TE
             }
             else if( e.TerSect[sect].BorderType == 4 )
             {
-                selectNo = 2;
-                toSwitch[1] = true;
-                totalSelectNo = 3;
+                lineCount = 2;
+                thin[1] = true;
+                widthParts = 3;
             }
             else if( e.TerSect[sect].BorderType == 6 )
             {
-                selectNo = 2;
-                toSwitch[0] = true;
-                totalSelectNo = 3;
+                lineCount = 2;
+                thin[0] = true;
+                widthParts = 3;
             }
             else if( e.TerSect[sect].BorderType == 5 )
             {
-                selectNo = 3;
-                toSwitch[1] = true;
-                totalSelectNo = 5;
+                lineCount = 3;
+                thin[1] = true;
+                widthParts = 5;
             }
             else if( e.TerSect[sect].BorderType == 7 )
             {
-                selectNo = 3;
-                toSwitch[0] = toSwitch[2] = true;
-                totalSelectNo = 4;
+                lineCount = 3;
+                thin[0] = thin[2] = true;
+                widthParts = 4;
             }
 
             while( true )
             {
-                widTo = e.TerSect[sect].BorderWidth[0] - lineGap*(selectNo-1);
-                widFrom = (float)widTo/(float)totalSelectNo;
-                if( widFrom > lineGap || lineGap <= 15 || selectNo == 1 )
+                linesWidth = e.TerSect[sect].BorderWidth[0] - lineGap*(lineCount-1);
+                unitWidth = (float)linesWidth/(float)widthParts;
+                if( unitWidth > lineGap || lineGap <= 15 || lineCount == 1 )
                 {
                     break;
                 }
                 lineGap /= 2;
             }
-            for( ii=0; ii < selectNo; ii++ )
+            for( ii=0; ii < lineCount; ii++ )
             {
-                pens[ii] = (int)(widFrom*(toSwitch[ii] ? 1 : 2));
+                penWidths[ii] = (int)(unitWidth*(thin[ii] ? 1 : 2));
             }
 
             /* fill in white space  */
@@ -849,39 +849,39 @@ namespace CalvoTia.TE
             {
 
 
-                nSpc = e.TerSect[sect].BorderSpace[0];
-                nSpc = e.InPrinting ? TwipsToUnitY( nSpc ) : TwipsToScrY( nSpc );
+                topSpc = e.TerSect[sect].BorderSpace[0];
+                topSpc = e.InPrinting ? TwipsToUnitY( topSpc ) : TwipsToScrY( topSpc );
                 if( e.InPrintPreview )
-                    nSpc -= ScrToUnitY(2);
-                ySpc = e.TerSect[sect].BorderSpace[1];
-                ySpc = e.InPrinting ? TwipsToUnitY(ySpc) : TwipsToScrY(ySpc);
-                spc = e.TerSect[sect].BorderSpace[2];
-                spc = e.InPrinting ? TwipsToUnitX( spc ) : TwipsToScrX( spc );
+                    topSpc -= ScrToUnitY(2);
+                botSpc = e.TerSect[sect].BorderSpace[1];
+                botSpc = e.InPrinting ? TwipsToUnitY(botSpc) : TwipsToScrY(botSpc);
+                leftSpc = e.TerSect[sect].BorderSpace[2];
+                leftSpc = e.InPrinting ? TwipsToUnitX( leftSpc ) : TwipsToScrX( leftSpc );
                 if( e.InPrintPreview )
-                    spc -= ScrToUnitY(2);
-                oldSpc = e.TerSect[sect].BorderSpace[3];
-                oldSpc = e.InPrinting ? TwipsToUnitX( oldSpc ) : TwipsToScrX( oldSpc );
-                SetRect( out rc, x - spc, y - nSpc, x + wd + oldSpc, y );
+                    leftSpc -= ScrToUnitY(2);
+                rightSpc = e.TerSect[sect].BorderSpace[3];
+                rightSpc = e.InPrinting ? TwipsToUnitX( rightSpc ) : TwipsToScrX( rightSpc );
+                SetRect( out rc, x - leftSpc, y - topSpc, x + wd + rightSpc, y );
                 OurFillRectangle( gr, tc.CLR_WHITE, rc );
-                SetRect( out rc, x - spc, y + ht, x + wd + oldSpc, y + ht + ySpc );
+                SetRect( out rc, x - leftSpc, y + ht, x + wd + rightSpc, y + ht + botSpc );
                 OurFillRectangle( gr, tc.CLR_WHITE, rc );
-                SetRect( out rc, x - spc, y - nSpc, x, y + ht + ySpc );
+                SetRect( out rc, x - leftSpc, y - topSpc, x, y + ht + botSpc );
                 OurFillRectangle( gr, tc.CLR_WHITE, rc );
-                SetRect( out rc, x + wd, y - nSpc, x + wd + oldSpc, y + ht + ySpc );
+                SetRect( out rc, x + wd, y - topSpc, x + wd + rightSpc, y + ht + botSpc );
                 OurFillRectangle( gr, tc.CLR_WHITE, rc );
             }
 
             penx = null;
-            for( ii=0; ii < selectNo; ii++ )
+            for( ii=0; ii < lineCount; ii++ )
             {
-                pen1 = OurCreatePen( pens[ii], e.TerSect[sect].BorderColor,
-                                 out oldSpc );
+                pen1 = OurCreatePen( penWidths[ii], e.TerSect[sect].BorderColor,
+                                 out tc.SkipInt );
                 if( shadowPen )
                 {
-                    penx = OurCreatePen( e.TerSect[sect].BorderWidth[0] * (toSwitch[ii] ? 2 : 1),
+                    penx = OurCreatePen( e.TerSect[sect].BorderWidth[0] * (thin[ii] ? 2 : 1),
                         ToColor( ToColorRef( e.TerSect[sect].BorderColor )
                             | 0x808080 ),
-                            out oldSpc );
+                            out tc.SkipInt );
                 }
                 if( True(border & 0x01) )
                     DrawShadowLine(gr, x          ,y          , x+wd        ,y          , pen1, penx );
@@ -891,9 +891,9 @@ namespace CalvoTia.TE
                     DrawShadowLine(gr, x          ,y          , x           ,y+ht       , pen1, penx );
                 if( True(border & 0x08) )
                     DrawShadowLine(gr, x+wd       ,y          , x+wd        ,y+ht       , pen1, penx );
-                if( (ii+1) < selectNo )
+                if( (ii+1) < lineCount )
                 {
-                    n = lineGap + (pens[ii]+pens[ii+1])/2;
+                    n = lineGap + (penWidths[ii]+penWidths[ii+1])/2;
                     n = e.InPrinting ? TwipsToUnitX(n) : TwipsToScrX(n);
                     x += n;
                     y += n;
