@@ -100,7 +100,7 @@ namespace CalvoTia.TE
                     case MouseButtons.Right:
                     case MouseButtons.Middle:
                         e.HilightType = (int)HilightEnums.HILIGHT_NORMAL;
-                        e.WrapFlag = 0;
+                        e.WrapFlag = WRAP_NONE;
                         PaintTer();
                         break;
                 }
@@ -221,11 +221,11 @@ namespace CalvoTia.TE
                                 e.PaintFlag = (int)PaintFlags.PAINT_ALL;
                             else if( e.HasOverlayingFrames )
                                 e.PaintFlag = (int)PaintFlags.PAINT_ALL;
-                            else if( LineInfo(e.HilightBegRow, 0x400) )
+                            else if( LineInfo(e.HilightBegRow, LI_PICT) )
                                 e.PaintFlag = (int)PaintFlags.PAINT_ALL;
                             else if( LineTextAngle(e.HilightBegRow) > 0 )
                                 e.PaintFlag = (int)PaintFlags.PAINT_ALL;
-                            e.WrapFlag = 0;
+                            e.WrapFlag = WRAP_NONE;
                             PaintTer();
                         }
                         else
@@ -233,7 +233,7 @@ namespace CalvoTia.TE
                             e.CurLine   = e.MouseLine;
                             e.CurRow    = e.CurLine-e.BeginLine;
                             e.PaintFlag = (int)PaintFlags.PAINT_ALL;
-                            e.WrapFlag = 0;
+                            e.WrapFlag = WRAP_NONE;
                             PaintTer();
                         }
                         e.StretchHilight = oldStretchHilight;
@@ -387,7 +387,7 @@ namespace CalvoTia.TE
                 {
                     e.HilightEndRow--;
                     e.HilightEndCol = e.text[e.HilightEndRow].len;
-                    if( LineInfo(e.HilightEndRow, 0x20) && e.HilightEndRow > 0 )
+                    if( LineInfo(e.HilightEndRow, LI_ROW) && e.HilightEndRow > 0 )
                     {
                         e.HilightEndRow--;
                         e.HilightEndCol = e.text[e.HilightEndRow].len;
@@ -747,13 +747,13 @@ namespace CalvoTia.TE
             wd = e.frame[FrameNo].width;
             ht = e.frame[FrameNo].height;
             lftWd = UnitToScrX( e.frame[FrameNo].LeftBorderWdth );
-            if( True(border & 0x80 ) )
+            if( True(border & FRAME_BORDER_BOT) )
                 DrawShadowLine( gr, x+lftWd, y+ht-1, x+wd-lftWd, y+ht-1, pen1, null );
-            if( True(border & 0x100) )
+            if( True(border & FRAME_BORDER_TOP) )
                 DrawShadowLine( gr, x+lftWd, y, x+wd-lftWd,y, pen1, pen2 );
-            if( True(border & 0x20) )
+            if( True(border & FRAME_BORDER_RIGHT) )
                 DrawShadowLine( gr, x+wd-1, y, x+wd-1, y+ht, pen1, null );
-            if( True(border & 0x40) )
+            if( True(border & FRAME_BORDER_LEFT) )
                 DrawShadowLine( gr, x, y, x, y+ht, pen1, pen2 );
             if( True(pen2) )
                 pen2.Dispose();
@@ -960,12 +960,12 @@ namespace CalvoTia.TE
                 thick1 = PointsToScrX(1);
             if( thick1 < 1 )
                 thick1 = 1;
-            if( (e.TextBorder & 0x200) != 0 )
+            if( (e.TextBorder & tc.PARA_BOX_THICK) != 0 )
                 thick = thick1 * 2;
             else
                 thick = thick1;
             space = 0;
-            if( (e.TextBorder & 0x100) != 0 )
+            if( (e.TextBorder & tc.PARA_BOX_DOUBLE) != 0 )
             {
                 if( outer )
                 {
@@ -991,13 +991,13 @@ namespace CalvoTia.TE
             }
             x1 = e.BoxLeft - (outThick-thick) - spc;
             x2 = e.BoxRight + (outThick-thick) + spc;
-            if( (e.TextBorder & 0x10) != 0 )
+            if( (e.TextBorder & tc.PARA_BOX_TOP) != 0 )
                 drawTop = true;
-            if( (e.TextBorder & 0x10020) != 0 )
+            if( (e.TextBorder & (tc.PARA_BOX_BOT | tc.PARA_BOX_BETWEEN)) != 0 )
                 drawBot = true;
-            if( (e.TextBorder & 0x40) != 0 && x1 >= rc.left && x1 < rc.right )
+            if( (e.TextBorder & tc.PARA_BOX_LEFT) != 0 && x1 >= rc.left && x1 < rc.right )
                 drawLeft = true;
-            if( (e.TextBorder & 0x80) != 0 && x2 >= rc.left && x2 < rc.right )
+            if( (e.TextBorder & tc.PARA_BOX_RIGHT) != 0 && x2 >= rc.left && x2 < rc.right )
                 drawRight = true;
 
             if(!drawTop && !drawBot && !drawLeft && !drawRight)
@@ -1020,7 +1020,7 @@ namespace CalvoTia.TE
                 lx = x1 < rc.left ? rc.left : x1;
                 rx = x2 > rc.right ? rc.right : x2;
                 ty = by = rc.bottom - sb2;
-                if( (e.TextBorder & 0x10000) != 0 )
+                if( (e.TextBorder & tc.PARA_BOX_BETWEEN) != 0 )
                     ty = by = by - 2 * thick1;
                 if (rx > lx)
                     DrawShadowLine( gr, lx, ty, rx, by, pen1, null );
@@ -1045,7 +1045,7 @@ namespace CalvoTia.TE
 
             }
             pen1.Dispose();
-            if( (e.TextBorder & 0x100) != 0 )
+            if( (e.TextBorder & tc.PARA_BOX_DOUBLE) != 0 )
             {
                 if( outer )
                     DrawParaBorder( gr, TextRect, false );
@@ -1067,7 +1067,7 @@ namespace CalvoTia.TE
         COp.POINT    pt1, pt2;
 
         if( e.frame[FrameNo].empty
-                || False(e.ParaFrame[e.frame[FrameNo].ParaFrameId].flags & 0x100)
+                || False(e.ParaFrame[e.frame[FrameNo].ParaFrameId].flags & tc.PFLAGS_LINE)
                 )
             return true;
         if( True(e.ParaFrame[e.frame[FrameNo].ParaFrameId].flags & 0x40000) )
