@@ -30,7 +30,7 @@ internal bool DisplayText(Graphics gr, int col, int RowUnits, int height,
     ushort          PrevFont = 0;
     int             style;
     bool            Bold, OldBold;
-    bool            SegLtr = false;
+    bool            SegRtl = false;
     int             MaxSegX = 0;
     bool            InMeasure = True(e.TerOpFlags & 1024);
 
@@ -55,12 +55,12 @@ internal bool DisplayText(Graphics gr, int col, int RowUnits, int height,
     {
         e.CurScrSeg = GetCharSeg(line, col, e.TotalScrSeg, e.pScrSeg);
         MaxSegX = e.pScrSeg[e.CurScrSeg].col + e.pScrSeg[e.CurScrSeg].count;
-        SegLtr = e.pScrSeg[e.CurScrSeg].rtl;
+        SegRtl = e.pScrSeg[e.CurScrSeg].rtl;
     }
     else
     {
         e.CurScrSeg = 0;
-        SegLtr = false;
+        SegRtl = false;
         MaxSegX = 9999;
     }
 
@@ -114,8 +114,8 @@ internal bool DisplayText(Graphics gr, int col, int RowUnits, int height,
         {   // Check each char for same color as next character.
             if (col > 0)
                 PrevFont = e.TempCfmt[col - 1];
-            FmtArray = CopyArray(e.TempCfmt, (int)col);
-            ushort[] LocalLineCharWidth = CopyArray(e.pLineCharWidth, (int)col);
+            FmtArray = CopyArray(e.TempCfmt, col);
+            ushort[] LocalLineCharWidth = CopyArray(e.pLineCharWidth, col);
 
             CurFont = FmtArray[0];
             style = e.TerFont[CurFont].style;
@@ -175,7 +175,7 @@ internal bool DisplayText(Graphics gr, int col, int RowUnits, int height,
                   || (((next == ' ') && e.ShowParaMark) && False(e.TerFlags5 & 32768))
                   || ((!e.TerArg.PageMode) && (next == 20))
                   || (FramePos == col + i) || ((col + i) >= MaxSegX)
-                  || (e.ScrRtl && (SegLtr != false)
+                  || (e.ScrRtl && (SegRtl != false)
                   && ((ptr[i - 1] == ' ') || (next == ' ')))
                   || (TblBorder && col + i - 1 > 0 && (col + i - 1) < e.text[line].tabw.CharFlagsLen
                       && True(e.text[line].tabw.CharFlags[col + i - 1] & 2))))
@@ -184,13 +184,13 @@ internal bool DisplayText(Graphics gr, int col, int RowUnits, int height,
                     y = RowUnits + BaseHeight - e.TerFont[CurFont].BaseHeight + e.TerFont[CurFont].BaseHeightAdj;
                     if ((ptr[s] == '\t') && !HiddenText(FmtArray[s]))
                     {
-                        WriteTab(gr, line, y, ClipRect.top, LineHeight, (int)BaseHeight + e.SpaceBef, LocalLineCharWidth[s]);
+                        WriteTab(gr, line, y, ClipRect.top, LineHeight, BaseHeight + e.SpaceBef, LocalLineCharWidth[s]);
                         ++s;
                     }
                     else if (e.ShowParaMark && ptr[s] == ' ' && !HiddenText(FmtArray[s])
                         && False(e.TerFlags5 & 32768))
                     {
-                        WriteSpace(gr, line, y, ClipRect.top, LineHeight, (int)BaseHeight + e.SpaceBef, LocalLineCharWidth[s]);
+                        WriteSpace(gr, line, y, ClipRect.top, LineHeight, BaseHeight + e.SpaceBef, LocalLineCharWidth[s]);
                         ++s;
                     }
                     else
@@ -280,7 +280,7 @@ internal bool DisplayText(Graphics gr, int col, int RowUnits, int height,
                     {
                         ++e.CurScrSeg;
                         MaxSegX = e.pScrSeg[e.CurScrSeg].col + e.pScrSeg[e.CurScrSeg].count;
-                        SegLtr = e.pScrSeg[e.CurScrSeg].rtl;
+                        SegRtl = e.pScrSeg[e.CurScrSeg].rtl;
                     }
                 }
             }
@@ -328,7 +328,7 @@ internal bool DisplayText(Graphics gr, int col, int RowUnits, int height,
 
         if (DoingRtl)
             e.pScrSeg[e.CurScrSeg].rtl = rtl;
-        e.NextX = (int)n;
+        e.NextX = n;
     }
     return true;
 }
@@ -571,31 +571,31 @@ internal bool PictOut(Graphics gr, int CurX, int CurY, int width, int height,
     UseCrop = True(e.TerFont[pict].CropLeft) || True(e.TerFont[pict].CropRight)
            || True(e.TerFont[pict].CropTop) || True(e.TerFont[pict].CropBot);
 
-    float ma;
+    float xScale;
     if (UseCrop && e.TerFont[pict].PictWidth != 0)
     {
-        ma = (float)e.TerFont[pict].PictWidth
+        xScale = (float)e.TerFont[pict].PictWidth
                / (float)(e.TerFont[pict].OrigPictWidth
                     - e.TerFont[pict].CropLeft - e.TerFont[pict].CropRight);
-        OrigX = (int)(e.TerFont[pict].CropLeft * ma); // twips
+        OrigX = (int)(e.TerFont[pict].CropLeft * xScale); // twips
         OrigX = TwipsToScrX(OrigX);
         NewX -= OrigX;      // new left in screen units
 
-        PrintW = (int)(e.TerFont[pict].OrigPictWidth * ma);
+        PrintW = (int)(e.TerFont[pict].OrigPictWidth * xScale);
         PrintW = TwipsToScrX(PrintW);
     }
 
-    float mb;
+    float yScale;
     if (UseCrop && e.TerFont[pict].PictHeight != 0)
     {
-        mb = (float)e.TerFont[pict].PictHeight
+        yScale = (float)e.TerFont[pict].PictHeight
                 / (float)(e.TerFont[pict].OrigPictHeight
                     - e.TerFont[pict].CropTop - e.TerFont[pict].CropBot);
-        OrigY = (int)(e.TerFont[pict].CropTop * mb); // twips
+        OrigY = (int)(e.TerFont[pict].CropTop * yScale); // twips
         OrigY = TwipsToScrY(OrigY);
         NewY -= OrigY;      // new top in screen units
 
-        PrintH = (int)(e.TerFont[pict].OrigPictHeight * mb);
+        PrintH = (int)(e.TerFont[pict].OrigPictHeight * yScale);
         PrintH = TwipsToScrY(PrintH);
     }
 
@@ -614,7 +614,7 @@ internal bool PictOut(Graphics gr, int CurX, int CurY, int width, int height,
         Graphics gr2;
         IntPtr  hBitmap, OldhDC, meta;
         int     gsc;
-        // Win32 stand-in: the memory DC is made once; with no back buffer (hBufDC 0) the picture goes to gr's DC.
+        // The memory DC is made once; with no back buffer (hBufDC 0) the picture goes to gr's DC.
         IntPtr  hBufDC = (e.hBufDC != IntPtr.Zero) ? e.hBufDC : Win32.GetGraphicsDC(gr);
         if (e.hMemDC == IntPtr.Zero)
             e.hMemDC = Win32.CreateCompatibleDC(IntPtr.Zero);
@@ -809,9 +809,9 @@ internal bool PictOut(Graphics gr, int CurX, int CurY, int width, int height,
 			e.ScrCtl[i].y = (pt.Y);
 			e.ScrCtl[i].width = PrintW;
 			e.ScrCtl[i].height = PrintH;
-			e.ScrCtl[i].pict = (int)pict;
+			e.ScrCtl[i].pict = pict;
 			e.ScrCtl[i].ctl = ctl;
-			e.ScrCtl[i].LineNo = (int)LineNo;
+			e.ScrCtl[i].LineNo = LineNo;
 			e.ScrCtl[i].PaintId = e.PaintId;
 
 			// Validate OLE controls.
