@@ -1,8 +1,6 @@
 using System;
 using System.Windows.Forms;
 using System.Drawing;
-using System.Drawing.Text;
-using System.Drawing.Drawing2D;
 
 namespace CalvoTia.TE
 {
@@ -96,13 +94,13 @@ internal bool DisplayText(Graphics gr, int col, int RowUnits, int height,
                     e.NextX += e.pLineCharWidth[col + s];
 
                 // If last char is italic and at end of line, make italic width fit.
-                if (ToEOL && True(style & 4) && False(e.TerFont[CurFont].flags & 1))
+                if (ToEOL && True(style & tc.STYLE_ITALIC) && False(e.TerFont[CurFont].flags & 1))
                     e.NextX += LwrCharWidth(CurFont, true, 'W');
 
                 // Set ClipRect.right to NextX clipped to page width.
                 ClipRect.right = (e.NextX <= n) ? e.NextX : n;
 
-                if (True(style & 128))
+                if (True(style & tc.WF_PICT_OBJ))
                     TerPictOut(gr, CurX, RowUnits, ClipRect, CurFont, count, line);
                 else
                     TerTextOut(gr, CurX, RowUnits + BaseAdj, ClipRect, ptr,
@@ -127,7 +125,7 @@ internal bool DisplayText(Graphics gr, int col, int RowUnits, int height,
             if (!InMeasure)
             {
                 if (True(e.text[line].tabw)
-                  && True(e.text[line].tabw.type & 1024))
+                  && True(e.text[line].tabw.type & tc.PM_FRAMESPACE))
                 {
                     if (e.text[line].tabw.FrameCharPos == col && col == 0)
                         WriteFrameSpace(gr, line, ClipRect.top, LineHeight);
@@ -152,7 +150,7 @@ internal bool DisplayText(Graphics gr, int col, int RowUnits, int height,
             {
                 // Check for frame char position.
                 if (!InMeasure && True(e.text[line].tabw)
-                  && True(e.text[line].tabw.type & 1024))
+                  && True(e.text[line].tabw.type & tc.PM_FRAMESPACE))
                     FramePos = e.text[line].tabw.FrameCharPos;
                 else
                     FramePos = -1;
@@ -173,7 +171,7 @@ internal bool DisplayText(Graphics gr, int col, int RowUnits, int height,
                   || ((next == '\t') || (next == 6) || (next == 28)
                   || (ptr[i] == 4)
                   || (((next == ' ') && e.ShowParaMark) && False(e.TerFlags5 & 32768))
-                  || ((!e.TerArg.PageMode) && (next == 20))
+                  || ((!e.TerArg.PageMode) && (next == tc.SECT_CHAR))
                   || (FramePos == col + i) || ((col + i) >= MaxSegX)
                   || (e.ScrRtl && (SegRtl != false)
                   && ((ptr[i - 1] == ' ') || (next == ' ')))
@@ -201,7 +199,7 @@ internal bool DisplayText(Graphics gr, int col, int RowUnits, int height,
                             ++s;
                     }
 
-                    if (s < count && ptr[s] == 12 && (e.CurLine == line))
+                    if (s < count && ptr[s] == tc.TXO_PAGE && (e.CurLine == line))
                         e.ShowPageBreak = true;
                     else
                         e.ShowPageBreak = false;
@@ -231,7 +229,7 @@ internal bool DisplayText(Graphics gr, int col, int RowUnits, int height,
                                 e.CharBoxRight = true;
 
                             // If last char is italic and at end of line, make italic width fit.
-                            if (ToEOL && i == count && True(style & 4) && !Bold)
+                            if (ToEOL && i == count && True(style & tc.STYLE_ITALIC) && !Bold)
                                 e.NextX += LwrCharWidth(CurFont, true, 'W');
 
                             // Set ClipRect.right to NextX clipped to page width.
@@ -239,7 +237,7 @@ internal bool DisplayText(Graphics gr, int col, int RowUnits, int height,
 
                             y = RowUnits + BaseHeight - e.TerFont[CurFont].BaseHeight + e.TerFont[CurFont].BaseHeightAdj;
 
-							if (True(style & 128))
+							if (True(style & tc.WF_PICT_OBJ))
 								TerPictOut(gr, CurX, y+e.ScrYOffset, ClipRect,
                                     CurFont, i - s, line);
                             else
@@ -442,7 +440,7 @@ internal bool TerPictOut(Graphics gr, int CurX, int CurY, RECT rect,
 		{
 			picttouse = e.TerFont[pict].anim.CurAnim;
 
-			if (e.TerFont[picttouse].InUse && True(e.TerFont[picttouse].style & 128))
+			if (e.TerFont[picttouse].InUse && True(e.TerFont[picttouse].style & tc.WF_PICT_OBJ))
 			{
 				e.TerFont[picttouse].CharWidth[24] = e.TerFont[pict].CharWidth[24];
 				e.TerFont[picttouse].height = e.TerFont[pict].height;
@@ -1013,7 +1011,7 @@ internal bool CopyCtlImage(int pict)
 
 	for (i = firsti; i <= lasti; ++i)
 	{
-		if (e.TerFont[i].InUse && True(e.TerFont[i].style & 128))
+		if (e.TerFont[i].InUse && True(e.TerFont[i].style & tc.WF_PICT_OBJ))
 		{
 			if ((e.TerFont[i].PictType == 2
               || e.TerFont[i].PictType == 6)
@@ -1091,15 +1089,15 @@ internal void SetTerWindowOrg()
     // Delete drag objects.
     if (e.PictureHilighted)
     {
-        e.PaintFlag = 4;
+        e.PaintFlag = PAINT_NON_SPECIAL;
         DrawDragPictRect();
     }
     if (e.FrameTabsHilighted)
     {
-        e.PaintFlag = 4;
+        e.PaintFlag = PAINT_NON_SPECIAL;
         DrawDragFrameTabs();
     }
-    DeleteDragObjects(1, 3);
+    DeleteDragObjects(DRAG_FRAME_TEXT, DRAG_FRAME_CURSOR);
     TerDestroyCaret();
 
     // Reset window origin.
