@@ -22,10 +22,10 @@ namespace CalvoTia.TE
       int sl,k=2,siz,tempFont;
       tempFont=0;
       string tstr;
-      int StyId=(int)e.PfmtId[CurPara].StyId;
+      int StyId=e.PfmtId[CurPara].StyId;
       string sstr;
       string temp="HEADING";
-      bool IsHeading,acf;
+      bool IsHeading,DefLangRtl;
       int rtl;
       bool IsLegal=false;
       int cfmt=-1;
@@ -34,8 +34,8 @@ namespace CalvoTia.TE
       sstr=e.StyleId[StyId].name;
       sstr=sstr.ToUpper();
       IsHeading=sstr.IndexOf(temp)==0? true: false;
-      j=(int)e.PfmtId[CurPara].BltId;
-      if (acf=IsDefLangRtl())
+      j=e.PfmtId[CurPara].BltId;
+      if (DefLangRtl=IsDefLangRtl())
         rtl=128;
       else rtl=0;
       // search for a line with non-blt text
@@ -43,13 +43,13 @@ namespace CalvoTia.TE
       for(i=LineNo;i< e.TotalLines-1;i++)
       { if (True(e.text[i].flags&1)) break;
       }
-      if (e.text[i].len==(ushort)0)tempFont=0;
+      if (e.text[i].len==0)tempFont=0;
       else
       { tempFont=cfmt=GetCurCfmt(i,e.text[i].len-1);
         if (True(e.TerFont[tempFont].style&WM_KEYUP))
-        { int df=(int)e.TerFont[tempFont].style;
-          df=tc.ResetUintFlag(ref df,WM_KEYUP);
-          tempFont=GetNewFont(gr,tempFont,e.TerFont[tempFont].TypeFace, e.TerFont[tempFont].TwipsSize,df,
+        { int style=e.TerFont[tempFont].style;
+          style=tc.ResetUintFlag(ref style,WM_KEYUP);
+          tempFont=GetNewFont(gr,tempFont,e.TerFont[tempFont].TypeFace, e.TerFont[tempFont].TwipsSize,style,
                                            e.TerFont[tempFont].TextColor,tc.CLR_WHITE,e.TerFont[tempFont].UlineColor,
                                            0,0,0,1,e.PfmtId[CurPara].StyId,0,0,0,null,0,1,0,
                                            e.TerFont[tempFont].TextAngle);
@@ -73,12 +73,12 @@ namespace CalvoTia.TE
           return true; // let treatment happen at next  level down
       }
       if (e.TerBlt[j].IsBullet)
-      { tc.StrListLevel Levr;
-        if (GetListLevelPtr(e.TerBlt[j].ls,e.TerBlt[j].lvl,out Levr))
-        { tempFont=Levr.FontId;
+      { tc.StrListLevel list;
+        if (GetListLevelPtr(e.TerBlt[j].ls,e.TerBlt[j].lvl,out list))
+        { tempFont=list.FontId;
           if (IsSameColor(e.TerFont[tempFont].TextColor,tc.CLR_AUTO) && cfmt>=0
               && !IsSameColor(e.TerFont[cfmt].TextColor,tc.CLR_AUTO))
-            tempFont=(int)GetNewColor((ushort)tempFont,ToColorRef(e.TerFont[cfmt].TextColor),0,"",LineNo,0);
+            tempFont=GetNewColor((ushort)tempFont,ToColorRef(e.TerFont[cfmt].TextColor),0,"",LineNo,0);
         }
         else
         {
@@ -119,8 +119,8 @@ namespace CalvoTia.TE
                               0,0,0,1,e.PfmtId[CurPara].StyId,0,0,0,null,0,1,0,
                               e.TerFont[tempFont].TextAngle);
         }
-        if (acf && !e.TerFont[tempFont].rtl)
-          tempFont=(int)SetCurLangFont2((int) tempFont,e.DefInpLang);
+        if (DefLangRtl && !e.TerFont[tempFont].rtl)
+          tempFont=SetCurLangFont2(tempFont,e.DefInpLang);
       }
       SetFont(gr,(ushort)tempFont,'T');
       if (e.TerFont[tempFont].BaseHeight>0)
@@ -149,10 +149,10 @@ namespace CalvoTia.TE
         { StyId=e.PfmtId[e.text[i].pfmt].BltId;
           if (LineInfo(i,32)) continue;
           if (e.HtmlMode)
-          { int lev=(int)e.TerBlt[StyId].level;
+          { int lev=e.TerBlt[StyId].level;
 
-            int df=(int)e.text[i+1].pfmt;
-            bool rev=e.PfmtId[df].SpaceBefore>0 && True(e.text[i+1].flags&4);
+            int pfmt=e.text[i+1].pfmt;
+            bool rev=e.PfmtId[pfmt].SpaceBefore>0 && True(e.text[i+1].flags&4);
             if (rev || lev<e.TerBlt[j].level ||
                  !e.TerBlt[StyId].IsBullet &&  e.TerBlt[StyId].start!=e.TerBlt[j].start
                )
@@ -267,8 +267,8 @@ namespace CalvoTia.TE
           DrawShadowLine(gr,x,y,x-dx,y, ulinePen, null);
           if (True(e.TerFont[tempFont].style&256))
           {
-            if (e.InPrinting) y += TwipsToUnitY((int)30);
-            else              y += (int)TwipsToScrY((int)30);
+            if (e.InPrinting) y += TwipsToUnitY(30);
+            else              y += TwipsToScrY(30);
             DrawShadowLine(gr,x,y,x-dx,y, ulinePen, null);
           }
           ulinePen.Dispose();
@@ -300,7 +300,7 @@ namespace CalvoTia.TE
       {
         int len=10;
         int hlen=4;
-        SD.Point[] gcipts= new SD.Point[3];
+        SD.Point[] arrow= new SD.Point[3];
         int i1=rect.left+(rect.right-rect.left)/2-len/2;
         if (i1<rect.left) { i1=rect.left; len=rect.right-rect.left;}
         int i2=(i1+len);
@@ -310,16 +310,16 @@ namespace CalvoTia.TE
         { int iy1=rect.top + BaseHeight-5;
           if (iy1<=rect.top) iy1=rect.top+1;
           DrawShadowLine(gr,i1,iy1,i2,iy1,SD.Pens.Black,null);
-          gcipts[0].X=i2;         gcipts[0].Y=iy1;
-          gcipts[1].X=i2-hlen;  if (gcipts[1].X<rect.left) gcipts[1].X=rect.left;
-          gcipts[1].Y=iy1-hlen/2;
-          gcipts[2].X=i2-hlen;  if (gcipts[2].X<rect.left) gcipts[2].X=rect.left;
-          gcipts[2].Y=iy1+hlen/2;
+          arrow[0].X=i2;         arrow[0].Y=iy1;
+          arrow[1].X=i2-hlen;  if (arrow[1].X<rect.left) arrow[1].X=rect.left;
+          arrow[1].Y=iy1-hlen/2;
+          arrow[2].X=i2-hlen;  if (arrow[2].X<rect.left) arrow[2].X=rect.left;
+          arrow[2].Y=iy1+hlen/2;
           if (e.ScrRtl)
             for (j=0;j<3;j++)
-              gcipts[j].X=RtlX(gcipts[j].X,0,e.CurFrame);
+              arrow[j].X=RtlX(arrow[j].X,0,e.CurFrame);
           SD.Brush brush=SD.Brushes.Black;
-          OurFillPolygon(gr,brush,SD.Color.Black,gcipts);
+          OurFillPolygon(gr,brush,SD.Color.Black,arrow);
         }
       }
       if (e.TabFlags==1)
@@ -339,16 +339,16 @@ namespace CalvoTia.TE
       else
       if (e.TabFlags==4
           || True(e.TerFont[e.CurFmtId].style&WM_KEYUP) )
-      { SD.Pen methodpen=new SD.Pen(e.CurForeColor,True(e.TerFont[e.CurFmtId].style&2)? 1: 0);
+      { SD.Pen ulinePen=new SD.Pen(e.CurForeColor,True(e.TerFont[e.CurFmtId].style&2)? 1: 0);
         int i=RectY+BaseHeight;
         if (i<=RectY)i=RectY+1;
 
-        DrawShadowLine(gr,rect.left,i,rect.right,i,methodpen,null);;
+        DrawShadowLine(gr,rect.left,i,rect.right,i,ulinePen,null);;
         if (True(e.TerFont[e.CurFmtId].style&256))
         { i+=2;
-          DrawShadowLine(gr,rect.left,i,rect.right,i,methodpen,null);;
+          DrawShadowLine(gr,rect.left,i,rect.right,i,ulinePen,null);;
         }
-        methodpen.Dispose();
+        ulinePen.Dispose();
       }
       if (True(e.TerFont[e.CurFmtId].style&1) && !HiddenText(e.CurFmtId) )
       DrawShadowLine
@@ -389,7 +389,7 @@ namespace CalvoTia.TE
 //-----------------------------------------------------------
   { int right,left,spaceneeded;
     RECT rect=new RECT();
-    bool hidden=True(e.text[line].flags2&32);
+    bool rtl=True(e.text[line].flags2&32);
     dm("WriteFrameSpace");
     left=e.text[line].tabw.FrameX;
     left += e.text[line].x;
@@ -402,7 +402,7 @@ namespace CalvoTia.TE
       rect.top=y;
       rect.bottom=y+height;
       SetColor(e.TerGr,'T',0);
-      if (!hidden) TerTextOut(gr,e.NextX,y, rect,null,0,null,0);
+      if (!rtl) TerTextOut(gr,e.NextX,y, rect,null,0,null,0);
     }
     if (right>0)
     { rect.left=e.NextX; e.NextX=rect.right=rect.left+right;
@@ -410,7 +410,7 @@ namespace CalvoTia.TE
       rect.bottom=y+height;
       SetColor(e.TerGr,'T',0);
       e.ParaFrameSpace=true;
-      if (!hidden) TerTextOut(gr,e.NextX,y, rect,null,0,null,0);
+      if (!rtl) TerTextOut(gr,e.NextX,y, rect,null,0,null,0);
       e.ParaFrameSpace=false;
     }
     return true;
@@ -437,7 +437,7 @@ namespace CalvoTia.TE
     rect.right=rect.right+1;
   if ( rect.right>e.TerWinOrgX+e.TerWinWidth+1 && y<(e.TerWinOrgY+e.TerWinHeight))
     rect.right=e.TerWinOrgX+e.TerWinWidth+1;
-  rect.bottom=y+(int) height;
+  rect.bottom=y+height;
   int oldfmt=e.CurFmtId;
   e.CurFmtId=0;
   SetColor(gr,'T',(ushort)e.CurFmtId);
@@ -507,7 +507,7 @@ namespace CalvoTia.TE
     { PreviewPageVert(HIWORD(wParam));
     }
     else
-    { if (e.VerScrollPos!=(int)HIWORD(wParam))
+    { if (e.VerScrollPos!=HIWORD(wParam))
       { int range=1000-e.VerThumbSize;
         if (e.TerArg.PageMode)
           PgmPageVert(HIWORD(wParam));
