@@ -30,7 +30,7 @@ namespace CalvoTia.TE
       bool IsLegal=false;
       int cfmt=-1;
       dm("DrawBullet");
-      if (IsHiddenLine(LineNo) || LineInfo(LineNo,32)) return true;
+      if (IsHiddenLine(LineNo) || LineInfo(LineNo,LI_ROW)) return true;
       sstr=e.StyleId[StyId].name;
       sstr=sstr.ToUpper();
       IsHeading=sstr.IndexOf(temp)==0? true: false;
@@ -46,9 +46,9 @@ namespace CalvoTia.TE
       if (e.text[i].len==0)tempFont=0;
       else
       { tempFont=cfmt=GetCurCfmt(i,e.text[i].len-1);
-        if (True(e.TerFont[tempFont].style&WM_KEYUP))
+        if (True(e.TerFont[tempFont].style&(tc.STYLE_ULINE|tc.STYLE_ULINED)))
         { int style=e.TerFont[tempFont].style;
-          style=tc.ResetUintFlag(ref style,WM_KEYUP);
+          style=tc.ResetUintFlag(ref style,tc.STYLE_ULINE|tc.STYLE_ULINED);
           tempFont=GetNewFont(gr,tempFont,e.TerFont[tempFont].TypeFace, e.TerFont[tempFont].TwipsSize,style,
                                            e.TerFont[tempFont].TextColor,tc.CLR_WHITE,e.TerFont[tempFont].UlineColor,
                                            0,0,0,1,e.PfmtId[CurPara].StyId,0,0,0,null,0,1,0,
@@ -56,7 +56,7 @@ namespace CalvoTia.TE
         }
       }
       if (e.TerBlt[j].ls> 0)
-      { if (True(e.text[LineNo].flags&33554432)) {
+      { if (True(e.text[LineNo].flags&LFLAG_LIST)) {
           tc.StrListLevel list;
           if (GetListLevelPtr(e.TerBlt[j].ls,e.TerBlt[j].lvl,out list))
           {
@@ -82,11 +82,11 @@ namespace CalvoTia.TE
         }
         else
         {
-          if (e.TerBlt[j].font==1)
+          if (e.TerBlt[j].font==tc.GREEK_FONT)
           { tstr="Symbol";
           }
           else
-          if (e.TerBlt[j].font==2)
+          if (e.TerBlt[j].font==tc.WING_FONT)
           { tstr="Wingdings";
           }
           else {
@@ -104,7 +104,7 @@ namespace CalvoTia.TE
         }
       }
       else
-      if (True(e.text[LineNo].flags&33554432))
+      if (True(e.text[LineNo].flags&LFLAG_LIST))
       { if (True(e.text[LineNo].tabw))
           tempFont=e.text[LineNo].tabw.ListFontId;
       }
@@ -137,7 +137,7 @@ namespace CalvoTia.TE
 
       }
       else
-      if (True(e.text[LineNo].flags&33554432))
+      if (True(e.text[LineNo].flags&LFLAG_LIST))
       { bs="";
         if (True(e.text[LineNo].tabw) && True(e.text[LineNo].tabw.ListText))
           bs=e.text[LineNo].tabw.ListText;
@@ -147,7 +147,7 @@ namespace CalvoTia.TE
         int lastline=LineNo;
         for (i=LineNo-1;i>=0;i--)
         { StyId=e.PfmtId[e.text[i].pfmt].BltId;
-          if (LineInfo(i,32)) continue;
+          if (LineInfo(i,LI_ROW)) continue;
           if (e.HtmlMode)
           { int lev=e.TerBlt[StyId].level;
 
@@ -158,13 +158,13 @@ namespace CalvoTia.TE
                )
               break;
             if (StyId==0 || e.TerBlt[StyId].level>e.TerBlt[j].level) continue;
-            if (LineInfo(i,16) || e.TerBlt[j].IsBullet)
+            if (LineInfo(i,LI_CELL) || e.TerBlt[j].IsBullet)
               break;
             if (True(e.text[i].flags&4)) siz++;
           }
           else
           { if (!True(StyId)) break;
-            if (True(e.TerBlt[StyId].flags&1) || e.TerBlt[StyId].IsBullet) continue;
+            if (True(e.TerBlt[StyId].flags&tc.TBLTFLAGS_CONTINUE) || e.TerBlt[StyId].IsBullet) continue;
             if (e.TerBlt[StyId].start!=e.TerBlt[j].start) continue;
             if (True(e.text[i].flags&2) ) continue;
             if (e.TerBlt[StyId].level<e.TerBlt[j].level) break;
@@ -183,24 +183,24 @@ namespace CalvoTia.TE
         siz+=e.TerBlt[StyId].start;
         bs="";
 
-        if (e.TerBlt[j].NumberType==1)
+        if (e.TerBlt[j].NumberType==tc.TBLT_LOWERLETTER)
           bs=AlphaFormat(siz,true);
         else
-        if (e.TerBlt[j].NumberType==2)
+        if (e.TerBlt[j].NumberType==tc.TBLT_UPPERLETTER)
           bs=AlphaFormat(siz,false);
         else
-        if (e.TerBlt[j].NumberType==3)
+        if (e.TerBlt[j].NumberType==tc.TBLT_LOWERROMAN)
           bs=romanize(siz,true);
         else
-        if (e.TerBlt[j].NumberType==4)
+        if (e.TerBlt[j].NumberType==tc.TBLT_UPPERROMAN)
           bs=romanize(siz,false);
         else
-        if (e.TerBlt[j].NumberType==0)
+        if (e.TerBlt[j].NumberType==tc.TBLT_ARABIC)
           bs=siz.ToString();
         else
         if (e.TerBlt[j].NumberType==5 && !IsHeading)
           bs=string.Format("{0}",(char)('A'+siz-1));
-        IsLegal=(e.TerBlt[j].NumberType==3 || e.TerBlt[j].NumberType==4);
+        IsLegal=(e.TerBlt[j].NumberType==tc.TBLT_LOWERROMAN || e.TerBlt[j].NumberType==tc.TBLT_UPPERROMAN);
 
         if (!e.HtmlMode)
         { if (e.TerBlt[StyId].BefText.Length>0)
@@ -215,12 +215,12 @@ namespace CalvoTia.TE
             e.TerBlt[StyId].BefText.Length==0 && e.TerBlt[StyId].AftChar==0 )
           bs += ".";
       }
-      if (LineInfo(LineNo,12) && e.text[LineNo].len==1)
+      if (LineInfo(LineNo,LI_PAGE|LI_SECT) && e.text[LineNo].len==1)
         bs="";
       sl=bs.Length;
       for(i=0; i<sl; i++)
         w += LwrCharWidth(tempFont,true,bs[i]);
-      if (False(e.TerBlt[j].flags&1))
+      if (False(e.TerBlt[j].flags&tc.TBLTFLAGS_CONTINUE))
       { if (!DoDraw)
         { e.DlgText1=bs;
           e.DlgInt1=tempFont;
@@ -243,7 +243,7 @@ namespace CalvoTia.TE
           if (x<0) x=0;
         }
         else
-        if (False(e.text[LineNo].flags&33554432) &&
+        if (False(e.text[LineNo].flags&LFLAG_LIST) &&
             w>Math.Abs(e.PfmtId[CurPara].FirstIndent))
         { x -= w-Math.Abs(e.PfmtId[CurPara].FirstIndent);
           if (x<0) x=0;
@@ -255,7 +255,7 @@ namespace CalvoTia.TE
             }
         ExtTextOut(gr,x, y, rtl, bs.ToCharArray(), sl,null);
         if (e.InPrinting) SetBkMode(gr,k);
-        if (True(e.TerFont[tempFont].style&WM_KEYUP) )
+        if (True(e.TerFont[tempFont].style&(tc.STYLE_ULINE|tc.STYLE_ULINED)) )
         { int dx;
           short yy;
           SIZE sz;
@@ -265,7 +265,7 @@ namespace CalvoTia.TE
           y += yy;
           SD.Pen ulinePen=new SD.Pen(e.TerFont[tempFont].TextColor);
           DrawShadowLine(gr,x,y,x-dx,y, ulinePen, null);
-          if (True(e.TerFont[tempFont].style&256))
+          if (True(e.TerFont[tempFont].style&tc.STYLE_ULINED))
           {
             if (e.InPrinting) y += TwipsToUnitY(30);
             else              y += TwipsToScrY(30);
@@ -322,13 +322,13 @@ namespace CalvoTia.TE
           OurFillPolygon(gr,brush,SD.Color.Black,arrow);
         }
       }
-      if (e.TabFlags==1)
+      if (e.TabFlags==tc.TAB_LEADER_DOT)
       { int iy=RectY+BaseHeight;
         if (iy<=RectY)iy=RectY+1;
         DrawDottedLine(gr,rect.left,iy,rect.right,iy, e.CurForeColor);
       }
       else
-      if (e.TabFlags==2)
+      if (e.TabFlags==tc.TAB_LEADER_HYPH)
       { SD.Pen dashpen=new SD.Pen(e.CurForeColor);
         int i=RectY+BaseHeight-2;
         if (i<=RectY)i=RectY+1;
@@ -337,20 +337,20 @@ namespace CalvoTia.TE
         dashpen.Dispose();
       }
       else
-      if (e.TabFlags==4
-          || True(e.TerFont[e.CurFmtId].style&WM_KEYUP) )
-      { SD.Pen ulinePen=new SD.Pen(e.CurForeColor,True(e.TerFont[e.CurFmtId].style&2)? 1: 0);
+      if (e.TabFlags==tc.TAB_LEADER_THICK
+          || True(e.TerFont[e.CurFmtId].style&(tc.STYLE_ULINE|tc.STYLE_ULINED)) )
+      { SD.Pen ulinePen=new SD.Pen(e.CurForeColor,True(e.TerFont[e.CurFmtId].style&tc.STYLE_BOLD)? 1: 0);
         int i=RectY+BaseHeight;
         if (i<=RectY)i=RectY+1;
 
         DrawShadowLine(gr,rect.left,i,rect.right,i,ulinePen,null);;
-        if (True(e.TerFont[e.CurFmtId].style&256))
+        if (True(e.TerFont[e.CurFmtId].style&tc.STYLE_ULINED))
         { i+=2;
           DrawShadowLine(gr,rect.left,i,rect.right,i,ulinePen,null);;
         }
         ulinePen.Dispose();
       }
-      if (True(e.TerFont[e.CurFmtId].style&1) && !HiddenText(e.CurFmtId) )
+      if (True(e.TerFont[e.CurFmtId].style&tc.STYLE_ULINE) && !HiddenText(e.CurFmtId) )
       DrawShadowLine
         (gr,rect.left,y+e.TerFont[e.CurFmtId].BaseHeight+1,
          rect.right,y+e.TerFont[e.CurFmtId].BaseHeight+1,SD.Pens.Black,null);
@@ -642,7 +642,7 @@ namespace CalvoTia.TE
 	{
 		// check if just one picture is hilighted
 		int cfmt=GetCurCfmt(e.HilightBegRow,e.HilightBegCol);
-		e.PictureClicked= True(e.TerFont[cfmt].style&128);
+		e.PictureClicked= True(e.TerFont[cfmt].style&tc.WF_PICT_OBJ);
 		if (e.PictureClicked)
 		{ int t1=RowColToAbs(e.HilightBegRow,e.HilightBegCol);
 		  int t2=RowColToAbs(e.HilightEndRow,e.HilightEndCol);
