@@ -1,10 +1,9 @@
-// CDraw.cs - Tern class member functions (drawing related)
+// CDraw.Paint.cs - CDraw member functions (drawing related)
 // 32-bit Version
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Windows.Forms;
-using System.Runtime.InteropServices;
 
 namespace CalvoTia.TE
 {
@@ -25,8 +24,7 @@ namespace CalvoTia.TE
 
             if (ev != null)
             {
-                RECT rect = ToRect(ev.ClipRectangle);
-                e.ClipRect = rect;
+                e.ClipRect = ToRect(ev.ClipRectangle);
             }
 
             e.OnWmPaint = true;
@@ -52,7 +50,7 @@ namespace CalvoTia.TE
         /// In any case, the ones using e.TerGr need to be fixed.
         /// Likewise the opdcs need to be fixed.
         /// </summary>
-        internal unsafe bool ApplyNewGr(System.Drawing.Graphics gr)
+        internal unsafe bool ApplyNewGr(Graphics gr)
         {
             int i;
 
@@ -159,10 +157,10 @@ namespace CalvoTia.TE
 
 
             int thmb = SystemInformation.VerticalScrollBarThumbHeight;
-            int half_remain = (e.TerRect.bottom - e.TerRect.top - 2 * SystemInformation.VerticalScrollBarArrowHeight);
-            if (thmb > (half_remain / 2))
-                thmb = half_remain / 2;
-            e.MinThumbHt = MulDiv(thmb,1000,half_remain );
+            int remain = (e.TerRect.bottom - e.TerRect.top - 2 * SystemInformation.VerticalScrollBarArrowHeight);
+            if (thmb > (remain / 2))
+                thmb = remain / 2;
+            e.MinThumbHt = MulDiv(thmb,1000,remain );
 
 
             if (e.TerTlb != null)
@@ -704,7 +702,7 @@ namespace CalvoTia.TE
                 if (e.PaintFlag >= PAINT_NON_SPECIAL)
                     for (i = 0; i < e.TotalFonts; i++)
                     {
-                        if (e.TerFont[i].InUse && 0 != ((uint)e.TerFont[i].style & CF_HTML_CTL))
+                        if (e.TerFont[i].InUse && 0 != ((uint)e.TerFont[i].style & tc.WF_PICT_OBJ))
                            tc.ResetUintFlag(ref e.TerFont[i].flags, 88);
 
                     }
@@ -824,7 +822,7 @@ namespace CalvoTia.TE
                     for (i = 0; i < e.TotalFonts; i++)
                     {
                         if (e.TerFont[i].InUse
-                            && 0 != ((uint)e.TerFont[i].style & CF_HTML_CTL)
+                            && 0 != ((uint)e.TerFont[i].style & tc.WF_PICT_OBJ)
                             && 0 == ((uint)e.TerFont[i].flags & 24)
                             && 0 != ((uint)e.TerFont[i].flags & 4)
                             && HideControl(i)) /* TRUE if currently visible */
@@ -914,36 +912,36 @@ namespace CalvoTia.TE
 
             if (((uint)e.TerFlags & TF_SCROLL_BARS_VIS) != 0)
             {
-                bool true_orig;
-                bool orig_setting;
+                bool NeedVerBar;
+                bool OldShowVerBar;
 
-                true_orig = false;
-                orig_setting = e.TerArg.ShowVerBar;
+                NeedVerBar = false;
+                OldShowVerBar = e.TerArg.ShowVerBar;
                 if (e.TerArg.WordWrap == false ||
                     e.TerArg.PageMode == false)
                 {
-                    true_orig = !((e.BeginLine == 0) &&
+                    NeedVerBar = !((e.BeginLine == 0) &&
                         (e.frame[0].ScrLastLine + 1 == e.TotalLines));
-                    EnableVScrollBar(true_orig);
+                    EnableVScrollBar(NeedVerBar);
                 }
 
                 if (e.TerArg.PageMode)
                 {
-                    true_orig = !((e.TerWinOrgY <= 0) &&
+                    NeedVerBar = !((e.TerWinOrgY <= 0) &&
                         (e.TotalPages <= 1) &&
                          (SumPageScrHeight(0, e.TotalPages) <= e.TerWinHeight));
-                    EnableVScrollBar(true_orig);
+                    EnableVScrollBar(NeedVerBar);
                 }
                 else if (e.TerArg.FittedView)
                 {
-                    true_orig = !((e.TerWinOrgY <= 0) &&
+                    NeedVerBar = !((e.TerWinOrgY <= 0) &&
                         (e.TotalPages <= 1) &&
                         (e.CurTextHeight <= e.TerWinHeight));
-                    EnableVScrollBar(true_orig);
+                    EnableVScrollBar(NeedVerBar);
                 }
 
 
-                if (true_orig && orig_setting == false && e.TerArg.ShowVerBar)
+                if (NeedVerBar && OldShowVerBar == false && e.TerArg.ShowVerBar)
                     SetScrollBars();
             }
 
@@ -953,7 +951,7 @@ namespace CalvoTia.TE
 
             return (true);
         }
-        internal void DrawScrPicts(System.Drawing.Graphics gr)
+        internal void DrawScrPicts(Graphics gr)
         {
             int x, y, i;
             Bitmap pictBM;
