@@ -435,30 +435,30 @@ namespace CalvoTia.TE
         {
             int x, y;
             int size = 14;
-            System.Drawing.Color black, white;
+            System.Drawing.Color foreColor, backColor;
             System.Drawing.Pen pen;
             System.Drawing.Point[] pts = new System.Drawing.Point[3];
 
             x = e.WheelX - e.TerWinRect.left + e.TerWinOrgX;
             y = e.WheelY - e.TerWinRect.top  + e.TerWinOrgY;
 
-            black = ToColor( 0x7f7f7f ); // gray
-            if( black == PageColor() )
+            foreColor = ToColor( 0x7f7f7f ); // gray
+            if( foreColor == PageColor() )
             {
-                black = System.Drawing.Color.White;
+                foreColor = System.Drawing.Color.White;
             }
-            white = PageColor();
+            backColor = PageColor();
 
-            pen = new System.Drawing.Pen(black);
+            pen = new System.Drawing.Pen(foreColor);
 
-            System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(white);
+            System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(backColor);
             gr.FillEllipse( brush,
                     x-size, y-size, 2*size, 2*size );
             gr.DrawEllipse( pen,x-size, y-size, 2*size, 2*size );
             pen.Dispose();
             brush.Dispose();
 
-            brush = new System.Drawing.SolidBrush( black );
+            brush = new System.Drawing.SolidBrush( foreColor );
             gr.FillEllipse( brush,
                     x-2, y-2, 5, 5 );
 
@@ -711,7 +711,7 @@ namespace CalvoTia.TE
                         System.Drawing.Font font = (ii % 2) > 0 ? e.RulerFont : e.RulerFontBold;
                         gr.DrawString( lines[ii], font,
                             System.Drawing.Brushes.Black,
-                            (float)(rc.left+pad), (float)y );
+                            rc.left+pad, y );
                         y+=e.RulerFontHeight;
                     }
                 }
