@@ -22,20 +22,20 @@ namespace CalvoTia.TE
       int sl,k=2,siz,tempFont;
       tempFont=0;
       string tstr;
-      int StyId=(int)e.PfmtId[CurPara].StyId;
+      int StyId=e.PfmtId[CurPara].StyId;
       string sstr;
       string temp="HEADING";
-      bool IsHeading,acf;
+      bool IsHeading,DefLangRtl;
       int rtl;
       bool IsLegal=false;
       int cfmt=-1;
       dm("DrawBullet");
-      if (IsHiddenLine(LineNo) || LineInfo(LineNo,32)) return true;
+      if (IsHiddenLine(LineNo) || LineInfo(LineNo,LI_ROW)) return true;
       sstr=e.StyleId[StyId].name;
       sstr=sstr.ToUpper();
       IsHeading=sstr.IndexOf(temp)==0? true: false;
-      j=(int)e.PfmtId[CurPara].BltId;
-      if (acf=IsDefLangRtl())
+      j=e.PfmtId[CurPara].BltId;
+      if (DefLangRtl=IsDefLangRtl())
         rtl=128;
       else rtl=0;
       // search for a line with non-blt text
@@ -43,20 +43,20 @@ namespace CalvoTia.TE
       for(i=LineNo;i< e.TotalLines-1;i++)
       { if (True(e.text[i].flags&1)) break;
       }
-      if (e.text[i].len==(ushort)0)tempFont=0;
+      if (e.text[i].len==0)tempFont=0;
       else
       { tempFont=cfmt=GetCurCfmt(i,e.text[i].len-1);
-        if (True(e.TerFont[tempFont].style&WM_KEYUP))
-        { int df=(int)e.TerFont[tempFont].style;
-          df=tc.ResetUintFlag(ref df,WM_KEYUP);
-          tempFont=GetNewFont(gr,tempFont,e.TerFont[tempFont].TypeFace, e.TerFont[tempFont].TwipsSize,df,
+        if (True(e.TerFont[tempFont].style&(tc.STYLE_ULINE|tc.STYLE_ULINED)))
+        { int style=e.TerFont[tempFont].style;
+          style=tc.ResetUintFlag(ref style,tc.STYLE_ULINE|tc.STYLE_ULINED);
+          tempFont=GetNewFont(gr,tempFont,e.TerFont[tempFont].TypeFace, e.TerFont[tempFont].TwipsSize,style,
                                            e.TerFont[tempFont].TextColor,tc.CLR_WHITE,e.TerFont[tempFont].UlineColor,
                                            0,0,0,1,e.PfmtId[CurPara].StyId,0,0,0,null,0,1,0,
                                            e.TerFont[tempFont].TextAngle);
         }
       }
       if (e.TerBlt[j].ls> 0)
-      { if (True(e.text[LineNo].flags&33554432)) {
+      { if (True(e.text[LineNo].flags&LFLAG_LIST)) {
           tc.StrListLevel list;
           if (GetListLevelPtr(e.TerBlt[j].ls,e.TerBlt[j].lvl,out list))
           {
@@ -73,20 +73,20 @@ namespace CalvoTia.TE
           return true; // let treatment happen at next  level down
       }
       if (e.TerBlt[j].IsBullet)
-      { tc.StrListLevel Levr;
-        if (GetListLevelPtr(e.TerBlt[j].ls,e.TerBlt[j].lvl,out Levr))
-        { tempFont=Levr.FontId;
+      { tc.StrListLevel list;
+        if (GetListLevelPtr(e.TerBlt[j].ls,e.TerBlt[j].lvl,out list))
+        { tempFont=list.FontId;
           if (IsSameColor(e.TerFont[tempFont].TextColor,tc.CLR_AUTO) && cfmt>=0
               && !IsSameColor(e.TerFont[cfmt].TextColor,tc.CLR_AUTO))
-            tempFont=(int)GetNewColor((ushort)tempFont,ToColorRef(e.TerFont[cfmt].TextColor),0,"",LineNo,0);
+            tempFont=GetNewColor((ushort)tempFont,ToColorRef(e.TerFont[cfmt].TextColor),0,"",LineNo,0);
         }
         else
         {
-          if (e.TerBlt[j].font==1)
+          if (e.TerBlt[j].font==tc.GREEK_FONT)
           { tstr="Symbol";
           }
           else
-          if (e.TerBlt[j].font==2)
+          if (e.TerBlt[j].font==tc.WING_FONT)
           { tstr="Wingdings";
           }
           else {
@@ -104,7 +104,7 @@ namespace CalvoTia.TE
         }
       }
       else
-      if (True(e.text[LineNo].flags&33554432))
+      if (True(e.text[LineNo].flags&LFLAG_LIST))
       { if (True(e.text[LineNo].tabw))
           tempFont=e.text[LineNo].tabw.ListFontId;
       }
@@ -119,8 +119,8 @@ namespace CalvoTia.TE
                               0,0,0,1,e.PfmtId[CurPara].StyId,0,0,0,null,0,1,0,
                               e.TerFont[tempFont].TextAngle);
         }
-        if (acf && !e.TerFont[tempFont].rtl)
-          tempFont=(int)SetCurLangFont2((int) tempFont,e.DefInpLang);
+        if (DefLangRtl && !e.TerFont[tempFont].rtl)
+          tempFont=SetCurLangFont2(tempFont,e.DefInpLang);
       }
       SetFont(gr,(ushort)tempFont,'T');
       if (e.TerFont[tempFont].BaseHeight>0)
@@ -137,7 +137,7 @@ namespace CalvoTia.TE
 
       }
       else
-      if (True(e.text[LineNo].flags&33554432))
+      if (True(e.text[LineNo].flags&LFLAG_LIST))
       { bs="";
         if (True(e.text[LineNo].tabw) && True(e.text[LineNo].tabw.ListText))
           bs=e.text[LineNo].tabw.ListText;
@@ -147,24 +147,24 @@ namespace CalvoTia.TE
         int lastline=LineNo;
         for (i=LineNo-1;i>=0;i--)
         { StyId=e.PfmtId[e.text[i].pfmt].BltId;
-          if (LineInfo(i,32)) continue;
+          if (LineInfo(i,LI_ROW)) continue;
           if (e.HtmlMode)
-          { int lev=(int)e.TerBlt[StyId].level;
+          { int lev=e.TerBlt[StyId].level;
 
-            int df=(int)e.text[i+1].pfmt;
-            bool rev=e.PfmtId[df].SpaceBefore>0 && True(e.text[i+1].flags&4);
+            int pfmt=e.text[i+1].pfmt;
+            bool rev=e.PfmtId[pfmt].SpaceBefore>0 && True(e.text[i+1].flags&4);
             if (rev || lev<e.TerBlt[j].level ||
                  !e.TerBlt[StyId].IsBullet &&  e.TerBlt[StyId].start!=e.TerBlt[j].start
                )
               break;
             if (StyId==0 || e.TerBlt[StyId].level>e.TerBlt[j].level) continue;
-            if (LineInfo(i,16) || e.TerBlt[j].IsBullet)
+            if (LineInfo(i,LI_CELL) || e.TerBlt[j].IsBullet)
               break;
             if (True(e.text[i].flags&4)) siz++;
           }
           else
           { if (!True(StyId)) break;
-            if (True(e.TerBlt[StyId].flags&1) || e.TerBlt[StyId].IsBullet) continue;
+            if (True(e.TerBlt[StyId].flags&tc.TBLTFLAGS_CONTINUE) || e.TerBlt[StyId].IsBullet) continue;
             if (e.TerBlt[StyId].start!=e.TerBlt[j].start) continue;
             if (True(e.text[i].flags&2) ) continue;
             if (e.TerBlt[StyId].level<e.TerBlt[j].level) break;
@@ -183,24 +183,24 @@ namespace CalvoTia.TE
         siz+=e.TerBlt[StyId].start;
         bs="";
 
-        if (e.TerBlt[j].NumberType==1)
+        if (e.TerBlt[j].NumberType==tc.TBLT_LOWERLETTER)
           bs=AlphaFormat(siz,true);
         else
-        if (e.TerBlt[j].NumberType==2)
+        if (e.TerBlt[j].NumberType==tc.TBLT_UPPERLETTER)
           bs=AlphaFormat(siz,false);
         else
-        if (e.TerBlt[j].NumberType==3)
+        if (e.TerBlt[j].NumberType==tc.TBLT_LOWERROMAN)
           bs=romanize(siz,true);
         else
-        if (e.TerBlt[j].NumberType==4)
+        if (e.TerBlt[j].NumberType==tc.TBLT_UPPERROMAN)
           bs=romanize(siz,false);
         else
-        if (e.TerBlt[j].NumberType==0)
+        if (e.TerBlt[j].NumberType==tc.TBLT_ARABIC)
           bs=siz.ToString();
         else
         if (e.TerBlt[j].NumberType==5 && !IsHeading)
           bs=string.Format("{0}",(char)('A'+siz-1));
-        IsLegal=(e.TerBlt[j].NumberType==3 || e.TerBlt[j].NumberType==4);
+        IsLegal=(e.TerBlt[j].NumberType==tc.TBLT_LOWERROMAN || e.TerBlt[j].NumberType==tc.TBLT_UPPERROMAN);
 
         if (!e.HtmlMode)
         { if (e.TerBlt[StyId].BefText.Length>0)
@@ -215,12 +215,12 @@ namespace CalvoTia.TE
             e.TerBlt[StyId].BefText.Length==0 && e.TerBlt[StyId].AftChar==0 )
           bs += ".";
       }
-      if (LineInfo(LineNo,12) && e.text[LineNo].len==1)
+      if (LineInfo(LineNo,LI_PAGE|LI_SECT) && e.text[LineNo].len==1)
         bs="";
       sl=bs.Length;
       for(i=0; i<sl; i++)
         w += LwrCharWidth(tempFont,true,bs[i]);
-      if (False(e.TerBlt[j].flags&1))
+      if (False(e.TerBlt[j].flags&tc.TBLTFLAGS_CONTINUE))
       { if (!DoDraw)
         { e.DlgText1=bs;
           e.DlgInt1=tempFont;
@@ -243,7 +243,7 @@ namespace CalvoTia.TE
           if (x<0) x=0;
         }
         else
-        if (False(e.text[LineNo].flags&33554432) &&
+        if (False(e.text[LineNo].flags&LFLAG_LIST) &&
             w>Math.Abs(e.PfmtId[CurPara].FirstIndent))
         { x -= w-Math.Abs(e.PfmtId[CurPara].FirstIndent);
           if (x<0) x=0;
@@ -255,7 +255,7 @@ namespace CalvoTia.TE
             }
         ExtTextOut(gr,x, y, rtl, bs.ToCharArray(), sl,null);
         if (e.InPrinting) SetBkMode(gr,k);
-        if (True(e.TerFont[tempFont].style&WM_KEYUP) )
+        if (True(e.TerFont[tempFont].style&(tc.STYLE_ULINE|tc.STYLE_ULINED)) )
         { int dx;
           short yy;
           SIZE sz;
@@ -265,10 +265,10 @@ namespace CalvoTia.TE
           y += yy;
           SD.Pen ulinePen=new SD.Pen(e.TerFont[tempFont].TextColor);
           DrawShadowLine(gr,x,y,x-dx,y, ulinePen, null);
-          if (True(e.TerFont[tempFont].style&256))
+          if (True(e.TerFont[tempFont].style&tc.STYLE_ULINED))
           {
-            if (e.InPrinting) y += TwipsToUnitY((int)30);
-            else              y += (int)TwipsToScrY((int)30);
+            if (e.InPrinting) y += TwipsToUnitY(30);
+            else              y += TwipsToScrY(30);
             DrawShadowLine(gr,x,y,x-dx,y, ulinePen, null);
           }
           ulinePen.Dispose();
@@ -300,7 +300,7 @@ namespace CalvoTia.TE
       {
         int len=10;
         int hlen=4;
-        SD.Point[] gcipts= new SD.Point[3];
+        SD.Point[] arrow= new SD.Point[3];
         int i1=rect.left+(rect.right-rect.left)/2-len/2;
         if (i1<rect.left) { i1=rect.left; len=rect.right-rect.left;}
         int i2=(i1+len);
@@ -310,25 +310,25 @@ namespace CalvoTia.TE
         { int iy1=rect.top + BaseHeight-5;
           if (iy1<=rect.top) iy1=rect.top+1;
           DrawShadowLine(gr,i1,iy1,i2,iy1,SD.Pens.Black,null);
-          gcipts[0].X=i2;         gcipts[0].Y=iy1;
-          gcipts[1].X=i2-hlen;  if (gcipts[1].X<rect.left) gcipts[1].X=rect.left;
-          gcipts[1].Y=iy1-hlen/2;
-          gcipts[2].X=i2-hlen;  if (gcipts[2].X<rect.left) gcipts[2].X=rect.left;
-          gcipts[2].Y=iy1+hlen/2;
+          arrow[0].X=i2;         arrow[0].Y=iy1;
+          arrow[1].X=i2-hlen;  if (arrow[1].X<rect.left) arrow[1].X=rect.left;
+          arrow[1].Y=iy1-hlen/2;
+          arrow[2].X=i2-hlen;  if (arrow[2].X<rect.left) arrow[2].X=rect.left;
+          arrow[2].Y=iy1+hlen/2;
           if (e.ScrRtl)
             for (j=0;j<3;j++)
-              gcipts[j].X=RtlX(gcipts[j].X,0,e.CurFrame);
+              arrow[j].X=RtlX(arrow[j].X,0,e.CurFrame);
           SD.Brush brush=SD.Brushes.Black;
-          OurFillPolygon(gr,brush,SD.Color.Black,gcipts);
+          OurFillPolygon(gr,brush,SD.Color.Black,arrow);
         }
       }
-      if (e.TabFlags==1)
+      if (e.TabFlags==tc.TAB_LEADER_DOT)
       { int iy=RectY+BaseHeight;
         if (iy<=RectY)iy=RectY+1;
         DrawDottedLine(gr,rect.left,iy,rect.right,iy, e.CurForeColor);
       }
       else
-      if (e.TabFlags==2)
+      if (e.TabFlags==tc.TAB_LEADER_HYPH)
       { SD.Pen dashpen=new SD.Pen(e.CurForeColor);
         int i=RectY+BaseHeight-2;
         if (i<=RectY)i=RectY+1;
@@ -337,20 +337,20 @@ namespace CalvoTia.TE
         dashpen.Dispose();
       }
       else
-      if (e.TabFlags==4
-          || True(e.TerFont[e.CurFmtId].style&WM_KEYUP) )
-      { SD.Pen methodpen=new SD.Pen(e.CurForeColor,True(e.TerFont[e.CurFmtId].style&2)? 1: 0);
+      if (e.TabFlags==tc.TAB_LEADER_THICK
+          || True(e.TerFont[e.CurFmtId].style&(tc.STYLE_ULINE|tc.STYLE_ULINED)) )
+      { SD.Pen ulinePen=new SD.Pen(e.CurForeColor,True(e.TerFont[e.CurFmtId].style&tc.STYLE_BOLD)? 1: 0);
         int i=RectY+BaseHeight;
         if (i<=RectY)i=RectY+1;
 
-        DrawShadowLine(gr,rect.left,i,rect.right,i,methodpen,null);;
-        if (True(e.TerFont[e.CurFmtId].style&256))
+        DrawShadowLine(gr,rect.left,i,rect.right,i,ulinePen,null);;
+        if (True(e.TerFont[e.CurFmtId].style&tc.STYLE_ULINED))
         { i+=2;
-          DrawShadowLine(gr,rect.left,i,rect.right,i,methodpen,null);;
+          DrawShadowLine(gr,rect.left,i,rect.right,i,ulinePen,null);;
         }
-        methodpen.Dispose();
+        ulinePen.Dispose();
       }
-      if (True(e.TerFont[e.CurFmtId].style&1) && !HiddenText(e.CurFmtId) )
+      if (True(e.TerFont[e.CurFmtId].style&tc.STYLE_ULINE) && !HiddenText(e.CurFmtId) )
       DrawShadowLine
         (gr,rect.left,y+e.TerFont[e.CurFmtId].BaseHeight+1,
          rect.right,y+e.TerFont[e.CurFmtId].BaseHeight+1,SD.Pens.Black,null);
@@ -389,7 +389,7 @@ namespace CalvoTia.TE
 //-----------------------------------------------------------
   { int right,left,spaceneeded;
     RECT rect=new RECT();
-    bool hidden=True(e.text[line].flags2&32);
+    bool rtl=True(e.text[line].flags2&32);
     dm("WriteFrameSpace");
     left=e.text[line].tabw.FrameX;
     left += e.text[line].x;
@@ -402,7 +402,7 @@ namespace CalvoTia.TE
       rect.top=y;
       rect.bottom=y+height;
       SetColor(e.TerGr,'T',0);
-      if (!hidden) TerTextOut(gr,e.NextX,y, rect,null,0,null,0);
+      if (!rtl) TerTextOut(gr,e.NextX,y, rect,null,0,null,0);
     }
     if (right>0)
     { rect.left=e.NextX; e.NextX=rect.right=rect.left+right;
@@ -410,7 +410,7 @@ namespace CalvoTia.TE
       rect.bottom=y+height;
       SetColor(e.TerGr,'T',0);
       e.ParaFrameSpace=true;
-      if (!hidden) TerTextOut(gr,e.NextX,y, rect,null,0,null,0);
+      if (!rtl) TerTextOut(gr,e.NextX,y, rect,null,0,null,0);
       e.ParaFrameSpace=false;
     }
     return true;
@@ -437,7 +437,7 @@ namespace CalvoTia.TE
     rect.right=rect.right+1;
   if ( rect.right>e.TerWinOrgX+e.TerWinWidth+1 && y<(e.TerWinOrgY+e.TerWinHeight))
     rect.right=e.TerWinOrgX+e.TerWinWidth+1;
-  rect.bottom=y+(int) height;
+  rect.bottom=y+height;
   int oldfmt=e.CurFmtId;
   e.CurFmtId=0;
   SetColor(gr,'T',(ushort)e.CurFmtId);
@@ -507,7 +507,7 @@ namespace CalvoTia.TE
     { PreviewPageVert(HIWORD(wParam));
     }
     else
-    { if (e.VerScrollPos!=(int)HIWORD(wParam))
+    { if (e.VerScrollPos!=HIWORD(wParam))
       { int range=1000-e.VerThumbSize;
         if (e.TerArg.PageMode)
           PgmPageVert(HIWORD(wParam));
@@ -642,7 +642,7 @@ namespace CalvoTia.TE
 	{
 		// check if just one picture is hilighted
 		int cfmt=GetCurCfmt(e.HilightBegRow,e.HilightBegCol);
-		e.PictureClicked= True(e.TerFont[cfmt].style&128);
+		e.PictureClicked= True(e.TerFont[cfmt].style&tc.WF_PICT_OBJ);
 		if (e.PictureClicked)
 		{ int t1=RowColToAbs(e.HilightBegRow,e.HilightBegCol);
 		  int t2=RowColToAbs(e.HilightEndRow,e.HilightEndCol);

@@ -1,8 +1,6 @@
 using System;
 using System.Windows.Forms;
 using System.Drawing;
-using System.Drawing.Text;
-using System.Drawing.Drawing2D;
 
 namespace CalvoTia.TE
 {
@@ -30,7 +28,7 @@ internal bool DisplayText(Graphics gr, int col, int RowUnits, int height,
     ushort          PrevFont = 0;
     int             style;
     bool            Bold, OldBold;
-    bool            SegLtr = false;
+    bool            SegRtl = false;
     int             MaxSegX = 0;
     bool            InMeasure = True(e.TerOpFlags & 1024);
 
@@ -55,12 +53,12 @@ internal bool DisplayText(Graphics gr, int col, int RowUnits, int height,
     {
         e.CurScrSeg = GetCharSeg(line, col, e.TotalScrSeg, e.pScrSeg);
         MaxSegX = e.pScrSeg[e.CurScrSeg].col + e.pScrSeg[e.CurScrSeg].count;
-        SegLtr = e.pScrSeg[e.CurScrSeg].rtl;
+        SegRtl = e.pScrSeg[e.CurScrSeg].rtl;
     }
     else
     {
         e.CurScrSeg = 0;
-        SegLtr = false;
+        SegRtl = false;
         MaxSegX = 9999;
     }
 
@@ -96,13 +94,13 @@ internal bool DisplayText(Graphics gr, int col, int RowUnits, int height,
                     e.NextX += e.pLineCharWidth[col + s];
 
                 // If last char is italic and at end of line, make italic width fit.
-                if (ToEOL && True(style & 4) && False(e.TerFont[CurFont].flags & 1))
+                if (ToEOL && True(style & tc.STYLE_ITALIC) && False(e.TerFont[CurFont].flags & 1))
                     e.NextX += LwrCharWidth(CurFont, true, 'W');
 
                 // Set ClipRect.right to NextX clipped to page width.
                 ClipRect.right = (e.NextX <= n) ? e.NextX : n;
 
-                if (True(style & 128))
+                if (True(style & tc.WF_PICT_OBJ))
                     TerPictOut(gr, CurX, RowUnits, ClipRect, CurFont, count, line);
                 else
                     TerTextOut(gr, CurX, RowUnits + BaseAdj, ClipRect, ptr,
@@ -114,8 +112,8 @@ internal bool DisplayText(Graphics gr, int col, int RowUnits, int height,
         {   // Check each char for same color as next character.
             if (col > 0)
                 PrevFont = e.TempCfmt[col - 1];
-            FmtArray = CopyArray(e.TempCfmt, (int)col);
-            ushort[] LocalLineCharWidth = CopyArray(e.pLineCharWidth, (int)col);
+            FmtArray = CopyArray(e.TempCfmt, col);
+            ushort[] LocalLineCharWidth = CopyArray(e.pLineCharWidth, col);
 
             CurFont = FmtArray[0];
             style = e.TerFont[CurFont].style;
@@ -127,7 +125,7 @@ internal bool DisplayText(Graphics gr, int col, int RowUnits, int height,
             if (!InMeasure)
             {
                 if (True(e.text[line].tabw)
-                  && True(e.text[line].tabw.type & 1024))
+                  && True(e.text[line].tabw.type & tc.PM_FRAMESPACE))
                 {
                     if (e.text[line].tabw.FrameCharPos == col && col == 0)
                         WriteFrameSpace(gr, line, ClipRect.top, LineHeight);
@@ -152,7 +150,7 @@ internal bool DisplayText(Graphics gr, int col, int RowUnits, int height,
             {
                 // Check for frame char position.
                 if (!InMeasure && True(e.text[line].tabw)
-                  && True(e.text[line].tabw.type & 1024))
+                  && True(e.text[line].tabw.type & tc.PM_FRAMESPACE))
                     FramePos = e.text[line].tabw.FrameCharPos;
                 else
                     FramePos = -1;
@@ -173,9 +171,9 @@ internal bool DisplayText(Graphics gr, int col, int RowUnits, int height,
                   || ((next == '\t') || (next == 6) || (next == 28)
                   || (ptr[i] == 4)
                   || (((next == ' ') && e.ShowParaMark) && False(e.TerFlags5 & 32768))
-                  || ((!e.TerArg.PageMode) && (next == 20))
+                  || ((!e.TerArg.PageMode) && (next == tc.SECT_CHAR))
                   || (FramePos == col + i) || ((col + i) >= MaxSegX)
-                  || (e.ScrRtl && (SegLtr != false)
+                  || (e.ScrRtl && (SegRtl != false)
                   && ((ptr[i - 1] == ' ') || (next == ' ')))
                   || (TblBorder && col + i - 1 > 0 && (col + i - 1) < e.text[line].tabw.CharFlagsLen
                       && True(e.text[line].tabw.CharFlags[col + i - 1] & 2))))
@@ -184,13 +182,13 @@ internal bool DisplayText(Graphics gr, int col, int RowUnits, int height,
                     y = RowUnits + BaseHeight - e.TerFont[CurFont].BaseHeight + e.TerFont[CurFont].BaseHeightAdj;
                     if ((ptr[s] == '\t') && !HiddenText(FmtArray[s]))
                     {
-                        WriteTab(gr, line, y, ClipRect.top, LineHeight, (int)BaseHeight + e.SpaceBef, LocalLineCharWidth[s]);
+                        WriteTab(gr, line, y, ClipRect.top, LineHeight, BaseHeight + e.SpaceBef, LocalLineCharWidth[s]);
                         ++s;
                     }
                     else if (e.ShowParaMark && ptr[s] == ' ' && !HiddenText(FmtArray[s])
                         && False(e.TerFlags5 & 32768))
                     {
-                        WriteSpace(gr, line, y, ClipRect.top, LineHeight, (int)BaseHeight + e.SpaceBef, LocalLineCharWidth[s]);
+                        WriteSpace(gr, line, y, ClipRect.top, LineHeight, BaseHeight + e.SpaceBef, LocalLineCharWidth[s]);
                         ++s;
                     }
                     else
@@ -201,7 +199,7 @@ internal bool DisplayText(Graphics gr, int col, int RowUnits, int height,
                             ++s;
                     }
 
-                    if (s < count && ptr[s] == 12 && (e.CurLine == line))
+                    if (s < count && ptr[s] == tc.TXO_PAGE && (e.CurLine == line))
                         e.ShowPageBreak = true;
                     else
                         e.ShowPageBreak = false;
@@ -231,7 +229,7 @@ internal bool DisplayText(Graphics gr, int col, int RowUnits, int height,
                                 e.CharBoxRight = true;
 
                             // If last char is italic and at end of line, make italic width fit.
-                            if (ToEOL && i == count && True(style & 4) && !Bold)
+                            if (ToEOL && i == count && True(style & tc.STYLE_ITALIC) && !Bold)
                                 e.NextX += LwrCharWidth(CurFont, true, 'W');
 
                             // Set ClipRect.right to NextX clipped to page width.
@@ -239,7 +237,7 @@ internal bool DisplayText(Graphics gr, int col, int RowUnits, int height,
 
                             y = RowUnits + BaseHeight - e.TerFont[CurFont].BaseHeight + e.TerFont[CurFont].BaseHeightAdj;
 
-							if (True(style & 128))
+							if (True(style & tc.WF_PICT_OBJ))
 								TerPictOut(gr, CurX, y+e.ScrYOffset, ClipRect,
                                     CurFont, i - s, line);
                             else
@@ -280,7 +278,7 @@ internal bool DisplayText(Graphics gr, int col, int RowUnits, int height,
                     {
                         ++e.CurScrSeg;
                         MaxSegX = e.pScrSeg[e.CurScrSeg].col + e.pScrSeg[e.CurScrSeg].count;
-                        SegLtr = e.pScrSeg[e.CurScrSeg].rtl;
+                        SegRtl = e.pScrSeg[e.CurScrSeg].rtl;
                     }
                 }
             }
@@ -328,7 +326,7 @@ internal bool DisplayText(Graphics gr, int col, int RowUnits, int height,
 
         if (DoingRtl)
             e.pScrSeg[e.CurScrSeg].rtl = rtl;
-        e.NextX = (int)n;
+        e.NextX = n;
     }
     return true;
 }
@@ -442,7 +440,7 @@ internal bool TerPictOut(Graphics gr, int CurX, int CurY, RECT rect,
 		{
 			picttouse = e.TerFont[pict].anim.CurAnim;
 
-			if (e.TerFont[picttouse].InUse && True(e.TerFont[picttouse].style & 128))
+			if (e.TerFont[picttouse].InUse && True(e.TerFont[picttouse].style & tc.WF_PICT_OBJ))
 			{
 				e.TerFont[picttouse].CharWidth[24] = e.TerFont[pict].CharWidth[24];
 				e.TerFont[picttouse].height = e.TerFont[pict].height;
@@ -571,31 +569,31 @@ internal bool PictOut(Graphics gr, int CurX, int CurY, int width, int height,
     UseCrop = True(e.TerFont[pict].CropLeft) || True(e.TerFont[pict].CropRight)
            || True(e.TerFont[pict].CropTop) || True(e.TerFont[pict].CropBot);
 
-    float ma;
+    float xScale;
     if (UseCrop && e.TerFont[pict].PictWidth != 0)
     {
-        ma = (float)e.TerFont[pict].PictWidth
+        xScale = (float)e.TerFont[pict].PictWidth
                / (float)(e.TerFont[pict].OrigPictWidth
                     - e.TerFont[pict].CropLeft - e.TerFont[pict].CropRight);
-        OrigX = (int)(e.TerFont[pict].CropLeft * ma); // twips
+        OrigX = (int)(e.TerFont[pict].CropLeft * xScale); // twips
         OrigX = TwipsToScrX(OrigX);
         NewX -= OrigX;      // new left in screen units
 
-        PrintW = (int)(e.TerFont[pict].OrigPictWidth * ma);
+        PrintW = (int)(e.TerFont[pict].OrigPictWidth * xScale);
         PrintW = TwipsToScrX(PrintW);
     }
 
-    float mb;
+    float yScale;
     if (UseCrop && e.TerFont[pict].PictHeight != 0)
     {
-        mb = (float)e.TerFont[pict].PictHeight
+        yScale = (float)e.TerFont[pict].PictHeight
                 / (float)(e.TerFont[pict].OrigPictHeight
                     - e.TerFont[pict].CropTop - e.TerFont[pict].CropBot);
-        OrigY = (int)(e.TerFont[pict].CropTop * mb); // twips
+        OrigY = (int)(e.TerFont[pict].CropTop * yScale); // twips
         OrigY = TwipsToScrY(OrigY);
         NewY -= OrigY;      // new top in screen units
 
-        PrintH = (int)(e.TerFont[pict].OrigPictHeight * mb);
+        PrintH = (int)(e.TerFont[pict].OrigPictHeight * yScale);
         PrintH = TwipsToScrY(PrintH);
     }
 
@@ -614,7 +612,7 @@ internal bool PictOut(Graphics gr, int CurX, int CurY, int width, int height,
         Graphics gr2;
         IntPtr  hBitmap, OldhDC, meta;
         int     gsc;
-        // Win32 stand-in: the memory DC is made once; with no back buffer (hBufDC 0) the picture goes to gr's DC.
+        // The memory DC is made once; with no back buffer (hBufDC 0) the picture goes to gr's DC.
         IntPtr  hBufDC = (e.hBufDC != IntPtr.Zero) ? e.hBufDC : Win32.GetGraphicsDC(gr);
         if (e.hMemDC == IntPtr.Zero)
             e.hMemDC = Win32.CreateCompatibleDC(IntPtr.Zero);
@@ -809,9 +807,9 @@ internal bool PictOut(Graphics gr, int CurX, int CurY, int width, int height,
 			e.ScrCtl[i].y = (pt.Y);
 			e.ScrCtl[i].width = PrintW;
 			e.ScrCtl[i].height = PrintH;
-			e.ScrCtl[i].pict = (int)pict;
+			e.ScrCtl[i].pict = pict;
 			e.ScrCtl[i].ctl = ctl;
-			e.ScrCtl[i].LineNo = (int)LineNo;
+			e.ScrCtl[i].LineNo = LineNo;
 			e.ScrCtl[i].PaintId = e.PaintId;
 
 			// Validate OLE controls.
@@ -1013,7 +1011,7 @@ internal bool CopyCtlImage(int pict)
 
 	for (i = firsti; i <= lasti; ++i)
 	{
-		if (e.TerFont[i].InUse && True(e.TerFont[i].style & 128))
+		if (e.TerFont[i].InUse && True(e.TerFont[i].style & tc.WF_PICT_OBJ))
 		{
 			if ((e.TerFont[i].PictType == 2
               || e.TerFont[i].PictType == 6)
@@ -1091,15 +1089,15 @@ internal void SetTerWindowOrg()
     // Delete drag objects.
     if (e.PictureHilighted)
     {
-        e.PaintFlag = 4;
+        e.PaintFlag = PAINT_NON_SPECIAL;
         DrawDragPictRect();
     }
     if (e.FrameTabsHilighted)
     {
-        e.PaintFlag = 4;
+        e.PaintFlag = PAINT_NON_SPECIAL;
         DrawDragFrameTabs();
     }
-    DeleteDragObjects(1, 3);
+    DeleteDragObjects(DRAG_FRAME_TEXT, DRAG_FRAME_CURSOR);
     TerDestroyCaret();
 
     // Reset window origin.

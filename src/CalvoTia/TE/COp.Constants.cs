@@ -59,7 +59,6 @@ namespace CalvoTia.TE
         internal const int OF_SCHGR = 0x2000;
 
         // Font styles (e.TerFont[].style, group.style).
-        internal const int CF_HTML_CTL = 128;           // picture or control
         internal const int FNOTEALL = tc.efFootnote | tc.efEndnote;    // footnote bits
         internal const int FNOTENONE = ~FNOTEALL;
         internal const int MAX_FONTS = 0x10000;         // font ids are ushort; also the thick-border frame bit
