@@ -166,7 +166,7 @@ namespace CalvoTia.TE {
                             if (n == 0 && pfid != 0 || n > 0 && pfid == 0 && False(e.frame[p].flags & FRAME_BORDER) || n == 1 && !e.frame[p].empty && e.CurLine >= e.frame[p].PageFirstLine && e.CurLine <= e.frame[p].PageLastLine || n > 1 && e.frame[p].empty && e.frame[p].BoxFrame == p && pfid > 0 || n == 2 && !e.frame[p].empty && (e.CurLine < e.frame[p].PageFirstLine || e.CurLine > e.frame[p].PageLastLine)) {
                                 continue;
                             }
-                            behind = True(e.ParaFrame[pfid].flags & ID_INSERT_CHECKBOX);
+                            behind = True(e.ParaFrame[pfid].flags & PARA_FRAME_BEHIND_TEXT);
                             if (behind && True(e.ParaFrame[pfid].flags & 512) && e.ParaFrame[pfid].FillPattern > 0) {
                                 behind = false;
                             }

@@ -738,7 +738,7 @@ namespace CalvoTia.TE
             int lftWd;
 
             border = e.frame[FrameNo].flags & FRAME_BORDER;
-            if( True(border & MAX_FONTS) )
+            if( True(border & FRAME_BORDER_THICK) )
             {
                 pen2 = new System.Drawing.Pen( System.Drawing.Color.Black, 3 );
             }

@@ -362,7 +362,7 @@ namespace CalvoTia.TE
 					e.NextX = x;
 
 					// if this is RTL text, find the segments for the Y
-					if (True(e.text[line].flags2 & 32))
+					if (True(e.text[line].flags2 & (int)TXTF2.PARA_IS_RTL))
 					{
 						e.ScrRtl = true;
 
@@ -411,7 +411,7 @@ namespace CalvoTia.TE
 						y += h;
 					}
 
-					if (True(e.text[line].flags2 & 32)) // restore RTL status
+					if (True(e.text[line].flags2 & (int)TXTF2.PARA_IS_RTL)) // restore RTL status
 					{
 						e.ScrRtl = false;
 						e.pScrSeg = null;

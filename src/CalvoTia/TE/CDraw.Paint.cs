@@ -474,7 +474,7 @@ namespace CalvoTia.TE
             if (e.BufGr != null)
                 GetOpDC(e.BufGr);
 
-            if (e.PaintEnabled == false || ((e.TerFlags4 & TF4_ON3) != 0))
+            if (e.PaintEnabled == false || ((e.TerFlags4 & TF4_SUSPEND_PAINT) != 0))
                 return (true);
 
             e.InPainting = true;

@@ -45,9 +45,9 @@ namespace CalvoTia.TE
             PixPerInch = e.ScrResX;
             n = GetSection(e.CurLine);
             if (e.BorderShowing)
-                TxtWid = (int)(PixPerInch * e.TerSect1[n].PgWidth) + 2 * UnitToScrX(e.LeftBorderWidth);
+                TxtWid = (int)(PixPerInch * e.TerSect[n].PgWidth) + 2 * UnitToScrX(e.LeftBorderWidth);
             else
-                TxtWid = (int)(PixPerInch * (e.TerSect1[n].PgWidth - e.TerSect[n].LeftMargin
+                TxtWid = (int)(PixPerInch * (e.TerSect[n].PgWidth - e.TerSect[n].LeftMargin
                     - e.TerSect[n].RightMargin));
             if (TxtWid < e.TerWinOrgX + e.TerWinWidth)
                 TxtWid = e.TerWinOrgX + e.TerWinWidth;

@@ -389,7 +389,7 @@ namespace CalvoTia.TE
 //-----------------------------------------------------------
   { int right,left,spaceneeded;
     RECT rect=new RECT();
-    bool rtl=True(e.text[line].flags2&32);
+    bool rtl=True(e.text[line].flags2&(int)TXTF2.PARA_IS_RTL);
     dm("WriteFrameSpace");
     left=e.text[line].tabw.FrameX;
     left += e.text[line].x;
@@ -595,11 +595,11 @@ namespace CalvoTia.TE
 )
   { if (!e.IsHandleCreated)e.TerCreateControl();
     pBegLine=pBegCol=pEndLine=pEndCol=0;
-    if (e.HilightType==0)
+    if (e.HilightType==(int)HilightEnums.HILIGHT_NORMAL)
       return false;
     pBegLine=e.HilightBegRow; pBegCol=e.HilightBegCol;
     pEndLine=e.HilightEndRow; pEndCol=e.HilightEndCol;
-    if (e.HilightType==1)
+    if (e.HilightType==(int)HilightEnums.HILIGHT_LINE)
     { pBegCol=0;
       pEndCol=e.text[e.HilightEndRow].len ;
     }
@@ -632,7 +632,7 @@ namespace CalvoTia.TE
        LastCol=e.text[LastLine].len;
      }
   }
-  e.HilightType   =2;
+  e.HilightType   =(int)HilightEnums.HILIGHT_COL;
   e.HilightBegRow =FirstLine;
   e.HilightBegCol =FirstCol;
   e.HilightEndRow =LastLine;
@@ -664,7 +664,7 @@ namespace CalvoTia.TE
 {
   if (!e.IsHandleCreated)
     e.TerCreateControl();
-  e.HilightType=0;
+  e.HilightType=(int)HilightEnums.HILIGHT_NORMAL;
 
 		if (repaint)
     	PaintTer();

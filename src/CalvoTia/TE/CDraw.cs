@@ -59,11 +59,11 @@ namespace CalvoTia.TE
             section = GetSection(e.CurLine);
             if (e.BorderShowing)
             {
-                TxtWid = (int)(fw * e.TerSect1[section].PgWidth) + 2 * UnitToScrX(e.LeftBorderWidth);
+                TxtWid = (int)(fw * e.TerSect[section].PgWidth) + 2 * UnitToScrX(e.LeftBorderWidth);
             }
             else
             {
-                TxtWid = (int)(fw * (e.TerSect1[section].PgWidth - e.TerSect[section].LeftMargin - e.TerSect[section].RightMargin));
+                TxtWid = (int)(fw * (e.TerSect[section].PgWidth - e.TerSect[section].LeftMargin - e.TerSect[section].RightMargin));
             }
 
             if (TxtWid < e.TerWinOrgX + e.TerWinWidth)

@@ -29,7 +29,6 @@ namespace CalvoTia.TE
 
         // Window messages and GDI values.
         internal const int WM_KEYDOWN = 0x100;
-        internal const int WM_KEYUP = 0x101;            // also the underline font styles (1 | 256)
         internal const int WM_CHAR = 0x102;
         internal const int WM_HSCROLL = 0x114;
         internal const int WM_VSCROLL = 0x115;
@@ -53,7 +52,7 @@ namespace CalvoTia.TE
         internal const int TER_DOUBLE_BUFFERED = 0x1000;
         internal const int TF_SCROLL_BARS_VIS = 0x2000;
         internal const int TF2_DONOT_REPAINT_ROWLINE = 0x800;
-        internal const int TF4_ON3 = 0x100;             // painting suspended
+        internal const int TF4_SUSPEND_PAINT = 0x100;   // painting suspended
         internal const int TF5_DONOT_COUNT_PAINTS = 0x40;
         internal const int OF_RTFORGR = 0x1000;         // repaint in progress
         internal const int OF_SCHGR = 0x2000;
@@ -61,7 +60,7 @@ namespace CalvoTia.TE
         // Font styles (e.TerFont[].style, group.style).
         internal const int FNOTEALL = tc.efFootnote | tc.efEndnote;    // footnote bits
         internal const int FNOTENONE = ~FNOTEALL;
-        internal const int MAX_FONTS = 0x10000;         // font ids are ushort; also the thick-border frame bit
+        internal const int MAX_FONTS = 0x10000;         // font ids are ushort
 
         // Paragraph flags (e.PfmtId[].flags, group.flags, e.TextBorder) and pflags.
         internal const int PARA_BOX = tc.PARA_BOX_TOP | tc.PARA_BOX_BOT | tc.PARA_BOX_LEFT | tc.PARA_BOX_RIGHT;    // borders on all four sides
@@ -69,7 +68,6 @@ namespace CalvoTia.TE
         internal const int PFLAG_STYLES = 0xFF;         // pflags carried by styles
 
         // Line flags (e.text[].flags) and line information (LineInfo).
-        internal const int LFLAG_HDRS = tc.LINE_HDR;
         internal const int LFLAG_HDRS_FTRS = tc.LINE_HDR | tc.LINE_FTR;
         internal const int LI_PGBREAK = 0x40;           // the line ends with a page, section or column break (IsBreakChar)
         internal const int LI_PARA = 0x1;               // LineInfo: the line ends a paragraph (e.ParaChar)
@@ -83,10 +81,10 @@ namespace CalvoTia.TE
         internal const int LI_PICT = 0x400;             // LineInfo: the line holds a picture or object
 
         // Frame flags (e.frame[].flags) and paragraph frame flags (e.ParaFrame[].flags, group.FrmFlags).
-        internal const int FRAME_BORDER = FRAME_BORDER_RIGHT | FRAME_BORDER_LEFT | FRAME_BORDER_BOT | FRAME_BORDER_TOP | MAX_FONTS;    // border sides, thick border
+        internal const int FRAME_BORDER = FRAME_BORDER_RIGHT | FRAME_BORDER_LEFT | FRAME_BORDER_BOT | FRAME_BORDER_TOP | FRAME_BORDER_THICK;    // border sides, thick border
         internal const int FF_FLTANCHOR = 0x40000;      // anchor of a floating frame
         internal const int PARA_FRAME_OBJECT = 256 | 512;   // line or box drawing object
-        internal const int ID_INSERT_CHECKBOX = 1 << 27;    // frame behind the text
+        internal const int PARA_FRAME_BEHIND_TEXT = 1 << 27;    // frame behind the text
         internal const int FRAME_TO_RIGHT = 1;          // frame flags RefreshFrames sets: stretched to the window's right edge
         internal const int FRAME_PAGE_END = 2;          // ends a page (the page-break mark is drawn at its bottom)
         internal const int FRAME_DRAW_OBJECT = 8;       // line or box drawing object
@@ -100,6 +98,7 @@ namespace CalvoTia.TE
         internal const int FRAME_BORDER_LEFT = 0x40;
         internal const int FRAME_BORDER_BOT = 0x80;
         internal const int FRAME_BORDER_TOP = 0x100;
+        internal const int FRAME_BORDER_THICK = 0x10000;    // thick border lines
         internal const int LEVEL_PARA_FRAME = 100;      // TableLevel of paragraph-frame lines (plus their table level)
         internal const int LEVEL_HDR_FTR = 200;         // TableLevel of header and footer lines (plus their table level)
 

@@ -1028,8 +1028,8 @@ namespace CalvoTia.TE
         {
             int FirstLine,LastLine;
 
-            FirstLine = e.TerSect1[sect].hdr.FirstLine;
-            LastLine = e.TerSect1[sect].hdr.LastLine;
+            FirstLine = e.TerSect[sect].hdr.FirstLine;
+            LastLine = e.TerSect[sect].hdr.LastLine;
     
             if (FirstLine >= 0 && FirstLine < e.TotalLines &&
                 LastLine >= 0 && LastLine < e.TotalLines)
@@ -1041,8 +1041,8 @@ namespace CalvoTia.TE
                     return true;    /* if 2nd line has text */
             }
     
-            FirstLine = e.TerSect1[sect].ftr.FirstLine;
-            LastLine = e.TerSect1[sect].ftr.LastLine;
+            FirstLine = e.TerSect[sect].ftr.FirstLine;
+            LastLine = e.TerSect[sect].ftr.LastLine;
     
             if (FirstLine >= 0 && FirstLine < e.TotalLines &&
                 LastLine >= 0 && LastLine < e.TotalLines)
@@ -1054,8 +1054,8 @@ namespace CalvoTia.TE
                     return true;    /* if 2nd line has text */
             }
     
-            FirstLine = e.TerSect1[sect].fhdr.FirstLine;
-            LastLine = e.TerSect1[sect].fhdr.LastLine;
+            FirstLine = e.TerSect[sect].fhdr.FirstLine;
+            LastLine = e.TerSect[sect].fhdr.LastLine;
     
             if (FirstLine >= 0 && FirstLine < e.TotalLines &&
                 LastLine >= 0 && LastLine < e.TotalLines)
@@ -1067,8 +1067,8 @@ namespace CalvoTia.TE
                     return true;    /* if 2nd line has text */
             }
     
-            FirstLine = e.TerSect1[sect].fftr.FirstLine;
-            LastLine = e.TerSect1[sect].fftr.LastLine;
+            FirstLine = e.TerSect[sect].fftr.FirstLine;
+            LastLine = e.TerSect[sect].fftr.LastLine;
     
             if (FirstLine >= 0 && FirstLine < e.TotalLines &&
                 LastLine >= 0 && LastLine < e.TotalLines)

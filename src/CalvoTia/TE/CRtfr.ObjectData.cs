@@ -780,9 +780,9 @@ namespace CalvoTia.TE
                             if ((ret = ReadRtfShapeParam(rtf, out str)) > 0)
                                 return ret;
                             proptype = ToInt(str);
-                            tc.ResetUintFlag(ref group[j].shape.FrmFlags, 134217728);
+                            tc.ResetUintFlag(ref group[j].shape.FrmFlags, PARA_FRAME_BEHIND_TEXT);
                             if (True(proptype))
-                                group[j].shape.FrmFlags |= 134217728;
+                                group[j].shape.FrmFlags |= PARA_FRAME_BEHIND_TEXT;
                         }
                         else if (strcmpi(name, "posrelv") == 0)
                         {

@@ -189,8 +189,8 @@ namespace CalvoTia.TE {
             rtf.InitArray();
 
             SectId = GetSection(e.CurLine);
-            rtf.PaperWidth = (int) InchesToTwips(e.TerSect1[SectId].PgWidth);
-            rtf.PaperHeight = (int) InchesToTwips(e.TerSect1[SectId].PgHeight);
+            rtf.PaperWidth = (int) InchesToTwips(e.TerSect[SectId].PgWidth);
+            rtf.PaperHeight = (int) InchesToTwips(e.TerSect[SectId].PgHeight);
 
 	    rtf.InitTblCol = -1;            
 	    rtf.CurTabType = 0;
@@ -838,7 +838,7 @@ namespace CalvoTia.TE {
 			    bool save = false;
 			    for (i = 0; i < e.TotalLines; i++) {
 				if (True(e.PfmtId[e.text[i].pfmt].flags & tc.PARA_HDR)
-				    && False(e.text[i].flags & LFLAG_HDRS)) {
+				    && False(e.text[i].flags & tc.LINE_HDR)) {
 
 				    if (!save)
 					e.CurLine = i;

@@ -150,10 +150,10 @@ namespace CalvoTia.TE
 						else if (strcmpi(rtf.CurWord, "shpfblwtxt") == 0)
 						{
 							iflow = rtf.IntParam;
-							tc.ResetUintFlag(ref g[n].shape.FrmFlags, 1<<27);
+							tc.ResetUintFlag(ref g[n].shape.FrmFlags, PARA_FRAME_BEHIND_TEXT);
 							if (True(iflow))
 							{
-								g[n].shape.FrmFlags |= (1 << 27);
+								g[n].shape.FrmFlags |= PARA_FRAME_BEHIND_TEXT;
 							}
 						}
 						else if (strcmpi(rtf.CurWord, "sp") == 0)
@@ -611,10 +611,10 @@ namespace CalvoTia.TE
 							{
 								if ((p = ReadRtfShapeParam(rtf, out param)) > 0) return p;
 								int x = ToInt(param);
-								tc.ResetUintFlag(ref g[n].shape.FrmFlags, (1 << 27));
+								tc.ResetUintFlag(ref g[n].shape.FrmFlags, PARA_FRAME_BEHIND_TEXT);
 								if (True(x))
 								{
-									g[n].shape.FrmFlags |= (1 << 27);
+									g[n].shape.FrmFlags |= PARA_FRAME_BEHIND_TEXT;
 								}
 							}																	//ends fBehindDocument
 							else if (strcmpi(propName, "dxTextLeft") == 0)

@@ -265,12 +265,6 @@ namespace CalvoTia.TE
         internal bool IsPortrait = true;
         internal PaperKind PprKind = PaperKind.Letter;
 
-        /// The sections under their second name (page size and header/footer ranges).
-        internal tc.StrSect[] TerSect1
-        {
-            get { return TerSect; }
-        }
-
         // ---------------------------------------------------------------- RTF reading
         internal int RtfInput;                  // 0 file, 1 buffer, 2 insert, 5 append
         internal int RtfParaFID;

@@ -689,7 +689,7 @@ namespace CalvoTia.TE
             internal int LastLine;
         }
 
-        /// One section: e.TerSect[] (also read as e.TerSect1[]).
+        /// One section: e.TerSect[].
         internal class StrSect
         {
             internal bool InUse;
