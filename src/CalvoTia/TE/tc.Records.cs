@@ -147,7 +147,7 @@ namespace CalvoTia.TE
             internal int PictY;
             internal int DispFrame;         // frame the picture was last painted in
             internal Image image;
-            internal IntPtr hMeta;          // metafile handle (Win32 stand-in)
+            internal IntPtr hMeta;          // metafile handle (Win32.SetMetaFileBitsEx)
             internal byte[] PictData;       // raw picture data
             internal string LinkFile;       // file a linked picture comes from, null = embedded
             internal byte[] ObjData;        // data of an embedded or linked object (\objdata), null = none
